@@ -1,0 +1,10 @@
+namespace ElnoRex.Obbera350_2010
+{
+    internal enum E_INTERPRETER
+    {
+        Byte,
+        Word,
+        DWord,
+        Text,
+    }
+}

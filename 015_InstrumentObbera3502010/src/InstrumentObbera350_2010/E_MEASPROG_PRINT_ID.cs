@@ -1,0 +1,38 @@
+namespace ElnoRex.Obbera350_2010
+{
+    internal enum E_MEASPROG_PRINT_ID : sbyte
+    {
+        LOADTEST = 0,
+        TIGHTNESS = 1,
+        COMB_LOADTEST = 2,
+        LEAKVOLUME_AIR = 3,
+        LEAKVOLUME_GAS = 4,
+        LEAKVOLUME_SERIAL = 5,
+        LEAKCALCULATION = 6,
+        UNI7129 = 7,
+        UNI_35KW = 8,
+        UNI1137_PRELIM = 9,
+        HIGH_PRESSURE = 10,
+        LIQUIDGAS_PRESS = 11,
+        LIQUIDGAS_LEAKVOLUME = 12,
+        LIQUIDGAS_TIGHTNESS = 13,
+        LIQUIDGAS_LESS_05 = 14,
+        LIQUIDGAS_MORE_05 = 15,
+        WATER_AIR_TIGHTNESS = 16,
+        WATER_AIR_LOAD = 17,
+        WATER_WATER_LOAD = 18,
+        WASTEWATER = 19,
+        REGULATOR_IDLE = 20,
+        REGULATOR_FLOW = 21,
+        REGULATOR_SAV = 22,
+        REGULATOR_SBV = 23,
+        PROGRAMM_1 = 24,
+        PROGRAMM_2 = 25,
+        PROGRAMM_3 = 26,
+        PROGRAMM_4 = 27,
+        PROGRAMM_5 = 28,
+        VOLUME_PRINT_ID = 29,
+        LOAD_SPAIN = 30,
+        LAST_PRINT_ID = 31,
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Resources;
+
+using SydaTia;
+using Obbera.UI;
+using Obbera.UI.Controls;
+using Obbera.UI.Errors;
+using DalmeRex;
+using ElnoRex;
+using ElnoRex.Obbera330Factory;
+using ElnoRex.Obbera330General;
+
+namespace Obbera.Modul.Instrument
+{
+	/// <summary>
+	/// Summary description for LoadDeviceObbera330.
+	/// </summary>
+	public class LoadDeviceObbera330 : LoadDevice
+	{
+		protected ResourceManager m_rm;
+		protected ProgramType m_programType;
+		private Database m_database;
+		private bool m_bBTRetry;
+		private Obbera330General m_obbera330;
+
+		protected Obbera330General Obbera330
+		{
+			get { return m_obbera330; }
+			set { m_obbera330 = value; }
+		}
+
+		public LoadDeviceObbera330()
+		{
+			m_rm			= new ResourceManager("Obbera.Modul.Instrument.ModulInstrument", this.GetType().Assembly);
+			Device			= TypeDevice.Obbera330;
+		}
+
+		public override bool ShowModul(ProgramType programType, UserRights userRights, Config config)
+		{
+			return (ShowModulParent(programType, userRights, config) && config.IsObbera330);
+		}
+
+		/// <summary>
+		/// Overloaded button pressed handler
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		protected override void OnButtonConfigureInstrumentClicked(Object sender, EventArgs e)
+		{
+			OnLinkModul(ModulIndex.ModulInstrument_ConfigureObbera330);
+		}
+
+		protected bool ShowModulParent(ProgramType programType, UserRights userRights, Config config)
+		{
+			if ((userRights & UserRights.Instruments) == 0)
+				return false;
+			m_programType = programType;
+			return true;
+		}
+
+		public override String GetCategory()
+		{	
+			string text = string.Empty;
+			switch(m_programType)
+			{
+				case ProgramType.Materialflow:
+					text = Localize.GetText(m_rm, "CategoryObbera335");
+					break;
+
+				case ProgramType.Measure:
+				default:
+					text = Localize.GetText(m_rm, "CategoryObbera330");
+					break;
+			}
+
+			return text;
+		}	
+
+		public override String GetName()
+		{	
+			return Localize.GetText(m_rm, "NameLoadDevice"); 
+		}
+
+		public override int GetIndex()
+		{	
+			return 3302; 
+		}
+
+		public override Bitmap GetBitmap()
+		{				
+			return (Bitmap)(m_rm.GetObject("Obbera330LoadBitmap"));
+		}
+
+		public override int Activate(Panel panel, Database database)
+		{
+			m_database = database;
+			m_bBTRetry = true;
+			ProgramType = m_programType;
+			return base.Activate(panel, database);
+		}
+
+		public override bool Deactivate()
+		{
+			return base.Deactivate();
+		}
+
+		protected override ElnoRex.Device OpenDevice()
+		{
+			Config config = new Config(m_database);
+			Obbera330Connection connection = (Obbera330Connection)Convert.ToInt32(config.getValue("Obbera330.Connection", ((int)Obbera330Connection.Default).ToString()));
+			if (connection != Obbera330Connection.BT)
+				m_bBTRetry = true;
+			if (m_bBTRetry)
+			{
+				m_obbera330 = Obbera330Factory.FactoryObbera330.CreateInstance(m_programType, connection, config.LogCommunication);
+				if (m_obbera330 == null)
+					m_bBTRetry = false;
+				return m_obbera330;
+			}
+			else
+				return null;
+		}
+
+		protected override string[] GetFuelNamesFromDevice()
+		{
+			if (m_obbera330.Obbera330Family == Obbera330Family.T330_335_340)
+			{
+                FuelData[] fuelList = m_obbera330.FuelList;
+                string[] fuelNames = new string[fuelList.Length];
+                for (int i = 0; i < fuelList.Length; ++i)
+                {
+                    fuelNames[i] = fuelList[i].Name;
+                }
+                return fuelNames;
+			}
+			else
+				return base.GetFuelNamesFromDevice();
+		}
+
+		public override bool IsConnectionAllowed()
+		{
+			bool allowed = true;
+			String text = Obbera330.Name;
+
+			bool is335_340 = (text == "obbera 335" || text == "obbera 340");
+			if (is335_340)
+				allowed = is335_340 && m_programType == ProgramType.Materialflow;
+
+			return allowed;
+		}
+
+		public override bool SetDeviceToNullAfterExceptionOccured
+		{
+			get { return true; }
+		}
+    }
+}
