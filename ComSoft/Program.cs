@@ -1,0 +1,8 @@
+namespace ComSoft
+{
+    static class Program
+    {
+        [System.STAThread]
+        static void Main(string[] args) { }
+    }
+}
