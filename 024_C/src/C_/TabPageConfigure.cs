@@ -6,6 +6,7 @@ using SydaTia;
 
 namespace Obbera.Modul.Service
 {
+#if WINFORMS_TABPAGECONFIGURE // left out: ServiceModul/TabPageConfigure.cs (UltraTab) is the one built
 	abstract class TabPageConfigure
 	{
 		public String Text;
@@ -25,6 +26,7 @@ namespace Obbera.Modul.Service
 		public abstract void Init();
 		public abstract ApplyResult Apply();
 	}
+#endif
 
 	enum ApplyResult
 	{

@@ -8,7 +8,7 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using ElnoRex;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Service
 {

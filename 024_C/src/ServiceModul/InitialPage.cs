@@ -8,6 +8,7 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Service
 {

@@ -7,7 +7,7 @@ using DalmeRex;
 using Obbera.UI.Controls;
 using ElnoRex.Obbera312;
 using ElnoRex;
-using Obbera.Modul.Interface;
+using Interface = Obbera.Modul.Interface;
 
 namespace Obbera.Modul.Obbera312.TabPagesConfig
 {

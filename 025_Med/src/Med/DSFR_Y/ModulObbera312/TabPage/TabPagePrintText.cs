@@ -7,7 +7,7 @@ using Obbera.UI.Controls;
 using ElnoRex;
 using ElnoRex.Obbera312;
 using Infragistics.Win.UltraWinTabControl;
-using Obbera.Modul.Interface;
+using Interface = Obbera.Modul.Interface;
 
 namespace Obbera.Modul.Obbera312.TabPagesConfig
 {
