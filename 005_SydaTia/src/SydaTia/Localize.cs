@@ -1,0 +1,48 @@
+using System.Globalization;
+using System.Resources;
+
+namespace SydaTia
+{
+    /// <summary>Language of the texts, location (country) and number/date format of the program.</summary>
+    public static class Localize
+    {
+        private static CultureInfo s_language = CultureInfo.CurrentUICulture;
+        private static CultureInfo s_location = CultureInfo.CurrentCulture;
+
+        public static CultureInfo Language
+        {
+            get { return s_language; }
+            set { s_language = value; }
+        }
+
+        public static CultureInfo Location
+        {
+            get { return s_location; }
+            set { s_location = value; }
+        }
+
+        public static CultureInfo Format
+        {
+            get { return CultureInfo.CurrentCulture; }
+        }
+
+        /// <summary>File name prefix of the data entry forms of the current location ("D" + LCID in 6 digits).</summary>
+        public static string DataEntryFormPrefix
+        {
+            get { return "D" + Location.LCID.ToString().PadLeft(6, '0'); }
+        }
+
+        public static string GetText(ResourceManager rm, string key)
+        {
+            string text = null;
+            try
+            {
+                text = rm.GetString(key, Language);
+            }
+            catch (MissingManifestResourceException)
+            {
+            }
+            return text ?? key;
+        }
+    }
+}

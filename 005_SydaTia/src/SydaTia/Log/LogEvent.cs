@@ -1,0 +1,4 @@
+namespace SydaTia.Log
+{
+    public delegate void LogEvent(object sender, LogEventArgs e);
+}
