@@ -38,14 +38,14 @@ namespace Obbera.Modul.Service
 
 			Config config = new Config(m_database);
 
-			Customer customer = new Customer(m_database);
+			DalmeRex.Customer customer = new DalmeRex.Customer(m_database);
 
 			if (customer.AllCustomerIDNumeric())
 				m_entryCustomer.AddLineCheckBox(m_rm.GetString("Label.IsCustomerNumeric.Text"),	"IsCustomerNumeric",	200, null, false);
 
 			m_entryCustomer.AddLineCheckBox(	m_rm.GetString("Label.ShowCustomerProposal.Text"),	"ShowCustomerProposal",	200, null, false);
 
-			HeatingSystem system = new HeatingSystem(m_database);
+			DalmeRex.HeatingSystem system = new DalmeRex.HeatingSystem(m_database);
 
 			if (system.AllSystemIDNumeric())
 				m_entryCustomer.AddLineCheckBox(m_rm.GetString("Label.IsSystemNumeric.Text"),	"IsSystemNumeric",		200, null, false);

@@ -283,8 +283,8 @@ namespace Obbera.Modul.Service {
         }
 
         private void OnFillDatabase(object sender, EventArgs e) {
-            Customer customer = new Customer(m_database);
-            HeatingSystem heatingSystem = new HeatingSystem(m_database);
+            DalmeRex.Customer customer = new DalmeRex.Customer(m_database);
+            DalmeRex.HeatingSystem heatingSystem = new DalmeRex.HeatingSystem(m_database);
             for (int index1 = 0; index1 < 10; index1++) {
                 FieldList fieldList = new FieldList();
                 String customerID = index1.ToString().PadRight(4,'0');

@@ -136,7 +136,7 @@ namespace Obbera.Modul.Service
 
 			if (!config.HasFolder)
 			{
-				Customer customer = new Customer(database);
+				DalmeRex.Customer customer = new DalmeRex.Customer(database);
 				string strCustomerID = customer.GetCustomerID("NONAME");
 				if (strCustomerID.Length == 0)
 				{

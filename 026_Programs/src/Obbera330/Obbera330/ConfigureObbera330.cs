@@ -576,7 +576,7 @@ namespace Obbera.Modul.Obbera330
                 if (s.Length == 0)
                 {
                     string fuels = "";
-                    foreach (string fuel in (this.m_device as Instrument.Obbera350_2010.Obbera330_2010).GetFuelTexts())
+                    foreach (string fuel in (this.m_device as ElnoRex.Obbera350_2010.Obbera330_2010).GetFuelTexts())
                     {
                         string help = fuel.Trim();
                         if (!fuels.Contains(help) && !help.StartsWith("#"))
