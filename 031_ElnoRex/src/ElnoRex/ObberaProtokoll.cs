@@ -3,8 +3,10 @@ using SydaTia.Communication;
 
 namespace ElnoRex
 {
+#if DUPLICATE_DECLARATION
   public delegate void TransceiveEventHandler(object sender, TransceiveEventArgs e);
 
+#endif
   public class TransceiveEventArgs : EventArgs
   {
     private string m_strMessage;

@@ -36,6 +36,10 @@ namespace ElnoRex
         OK = 0,
         Error = 1,
         AlreadyOpen = 2,
+        CONNECTED_TO_OBBERA350 = 3,
+        CONNECTED_TO_UNTESTED_DEVICE = 4,
+        Successful = OK,
+        IsRunning = AlreadyOpen,
     }
 
     public enum ConnectionToPipeline
@@ -44,6 +48,8 @@ namespace ElnoRex
         DirettaInParalleloConGas = 1,
         DirettaSerieConGas = 2,
         InDirettaConAria = 3
+        , DirectParallel = DirettaInParalleloConGas, DirectSerial = DirettaSerieConGas, InDirectAir = InDirettaConAria,
+        Closed = Unset, Connected = DirettaInParalleloConGas, Connected_To_Air = InDirettaConAria
     }
 
     /// <summary>
@@ -78,6 +84,7 @@ namespace ElnoRex
         HR = 24,
         RCH = 25,
         BG = 26 
+        , EN = GB, FR = F, germany = D, switzerland = CH, unknown = Unknown
     }
 
     /// <summary>
@@ -139,6 +146,49 @@ namespace ElnoRex
         OutOfMemory,
         /// <summary> the device is charging, that is online but not yet ready to respond</summary>
         Charging,
+        WrongDeviceType,
+        InvalidPassword,
+        LocationNotFound,
+        NoSerialNumber,
+        NoMessboxFound,
+        WrongMessboxCount,
+        UsbDriver,
+        DataBaseCommunication,
+        BurnerboxOnly,
+        NONE = None, NoError = None, none = None,
+        NotImplementet = NotImplemented, E_NOT_IMPLEMENTED = NotImplemented,
+        NotSupported = NotSupportedByDevice, NotSupportedByInstrument = NotSupportedByDevice, DEVERR_NOTSUPPORTET = NotSupportedByDevice,
+        UnsupportedOperation = NotSupportedByDevice, function_not_supported = NotSupportedByDevice, NoLocationsSupported = NotSupportedByDevice,
+        E_NOCOMMPORT = PortNotAvailable, PortnotAvail = PortNotAvailable, CommunicationNotOpen = PortNotAvailable,
+        E_OPENCOMMPORT = PortInUse, CommunicationPortOccupied = PortInUse, PortInMale = PortInUse,
+        DEVICE_SWITCHED_OFF = PowerOff, PowerDown = PowerOff,
+        E_NOCONNECTION = NoConnection, NotConnected = NoConnection, DEVERR_NOTCONNECTED = NoConnection, ConnectionLost = NoConnection,
+        ConnectionFailed = NoConnection, ADAPTER_LOST = NoConnection, NoDevice = NoConnection, NoHardware = NoConnection,
+        DeviceNotDetected = NoConnection, E_NO350 = NoConnection, NoResponse = NoConnection, DEVERR_TIMOUT = NoConnection,
+        ModuleNotConnected = NoConnection, E_IDCONNECT_MERROR = NoConnection, DEVICENUM_NOT_FOUND = NoConnection,
+        E_BT_ZEROING = Zeroing,
+        E_BADPROTOCOL = InvalidResponse, E_BADOPCODE = InvalidResponse, InvalidProtocol = InvalidResponse,
+        DEVERR_UNEXPECTED = InvalidResponse, MielisseClientCorruptStruct = InvalidResponse,
+        CommunicationError = CommandFailed, CommunicationFailed = CommandFailed, WriteError = CommandFailed, ProcotolWritingError = CommandFailed,
+        TestFailed = CommandFailed, ERROR_HARDWARE = CommandFailed, OTHER = CommandFailed, Unknown = CommandFailed, ERROR_UNKNOWN = CommandFailed,
+        StartingBeforeAfterCatFailed = CommandFailed, UART_TEST = CommandFailed,
+        E_ERROR350_PROG_RUNNING = ProgramRunning, MeasurementRunning = ProgramRunning,
+        E_PUTTIME = InvalidDateTime,
+        InvalidArgument = InvalidValue, E_PARAMETER = InvalidValue, invalid_value = InvalidValue, DEVERR_INVALIDPARAM = InvalidValue,
+        ValueOutOfRange = InvalidValue, ProtocolParameterInvalid = InvalidValue, InvalidConfiguration = InvalidValue, ERROR_USAGE = InvalidValue,
+        DEVERR_INVALIDSTATEFOR = InvalidDeviceState, INVALID_MEM_STATE = InvalidDeviceState, OperationNotPossible = InvalidDeviceState,
+        DeviceBusy = InvalidDeviceState, NotActive = InvalidDeviceState,
+        DeleteActiveLocation = CannotRemoveActualMeasurePlace,
+        ContainsIllegalCharacters = InvalidCharactersInIdendifier,
+        FuelNotFound = FuelNotAvailable, FuelNotAvaliableOnDevice = FuelNotAvailable, UnknownFuel = FuelNotAvailable,
+        RefrigArgotGasFailed = RefrigerantNotAvailable,
+        E_BT_CHARGING = Charging, RechargingBattery = Charging,
+        ERROR_DEVICE_WRONG_TYPE = WrongDeviceType, E_WRONGPROD_350BT = WrongDeviceType, DeviceNotRecognized = WrongDeviceType,
+        Nore320Nore335InSystemfolder = WrongDeviceType,
+        AccessDenied = InvalidPassword,
+        LocationInvalidID = LocationNotFound, LocationMissingFolder = LocationNotFound, NotFoundInStorage = LocationNotFound,
+        E_NO_SERIALNUMBER_BT = NoSerialNumber, NO_MESSBOX_FOUND = NoMessboxFound, WRONG_MESSBOX_COUNT = WrongMessboxCount,
+        NoUpdateDriverConnect = UsbDriver,
     }
 
     /// <summary>
@@ -274,6 +324,22 @@ namespace ElnoRex
         BtuPerScf = 515,
         ScfPerHr = 516,
         LbPerHr = 517,
+        PPM_NOX = 518,
+        Verschmutzung = 519,
+        buSpezTraGas = 520,
+        buSpezVolumen = 521,
+        einheitAlkppm = 522,
+        g_kWh = 523,
+        mg_MJ = 524,
+        CFM = 525,
+        Cfm = CFM,
+        CO2_GAS = 526,
+        Percent = 527,
+        Prozent = Percent,
+        Centigrade = GradC, DegreeCelsius = GradC, GRAD_C = GradC, GRAD_F = GradF, Farenheit = GradF, DegK = Kelvin,
+        DRUCK_KPA = DruckKPa, DRUCK_MM_WS = DruckmmW, EINHEIT_PPM = ppm, PPM = ppm, PPMH = ppmH,
+        EINHEIT_PROZENT_VOL = VolProz, Prozent_Vol = VolProz, VOL_PROZ = VolProz, Relative = RelHumidity,
+        lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3,
     }
 
     public enum EquipmentType : uint
@@ -290,6 +356,9 @@ namespace ElnoRex
         EngineAbove500HPWithoutFuelMeter = 7,
         EngineAbove500HPWithFuelMeter = 8,
         Turbine = 9,
+        BoilerFeedwaterPump, CombustionAirFan, GasBoilerIndoor, GasBoilerOutdoor, GasFiredWaterHeater, HotAirGenerator, InducedDraftFan,
+        LowTemperatureRadiator, OilBoilerIndoor, OilBoilerOutdoor, OilFiredWaterHeater, OtherFuelBurningDevice, SpecialHeater,
+        Undefined = undefined, Unkown = undefined,
     };
 
     /// <summary>
@@ -376,6 +445,10 @@ namespace ElnoRex
         /// Verbundleitung
         /// </summary>
         DistributionAndSupplyLine = 2,
+        Verbrauch = 3, Anschluss = 4, Steig = 5, Consumption = Verbrauch, Distribution_Line = DistributionLine,
+        Distribution = DistributionLine, Verteil = DistributionLine, Supply_Line = SupplyLine,
+        Supply_And_Distribution_Lines = DistributionAndSupplyLine, VertVerb = DistributionAndSupplyLine,
+        Mixed = DistributionAndSupplyLine, Not_Defined = NotFoundInThisProtocol,
     }
 
     /// <summary>
@@ -552,6 +625,8 @@ namespace ElnoRex
         SaveAsLocation,
         /// <summary>Prompt a selector because there are several instruments present</summary>
         SelectLocation
+        , TypeAll, SYSTEM, Location, Normal = TypeAll, Default = TypeAll, Undefined = TypeAll, Heater = SYSTEM,
+        SearchLocationList = SelectLocation
     }
 
     /// <summary>
@@ -575,6 +650,9 @@ namespace ElnoRex
         NotUsable = 3,
         ///<summary> not stable</summary>
         Unstable = 4
+        , OnlyMeasurement = 5, WithInMonths = 6, WithInWeeks = 7,
+        None = NotTested, Unknown = NotFoundInThisProtocol, Ceased = NotUsable, No = NotUsable, Unserviceable = NotUsable,
+        Instabil = Unstable, Lessened = Reduced, Limited = Reduced
     }
 
     /// <summary>
@@ -594,6 +672,8 @@ namespace ElnoRex
         Good = 4,
         ///<summary> very good signal quality</summary>
         VeryGood = 5
+        , Muted = 6, ConnectionQualityNotAvailable = NotAvailable, Bad = VeryPoor, InacceptableQuality = VeryPoor, PoorQuality = Poor,
+        Fair = Medium, FairQuality = Medium, GoodQuality = Good, Excellent = VeryGood, ExcellentQuality = VeryGood, Jesus = VeryGood
     }
 
     /// <summary>
@@ -607,6 +687,8 @@ namespace ElnoRex
         Manual,
         /// <summary> storage starts at trigger condition </summary>
         Trigger
+        , Immediately, TriggerFlank, DateTime = Time, START_TIME = Time, IMMEDIATLY = Immediately, STARTIMMIDIATE = Immediately,
+        START_DIRECTLY = Immediately, START_IMMEDIATELY = Immediately, STARTMANUAL = Manual, START_TRIGGER = Trigger, TRIGGER = Trigger
     }
 
     /// <summary>
@@ -624,6 +706,9 @@ namespace ElnoRex
         Trigger,
         /// <summary> storage stops when given count of cycles is reicheed </summary>
         Cycles
+        , Manual, TriggerFlank, CyclesDecision, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
+        STOPMANUAL = Manual, STOP_MANUAL = Manual, INFINITE = MemoryFull, FullDecision = MemoryFull, STOPCOUNT = Counts,
+        STOP_CYCLES = Cycles, CyclesRecord = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
     }
 
     /// <summary>
@@ -639,6 +724,8 @@ namespace ElnoRex
         USA = 3,
         ///<summary> BSD </summary>
         GB = 4
+        , A2BC1C2CwdDqi = 5, ABH2OVLmin = 6, AfBCdDqi = 7, BerechnetWargenstein = 8, HelpBrennwNettoAbhH2OmaxVLmin = 9,
+        HuKgrKnetQgrQnetH2O = 10, TLC_A1B = 11, TLC_EURGALILEO = 12, TLC_QI = 13, TLC_VCSO = 14, None = undefined, Standard = D
     }
 
     /// <summary>An event handler for Send / Receive events.</summary>
@@ -662,5 +749,6 @@ namespace ElnoRex
         OK = 1,
         ///<summary> visual inspection is not OK</summary>
         NotOK = 2
+        , OnlyMeasurement = 3, None = NotTested, Unknown = NotFoundInThisProtocol, Positive = OK, Yes = OK, Negative = NotOK, No = NotOK
     }
 }

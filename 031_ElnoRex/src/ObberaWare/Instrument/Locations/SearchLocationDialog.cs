@@ -10,11 +10,13 @@ using Obbera.UI.Controls;
 
 namespace ElnoRex
 {
+#if DUPLICATE_DECLARATION
     public enum SearchLocationType
     {
         SaveAsLocation,
         SelectLocation
     }
+#endif
 
 	public class SearchLocationDialog : Form
 	{
