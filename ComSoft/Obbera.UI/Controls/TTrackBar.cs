@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace Obbera.UI.Controls
+{
+    /// <summary>Track bar.</summary>
+    public class TTrackBar : TrackBar
+    {
+    }
+}
