@@ -45,6 +45,13 @@ namespace Obbera.UI.Controls
             }
         }
 
+        /// <summary>Help text, shown as tool tip.</summary>
+        public string Help
+        {
+            get { return ToolTip; }
+            set { ToolTip = value; }
+        }
+
         public string ToolTip
         {
             get { return s_toolTip.GetToolTip(this); }

@@ -52,6 +52,11 @@ namespace Obbera.UI.Controls
         public bool HasItalics { get; set; }
         public bool HasRanges { get; set; }
 
+        public void AddColumn(ResourceManager rm, string key, int width)
+        {
+            AddColumn(rm, key, width, key);
+        }
+
         public void AddColumn(ResourceManager rm, string key, int width, string field)
         {
             AddColumn(rm, key, width, field, TColumnOrder.Ascending);
@@ -65,6 +70,13 @@ namespace Obbera.UI.Controls
         public void AddColumn(ResourceManager rm, string key, int width, string field, TColumnOrder order, TDateFormat dateFormat)
         {
             AddColumn(rm, key, width, field, order, dateFormat, null);
+        }
+
+        /// <summary>Column whose header text is followed by the suffix (e.g. a unit).</summary>
+        public void AddColumn(ResourceManager rm, string key, int width, string field, TColumnOrder order, string headerSuffix)
+        {
+            AddColumn(rm, key, width, field, order, TDateFormat.DateTime, null);
+            Columns[Columns.Count - 1].Text += headerSuffix;
         }
 
         /// <summary>Column whose stored values are shown as the texts of the translation list (field name = stored value).</summary>

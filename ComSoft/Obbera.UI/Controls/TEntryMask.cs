@@ -9,7 +9,7 @@ namespace Obbera.UI.Controls
 {
     /// <summary>Data entry form: one line per field (label in column 1, entry controls in column 2),
     /// filled from and read into a FieldList by field name; Check tests the required fields and the filters.</summary>
-    public class TEntryMask : Panel
+    public class TEntryMask : UserControl
     {
         private class Field
         {

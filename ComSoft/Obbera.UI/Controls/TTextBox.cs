@@ -10,7 +10,7 @@ namespace Obbera.UI.Controls
         public enum Mask
         {
             None, Integer, Signed, Float, UnsignedFloat, OneDecimalPlace, Time,
-            String = None, FLOAT = Float, Float_ = Float, Floating = Float, FloatValue = Float, Double = Float, FixedPoint = Float,
+            String = None, FLOAT = Float, Float_ = Float, Floating = Float, FloatValue = Float, Double = Float, FixedPoint = Float, Float_0_9 = Float,
             DecimalNegative = Float, Mask_Signed_Float = Float, FloatPositiveValue = UnsignedFloat, SelectCustomer = UnsignedFloat,
         }
 
@@ -34,6 +34,12 @@ namespace Obbera.UI.Controls
                 s_toolTip.SetToolTip(this, m_errorString);
                 BackColor = m_errorString.Length > 0 ? System.Drawing.Color.MistyRose : System.Drawing.SystemColors.Window;
             }
+        }
+
+        /// <summary>True when the user changed the text since it was last set by code.</summary>
+        public bool IsDirty()
+        {
+            return Modified;
         }
 
         protected override void OnKeyPress(KeyPressEventArgs e)

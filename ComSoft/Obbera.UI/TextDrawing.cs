@@ -1,0 +1,21 @@
+using System.Drawing;
+
+namespace Obbera.UI
+{
+    /// <summary>Draws a text into a rectangle with a TextDrawAlign (word wrap, clipped).</summary>
+    public static class TextDrawing
+    {
+        public static void Write(Graphics g, string text, Color color, Font font, Rectangle rect, TextDrawAlign align)
+        {
+            using (StringFormat format = new StringFormat())
+            using (SolidBrush brush = new SolidBrush(color))
+            {
+                format.Alignment = (align & TextDrawAlign.Right) != 0 ? StringAlignment.Far
+                    : (align & TextDrawAlign.Center) != 0 ? StringAlignment.Center : StringAlignment.Near;
+                format.LineAlignment = (align & TextDrawAlign.Bottom) != 0 ? StringAlignment.Far
+                    : (align & TextDrawAlign.Middle) != 0 ? StringAlignment.Center : StringAlignment.Near;
+                g.DrawString(text ?? string.Empty, font, brush, rect, format);
+            }
+        }
+    }
+}
