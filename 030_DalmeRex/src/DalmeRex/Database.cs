@@ -23,7 +23,17 @@ namespace DalmeRex {
 		DuplicateKey,
 		MaxRowsInDemo,
 		GeneralError,
-		FileError
+		FileError,
+		ForeignKey,
+		NoAdminRights,
+		ErrowSpecialChars,
+		MANDATORY_FIELDS,
+		NEW_ID,
+		WRONG_HIERARCHY,
+		OK = NoError, None = NoError, NONE = NoError, NO_ERROR = NoError, NoErrow = NoError, EOk = NoError, Successful = NoError, JobCompleted = NoError,
+		Duplicate = DuplicateKey, DuplicateData = DuplicateKey, Exists = DuplicateKey, ALREADY_EXISTS = DuplicateKey, ENTRY_EXIST = DuplicateKey, ErrowDuplicateCustomer = DuplicateKey,
+		DBError = GeneralError, SQL_ERROR = GeneralError, FailureWithoutError = GeneralError,
+		DiskFull = FileError, CUSTOMER_EXIST = ForeignKey
 	}
 	// the type of backup requested
 	internal enum BackupType {
@@ -36,7 +46,8 @@ namespace DalmeRex {
 		Unknown,
 		Solid,
 		Oil,
-		Gas
+		Gas,
+		Wood = Solid
 	}
 	#endregion
 	
@@ -53,7 +64,10 @@ namespace DalmeRex {
 	public enum SyncConflict {
 		PDA,
 		PC,
-		Time
+		Time,
+		Master = PC,
+		Slave = PDA,
+		HigherTime = Time
 	}
 
 }

@@ -1,0 +1,29 @@
+-- Schema of the local database (SQLite), run once when a new data folder is opened.
+CREATE TABLE Config (ConfigKey TEXT PRIMARY KEY, ConfigValue TEXT);
+CREATE TABLE ConfigLong (ConfigKey TEXT PRIMARY KEY, ConfigValue TEXT);
+CREATE TABLE Customer (CustomerID TEXT PRIMARY KEY, CustomerIDShown TEXT, Title TEXT, FirstName TEXT, LastName TEXT, AddName TEXT,
+  Street TEXT, ZIPCode TEXT, City TEXT, Region TEXT, Country TEXT, PostBox TEXT, PBZIPCode TEXT, PBCity TEXT,
+  Phone TEXT, Phone2 TEXT, Fax TEXT, Mobile TEXT, Email TEXT, Remark TEXT, Special01 TEXT, Special02 TEXT, Special03 TEXT,
+  LastChange DATETIME, ReplikID TEXT);
+CREATE TABLE System (SystemID TEXT PRIMARY KEY, SystemIDShown TEXT, CustomerID TEXT, Identifier TEXT, ShortName TEXT, Recipient TEXT,
+  OwnerAddress TEXT, Street TEXT, ZIPCode TEXT, City TEXT, Region TEXT, Country TEXT, Selection TEXT, Refrigerant TEXT,
+  ContactPerson TEXT, Phone TEXT, Fax TEXT, Mobile TEXT, Email TEXT, Remark TEXT, Special01 TEXT, Special02 TEXT, Special03 TEXT,
+  InstallDate DATETIME, LastMaintenance DATETIME, NextMaintenance DATETIME, MaintenanceInterval TEXT, FurnaceYear TEXT, BoilerYear TEXT,
+  CrossSectionType TEXT, CrossDimA TEXT, CrossDimB TEXT, OffsetFactor TEXT, PitotFactor TEXT, AbsPressure TEXT,
+  TempAmbAir TEXT, HumAmbAir TEXT, DewpAmbAir TEXT, Altitude TEXT, DataSheet TEXT, LastChange DATETIME, ReplikID TEXT);
+CREATE TABLE Measurement (MeasurementID TEXT PRIMARY KEY, SystemID TEXT, MeasureTime DATETIME, EndTime DATETIME, Type INTEGER,
+  Remark TEXT, Signature TEXT, ParentID TEXT, Ranges TEXT, ApplicationData TEXT, FormularID TEXT,
+  ComplPreCheckID TEXT, ComplPostCheckID TEXT, ComplRepeatabilityCheckID TEXT, ComplStabilityCheckID TEXT,
+  LastChange DATETIME, ReplikID TEXT);
+CREATE TABLE Task (TaskID TEXT PRIMARY KEY, SystemID TEXT, Employee1 TEXT, Employee2 TEXT, Employee3 TEXT, Employee4 TEXT,
+  Instrument1 TEXT, Instrument2 TEXT, Instrument3 TEXT, Instrument4 TEXT, InitialTime DATETIME, StartTime DATETIME, EndTime DATETIME,
+  TimeBefore TEXT, TimeAfter TEXT, Price TEXT, Description TEXT, TaskType TEXT, TaskState TEXT, Rapport TEXT,
+  Special01 TEXT, Special02 TEXT, Special03 TEXT, Remark TEXT, StartExecution DATETIME, EndExecution DATETIME, Signature TEXT,
+  TaskZone TEXT, LastChange DATETIME, ReplikID TEXT);
+CREATE TABLE Employee (EmployeeID TEXT PRIMARY KEY, FirstName TEXT, LastName TEXT, LastChange DATETIME, ReplikID TEXT);
+CREATE TABLE Formular (FormularID TEXT PRIMARY KEY, Template TEXT, Name TEXT, Datum DATETIME, LastChange DATETIME);
+CREATE TABLE SystemData (SystemDataID TEXT PRIMARY KEY, SystemID TEXT, Datum DATETIME, Data TEXT, LastChange DATETIME);
+CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amount TEXT, UnitRefrigerant TEXT, ExecutionDate DATETIME,
+  BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Remark TEXT, LastChange DATETIME);
+CREATE TABLE Report (Section TEXT PRIMARY KEY, Template TEXT, Saved INTEGER DEFAULT 0, LastChange DATETIME);
+CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
