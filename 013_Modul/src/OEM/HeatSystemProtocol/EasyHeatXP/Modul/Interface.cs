@@ -201,7 +201,65 @@ namespace Obbera.Modul
         DataSheetDesign = 12010,
        
         SystemConfiguration  = 19010,
-        SystemInformation = 19020
+        SystemInformation = 19020,
+
+        // names used by the modules of other versions
+        Obbera314Configure = 3152,
+        Obbera350AssistantAdjust = 3595,
+        MeasurementGuide_CheckComputerdata = 3821,
+        MeasurementGuide_Pretest = 3822,
+        MeasurementGuide_PutProbeInChannel = 3823,
+        MeasurementGuide_placeCuvettesInThermostate = 3824,
+        MTK_setReferencePointMarker = 3931,
+        MTK_Measurement = 3932,
+        MTK_AnalyseResults = 3933,
+        MTK_waitFiveMinutes = 3934,
+        MTK_GenerateReport = 3935,
+        ReportDesignLogger = 12020,
+        Start = InitialPage, Menue = InitialPage, WORKSPACE = InitialPage, Close = InitialPage,
+        SearchCustomer = CustomerSearch, SelectCustomer = CustomerSearch, Customer_List = CustomerSearch, DATABASE_CUSTOMERS = CustomerSearch,
+        SearchHeatingSystem = CustomerSearch, System_List = CustomerSearch, EditServiceModulSearchCustomer = CustomerSearch,
+        ShowCustomer = CustomerDetails, ChangeCustomer = CustomerChange, FolderEdit = CustomerChange, NewCustomer = CustomerNew, IMPORTCUSTOMER = CustomerImport,
+        ShowSystem = HeatingSystemDetails, Details_System = HeatingSystemDetails, SearchLocationView = HeatingSystemDetails, SystemOverview = HeatingSystemDetails,
+        System_Edit = HeatingSystemChange, SearchLocationChange = HeatingSystemChange, SearchLocationNew = HeatingSystemNew,
+        EditServiceModulHeatingCheck = HeatingCheck,
+        SearchMeasurement = MeasurementSearch, EditServiceModulSearchMeasurement = MeasurementSearch, Measurement = MeasurementSearch,
+        ViewProtocol = MeasurementView, Details_Measurement_View = MeasurementView, DispSingleProt = MeasurementView, MeasureViewConnect = MeasurementView,
+        TaskView = TaskDetails, Details_Task_View = TaskDetails, Details_Task_Create = TaskNew,
+        MeasureType = MeasureTypesUser, ModulIndex_UserMeasType = MeasureTypesUser, ModulIndex_UserLoggerConfig = DefineLoggerProgramme,
+        ModulIndex_UserFormulaConfig = FormulaBuilder, ModulIndex_ReportDesigner = ReportDesign, ModulIndex_ReportDesignerLog = ReportDesignLogger,
+        EditServiceModulManageForms = DataSheetDesign,
+        EditLoggerModulReadLogger = EnergyMonitorRead, EditServiceModulConfigureEM = EnergyMonitorConfigure,
+        EditLoggerModulReadObbera312 = Obbera312Read, OnlineMeasurementObbera312 = Obbera312Online,
+        EditLoggerModulConfigureObbera312 = Obbera312Configure, DeviceAccess312 = Obbera312Configure, Setup312AdaptType = Obbera312Configure, InstrumentObbera312GeneralPower = Obbera312Configure,
+        EditLoggerModulReadObbera314 = Obbera314Read, OnlineMeasurementObbera314 = Obbera314Online,
+        EditLoggerModulConfigureObbera314 = Obbera314Configure, DeviceAccess314 = Obbera314Configure, OnlineDevice314Converter = Obbera314Configure, InstrumentObbera314GeneralPower = Obbera314Configure,
+        EditLoggerModulReadObbera320 = Obbera320Read, OnlineMeasurementObbera320 = Obbera320Online,
+        EditLoggerModulConfigureObbera320 = Obbera320Configure, ModulInstrument_ConfigureObbera320 = Obbera320Configure, OnlineMeasurementObbera320Config = Obbera320Configure,
+        EditLoggerModulReadObbera324 = Obbera324Read, OnlineMeasurementObbera324 = Obbera324Online,
+        EditLoggerModulConfigureObbera324 = Obbera324Configure, ModulInstrument_ConfigureObbera324 = Obbera324Configure, ConfigurationObbera324 = Obbera324Configure,
+        EditLoggerModulReadObbera330 = Obbera330Read, EditLoggerModulOnlineObbera330 = Obbera330Online, OnlineMeasurementObbera330 = Obbera330Online,
+        EditLoggerModulConfigureObbera330 = Obbera330Configure, ModulInstrument_ConfigureObbera330 = Obbera330Configure, Obbera330DeviceAccess = Obbera330Configure,
+        InstrumentObbera330GeneralPower = Obbera330Configure, OnlineDevice330VarioInterface = Obbera330Configure,
+        EditLoggerModulReadObbera330_380 = Obbera330_380Read, EditLoggerModulOnlineObbera330_380 = Obbera330_380Online, OnlineMeasurementObbera330380 = Obbera330_380Online,
+        ModulInstrument_ConfigureObbera330380 = Obbera330_380Configure, ModulIndexConfigureObbera330380 = Obbera330_380Configure,
+        ConfigurationObbera330380 = Obbera330_380Configure, OnlineDevice380Interface = Obbera330_380Configure,
+        MODUL_INDEX_LOAD_LOGGER_PROGRAMME350 = Obbera350LoadProgramme, MODUL_INDEX_ASSISTANT_ADJUST = Obbera350AssistantAdjust,
+        EditLoggerModulReadObbera350 = Obbera350Read, EditLoggerModulOnlineObbera350 = Obbera350Online, OnlineMeasurementObbera350 = Obbera350Online,
+        EditLoggerModulConfigureObbera350 = Obbera350Configure, Obbera350DeviceAccess = Obbera350Configure, InstrumentObbera350GeneralParameter = Obbera350Configure,
+        InstrumentObbera350GeneralParameterMSD = Obbera350Configure, OnlineDevice350USBInterface = Obbera350Configure, Device = Obbera350Configure,
+        m_miInstrumentGroup = Obbera350InstrumentGroup,
+        LoadDevice350_2010 = Obbera350_2010Load, EditLoggerModulReadObbera350_2010 = Obbera350_2010Read,
+        EditLoggerModulOnlineObbera350_2010 = Obbera350_2010Online, ModulOnlineMeasurement350_2010 = Obbera350_2010Online,
+        EditLoggerModulConfigureObbera350_2010 = Obbera350_2010Configure, ModulDeviceConfig350_2010 = Obbera350_2010Configure,
+        Obbera350_2010 = Obbera350_2010Configure, Obbera350XL2010DeviceAccess = Obbera350_2010Configure,
+        EditLoggerModulReadObbera560 = Obbera560Read, EditLoggerModulOnlineObbera560 = Obbera560Online,
+        EditLoggerModulConfigureObbera560 = Obbera560Configure, InstrumentObbera560Parameters = Obbera560Configure,
+        OnlineDevice560Interface = Obbera560Configure, Obbera300SettingsCopy = Obbera560Configure,
+        EditRefrigerantLogModulRefrigerantStock = RefrigerantStock, Obbera350_RefrigerantList = RefrigerantStock,
+        EditRefrigerantLogModulRefrigerantConsumption = RefrigerantConsumption, Obbera560_RefrigerantConsumption = RefrigerantConsumption,
+        EditPocketPCModulSynchronisePocketPC = MobileSynchronizePocketPC,
+        EasyheatMobile = MobileInstallEasyheatMobile, PDA_EASYHEATMOBILE = MobileInstallEasyheatMobile
     }
 
     /// <summary>
@@ -213,7 +271,14 @@ namespace Obbera.Modul
         Demo            = 1,
         Standard        = 2,
         Administrator   = 4,
-        Daldazo            = 8
+        Daldazo            = 8,
+        // names used by the modules of other versions
+        None = 0, Unused = None, UserRightNone = None, UserRights_none = None,
+        Read = Standard, READ = Standard, reading = Standard, ReadOnly = Standard, View = Standard, URView = Standard, CommonView = Standard,
+        RightsToShow = Standard, Modul = Standard, Use = Standard, Ok = Standard, Logged = Standard, Users = Standard, Operate = Standard,
+        Instruments = Standard, Write = Standard, RIGHT_WRITE = Standard, Edit = Standard, Print = Standard, Program = Standard,
+        CHANGE_PARAMETER = Standard, UserRights_change = Standard, UserRightClip = Standard, CanAddPrintPostproc = Standard, CanAddModifyMeas = Standard,
+        ADMIN = Administrator, Supervisor = Administrator, Config = Administrator, ConfigSystem = Administrator, Settings = Administrator, Macro = Administrator
     }
 
     /// <summary>
@@ -251,7 +316,8 @@ namespace Obbera.Modul
         /// activates the modul
         /// returns 0 on success else the error code
         /// </summary>
-        public abstract int Activate( Panel panel, Database dataBase);
+        public virtual int Activate( Panel panel, Database dataBase) { return 0; }
+        public virtual int Activate( Panel panel, Database dataBase, ProgramType programType, UserRights userRights) { return Activate( panel, dataBase ); }
         public abstract bool Deactivate();
         #endregion 
 
