@@ -12,6 +12,7 @@ using System.Drawing;
 using System.Drawing.Imaging; // Imaging
 
 using SydaTia;
+using Log = SydaTia.Log;
 
 namespace DalmeRex
 {
@@ -71,7 +72,7 @@ namespace DalmeRex
 
 			set
 			{
-				String strTempFile = Path.GetTempPath() + "\\" + "UserLogo.bmp";
+				String strTempFile = Path.Combine(Path.GetTempPath(), "UserLogo.bmp");
 				value.Save(strTempFile, ImageFormat.Bmp);
 
 				StringBuilder output = new StringBuilder();
@@ -109,7 +110,7 @@ namespace DalmeRex
 
 		private string GetXMLFile( string strMeasurementID )
 		{
-			string strFile = m_database.Directory + "\\M";
+			string strFile = m_database.Directory + Path.DirectorySeparatorChar + "M";
 			try
 			{
 				Convert.ToInt32( strMeasurementID );
@@ -301,7 +302,7 @@ namespace DalmeRex
 
 				IDbCommand command = m_database.Connection.CreateCommand();
 				command.CommandText = strSQL;
-				int iResult = (int)command.ExecuteScalar();
+				int iResult = Convert.ToInt32(command.ExecuteScalar());
 				if( iResult == 1 )
 					return true;
 			}
@@ -948,7 +949,7 @@ namespace DalmeRex
 
 				IDbCommand command = m_database.Connection.CreateCommand();
 				command.CommandText = strSQL;
-				int iResult = (int)command.ExecuteScalar();
+				int iResult = Convert.ToInt32(command.ExecuteScalar());
 				if( iResult >= 1 )
 					return true;
 			}

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 
 using SydaTia;
+using Log = SydaTia.Log;
 
 namespace DalmeRex
 {
@@ -67,6 +68,7 @@ namespace DalmeRex
 			{
 				command.ExecuteNonQuery();
 			}
+			catch(Mono.Data.Sqlite.SqliteException sqliteE) when (sqliteE.ErrorCode == Mono.Data.Sqlite.SQLiteErrorCode.Constraint) { return DatabaseError.DuplicateKey; }
 			catch(System.Data.OleDb.OleDbException e)
 			{
 				int iCode = 9999;

@@ -95,6 +95,8 @@ namespace DalmeRex
 			cmd.CommandText = strSQL;
 			try {
 				cmd.ExecuteNonQuery();
+			} catch(Mono.Data.Sqlite.SqliteException sqliteE) when (sqliteE.ErrorCode == Mono.Data.Sqlite.SQLiteErrorCode.Constraint) {
+				return DatabaseError.DuplicateKey;
 			} catch(System.Data.OleDb.OleDbException oleDBe) {
 				int iErrCode = 9999;
 				try {
@@ -295,7 +297,7 @@ namespace DalmeRex
 				AddParameter(cmd, "@Employee2", strEmployee);
 				AddParameter(cmd, "@Employee3", strEmployee);
 				AddParameter(cmd, "@Employee4", strEmployee);
-				iNoRecords = (int)cmd.ExecuteScalar();
+				iNoRecords = Convert.ToInt32(cmd.ExecuteScalar());
 			} catch(DbException dbe) {
 				m_database.ShowDBError(dbe);
 				return null;
@@ -410,7 +412,7 @@ namespace DalmeRex
 				DbCommand cmd = m_database.Connection.CreateCommand();
 				cmd.CommandText = strSQL;
 				AddParameter(cmd, "@TaskID", strTaskID);
-				int iCount = (int)cmd.ExecuteScalar();
+				int iCount = Convert.ToInt32(cmd.ExecuteScalar());
 				if(iCount == 1) {
 					return true;
 				}

@@ -119,6 +119,7 @@ namespace DalmeRex
             {
                 command.ExecuteNonQuery();
             }
+            catch(Mono.Data.Sqlite.SqliteException sqliteE) when (sqliteE.ErrorCode == Mono.Data.Sqlite.SQLiteErrorCode.Constraint) { return DatabaseError.DuplicateKey; }
             catch (OleDbException e)
             {
                 int nErrorCode = 9999;

@@ -28,7 +28,7 @@ namespace DalmeRex
 
         private string GetXMLFile(string strFormularID)
         {
-            string strFile = m_database.Directory + "\\F";
+            string strFile = m_database.Directory + Path.DirectorySeparatorChar + "F";
             try
             {
                 Convert.ToInt32(strFormularID);

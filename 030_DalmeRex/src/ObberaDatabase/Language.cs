@@ -25,7 +25,7 @@ namespace DalmeRex
                 int result = 0;
                 try
                 {
-                    string strXMLFile = m_strDirectory + @"\Language.xml";
+                    string strXMLFile = Path.Combine(m_strDirectory, "Language.xml");
 
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
@@ -42,7 +42,7 @@ namespace DalmeRex
             }
             set
             {
-                string strXMLFile = m_strDirectory + @"\Language.xml";
+                string strXMLFile = Path.Combine(m_strDirectory, "Language.xml");
 
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true;

@@ -1,0 +1,2 @@
+// Namespace that files of this folder import; it holds no types.
+namespace Obbera.Objects { }

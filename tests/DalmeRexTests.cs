@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using DalmeRex;
+using NUnit.Framework;
+using SydaTia;
+
+namespace Tests
+{
+	[TestFixture]
+	public class DalmeRexTests
+	{
+		private string m_strFolder;
+		private Database m_database;
+
+		[SetUp]
+		public void Open()
+		{
+			m_strFolder = Path.Combine(Path.GetTempPath(), "dalmerex-" + Guid.NewGuid().ToString("N"));
+			m_database = new Database();
+			Assert.AreEqual(DatabaseError.NoError, m_database.connectJET(m_strFolder));
+		}
+
+		[TearDown]
+		public void Close()
+		{
+			m_database.disconnect();
+			Directory.Delete(m_strFolder, true);
+		}
+
+		[Test]
+		public void NewFolderGetsSchema()
+		{
+			Assert.IsTrue(File.Exists(Path.Combine(m_strFolder, Database.FileName)));
+			foreach (string strTable in new[] { "Config", "ConfigLong", "Customer", "System", "Measurement", "Task", "Employee", "Formular", "SystemData", "RefrigerantStock", "Report", "DeletedID" })
+				Assert.AreEqual(0, m_database.GetNumberOfRows(strTable), strTable);
+		}
+
+		[Test]
+		public void ConfigValuesRoundTrip()
+		{
+			Config config = new Config(m_database);
+			Assert.AreEqual("dflt", config.getValue("Key", "dflt"));
+			Assert.AreEqual(0, config.setValue("Key", "plain"));
+			config.setValue("Key", "it's new");
+			config.setValueLong("Key", new string('x', 5000));
+			config.setValueMachine("Key", "machine");
+			config.setValueLongMachine("Key", "machine long");
+			config = new Config(m_database);
+			Assert.AreEqual("it's new", config.getValue("Key", "dflt"));
+			Assert.AreEqual(5000, config.getValueLong("Key", "").Length);
+			Assert.AreEqual("machine", config.getValueMachine("Key", "dflt"));
+			Assert.AreEqual("machine long", config.getValueLongMachine("Key", "dflt"));
+			Assert.AreEqual("dflt", config.getValueMachine("Other", "dflt"));
+		}
+
+		[Test]
+		public void TypedConfigDefaultsAndValues()
+		{
+			Config config = new Config(m_database);
+			Assert.IsTrue(config.CheckMeasurementSignature);
+			Assert.AreEqual(Obbera350ConnectionType.USB, config.Connection350.Type);
+			config.IsObbera350 = true;
+			Obbera350Connection connection = new Obbera350Connection();
+			connection.Type = Obbera350ConnectionType.BLUETOOTH;
+			connection.Port = 4;
+			config.Connection350 = connection;
+			config.setValueLongMachine("Formula.7.Ratio", "a/b;2");
+			Assert.IsTrue(new Config(m_database).IsObbera350);
+			Assert.AreEqual(Obbera350ConnectionType.Bluetooth, new Config(m_database).Connection350.Type);
+			Assert.AreEqual(4, new Config(m_database).Connection350.Port);
+			CollectionAssert.AreEqual(new[] { "Ratio" }, config.GetAdditionalColumns(7));
+		}
+
+		[Test]
+		public void MakeInsertAndDelete()
+		{
+			FieldList fields = new FieldList();
+			fields.AddField("CustomerID", "1");
+			fields.AddField("LastName", "O'Neill");
+			m_database.CreateDbCommand(m_database.MakeInsert("Customer", fields)).ExecuteNonQuery();
+			Assert.AreEqual(1, m_database.GetNumberOfRows("Customer"));
+			Assert.AreEqual("O'Neill", m_database.FillDataSet("SELECT LastName FROM Customer").Tables[0].Rows[0][0]);
+			Assert.AreEqual(DatabaseError.NoError, m_database.Delete("Customer", "CustomerID", "1"));
+			Assert.AreEqual(0, m_database.GetNumberOfRows("Customer"));
+			Assert.AreEqual(1, m_database.GetNumberOfRows("DeletedID"));
+		}
+
+		[Test]
+		public void MeasurementInsertFindsDuplicate()
+		{
+			Measurement measurement = new Measurement(m_database);
+			Assert.AreEqual(DatabaseError.NoError, measurement.Insert(MeasurementFields("1"), "<Protocol>1</Protocol>"));
+			FieldList again = MeasurementFields("2");
+			Assert.AreEqual(DatabaseError.DuplicateKey, measurement.Insert(again, "<Protocol>1</Protocol>"));
+			Assert.AreEqual("1", again.GetField("MeasurementID"));
+			Assert.AreEqual("2", measurement.GetNextMeasurementID());
+			Assert.AreEqual(DateTime.Today.AddHours(10), measurement.GetMeasureTime("1"));
+		}
+
+		[Test]
+		public void DuplicateKeyFromSqlite()
+		{
+			FieldList fields = new FieldList();
+			fields.AddField("EntryID", "1");
+			fields.AddField("Refrigerant", "R404A");
+			RefrigerantStock stock = new RefrigerantStock(m_database);
+			Assert.AreEqual(DatabaseError.NoError, stock.Insert(fields));
+			Assert.AreEqual(DatabaseError.DuplicateKey, stock.Insert(fields));
+			Assert.AreEqual("2", stock.GetNextEntryID());
+		}
+
+		private static FieldList MeasurementFields(string strID)
+		{
+			FieldList fields = new FieldList();
+			fields.AddField("MeasurementID", strID);
+			fields.AddField("SystemID", "S1");
+			fields.AddField("Type", "3");
+			fields.AddField("MeasureTime", DateTime.Today.AddHours(10).ToString("G"));
+			return fields;
+		}
+	}
+}
