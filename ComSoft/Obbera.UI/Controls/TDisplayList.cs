@@ -19,6 +19,12 @@ namespace Obbera.UI.Controls
         /// <summary>Left of the value column.</summary>
         public int SecondColumn { get; private set; }
 
+        /// <summary>Line whose value is followed by a unit.</summary>
+        public void AddLine(string description, string value, string unit)
+        {
+            AddLine(description, value.Length > 0 ? value + " " + unit : value);
+        }
+
         public void AddLine(string description, string value)
         {
             int top = m_descriptions.Count == 0 ? 0 : m_descriptions[m_descriptions.Count - 1].Bottom + UIDefaults.Scale(2);
