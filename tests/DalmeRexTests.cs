@@ -109,6 +109,45 @@ namespace Tests
 			Assert.AreEqual("2", stock.GetNextEntryID());
 		}
 
+		[Test]
+		public void CustomerAndSystemIDs()
+		{
+			Customer customer = new Customer(m_database);
+			HeatingSystem system = new HeatingSystem(m_database);
+			Assert.AreEqual("1", customer.GetNextCustomerID());
+			FieldList fields = new FieldList();
+			fields.AddField("CustomerIDShown", "K-7");
+			fields.AddField("LastName", "Meyer");
+			Assert.AreEqual(DatabaseError.NoError, customer.Insert(ProgramType.ObberaComSoft, fields));
+			Assert.AreEqual("1", customer.GetCustomerID("K-7"));
+			Assert.IsFalse(customer.AllCustomerIDNumeric());
+			fields = new FieldList();
+			fields.AddField("CustomerIDShown", "K-7");
+			Assert.AreEqual(DatabaseError.DuplicateKey, customer.Insert(ProgramType.ObberaComSoft, fields));
+			fields = new FieldList();
+			fields.AddField("CustomerID", "1");
+			fields.AddField("SystemIDShown", "12");
+			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields));
+			Assert.AreEqual("2", system.GetNextSystemID());
+			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
+			Assert.IsTrue(system.AllSystemIDNumeric());
+			Assert.IsTrue(customer.Delete("1"));
+			Assert.IsFalse(system.IsSystemIDUsed("1"));
+		}
+
+		[Test]
+		public void MeasureTypeNamesFromTemplatesAndUserTypes()
+		{
+			FieldList template = new FieldList();
+			template.AddField("TemplateName", "MeasureData.3040");
+			template.AddField("Description", "Compliance test");
+			Assert.AreEqual(DatabaseError.NoError, new Report(m_database).InsertUpdate(template));
+			new Config(m_database).setValueMachine("UserMeasType.10001", "My test");
+			FieldList names = MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft);
+			Assert.AreEqual("Compliance test", names.GetField("3040"));
+			Assert.AreEqual("My test", names.GetField("10001"));
+		}
+
 		private static FieldList MeasurementFields(string strID)
 		{
 			FieldList fields = new FieldList();

@@ -21,7 +21,7 @@ namespace DalmeRex
 			m_database = database;
 		}
 
-		private static string MachinePrefix
+		internal static string MachinePrefix
 		{
 			get { return SystemInformation.ComputerName + "." + SystemInformation.UserName + "."; }
 		}

@@ -25,5 +25,5 @@ CREATE TABLE Formular (FormularID TEXT PRIMARY KEY, Template TEXT, Name TEXT, Da
 CREATE TABLE SystemData (SystemDataID TEXT PRIMARY KEY, SystemID TEXT, Datum DATETIME, Data TEXT, LastChange DATETIME);
 CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amount TEXT, UnitRefrigerant TEXT, ExecutionDate DATETIME,
   BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Remark TEXT, LastChange DATETIME);
-CREATE TABLE Report (Section TEXT PRIMARY KEY, Template TEXT, Saved INTEGER DEFAULT 0, LastChange DATETIME);
+CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TEXT, TemplateXML TEXT, LastChange DATETIME, ReplikID TEXT);
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
