@@ -48,6 +48,18 @@ namespace SydaTia
             return index < 0 ? string.Empty : m_values[index];
         }
 
+        /// <summary>The field of that name when it has a value, else the first filled field whose name begins with it.</summary>
+        public string GetBestField(string name)
+        {
+            string value = GetField(name);
+            for (int i = 0; value.Length == 0 && i < m_names.Count; i++)
+            {
+                if (m_names[i].StartsWith(name, StringComparison.OrdinalIgnoreCase))
+                    value = m_values[i];
+            }
+            return value;
+        }
+
         public string GetField(int index)
         {
             return m_values[index];
