@@ -223,6 +223,10 @@ namespace DalmeRex
 			set { setValueMachine("FormEditBounds", value.X + ";" + value.Y + ";" + value.Width + ";" + value.Height); }
 		}
 
+		// colours of the program (per computer)
+		public Obbera.UI.ColorSchemeType ColorSchemeType { get { return (Obbera.UI.ColorSchemeType)Convert.ToInt32(getValueMachine("ColorSchemeType", "0")); } set { setValueMachine("ColorSchemeType", ((int)value).ToString()); } }
+		public Color UserColor { get { return Color.FromArgb(Convert.ToInt32(getValueMachine("UserColor", SystemColors.Control.ToArgb().ToString()))); } set { setValueMachine("UserColor", value.ToArgb().ToString()); } }
+
 		// import of customers
 		public int ImportType { get { return GetInt("ImportType", 0); } set { SetInt("ImportType", value); } }
 		public string ImportFile { get { return getValueMachine("ImportFile", string.Empty); } set { setValueMachine("ImportFile", value); } }
