@@ -1,8 +1,29 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using DalmeRex;
+using SydaTia;
+
 namespace ComSoft
 {
-    static class Program
+    public static class Program
     {
-        [System.STAThread]
-        static void Main(string[] args) { }
+        [STAThread]
+        static void Main(string[] args)
+        {
+            string folder = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Obbera", "ComSoft");
+            ProgramType programType = args.Length > 1 ? (ProgramType)Enum.Parse(typeof(ProgramType), args[1], true) : ProgramType.ObberaComSoft;
+            Application.EnableVisualStyles();
+            Application.Run(new MainForm(OpenDatabase(folder), programType));
+        }
+
+        // opens the database in the data folder; a new folder gets the schema
+        public static Database OpenDatabase(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            Database database = new Database();
+            database.connectJET(folder);
+            return database;
+        }
     }
 }
