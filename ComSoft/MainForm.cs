@@ -2,12 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using DalmeRex;
 using SydaTia;
+using SydaTia.Log;
 using Modul = Obbera.Modul;
 
 namespace ComSoft
@@ -41,6 +41,7 @@ namespace ComSoft
             m_toolbars.Ribbon.Visible = true;
             RibbonTab ribbonTab = m_toolbars.Ribbon.Tabs.Add("Home");
 
+            TextLogger.InitInstance("ComSoft.log", true);
             Config config = new Config(database);
             Moduls = typeof(Modul.Interface).Assembly.GetTypes()
                 .Where(t => t.IsSubclassOf(typeof(Modul.Interface)) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
@@ -63,7 +64,7 @@ namespace ComSoft
                 modul.StatusText += (s, e) => m_status.Text = e.StatusText;
                 modul.Progress += (s, e) => { m_progress.Maximum = Math.Max(1, e.Maximum); m_progress.Value = Math.Max(0, Math.Min(e.Value, m_progress.Maximum)); };
                 modul.ModulState += (s, e) => node.ForeColor = e.Enabled ? m_tree.ForeColor : SystemColors.GrayText;
-                modul.LogMessage += (s, e) => File.AppendAllText(Path.Combine(database.Directory, "ComSoft.log"), e.DateTime + " " + e.Text + Environment.NewLine);
+                modul.LogMessage += (s, e) => { if (e.Type == LogType.Error) TextLogger.LogError(e.Number + " " + e.Text); else TextLogger.LogInfo(e.Number + " " + e.Text); };
                 modul.LinkModul += (s, e) => ActivateModul(e.ModulIndex);
                 modul.CustomerChanged += (s, e) => Moduls.ForEach(m => m.SetActualCustomer(e.ID, e.Name));
                 modul.SystemChanged += (s, e) => Moduls.ForEach(m => m.SetActualSystem(e.ID));
