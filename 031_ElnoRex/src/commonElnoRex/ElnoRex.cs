@@ -578,6 +578,8 @@ namespace ElnoRex
         /// </summary>
         obbera320 = 37,
 
+        OBBERA1000 = 38,
+
         /// <summary>
         /// Here the developer entries are placed. When a device exsits without developer extension, this
         /// device is not able to change from "NonObberaDevice" mode to "ObberaDevice" mode.

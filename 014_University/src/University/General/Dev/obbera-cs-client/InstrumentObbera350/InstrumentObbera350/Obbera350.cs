@@ -312,6 +312,7 @@ namespace ElnoRex.Obbera350
 	public enum CO2IRRecalPhase : byte
 	{
 		FinishPhase = 0,
+		CO2_IR_NO_KAL = FinishPhase,
 		ZeropointStabilizationPhase = 1,
 		ZeropointMeasurementPhase = 2,
 		ZeropointCalculationPhase = 3,
