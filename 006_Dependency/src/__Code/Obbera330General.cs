@@ -9,7 +9,8 @@ namespace ElnoRex.Obbera330General
         USB = 0,
         IrDA = 1,
         Bluetooth = 2,
-        Serial = 3
+        Serial = 3,
+        Default = USB, BT = Bluetooth
     }
 
     public enum Obbera320Connection
@@ -19,7 +20,7 @@ namespace ElnoRex.Obbera330General
         Serial = 3
     }
 
-    public enum Obbera330Family {obbera330_2004, obbera330_2010}
+    public enum Obbera330Family {obbera330_2004, obbera330_2010, T330_335_340 = obbera330_2004}
 
     public partial class Obbera330General : Device, IObbera330
     {
@@ -203,6 +204,12 @@ namespace ElnoRex.Obbera330General
             return null;
         }
 
+
+        public virtual uint[] GetRelatedIdents(uint iIdent)
+        {
+            ThrowError(DeviceError.NotImplementet);
+            return null;
+        }
 
         public virtual String GetUnitName330(int uUnit)
         {

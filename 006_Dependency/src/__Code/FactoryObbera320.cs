@@ -1,0 +1,19 @@
+using SydaTia;
+using ElnoRex.Obbera330General;
+
+namespace ElnoRex.Obbera330Factory
+{
+    /// <summary>Creates the driver of the obbera 320 for a connection.</summary>
+    public static class FactoryObbera320
+    {
+        public static Obbera330General.Obbera330General CreateInstance(ProgramType programType, Obbera320Connection connection, bool bLogCommunication)
+        {
+            return CreateInstance(programType, connection, bLogCommunication, ProtocolLoggerID.Default);
+        }
+
+        public static Obbera330General.Obbera330General CreateInstance(ProgramType programType, Obbera320Connection connection, bool bLogCommunication, ProtocolLoggerID loggerID)
+        {
+            return new Obbera330StandIn(DeviceType.Obbera320, connection.ToString(), bLogCommunication);
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
+// texts in an InstrumentMemory and holds one stored protocol.
+using System;
+
+namespace ElnoRex.Obbera330General
+{
+    public class Obbera330StandIn : Obbera330General
+    {
+        private readonly InstrumentMemory m_memory;
+        private readonly string m_strConnection;
+        private bool m_bConnected;
+
+        public Obbera330StandIn(DeviceType deviceType, string strConnection, bool bLogCommunication)
+        {
+            DeviceType = deviceType;
+            m_strConnection = strConnection;
+            m_memory = new InstrumentMemory(((int)deviceType).ToString() + "00001");
+        }
+
+        public override bool Connected { get { return m_bConnected; } }
+        public override string Name { get { return "obbera " + (int)DeviceType; } }
+        public override string SerialNumber { get { return m_memory.SerialNumber; } }
+        public override DateTime DateTime { get { return m_memory.Clock; } set { m_memory.Clock = value; } }
+        public override void Connect() { m_bConnected = true; OnLogMessage(SydaTia.Log.LogType.Info, 100, "Connect " + Name + " " + m_strConnection); }
+        public override void Disconnect() { m_bConnected = false; }
+        public override int GetPrintTextNumber() { return m_memory.PrintTextNumber; }
+        public override string GetPrintText(int iLine) { return m_memory.GetPrintText(iLine); }
+        public override void SetPrintText(int iLine, string strText) { m_memory.SetPrintText(iLine, strText); }
+        public override Protocols Protocols { get { return m_memory.Protocols(this); } }
+        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+    }
+}
