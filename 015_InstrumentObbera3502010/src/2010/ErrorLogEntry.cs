@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using SydaTia;
 using SydaTia.Log;
 
-using ElnoRex.Obbera330;
+using ElnoRex.Obbera330General;
 
 using System.Windows.Forms;
 

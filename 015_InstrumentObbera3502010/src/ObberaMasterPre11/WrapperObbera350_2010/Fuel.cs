@@ -6,7 +6,7 @@ using NValidate.Framework;
 using SydaTia.Log;
 using SydaTia.Misc;
 using Obbera.Device.Driver.Obbera350;
-using ElnoRex.Obbera330.General;
+using ElnoRex.Obbera330General;
 using ElnoRex;
 namespace ElnoRex.Obbera350_2010
 {

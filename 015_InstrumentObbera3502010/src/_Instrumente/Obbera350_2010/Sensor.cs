@@ -5,7 +5,7 @@ using System.Threading;
 using SydaTia.DataFormat;
 using SydaTia.Error;
 using SydaTia.Log;
-using ElnoRex.Obbera330_General;
+using ElnoRex.Obbera330General;
 using NValidate.Framework;
 
 namespace ElnoRex.Obbera350_2010

@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Runtime.InteropServices;
 
-using ElnoRex.Obbera330;
+using ElnoRex.Obbera330General;
 
 namespace ElnoRex.Obbera350_2010
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using ElnoRex;
 using NValidate.Framework;
 using System.Runtime.InteropServices;
-using ElnoRex.InstrumentObbera330General;
+using ElnoRex.Obbera330General;
 
 namespace ElnoRex.Obbera350_2010
 {
