@@ -64,7 +64,7 @@ namespace Infragistics.Win.UltraWinGrid
     public enum SummaryDisplayAreas { Default = 0, None = 1, Top = 2, TopFixed = 4, Bottom = 8, BottomFixed = 16, InGroupByRows = 32, GroupByRowsFooter = 64, RootRowsFootersOnly = 128 }
     public enum SelectType { Default, None, Single, Extended, SingleAutoDrag, ExtendedAutoDrag }
     public enum ScrollStyle { Deferred, Immediate }
-    public enum MultipleBandSupport { Default, SingleBandOnly, ShowBandSelectionUI, MultipleBands, SupportMultipleBands }
+    public enum MultipleBandSupport { Default, SingleBandOnly, ShowBandSelectionUI, MultipleBands, SupportMultipleBands, PerRow }
     public enum FixedHeaderIndicator { Default, Button, None, InSwapDropDown }
     public enum ColumnDisplayOrder { Default, SameAsGrid, Alphabetical, BandOrder, ByColumnDefinition }
     public enum ColumnChooserStyle { Default, AllColumnsWithCheckBoxes, HiddenColumnsOnly, AllColumnsAndChildBandsWithCheckBoxes, TreeStyle, TreeView, FullWorkBook }
@@ -203,6 +203,8 @@ namespace Infragistics.Win.UltraWinGrid
         public ColumnFiltersCollection ColumnFilters { get; }
         public UltraGridOverride Override { get; } = new UltraGridOverride();
         public bool Hidden { get; set; }
+        public string SummaryFooterCaption { get => summaryCaption; set { summaryCaption = value; Layout.Grid.RefreshSummaries(); } }
+        string summaryCaption;
         public UltraGridBand ParentBand => Index == 0 ? null : Layout.Bands[0];
     }
 
@@ -696,7 +698,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
             var sums = DisplayLayout.Bands[0].Summaries.ToList();
             footer.Height = sums.Count == 0 ? 0 : 20;
-            footer.Text = string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat.Replace("{0}", "{0}"), s.Compute(Rows))));
+            footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + "  " + string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat, s.Compute(Rows))));
         }
 
         void OnCellValidating(object sender, DataGridViewCellValidatingEventArgs e)

@@ -186,6 +186,7 @@ namespace Infragistics.Win.UltraWinTabControl
         TabOrientation orientation;
         public TextOrientation TextOrientation { get; set; }
         public int InterTabSpacing { get; set; }
+        public Size TabPageSize { get => DisplayRectangle.Size; set => Size = value + (Size - DisplayRectangle.Size); }
         public Appearance Appearance { get; set; } = new Appearance();
         public Appearance ActiveTabAppearance { get; set; } = new Appearance();
         public Appearance SelectedTabAppearance { get; set; } = new Appearance();

@@ -36,6 +36,7 @@ namespace Infragistics.Win
     public enum GradientStyle { Default, None, Vertical, Horizontal, BackwardDiagonal, ForwardDiagonal, Elliptical, Rectangular, Circular, VerticalBump, HorizontalBump, GlassTop37, GlassTop50, GlassTop20, GlassBottom, GlassReflection, GlassTop30Percent, HorizontalLeftDarkMiddleLightRight, HorizontalWithGlassLeft50, VerticalWithGlassTop50 }
     public enum TextTrimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
     public enum UIElementBorderStyle { Default, None, Solid, Dotted, Dashed, Inset, Raised, InsetSoft, RaisedSoft, Etched, Rounded1, Rounded1Etched, Rounded4, RoundedSolid, IntellisenseDropdown, TwoColor, WindowsVista }
+    public enum ToolTipDisplayStyle { Standard, BalloonTip, Office2007, WindowsVista }
     public enum HeaderStyle { Default, Standard, XPThemed, WindowsXPCommand, Office2007, WindowsVista }
 
     /// <summary>Look of an element; the stand-in controls apply BackColor, ForeColor, Image and the bold font.</summary>
@@ -71,7 +72,7 @@ namespace Infragistics.Win
 
         internal void ApplyTo(Control c)
         {
-            if (!BackColor.IsEmpty) c.BackColor = BackColor;
+            if (!BackColor.IsEmpty && BackColor.A == 255) c.BackColor = BackColor;
             if (!ForeColor.IsEmpty) c.ForeColor = ForeColor;
             c.Font = FontOf(c.Font);
         }
@@ -111,6 +112,7 @@ namespace Infragistics.Win
         readonly Control owner;
         public ToolTip(Control owner) { this.owner = owner; }
         public string ToolTipText { get; set; }
+        public ToolTipDisplayStyle DisplayStyle { get => tip.IsBalloon ? ToolTipDisplayStyle.BalloonTip : ToolTipDisplayStyle.Standard; set => tip.IsBalloon = value == ToolTipDisplayStyle.BalloonTip; }
         public string ToolTipTitle { get => tip.ToolTipTitle; set => tip.ToolTipTitle = value; }
         public int AutoPopDelay { get => tip.AutoPopDelay; set => tip.AutoPopDelay = value; }
         public int InitialDelay { get => tip.InitialDelay; set => tip.InitialDelay = value; }
