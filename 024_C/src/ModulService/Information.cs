@@ -141,7 +141,7 @@ namespace Obbera.Modul.Service
             catch { /* egal */ }
 
             RegistryKey ie = localMachine.OpenSubKey("Software\\Microsoft\\Internet Explorer", false);
-            m_displayOS.AddLine(m_rm.GetString("Label.IE.Text"),                    ie.GetValue("Version") as string);
+            m_displayOS.AddLine(m_rm.GetString("Label.IE.Text"),                    ie?.GetValue("Version") as string);
             m_displayOS.AddLine(Localize.GetText(m_rm, "Label.Monitor.Text"),       SystemInformation.PrimaryMonitorSize.Width.ToString() + " x " + SystemInformation.PrimaryMonitorSize.Height.ToString());
             m_displayOS.AddLine(Localize.GetText(m_rm, "Label.BitsPerPixel.Text"),  bpp.ToString());
             m_displayOS.AddLine(Localize.GetText(m_rm, "Label.ZoomFactor.Text"),    ((int)(UIDefaults.ScaleFactor * 100)).ToString() + " %");
@@ -195,7 +195,7 @@ namespace Obbera.Modul.Service
             m_displayDB.AddLine(m_rm.GetString("Label.Database.Text"),              LocalizedFilename.Get(database.Connection.DataSource));
 
             RegistryKey key = localMachine.OpenSubKey("Software\\Microsoft\\DataAccess", false);
-            m_displayDB.AddLine(Localize.GetText(m_rm, "Label.MDAC.Text"), key.GetValue("Version") as string);
+            m_displayDB.AddLine(Localize.GetText(m_rm, "Label.MDAC.Text"), key?.GetValue("Version") as string);
 
             m_displayDB.AddLine(Localize.GetText(m_rm, "Label.BackupDirectory.Text"),   LocalizedFilename.Get(config.BackupDirectory));
             ulong FreeBytesAvailable, Capacity, FreeBytesOnDevice;
@@ -761,7 +761,7 @@ namespace Obbera.Modul.Service
                     dataRow[2] = analyzer.SerialNumber;
                     m_dataTableAnalyzers.Rows.Add(dataRow);
                 }
-            Bluetooth bluetooth = Bluetooth.Instance;
+            SydaTia.Communication.Bluetooth bluetooth = SydaTia.Communication.Bluetooth.Instance;
             {
                 if (bluetooth.IsConnected())
                 {

@@ -194,7 +194,7 @@ namespace Obbera.Modul.Obbera330.TabPages
 						fCalibrations[j] = cal.NachKalfaktor;
 					}
 
-					CalibrationGraph calGraph = new CalibrationGraph( fCalibrations );
+					Obbera350_2010.TabPages2010.CalibrationGraph calGraph = new Obbera350_2010.TabPages2010.CalibrationGraph { Factors = fCalibrations };
 					calGraph.Left = listView.Right + 20;
 					calGraph.Top = listView.Top;
 					calGraph.Height = listView.Height;

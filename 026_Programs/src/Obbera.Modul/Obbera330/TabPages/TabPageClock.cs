@@ -7,6 +7,7 @@ using Obbera.UI;
 using DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera330General;
+using Base = SydaTia;
 
 namespace Obbera.Modul.Obbera330.TabPages
 {

@@ -7,6 +7,8 @@ using System.Globalization;
 using DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera330General;
+using Base = SydaTia;
+using CDeviceType = ElnoRex.DeviceType;
 using Obbera.UI;
 
 namespace Obbera.Modul.Obbera330.TabPages
