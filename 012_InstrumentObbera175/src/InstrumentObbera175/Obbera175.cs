@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using SydaTia;
 using SydaTia.Communication;
 using SydaTia.Log;
-using SydaTia.Instrument;
 
 namespace ElnoRex.Obbera175
 {

@@ -6,9 +6,7 @@ using SydaTia;
 using SydaTia.Log;
 using DalmeRex;
 using ElnoRex;
-using Obbera.Utilities;
 using NValidate.Framework;
-using Obbera.Localization;
 
 namespace ElnoRex.Obbera350_2010
 {

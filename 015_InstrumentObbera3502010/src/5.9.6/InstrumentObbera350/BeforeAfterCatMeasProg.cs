@@ -13,7 +13,6 @@ namespace ElnoRex.Obbera350_2010
 {
 	using System.Diagnostics.CodeAnalysis;
 	using System.Threading;
-	using Obbera.Database;
 
 	internal class BeforeAfterCatMeasProg
 	{

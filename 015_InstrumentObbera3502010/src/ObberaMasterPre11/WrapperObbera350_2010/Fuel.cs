@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using NValidate.Framework;
 using SydaTia.Log;
-using SydaTia.Misc;
-using Obbera.Device.Driver.Obbera350;
 using ElnoRex.Obbera330General;
 using ElnoRex;
 namespace ElnoRex.Obbera350_2010

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
-using SydaTia.DataFormat;
-using SydaTia.Error;
 using SydaTia.Log;
 using ElnoRex.Obbera330General;
 using NValidate.Framework;

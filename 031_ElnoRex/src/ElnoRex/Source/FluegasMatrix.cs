@@ -1,6 +1,5 @@
 using System.Drawing.Imaging;
 using SydaTia;
-using SydaTia.Preview;
 using NValidate;
 
 namespace ElnoRex.FluegasMatrix

@@ -7,9 +7,7 @@ namespace ElnoRex.Obbera350_2010
     using ElnoRex.Obbera350;
     using SydaTia;
     using System.Collections.Generic;
-    using Obbera.BaseDB;
     using System.Runtime.InteropServices;
-    using Obbera.ModuleDB;
     /// <summary>
     /// predefined measuring programme slot
     /// </summary>

@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct DP_MEASPLACE_EXTRAS_EQUIPMENT
+    {
+        public MEASPLACEPOS stMeasPlacePos;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 21)]
+        public string ecEquipment;
+    }
+}

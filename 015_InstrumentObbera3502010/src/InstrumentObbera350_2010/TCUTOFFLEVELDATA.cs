@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct TCUTOFFLEVELDATA
+    {
+        public float fAct;
+        public float fMin;
+        public float fMax;
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct TMEMCHAN
+    {
+        public uint dwIdent;
+        public ushort wUnit;
+        public sbyte byExp;
+        public byte byFlags;
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct TPROTOEXTRA_BEFOREAFTERCAT
+    {
+        public byte byBeforeAfterCat;
+        public uint dwSerialNumber;
+        public FILEPOSINFO protoID;
+    }
+}

@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace ElnoRex.Obbera350_2010
+{
+    /// <summary>The instrument's settings through the driver: clock, password, country, language, NO2 addition, user views.</summary>
+    internal class Configuration
+    {
+        internal struct TACCUINFO
+        {
+            public int bCapacity;
+        }
+
+        private readonly Settings m_settings;
+        private RusszOelWTT350 m_smokeNumberHTC;
+
+        public Configuration(Settings settings)
+        {
+            m_settings = settings;
+        }
+
+        private void Check(int iResult, string strFunction)
+        {
+            Helper2010.HandleError(iResult, strFunction, m_settings.Device);
+        }
+
+        public DateTime DateTime
+        {
+            get
+            {
+                FILETIME tTime = new FILETIME();
+                Check(DriverObbera350_2010.OBBERA350SPI_GetDateTime(m_settings.DeviceID, ref tTime), "GetDateTime");
+                return Helper2010.DateTimeFromFileTime(tTime);
+            }
+            set { Check(DriverObbera350_2010.OBBERA350SPI_SetDateTime(m_settings.DeviceID, Helper2010.FileTimeFromDateTime(value)), "SetDateTime"); }
+        }
+
+        public string Password
+        {
+            get
+            {
+                StringBuilder sbPassword = new StringBuilder(Constants350.MAX_PWD_LENGTH + 1);
+                Check(DriverObbera350_2010.OBBERA350SPI_GetPassword(m_settings.DeviceID, sbPassword), "GetPassword");
+                return sbPassword.ToString();
+            }
+            set { Check(DriverObbera350_2010.OBBERA350SPI_SetPassword(m_settings.DeviceID, value), "SetPassword"); }
+        }
+
+        public Country350_2010 Country
+        {
+            get { return m_settings.GetCurrentCountry(); }
+            set { Check(DriverObbera350_2010.OBBERA350SPI_SetCountry(m_settings.DeviceID, value.ID), "SetCountry"); }
+        }
+
+        public Language350_2010 Language
+        {
+            get
+            {
+                ushort wLanguage = 0;
+                Check(DriverObbera350_2010.OBBERA350SPI_GetLanguage(m_settings.DeviceID, ref wLanguage), "GetLanguage");
+                return new Language350_2010(m_settings.DeviceType, wLanguage);
+            }
+            set { Check(DriverObbera350_2010.OBBERA350SPI_SetLanguage(m_settings.DeviceID, value.ID), "SetLanguage"); }
+        }
+
+        public Country350_2010[] GetPossibleCountries()
+        {
+            List<Country350_2010> countries = new List<Country350_2010>();
+            foreach (E_COUNTRY country in Enum.GetValues(typeof(E_COUNTRY)))
+                countries.Add(new Country350_2010(m_settings.DeviceType, (ushort)country));
+            return countries.ToArray();
+        }
+
+        public Language350_2010[] GetPossibleLanguages(Country350_2010 country)
+        {
+            return new Language350_2010[] { new Language350_2010(m_settings.DeviceType, 1), new Language350_2010(m_settings.DeviceType, 2) };
+        }
+
+        public float NO2Addition
+        {
+            get
+            {
+                TMEASVALUE tValue;
+                Check(DriverObbera350_2010.OBBERA350SPI_GetNO2Addition(m_settings.DeviceID, out tValue), "GetNO2Addition");
+                return tValue.Value.fValue;
+            }
+            set
+            {
+                Check(DriverObbera350_2010.OBBERA350SPI_SetNO2Addition(m_settings.DeviceID, DriverObbera350_2010.Value(value, 4, 1)), "SetNO2Addition");
+            }
+        }
+
+        public RusszOelWTT350 SmokeNumberHTC
+        {
+            get { return m_smokeNumberHTC; }
+            set { m_smokeNumberHTC = value; }
+        }
+
+        /// <summary>The views the instrument shows: one per current view value, named by its ident and unit.</summary>
+        public UserView350[] UserView
+        {
+            get
+            {
+                List<UserView350> views = new List<UserView350>();
+                foreach (TVIEWVALUE tValue in m_settings.GetCurrentValues())
+                {
+                    UserView350 view = new UserView350();
+                    view.dwIdent = tValue.tChannelInfo.dwIdent;
+                    view.strViewIdent = IdToString.GetIdent(m_settings.DeviceType, tValue.tChannelInfo.dwIdent);
+                    view.unit = (Einheit)tValue.tMeasValue.wUnit;
+                    view.strUnit = IdToString.GetUnit(m_settings.DeviceType, tValue.tMeasValue.wUnit);
+                    views.Add(view);
+                }
+                return views.ToArray();
+            }
+            set { m_settings.Device.ThrowError(DeviceError.NotSupportedByDevice, "UserView"); }
+        }
+
+        public IdentInfo350_2010[] GetIdentInfo()
+        {
+            List<IdentInfo350_2010> infos = new List<IdentInfo350_2010>();
+            foreach (UserView350 view in UserView)
+            {
+                IdentInfo350_2010 info = new IdentInfo350_2010();
+                info.dwIdent = view.dwIdent;
+                info.strViewIdent = view.strViewIdent;
+                info.units = new Einheit[] { view.unit };
+                infos.Add(info);
+            }
+            return infos.ToArray();
+        }
+
+        public uint[] GetRelatedIdents(uint iIdent)
+        {
+            return new uint[] { iIdent };
+        }
+
+        public int SubDeviceType
+        {
+            get { return 0; }
+        }
+
+        public TACCUINFO AccuInfo
+        {
+            get { return new TACCUINFO { bCapacity = 100 }; }
+        }
+
+        public DateTime LastServiceDate
+        {
+            get { return m_settings.FirmwareDate; }
+        }
+
+        public float OperatingHours
+        {
+            get { return 0f; }
+        }
+
+        public void Reset()
+        {
+            m_smokeNumberHTC = new RusszOelWTT350();
+        }
+    }
+}
