@@ -300,6 +300,29 @@ namespace Obbera.UI.Controls
             }
         }
 
+        /// <summary>Writes the key field and the visible columns (header row in bold) of all rows, or only of the
+        /// selected (with check boxes: checked) rows, into the workbook's first worksheet.</summary>
+        public void ExportVisibleEntries(Infragistics.Documents.Excel.Workbook workbook, string keyField, RowExportType type)
+        {
+            Infragistics.Documents.Excel.Worksheet sheet = workbook.Worksheets.Count > 0 ? workbook.Worksheets[0] : workbook.Worksheets.Add("obbera");
+            List<int> columns = new List<int>();
+            for (int i = 0; i < m_columns.Count && i < Columns.Count; i++)
+                if (Columns[i].Width > 0 && m_columns[i].Field != keyField) columns.Add(i);
+            sheet.Rows[0].CellFormat.Font.Bold = Infragistics.Documents.Excel.ExcelDefaultableBoolean.True;
+            sheet.Rows[0].Cells[0].Value = keyField;
+            for (int c = 0; c < columns.Count; c++)
+                sheet.Rows[0].Cells[c + 1].Value = Columns[columns[c]].Text;
+            int r = 1;
+            foreach (ListViewItem item in Items)
+            {
+                if (type == RowExportType.SelectedRow && !(CheckBoxes ? item.Checked : item.Selected)) continue;
+                sheet.Rows[r].Cells[0].Value = GetFields(item).GetField(keyField);
+                for (int c = 0; c < columns.Count; c++)
+                    sheet.Rows[r].Cells[c + 1].Value = item.SubItems[columns[c]].Text;
+                r++;
+            }
+        }
+
         /// <summary>Sort column, direction and column widths in pixels, kept by callers in Config.</summary>
         public string Preferences
         {
