@@ -19,4 +19,3 @@ namespace Obbera.UI.ToolPackage { }
 namespace Obbera.UI.Vista { }
 namespace Obbera.UI.Win { }
 namespace Obbera.UI.Wizards { }
-namespace Obbera.Modul.UI.Controls { }
