@@ -54,6 +54,18 @@ namespace Obbera.UI.Controls
             return lines;
         }
 
+        /// <summary>The lines as description -> value.</summary>
+        public SydaTia.FieldList FieldList
+        {
+            get
+            {
+                SydaTia.FieldList fields = new SydaTia.FieldList();
+                for (int i = 0; i < m_descriptions.Count; i++)
+                    fields.AddField(m_descriptions[i].Text.TrimEnd(':'), m_values[i].Text);
+                return fields;
+            }
+        }
+
         public void Clear()
         {
             while (Controls.Count > 0) Controls[0].Dispose();
