@@ -82,7 +82,7 @@ namespace ElnoRex.Obbera350_2010
 
         private LOGENTRYSET[] GetNewLogEntries( )
         {
-            const int NUM_ENTRIES = Constants350.MAX_NUM_LOG_ENTRIES;
+            int NUM_ENTRIES = Constants350.MAX_NUM_LOG_ENTRIES;
            
             byte byNumLogEntries = 0;
             int logentryset_length = NUM_ENTRIES * Marshal.SizeOf(typeof(LOGENTRYSET));

@@ -278,6 +278,7 @@ namespace ElnoRex.Obbera350_2010
             CXHY = 10,
             H2S = 11,
             NO_NO2 = 12,
+            NONE = -1,
         }
     public enum StatusBox : int
         {

@@ -6,7 +6,6 @@ namespace ElnoRex.Obbera350_2010
     internal struct DP_MEASPLACE_EXTRAS_EQUIPMENT
     {
         public MEASPLACEPOS stMeasPlacePos;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 21)]
-        public string ecEquipment;
+        public TEQUIPMENTDATAEXTRAS stEquipmentDataExtras;
     }
 }

@@ -98,6 +98,7 @@ namespace ElnoRex.Obbera350_2010
         MEAS_PROG_COMB_LOADTEST = -70, // 0xFFFFFFBA
         MEAS_PROG_UNI_35KW = -69, // 0xFFFFFFBB
         MEAS_PROG_LAST = -68, // 0xFFFFFFBC
-        MEAS_UNKNOWN = -1, // 0xFFFFFFFF
+        MEAS_UNKNOWN = -1,
+        NONE = MEAS_UNKNOWN, // 0xFFFFFFFF
     }
 }

@@ -5,7 +5,7 @@ namespace ElnoRex.Obbera350_2010
     [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
     internal struct TLOSSCOEFF
     {
-        public byte byLossCoeffType;
+        public E_LOSSCOEFF_BASE byLossCoeffType;
         public TLOSSCOEFFCOMMON tLossCoeffCommon;
     }
 }

@@ -7,5 +7,6 @@ namespace ElnoRex.Obbera350_2010
     {
         public TCHANNELINFO tChannelInfo;
         public TMEASVALUE tMeasValue;
+        public float fDilutionFactor;
     }
 }

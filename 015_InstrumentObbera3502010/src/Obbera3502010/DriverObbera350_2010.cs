@@ -265,7 +265,7 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_SetMeasStatus(uint dwDeviceID, MEAS_STATUS status)
         {
-            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_ACTION_START ? (byte)StatusBox.Measuring : (byte)StatusBox.Idle);
+            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_START ? (byte)StatusBox.Measuring : (byte)StatusBox.Idle);
         }
 
         public static int OBBERA350SPI_SetActMeasState(uint dwDeviceID, E_MEAS_STATES state) { return Ok(dwDeviceID); }
@@ -466,7 +466,8 @@ namespace ElnoRex.Obbera350_2010
             Instrument instrument = Get(dwDeviceID);
             if (instrument == null)
                 return RES_NOT_CONNECTED;
-            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : instrument.Folders.FindIndex(f => f.dwFolderNr == tFolder.dwFolderNr) + 1;
+            uint dwLast = tFolder.dwFolderNr;
+            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : instrument.Folders.FindIndex(f => f.dwFolderNr == dwLast) + 1;
             if (iNext <= 0 && eLoad != E_LOADFILE.FIRST || iNext >= instrument.Folders.Count)
             {
                 tFolder.dwFolderNr = uint.MaxValue;

@@ -33,6 +33,7 @@ namespace ElnoRex.Obbera350_2010
         private bool m_bTakeSerialNumberBT;
         private BeforeAfterCatMeasProg m_beforeAfterCat;
         private Analog m_analog;
+        private const int LENGTH_OF_SERIAL_NUMBER = 10;
         private ErrorLogEntry m_error;
 
         #endregion
@@ -858,7 +859,7 @@ namespace ElnoRex.Obbera350_2010
         {
             // SMSD0003202129: log the bt process id with each message, that is logged within a bt-session with obbera 350
             if (m_settings != null && m_settings.Connection.Type == Obbera350ConnectionType.Bluetooth)
-                strText = strText + " with BTManager (" + Bluetooth.ProcessId + ")";
+                strText = strText + " with BTManager (" + SydaTia.Communication.Bluetooth.Instance.ProcessId + ")";
             
             base.OnLogMessage(logType, iNumber, strText);
         }
@@ -1131,7 +1132,7 @@ namespace ElnoRex.Obbera350_2010
             foreach (int messboxID in m_settings.Messboxes.Keys)
             {
                 this.CanID = messboxID;
-                if (this.DeviceType == DalmeRex.DeviceType.CCXL)
+                if (this.DeviceType == DeviceType.CCXL)
                 {
 
                     ret = ret + this.ActualSerialNumber + " (" + this.CanID.ToString() + ")";

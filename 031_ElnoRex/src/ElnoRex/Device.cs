@@ -107,6 +107,9 @@ namespace ElnoRex
         public virtual string DeviceName { get { return m_strDeviceName; } set { m_strDeviceName = value; } }
         public virtual DeviceType DeviceType { get { return m_deviceType; } set { m_deviceType = value; } }
         public virtual string FirmwareVersion { get { return string.Empty; } }
+        public virtual string FormatFirmwareVersion(ushort wVersion) { return (wVersion / 100) + "." + (wVersion % 100).ToString("D2"); }
+        public virtual string FormatSerialNumber(uint dwSerialNumber) { return dwSerialNumber.ToString(); }
+        public virtual string GetChannelIdent(string strChannel) { return strChannel; }
         public virtual DateTime DateTime { get { return NotImplemented<DateTime>(); } set { NotImplemented<int>(); } }
         public virtual void SynchronizeTime() { DateTime = DateTime.Now; }
         public virtual int BatteryCapacity { get { return -1; } }

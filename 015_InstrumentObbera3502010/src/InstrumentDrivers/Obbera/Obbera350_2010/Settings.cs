@@ -60,7 +60,7 @@ namespace ElnoRex.Obbera350_2010
             m_App = E_APPLICATION.APPLICATION_NUM_OF;
             m_iCanID = -1;
             m_TimeSlaveModeSet = DateTime.MinValue;
-            m_usNumViewValuesCache = new Dictionary<int, UInt16>(Constants350.MAX_NUM_BOXES);
+            m_usNumViewValuesCache = new Dictionary<int, UInt16>((int)Constants350.MAX_NUM_BOXES);
 
             _signalQuality = SignalQuality.ConnectionQualityNotAvailable;
             IsWireLess = false;
@@ -523,7 +523,7 @@ namespace ElnoRex.Obbera350_2010
             if (DeviceType != DeviceType.DEVICETYPE_ASSY_I2C_ADDON)
             {
                 byte currentMeasType = 0;
-                int iReturn = DriverObbera350_2010.OBBERA350SPI_GetCurrentMeasurement(DeviceID, ref currentMeasType);
+                int iReturn = DriverObbera350_2010.OBBERA350SPI_GetCurrentMeasurement(DeviceID, out currentMeasType);
                 Helper2010.HandleError(iReturn, "GetCurrentMeasurment", Device);
                 measType = (E_MEAS_TYPE)currentMeasType;
                 Device.OnLogMessage(LogType.INFORMATION, 0, "Getting MeasMode=" + measType);
@@ -615,7 +615,7 @@ namespace ElnoRex.Obbera350_2010
             {
                 DriverObbera350_2010.OBBERA350SPI_SetTimeout(DeviceID, 5000);
                 byte measurmentId = 0;
-                Int32 iReturn = DriverObbera350_2010.OBBERA350SPI_GetCurrentMeasurement(DeviceID, ref measurmentId);
+                Int32 iReturn = DriverObbera350_2010.OBBERA350SPI_GetCurrentMeasurement(DeviceID, out measurmentId);
                 Helper2010.HandleError(iReturn, "GetCurrentMeasurement", Device);
                 DriverObbera350_2010.OBBERA350SPI_SetTimeout(DeviceID, 0);
                 ushort measurementId = Helper2010.MakeWord((byte)measurmentId, (byte)GetCurrentApplication());

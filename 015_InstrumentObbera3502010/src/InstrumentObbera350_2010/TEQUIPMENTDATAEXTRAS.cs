@@ -1,0 +1,11 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct TEQUIPMENTDATAEXTRAS
+    {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 21)]
+        public string ecCounterNr;
+    }
+}
