@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace ElnoRex.Obbera350_2010
+{
+    [StructLayout(LayoutKind.Sequential, Pack = 1, CharSet = CharSet.Unicode)]
+    internal struct TPROTOEXTRA_T324
+    {
+        public ushort wMeasType;
+    }
+}
