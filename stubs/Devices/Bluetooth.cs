@@ -15,7 +15,7 @@ namespace SydaTia.Communication
 
         public static bool LoggingEnabled { get; set; }
 
-        public int ProcessId { get; private set; }
+        public static int ProcessId { get; private set; }
         public int InitialTimeout { get; set; }
         public int ReceiveTimeout { get; set; }
         public ProductID ProductID { get; set; }

@@ -859,7 +859,7 @@ namespace ElnoRex.Obbera350_2010
         {
             // SMSD0003202129: log the bt process id with each message, that is logged within a bt-session with obbera 350
             if (m_settings != null && m_settings.Connection.Type == Obbera350ConnectionType.Bluetooth)
-                strText = strText + " with BTManager (" + SydaTia.Communication.Bluetooth.Instance.ProcessId + ")";
+                strText = strText + " with BTManager (" + SydaTia.Communication.Bluetooth.ProcessId + ")";
             
             base.OnLogMessage(logType, iNumber, strText);
         }

@@ -144,7 +144,7 @@ namespace ElnoRex
         public virtual LoggerProgramme GetLoggerPgm(int iPgm) { return NotImplemented<LoggerProgramme>(); }
         public virtual void SetLoggerPgm(int iPgm, LoggerProgramme loggerPgm) { NotImplemented<int>(); }
 
-        public virtual string ConvertValueToString(float dValue, int iValue, int iExp, float fDilution, NumberFormatInfo numberFormatInfo)
+        public virtual string ConvertValueToString(float dValue, int iValue, int iExp, float fDilution, NumberFormatInfo numberFormatInfo = null)
         {
             return dValue.ToString("F" + Math.Max(0, iExp), numberFormatInfo);
         }
