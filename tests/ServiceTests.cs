@@ -156,6 +156,7 @@ namespace Tests
         [Test]
         public void InformationRendersPdf()
         {
+            new Config(m_database).BackupDirectory = m_database.Directory;
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
             {
                 Assert.That(form.ActivateModul((int)ModulIndex.SystemInformation), Is.True);
@@ -166,6 +167,7 @@ namespace Tests
                 string pdf = Path.Combine(m_database.Directory, "info.pdf");
                 report.Publish(pdf, Infragistics.Documents.Reports.Report.FileFormat.PDF);
                 Assert.That(File.ReadAllText(pdf).StartsWith("%PDF"), Is.True);
+                File.Copy(pdf, Path.Combine(Path.GetTempPath(), "ServiceTests-info.pdf"), true);
             }
         }
     }
