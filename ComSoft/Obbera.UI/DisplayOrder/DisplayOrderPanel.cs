@@ -31,7 +31,6 @@ namespace Obbera.UI.DisplayOrder
         {
             m_alarmLimits = alarmLimits;
             Font = UIDefaults.DialogFont;
-            Size = new Size(600, 400);
             string[] texts = { ">", "<", "Up", "Down", "Sort" };
             EventHandler[] handlers = { OnAdd, OnRemove, OnUp, OnDown, OnSort };
             for (int i = 0; i < m_buttons.Length; i++)
@@ -51,6 +50,7 @@ namespace Obbera.UI.DisplayOrder
             foreach (Control c in new Control[] { m_labelLimit, m_textLimit, m_checkLower })
                 c.Visible = alarmLimits;
             Controls.AddRange(new Control[] { m_listAvailable, m_listShown, m_labelLimit, m_textLimit, m_checkLower });
+            Size = new Size(600, 400);
             LayoutControls();
         }
 
@@ -182,6 +182,8 @@ namespace Obbera.UI.DisplayOrder
 
         private void LayoutControls()
         {
+            if (m_buttons[m_buttons.Length - 1] == null)
+                return;
             int listWidth = Math.Max(100, (ClientSize.Width - 110) / 2);
             int listHeight = Math.Max(100, ClientSize.Height - (m_alarmLimits ? 60 : 20));
             m_listAvailable.SetBounds(10, 10, listWidth, listHeight);

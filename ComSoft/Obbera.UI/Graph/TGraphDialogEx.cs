@@ -27,7 +27,7 @@ namespace Obbera.UI.Graph
             m_grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel", ReadOnly = true });
             m_grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "Show", Width = 50 });
             m_grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Legend", Width = 160 });
-            m_grid.Columns.Add(new DataGridViewButtonColumn { HeaderText = "Color", Width = 60, FlatStyle = FlatStyle.Flat });
+            m_grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Color", Width = 60, ReadOnly = true });
             m_grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "Autoscale", Width = 70 });
             m_grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Min", Width = 80 });
             m_grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Max", Width = 80 });
@@ -35,9 +35,9 @@ namespace Obbera.UI.Graph
             {
                 int row = m_grid.Rows.Add(item.Name, item.Curve > 0, item.Legend, string.Empty, item.Autoscale,
                     item.ScaleMin.ToString(CultureInfo.CurrentCulture), item.ScaleMax.ToString(CultureInfo.CurrentCulture));
-                m_grid.Rows[row].Cells[3].Style.BackColor = item.Color;
+                m_grid.Rows[row].Cells[3].Style.BackColor = m_grid.Rows[row].Cells[3].Style.SelectionBackColor = item.Color;
             }
-            m_grid.CellContentClick += OnCellClick;
+            m_grid.CellClick += OnCellClick;
             m_checkClock.Text = "Clock time on the x axis";
             m_checkClock.Checked = graph.ShowAbsoluteTime;
             m_checkClock.SetBounds(10, 290, 300, 24);
@@ -59,7 +59,7 @@ namespace Obbera.UI.Graph
             DataGridViewCell cell = m_grid.Rows[e.RowIndex].Cells[3];
             using (ColorDialog dlg = new ColorDialog { Color = cell.Style.BackColor })
                 if (dlg.ShowDialog(this) == DialogResult.OK)
-                    cell.Style.BackColor = dlg.Color;
+                    cell.Style.BackColor = cell.Style.SelectionBackColor = dlg.Color;
         }
 
         private void OnOK(object sender, EventArgs e)
