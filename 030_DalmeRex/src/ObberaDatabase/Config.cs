@@ -160,7 +160,7 @@ namespace DalmeRex
 		public int ComplianceReportParts { get { return GetInt("ComplianceReportParts", -1); } set { SetInt("ComplianceReportParts", value); } }
 		public int ComplianceCustomTemplateType { get { return GetInt("ComplianceCustomTemplateType", 0); } set { SetInt("ComplianceCustomTemplateType", value); } }
 		public CalibrationGasList ComplianceTestCalibrationGases { get { return new CalibrationGasList(this); } }
-		public ComplianceTestingFuelList ComplianceTestFuelList { get { return new ComplianceTestingFuelList(this); } }
+		public ComplianceTestingFuelList ComplianceTestFuelList { get { return new ComplianceTestingFuelList(this); } set { value.Save(this); } }
 
 		// owner of the program (printed on reports)
 		public string OwnerCompany { get { return getValue("OwnerCompany", string.Empty); } set { setValue("OwnerCompany", value); } }
