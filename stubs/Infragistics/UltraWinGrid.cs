@@ -178,11 +178,46 @@ namespace Infragistics.Win.UltraWinGrid
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
 
+    public enum FilterComparisionOperator { Equals, NotEquals }
+
+    public class FilterCondition
+    {
+        public FilterCondition(FilterComparisionOperator comparisionOperator, object compareValue) { ComparisionOperator = comparisionOperator; CompareValue = compareValue; }
+        public FilterComparisionOperator ComparisionOperator { get; }
+        public object CompareValue { get; }
+        internal string Expression(string key) => "[" + key.Replace("]", "\\]") + "]" + (ComparisionOperator == FilterComparisionOperator.Equals ? " = '" : " <> '") + Convert.ToString(CompareValue).Replace("'", "''") + "'";
+    }
+
+    public class FilterConditionsCollection : List<FilterCondition>
+    {
+        readonly ColumnFiltersCollection filters;
+        internal FilterConditionsCollection(ColumnFiltersCollection filters) { this.filters = filters; }
+        public new FilterCondition Add(FilterComparisionOperator comparisionOperator, object compareValue) { var c = new FilterCondition(comparisionOperator, compareValue); base.Add(c); filters.Apply(); return c; }
+    }
+
+    public class ColumnFilter
+    {
+        internal ColumnFilter(ColumnFiltersCollection filters, string key) { Key = key; FilterConditions = new FilterConditionsCollection(filters); }
+        public string Key { get; }
+        public FilterConditionsCollection FilterConditions { get; }
+    }
+
+    /// <summary>Filters of a band's columns: all conditions must hold for a row to show (a RowFilter on the shown rows).</summary>
     public class ColumnFiltersCollection
     {
         readonly UltraGridBand band;
+        readonly Dictionary<string, ColumnFilter> filters = new Dictionary<string, ColumnFilter>();
         internal ColumnFiltersCollection(UltraGridBand band) { this.band = band; }
-        public void ClearAllFilters() { if (band.Table != null) band.Table.DefaultView.RowFilter = string.Empty; }
+        public ColumnFilter this[string key] => filters.TryGetValue(key, out var f) ? f : filters[key] = new ColumnFilter(this, key);
+        public void ClearAllFilters() { foreach (var f in filters.Values) f.FilterConditions.Clear(); Apply(); }
+
+        internal void Apply()
+        {
+            string filter = string.Join(" AND ", filters.Values.SelectMany(f => f.FilterConditions.Select(c => c.Expression(f.Key))));
+            if (band.Table != null) band.Table.DefaultView.RowFilter = filter;
+            var shown = band.Index == 0 ? band.Layout.Grid.ShownView : null;
+            if (shown != null) shown.RowFilter = filter;
+        }
     }
 
     public class UltraGridBand : KeyedSubObjectBase
@@ -632,7 +667,8 @@ namespace Infragistics.Win.UltraWinGrid
                     : value is DataView dv ? new List<DataTable> { dv.Table } : new List<DataTable>();
                 DisplayLayout.Bands.list.Clear();
                 foreach (var t in tables) DisplayLayout.Bands.list.Add(new UltraGridBand(DisplayLayout, DisplayLayout.Bands.list.Count, t));
-                if (value is DataSet set) { View.DataMember = DataMember ?? (set.Tables.Count > 0 ? set.Tables[0].TableName : string.Empty); View.DataSource = set; }
+                // Mono's DataGridView binds a DataSet's table only when DataMember follows DataSource
+                if (value is DataSet set) { View.DataSource = null; View.DataMember = string.Empty; View.DataSource = set; View.DataMember = DataMember ?? (set.Tables.Count > 0 ? set.Tables[0].TableName : string.Empty); }
                 else { View.DataMember = string.Empty; View.DataSource = value; }
                 if (!View.IsHandleCreated) ApplyLayout();
                 InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
@@ -641,6 +677,9 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         public RowsCollection Rows => new RowsCollection(this, DisplayLayout.Bands[0], null);
+
+        /// <summary>The view of band 0's table that the DataGridView shows (null before it is bound).</summary>
+        internal DataView ShownView => View.DataSource == null || View.BindingContext == null ? null : (View.BindingContext[View.DataSource, View.DataMember] as CurrencyManager)?.List as DataView;
 
         public UltraGridRow ActiveRow
         {
