@@ -81,8 +81,8 @@ namespace Infragistics.Win.UltraWinGrid
 
     public class UltraGridOverride
     {
-        public Appearance HeaderAppearance { get; set; } = new Appearance();
-        public Appearance CellAppearance { get; set; } = new Appearance();
+        public AppearanceBase HeaderAppearance { get; set; } = new Appearance();
+        public AppearanceBase CellAppearance { get; set; } = new Appearance();
         public Appearance RowAppearance { get; set; } = new Appearance();
         public Appearance RowSelectorAppearance { get; set; } = new Appearance();
         public Appearance RowSelectorHeaderAppearance { get; set; } = new Appearance();

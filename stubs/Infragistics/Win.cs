@@ -39,17 +39,21 @@ namespace Infragistics.Win
     public enum ToolTipDisplayStyle { Standard, BalloonTip, Office2007, WindowsVista }
     public enum HeaderStyle { Default, Standard, XPThemed, WindowsXPCommand, Office2007, WindowsVista }
 
-    /// <summary>Look of an element; the stand-in controls apply BackColor, ForeColor, Image and the bold font.</summary>
-    public class Appearance
+    public class Appearance : AppearanceBase
     {
         public Appearance() { }
         public Appearance(string key) { Key = key; }
+    }
+
+    /// <summary>Look of an element; the stand-in controls apply BackColor, ForeColor, Image and the bold font.</summary>
+    public abstract class AppearanceBase
+    {
         public string Key { get; set; }
         Color back = Color.Empty, fore = Color.Empty;
         public Color BackColor { get => back; set { back = value; Changed?.Invoke(this); } }
         public Color BackColor2 { get; set; } = Color.Empty;
         public Color ForeColor { get => fore; set { fore = value; Changed?.Invoke(this); } }
-        internal Action<Appearance> Changed;
+        internal Action<AppearanceBase> Changed;
         public Color BorderColor { get; set; } = Color.Empty;
         public GradientStyle BackGradientStyle { get; set; }
         public GradientAlignment BackGradientAlignment { get; set; }

@@ -14,10 +14,18 @@ namespace DalmeRex
 		// type number -> name
 		public static FieldList TranslateNames(Database database, ProgramType programType)
 		{
+			return TranslateNames(database, programType, true);
+		}
+
+		// type number -> name, with or without the user's own types
+		public static FieldList TranslateNames(Database database, ProgramType programType, bool bUserTypes)
+		{
 			FieldList names = new FieldList();
 			FieldList templates = new Report(database).AvailableTemplates();
 			for (int i = 0; i < templates.Count; i++)
 				names.SetField(templates.GetFieldName(i).Substring(TemplatePrefix.Length), templates.GetField(i));
+			if (!bUserTypes)
+				return names;
 			string strPrefix = Config.MachinePrefix + "UserMeasType.";
 			foreach (DataRow row in database.FillDataSet("SELECT ConfigKey, ConfigValue FROM Config WHERE ConfigKey LIKE '" + Customer.Text(strPrefix) + "%'").Tables[0].Rows)
 				names.SetField(((string)row[0]).Substring(strPrefix.Length), row[1]);
