@@ -18,5 +18,11 @@ namespace ElnoRex.Obbera350
         {
             Phase = phase;
         }
+
+        public CO2IRRecalibration(CO2IRRecalPhase phase, float fExpectedValue)
+        {
+            Phase = phase;
+            ExpectedValue = fExpectedValue;
+        }
     }
 }

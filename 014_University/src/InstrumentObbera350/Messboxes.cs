@@ -20,6 +20,7 @@ namespace ElnoRex.Obbera350
         public Messbox this[int iCanID]
         {
             get { return (Messbox)base[iCanID]; }
+            set { base[iCanID] = value; }
         }
     }
 }

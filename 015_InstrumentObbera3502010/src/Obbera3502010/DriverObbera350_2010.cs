@@ -44,8 +44,8 @@ namespace ElnoRex.Obbera350_2010
         }
 
         /// <summary>Stored protocol: O2 (%), CO (ppm), flue gas temperature (°C), two readings.</summary>
-        public static readonly uint[] ProtocolIdents = { 2305, 2306, 259 };
-        public static readonly ushort[] ProtocolUnits = { 4, 1, 129 };
+        public static readonly uint[] ProtocolIdents = { 2305, 2306, 257 };
+        public static readonly ushort[] ProtocolUnits = { 130, 131, 1 };
         public static readonly float[] ProtocolValues = { 3.2f, 12f, 180.5f, 3.4f, 14f, 181.0f };
         public static readonly string[] FuelNames = { "Natural gas", "Light oil", "Wood" };
 
@@ -289,7 +289,7 @@ namespace ElnoRex.Obbera350_2010
             {
                 TVIEWVALUE v = new TVIEWVALUE();
                 v.tChannelInfo.dwIdent = ProtocolIdents[k];
-                v.tMeasValue = Value(ProtocolValues[k], ProtocolUnits[k], 1);
+                v.tMeasValue = Value(ProtocolValues[k], ProtocolUnits[k], -1);
                 Marshal.StructureToPtr(v, new IntPtr(pValues.ToInt64() + k * iSize), false);
             }
             viewInfo.wNumValues = (ushort)Math.Min(wNumber, ProtocolIdents.Length);
@@ -615,6 +615,31 @@ namespace ElnoRex.Obbera350_2010
             int iStart = (int)tRead.dwOffset * ProtocolIdents.Length;
             Marshal.Copy(ProtocolValues, iStart, pValues, (int)Math.Min(dwCount, ProtocolValues.Length - iStart));
             return RES_OK;
+        }
+
+        public static int OBBERA350SPI_GetProtocolChannelInfo(uint dwDeviceID, FILEPOSINFO tPos, byte byChannel, ref TMEMCHAN tChan)
+        {
+            if (Get(dwDeviceID) == null)
+                return RES_NOT_CONNECTED;
+            if (byChannel >= ProtocolIdents.Length)
+                return RES_NO_MORE;
+            tChan.dwIdent = ProtocolIdents[byChannel];
+            tChan.wUnit = ProtocolUnits[byChannel];
+            tChan.byExp = -1;
+            tChan.byFlags = (byte)E_CHAN_FLAGS.DILUTION_OFF;
+            return RES_OK;
+        }
+
+        /// <summary>The stored protocols carry no extra data blocks.</summary>
+        public static int OBBERA350SPI_GetProtocolExtrasList(uint dwDeviceID, FILEPOSINFO tPos, IntPtr pExtras, ref uint dwCount)
+        {
+            dwCount = 0;
+            return Ok(dwDeviceID);
+        }
+
+        public static int OBBERA350SPI_GetProtocolExtraData(uint dwDeviceID, FILEPOSINFO tPos, TMEASEXTRAS tExtra, IntPtr pData, uint dwSize)
+        {
+            return Get(dwDeviceID) == null ? RES_NOT_CONNECTED : RES_NO_MORE;
         }
 
         public static int OBBERA350SPI_SetRemoveProtocol(uint dwDeviceID, FILEPOSINFO tPos)

@@ -144,9 +144,23 @@ namespace ElnoRex
         public virtual LoggerProgramme GetLoggerPgm(int iPgm) { return NotImplemented<LoggerProgramme>(); }
         public virtual void SetLoggerPgm(int iPgm, LoggerProgramme loggerPgm) { NotImplemented<int>(); }
 
+        public string ConvertValueToString(float dValue, int iValue, int iExp, NumberFormatInfo numberFormatInfo)
+        {
+            return ConvertValueToString(dValue, iValue, iExp, 1.0f, numberFormatInfo);
+        }
+
+        /// <summary>A measured value as text: "-" when invalid; iExp is the decimal exponent of its precision (also as a byte, 255 = -1).</summary>
         public virtual string ConvertValueToString(float dValue, int iValue, int iExp, float fDilution, NumberFormatInfo numberFormatInfo = null)
         {
-            return dValue.ToString("F" + Math.Max(0, iExp), numberFormatInfo);
+            if (float.IsNaN(dValue) || float.IsInfinity(dValue))
+                return "-";
+            if (fDilution > 0)
+                dValue *= fDilution;
+            if (iExp > 127)
+                iExp -= 256;
+            if (iExp > 0)
+                return (Math.Round(dValue / Math.Pow(10, iExp)) * Math.Pow(10, iExp)).ToString("F0", numberFormatInfo);
+            return dValue.ToString("F" + (-iExp), numberFormatInfo);
         }
     }
 }

@@ -163,7 +163,7 @@ namespace ElnoRex.Obbera350_2010
             set { mUserViews = value; }
         }
 
-        private StatusBox mStatusBox = null;
+        private StatusBox mStatusBox = default(StatusBox);
 
         public override StatusBox StatusBox
         {

@@ -687,13 +687,13 @@ namespace ElnoRex.Obbera350_2010
             m_obbera350_2010 = obbera350;
         }
 
-        public Messbox Add(int iCanID, DeviceType deviceType, string strSerialNumber, string strDeviceName)
+        public Messbox Add(int iCanID, DeviceType deviceType, string instrumentNo, string deviceName)
         {
             Messbox messbox = new Messbox();
             messbox.CanID = iCanID;
             messbox.DeviceType = deviceType;
-            messbox.SerialNumber = strSerialNumber;
-            messbox.DeviceName = strDeviceName;
+            messbox.SerialNumber = instrumentNo;
+            messbox.DeviceName = deviceName;
             messbox.Codepage = 437;
             base.Add(iCanID, messbox);
             return messbox;
