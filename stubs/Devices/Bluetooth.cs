@@ -31,6 +31,11 @@ namespace SydaTia.Communication
             return null;
         }
 
+        public bool IsConnected()
+        {
+            return false;
+        }
+
         public void Close()
         {
         }

@@ -1,5 +1,6 @@
 // Stand-in for an instrument's own memory, shared by the stand-ins of drivers the tree lacks (312, 330 family, 560):
-// it keeps what it is sent (clock offset, print texts, logger programmes, memory image) and holds one stored protocol.
+// it keeps what it is sent (clock offset, print texts, logger programmes, memory image, locations) and holds two stored
+// protocols until they are deleted.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,8 @@ namespace ElnoRex
         private TimeSpan m_clockOffset = TimeSpan.Zero;
         private readonly string[] m_astrPrintTexts = new string[4];
         private readonly Dictionary<int, LoggerProgramme> m_loggerPgms = new Dictionary<int, LoggerProgramme>();
+        private readonly List<int> m_protocolIds = new List<int> { 1, 2 };
+        private readonly List<LocationDescr> m_locations = new List<LocationDescr>();
 
         public InstrumentMemory(string strSerialNumber)
         {
@@ -20,6 +23,8 @@ namespace ElnoRex
             for (int i = 0; i < m_astrPrintTexts.Length; i++)
                 m_astrPrintTexts[i] = string.Empty;
             Image = new byte[256];
+            foreach (string strLocation in new[] { "Boiler", "Stand-in" })
+                m_locations.Add(new LocationDescr { strFolder = "Customer", strLocation = strLocation });
         }
 
         public string SerialNumber { get; private set; }
@@ -40,10 +45,11 @@ namespace ElnoRex
         public Protocols Protocols(Device device)
         {
             Protocols protocols = new Protocols(device);
-            LocationDescr location = new LocationDescr();
-            location.strLocation = "Stand-in";
-            DateTime end = Clock.Date.AddHours(9);
-            protocols.Add(location, end.AddMinutes(-5), end, device.DeviceType, 1, 1, 0, string.Empty);
+            foreach (int iId in m_protocolIds)
+            {
+                DateTime end = new DateTime(2026, 1, 15, 9, 0, 0).AddDays(iId);
+                protocols.Add(m_locations.Count > 0 ? m_locations[0] : new LocationDescr(), end.AddMinutes(-5), end, device.DeviceType, 1, iId, 0, string.Empty);
+            }
             return protocols;
         }
 
@@ -51,5 +57,11 @@ namespace ElnoRex
         {
             return string.Format(StoredProtocolXml, device.Name, SerialNumber);
         }
+
+        public void DeleteProtocol(Protocol protocol) { m_protocolIds.Remove((int)protocol.ID); }
+        public LocationDescr[] GetAllLocations() { return m_locations.ToArray(); }
+        public void LoadLocations(LocationDescr[] locations) { m_locations.Clear(); m_locations.AddRange(locations); }
+        public void ChangeLocation(LocationDescr location) { m_locations.RemoveAll(l => l.strLocation == location.strLocation); m_locations.Add(location); }
+        public void RemoveLocations(string[] strLocations) { m_locations.RemoveAll(l => Array.IndexOf(strLocations, l.strLocation) >= 0); }
     }
 }

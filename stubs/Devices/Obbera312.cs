@@ -34,5 +34,11 @@ namespace ElnoRex.Obbera312
         public override void SetLoggerPgm(int iPgm, LoggerProgramme loggerPgm) { m_memory.SetLoggerPgm(iPgm, loggerPgm); }
         public override Protocols Protocols { get { return m_memory.Protocols(this); } }
         public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
+        public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
+        public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
+        public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
+        public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override int MaxAllowedLocations { get { return 100; } }
     }
 }

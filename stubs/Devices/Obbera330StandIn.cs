@@ -28,5 +28,11 @@ namespace ElnoRex.Obbera330General
         public override void SetPrintText(int iLine, string strText) { m_memory.SetPrintText(iLine, strText); }
         public override Protocols Protocols { get { return m_memory.Protocols(this); } }
         public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
+        public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
+        public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
+        public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
+        public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override int MaxAllowedLocations { get { return 100; } }
     }
 }

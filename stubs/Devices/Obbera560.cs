@@ -9,14 +9,14 @@ namespace ElnoRex.Obbera560
         private readonly InstrumentMemory m_memory = new InstrumentMemory("56000001");
         private bool m_bConnected;
 
-        public Obbera560(int iComPort, int iBaudrate)
+        public Obbera560(int iComPort, uint iBaudrate)
         {
             Port = iComPort;
             Baudrate = iBaudrate;
         }
 
         public int Port { get; private set; }
-        public int Baudrate { get; private set; }
+        public uint Baudrate { get; private set; }
         public override bool Connected { get { return m_bConnected; } }
         public override string Name { get { return "obbera 560"; } }
         public override string SerialNumber { get { return m_memory.SerialNumber; } }
@@ -30,5 +30,13 @@ namespace ElnoRex.Obbera560
         public override int GetPrintTextNumber() { return m_memory.PrintTextNumber; }
         public override string GetPrintText(int iLine) { return m_memory.GetPrintText(iLine); }
         public override void SetPrintText(int iLine, string strText) { m_memory.SetPrintText(iLine, strText); }
+        public override Protocols Protocols { get { return m_memory.Protocols(this); } }
+        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
+        public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
+        public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
+        public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
+        public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override int MaxAllowedLocations { get { return 100; } }
     }
 }

@@ -186,6 +186,8 @@ namespace ElnoRex
         obbera350XL = 1139,
         obbera350_2010 = Obbera350_2010,
         obbera805 = 1140,
+        obbera335 = 335,
+        obbera330_1 = Obbera330,
         unknown = Unknown,
     }
 }

@@ -186,7 +186,7 @@ namespace ElnoRex
         ERROR_DEVICE_WRONG_TYPE = WrongDeviceType, E_WRONGPROD_350BT = WrongDeviceType, DeviceNotRecognized = WrongDeviceType,
         Nore320Nore335InSystemfolder = WrongDeviceType,
         AccessDenied = InvalidPassword,
-        LocationInvalidID = LocationNotFound, LocationMissingFolder = LocationNotFound, NotFoundInStorage = LocationNotFound,
+        LocationInvalidID = InvalidCharactersInIdendifier, LocationMissingFolder = LocationNotFound, NotFoundInStorage = LocationNotFound,
         E_NO_SERIALNUMBER_BT = NoSerialNumber, NO_MESSBOX_FOUND = NoMessboxFound, WRONG_MESSBOX_COUNT = WrongMessboxCount,
         NoUpdateDriverConnect = UsbDriver,
     }
@@ -339,7 +339,9 @@ namespace ElnoRex
         Centigrade = GradC, DegreeCelsius = GradC, GRAD_C = GradC, GRAD_F = GradF, Farenheit = GradF, DegK = Kelvin,
         DRUCK_KPA = DruckKPa, DRUCK_MM_WS = DruckmmW, EINHEIT_PPM = ppm, PPM = ppm, PPMH = ppmH,
         EINHEIT_PROZENT_VOL = VolProz, Prozent_Vol = VolProz, VOL_PROZ = VolProz, Relative = RelHumidity,
-        lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3,
+        lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3, NODEF = Absolut, DEG_C = GradC,
+        /// <summary>°C td (dew point)</summary>
+        DEW_PNT = 1001,
     }
 
     public enum EquipmentType : uint

@@ -3,6 +3,8 @@ namespace ElnoRex.Obbera330General
     public enum CellTypes
     {
         O2      = 0x0A, //   10, // 0x0A
+        // pressure and draught cells of other versions
+        M200 = 0x40, SCD = 0x41, DCD = 0x42, TCD = 0x43, HCD = 0x44,
         COH2    = 0x0B, //   11, // 0x0B
         NO      = 0x0C, //   12, // 0x0C
         NO2     = 0x0D, //   13, // 0x0D

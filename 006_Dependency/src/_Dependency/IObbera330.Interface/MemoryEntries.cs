@@ -14,6 +14,7 @@ namespace ElnoRex.Obbera330General
     public enum ViewIdent : uint
     {
         Invalid = 0x00000,
+        VI_NODEF = Invalid,
 
         //
         // HARDCODED VALUES:

@@ -36,5 +36,17 @@ namespace ElnoRex.UnitConversion
 		PoundsPerFoot3,
 		gPerM3,
 		mgPerM3,
+		// names of other versions
+		Temperature = GradC, TemperatureC = GradC, DegCelsius = GradC, TemperatureF = GradF, DegFahrenheit = GradF,
+		Metri = Meter, METER = Meter, AltitudeM = Meter, Altitude = Meter, FEET = Foot, AltitudeFt = Foot, LengthIN = Inch, LengthInch = Inch,
+		SquareMetri = SquareMeter, MeterQuadrat = SquareMeter, AreaCM = SquareCentiMeter, AreaInch = SquareInch, InchQuadrat = SquareInch, FootQuadrat = SquareFoot,
+		DruckInmbar = mbar, Millibar = mbar, mBar = mbar, PressureMBar = mbar, PressureHPa = hPa, PressureKPa = kPa, DruckInHG = inHg, PressureHgInch = inHg,
+		PressureHg = mmHg, DruckInWS = inW, InchWG = inW, mmWG = mmW, DruckInPSI = psi, PressurePsi = psi,
+		REFRIGERANT = Kg, RefrigerantNone = Kg, KelvinDiff = Kg, KoolRefrigerantKilogram = Kg, REFRIGERANT1 = Lb, Refrigerant1 = Lb, KelvinDiff100 = Lb,
+		KoolRefrigerantPound = Lb, REFRIGERANT2 = Ounce, Refrigerant2 = Ounce, KelvinDiff1000 = Ounce, KoolRefrigerantOunces = Ounce, Oz = Ounce,
+		REFRIGERANT3 = Gramm, Refrigerant3 = Gramm, KelvinDiff10 = Gramm, KoolRefrigerantGram = Gramm, G = Gramm,
+		// new units
+		LengthMM = 100, AreaYD, PressureAtm, PressureOzPerSqIn, Milliliter, FluidOunce, KoolOilAmountPound,
+		ml = Milliliter, KoolOilAmount = Milliliter, oz = FluidOunce,
 	}
 }
