@@ -22,7 +22,7 @@ namespace ElnoRex.Obbera350_2010
         /// <summary>The instrument behind one device id: what it was sent and what it holds.</summary>
         internal class Instrument
         {
-            public string SerialNumber = "35010001";
+            public string SerialNumber = "3501000123";
             public string DeviceName = "obbera 350";
             public TimeSpan ClockOffset = TimeSpan.Zero;
             public Dictionary<int, string> PrintTexts = new Dictionary<int, string>();
@@ -84,7 +84,7 @@ namespace ElnoRex.Obbera350_2010
         {
             Instrument instrument = new Instrument();
             if (iSerialNumber != 0)
-                instrument.SerialNumber = iSerialNumber.ToString();
+                instrument.SerialNumber = iSerialNumber.ToString("D10");
             if (family == DeviceFamily.obbera324)
                 instrument.DeviceName = "obbera 324";
             instrument.Folders.Add(new FOLDERINFO { dwFolderNr = 0, ecFolderName = "Customer", ecContactName = "", ecStreet = "", ecZIPCode = "", ecCity = "" });

@@ -543,7 +543,7 @@ namespace ElnoRex.Obbera175_176
                 InteropHelper.ComCleanup(ref _socketColl);
                 InteropHelper.ComCleanup(ref _instrument);
                 Toolbox.Exit();
-                Marshal.ReleaseComObject(Toolbox);
+                InteropHelper.ComCleanup(ref _toolbox);
                 Toolbox = null;
 
                 InteropHelper.Collect();

@@ -33,7 +33,7 @@ namespace ElnoRex.Obbera175_176
         {
             if (cleanMe != null)
             {
-                Marshal.ReleaseComObject(cleanMe);
+                if (Marshal.IsComObject(cleanMe)) Marshal.ReleaseComObject(cleanMe);
                 cleanMe = null;
             }
         }
