@@ -5,6 +5,7 @@ using ElnoRex;
 using ElnoRex.Obbera350_2010;
 using ElnoRex.Obbera175_176;
 using NUnit.Framework;
+using SydaTia.Communication;
 
 namespace Tests
 {
@@ -57,6 +58,59 @@ namespace Tests
                 Assert.That(logger.RestartLogger(30, "Flow", "Return"), Is.EqualTo(0));
                 Assert.That(logger.GetChannelName(1), Is.EqualTo("Return"));
                 Assert.That(logger.Protocols.Count, Is.EqualTo(0));
+            }
+        }
+    
+        private class Loopback : ITransactor
+        {
+            public byte[] Sent;
+            public byte[] Answer;
+            public int InitialTimeout { get; set; }
+            public int ReceiveTimeout { get; set; }
+            public byte[] Transact(byte[] bytesToSend) { Sent = bytesToSend; return Answer; }
+        }
+
+        [Test]
+        public void ObberaProtokoll_BlockFramingAndCrc()
+        {
+            Loopback line = new Loopback();
+            ObberaProtokoll protokoll = new ObberaProtokoll { Transactor = line, UseBlocks = true, ID = 0x12 };
+            line.Answer = new ObberaProtokoll { ID = 0x21 }.SendCommand(new byte[] { 7, 8, 9 }, 3);
+            Assert.That(protokoll.TransceiveData(new byte[] { 0x42 }, 1), Is.EqualTo(new byte[] { 7, 8, 9 }));
+            Assert.That(line.Sent, Is.EqualTo(protokoll.SendCommand(new byte[] { 0x42 }, 1)));
+            Assert.That(new byte[] { line.Sent[0], line.Sent[3], line.Sent[4], line.Sent[5], line.Sent[6] }, Is.EqualTo(new byte[] { 0x12, 0, 1, 1, 0x42 }));
+            line.Answer[line.Answer.Length - 1] ^= 0xFF;
+            Assert.That(protokoll.TransceiveData(new byte[] { 0x42 }, 1), Is.Null);
+        }
+
+        [Test]
+        public void ConvertValueToString_InvalidValuesAndExponents()
+        {
+            using (Device device = new ElnoRex.Obbera312.Obbera312(1))
+            {
+                Assert.That(device.ConvertValueToString(float.NaN, 0, -1, null), Is.EqualTo("-"));
+                Assert.That(device.ConvertValueToString(3.14159f, 0, 254, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("3.14"));
+                Assert.That(device.ConvertValueToString(1234f, 0, 1, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("1230"));
+                Assert.That(device.ConvertValueToString(2f, 0, -1, 1.5f, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("3.0"));
+            }
+        }
+
+        [Test]
+        public void StandInDrivers_312_330_560_KeepClockAndProtocols()
+        {
+            Device[] devices = { new ElnoRex.Obbera312.Obbera312(1), new ElnoRex.Obbera560.Obbera560(1, 19200),
+                ElnoRex.Obbera330Factory.FactoryObbera330.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera330Connection.USB, false) };
+            foreach (Device device in devices)
+            {
+                device.Connect();
+                Assert.That(device.SerialNumber, Is.Not.Empty);
+                Protocols protocols = device.Protocols;
+                Assert.That(protocols.Count, Is.EqualTo(2));
+                Assert.That(device.ReadProtocol(protocols[0]), Does.Contain(device.SerialNumber));
+                device.DeleteProtocol(protocols[0]);
+                Assert.That(device.Protocols.Count, Is.EqualTo(1));
+                CheckClock(device);
+                device.Disconnect();
             }
         }
     }
