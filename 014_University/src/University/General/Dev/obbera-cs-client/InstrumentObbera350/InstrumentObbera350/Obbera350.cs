@@ -247,7 +247,7 @@ namespace ElnoRex.Obbera350
 
 	public enum Country350 : ushort
 	{
-		D = 1031,
+		D = 1031, Germany = D,
 		GB = 2057,
 		F = 1036,
 		E = 1034,
