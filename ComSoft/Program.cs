@@ -4,6 +4,8 @@ using System.Windows.Forms;
 using DalmeRex;
 using SydaTia;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace ComSoft
 {
     public static class Program
