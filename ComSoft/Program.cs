@@ -4,6 +4,9 @@ using System.Windows.Forms;
 using DalmeRex;
 using SydaTia;
 
+// the tests check rules of internal classes of the parts
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace ComSoft
 {
     public static class Program

@@ -75,6 +75,8 @@ namespace Infragistics.Win.UltraWinTabControl
         public int VisibleIndex => TabControl == null || !visible ? -1 : TabControl.Tabs.Where(t => t.Visible).ToList().IndexOf(this);
         public bool Selected { get => TabControl != null && TabControl.SelectedTab == this; set { if (value && TabControl != null) TabControl.SelectedTab = this; } }
         public bool Active { get => Selected; set => Selected = value; }
+        /// <summary>The tab's page is the one shown.</summary>
+        public bool IsInView => visible && Selected;
         public Appearance Appearance { get; set; } = new Appearance();
         public Appearance ActiveAppearance { get; set; } = new Appearance();
         public Appearance SelectedAppearance { get; set; } = new Appearance();

@@ -47,7 +47,7 @@ namespace DalmeRex
 				System.IO.Directory.CreateDirectory(m_strDirectory);
 				string strFile = Path.Combine(m_strDirectory, FileName);
 				bool bNew = !File.Exists(strFile);
-				m_connection = new SqliteConnection("Data Source=" + strFile);
+				m_connection = new FileConnection(Path.GetFullPath(strFile));
 				m_connection.Open();
 				m_type = DatabaseType.JET;
 				if (bNew)
@@ -234,6 +234,30 @@ namespace DalmeRex
 			if (DateTime.TryParseExact(strDate, DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
 				return date;
 			return DateTime.Parse(strDate, CultureInfo.CurrentCulture);
+		}
+
+		// the local database file; its DataSource is the file's full path (as with JET)
+		private class FileConnection : DbConnection
+		{
+			private readonly SqliteConnection m_sqlite;
+			private readonly string m_strFile;
+
+			public FileConnection(string strFile)
+			{
+				m_strFile = strFile;
+				m_sqlite = new SqliteConnection("Data Source=" + strFile);
+			}
+
+			public override string ConnectionString { get { return m_sqlite.ConnectionString; } set { m_sqlite.ConnectionString = value; } }
+			public override string Database { get { return m_sqlite.Database; } }
+			public override string DataSource { get { return m_strFile; } }
+			public override string ServerVersion { get { return m_sqlite.ServerVersion; } }
+			public override ConnectionState State { get { return m_sqlite.State; } }
+			public override void ChangeDatabase(string strDatabase) { m_sqlite.ChangeDatabase(strDatabase); }
+			public override void Open() { m_sqlite.Open(); }
+			public override void Close() { m_sqlite.Close(); }
+			protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) { return m_sqlite.BeginTransaction(isolationLevel); }
+			protected override DbCommand CreateDbCommand() { return m_sqlite.CreateCommand(); }
 		}
 
 		// JET's int(x)

@@ -15,7 +15,7 @@ namespace SydaTia
 
         public USBNotifier()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = "USBNotifier" });
         }
 
         protected override void WndProc(ref Message m)

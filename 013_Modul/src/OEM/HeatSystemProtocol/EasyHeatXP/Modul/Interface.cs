@@ -229,7 +229,7 @@ namespace Obbera.Modul
         MeasureType = MeasureTypesUser, ModulIndex_UserMeasType = MeasureTypesUser, ModulIndex_UserLoggerConfig = DefineLoggerProgramme,
         ModulIndex_UserFormulaConfig = FormulaBuilder, ModulIndex_ReportDesigner = ReportDesign, ModulIndex_ReportDesignerLog = ReportDesignLogger,
         EditServiceModulManageForms = DataSheetDesign,
-        EditLoggerModulReadLogger = EnergyMonitorRead, EditServiceModulConfigureEM = EnergyMonitorConfigure,
+        EditLoggerModulReadLogger = EnergyMonitorRead, EditServiceModulConfigureEM = SystemConfiguration,
         EditLoggerModulReadObbera312 = Obbera312Read, OnlineMeasurementObbera312 = Obbera312Online,
         EditLoggerModulConfigureObbera312 = Obbera312Configure, DeviceAccess312 = Obbera312Configure, Setup312AdaptType = Obbera312Configure, InstrumentObbera312GeneralPower = Obbera312Configure,
         EditLoggerModulReadObbera314 = Obbera314Read, OnlineMeasurementObbera314 = Obbera314Online,
