@@ -129,6 +129,15 @@ namespace Infragistics.Win
             tip.Show(ToolTipText ?? string.Empty, owner, owner.PointToClient(screenPoint) + new Size(0, 20));
             IsOpen = true;
         }
+        /// <summary>Shows the tip at the point; with autoPop it hides after AutoPopDelay (delay, fades and exclusion are not drawn by the stand-in).</summary>
+        public void Show(Point screenPoint, int initialDelay, bool autoPop, bool fadeIn, bool fadeOut, Rectangle exclusionRect, bool onTop, bool onlyIfVisible)
+        {
+            if (owner == null) return;
+            Point point = owner.PointToClient(screenPoint) + new Size(0, 20);
+            if (autoPop) tip.Show(ToolTipText ?? string.Empty, owner, point, AutoPopDelay);
+            else tip.Show(ToolTipText ?? string.Empty, owner, point);
+            IsOpen = true;
+        }
         public void Hide()
         {
             if (owner != null) tip.Hide(owner);
