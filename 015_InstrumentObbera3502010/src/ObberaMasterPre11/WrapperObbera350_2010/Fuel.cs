@@ -4,9 +4,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using NValidate.Framework;
 using SydaTia.Log;
-using SydaTia.Misc;
-using Obbera.Device.Driver.Obbera350;
-using ElnoRex.Obbera330.General;
+using ElnoRex.Obbera330General;
 using ElnoRex;
 namespace ElnoRex.Obbera350_2010
 {
