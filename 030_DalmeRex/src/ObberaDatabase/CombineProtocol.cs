@@ -28,7 +28,8 @@ namespace DalmeRex
 		{
 			XmlDocument document = new XmlDocument();
 			document.XmlResolver = null;
-			document.Load(LocalPath(strFile));
+			// as text, like every reader of the stored protocols (their declaration names the encoding of the string they were written to)
+			document.Load(new StringReader(File.ReadAllText(LocalPath(strFile))));
 			DataTable table = new DataTable(strMeasureType);
 			table.Columns.Add("DateTime", typeof(DateTime));
 			table.Columns[0].Caption = "DateTime";
