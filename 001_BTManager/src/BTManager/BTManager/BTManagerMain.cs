@@ -6,6 +6,7 @@ using SydaTia.Log;
 
 namespace Obbera.Bluetooth
 {
+    using Instrument = SydaTia.Communication;
     /// <summary>
     /// Class containing the Main method
     /// </summary>

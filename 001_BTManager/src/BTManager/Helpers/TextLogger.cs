@@ -18,11 +18,12 @@ namespace Obbera.Bluetooth
             get { return TheLogger; }
         }
 
-        public static void InitInstance(string logFileName)
+        public static void InitInstance(string logFileName, bool loggingEnabled = false)
         {
             if (TheLogger == null)
             {
                 TheLogger = new TextLogger(logFileName);
+                TheLogger.IsLoggerActive |= loggingEnabled;
             }
         }
 
@@ -38,7 +39,7 @@ namespace Obbera.Bluetooth
                 }
             }
 
-            LogFileName = Path.Combine(Environment.GetEnvironmentVariable("TEMP"), LogFileName);
+            LogFileName = Path.Combine(Path.GetTempPath(), LogFileName);
         }
 
         public static void LogInfo(string logText)

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 namespace Obbera.Bluetooth
 {
+    using Instrument = ElnoRex;
     public class BTManager : System.Windows.Forms.Form
     {
         private const short CYCLES_TO_WAIT_FOR_CONNECTION   = 10;
@@ -221,7 +222,7 @@ namespace Obbera.Bluetooth
             }
             string filename = args [3];
             ConnectionDataFile = filename.Trim (new Char [] { '"' });
-            Base.Log.TextLogger.LogInfo("reading saved connection file: " + ConnectionDataFile);
+            TextLogger.LogInfo("reading saved connection file: " + ConnectionDataFile);
             
             PersistentInformation <ConnectInfo> bluetoothConnectInfo = new PersistentInformation<ConnectInfo> (ConnectionDataFile);
             ConnectInfo ci = bluetoothConnectInfo.GetInformation ();
@@ -249,11 +250,11 @@ namespace Obbera.Bluetooth
                 {
                     if (this.m_bluetoothInstrument == ci.BTInstrument)
                     {
-                        Base.Log.TextLogger.LogInfo("Trying to connect to the saved bluetooth device:");
-                        Base.Log.TextLogger.LogInfo("    Address   : " + ci.BTAddress);
-                        Base.Log.TextLogger.LogInfo("    Instrument: " + Convert.ToString (ci.BTInstrument));
-                        Base.Log.TextLogger.LogInfo("    Radio     : " + ci.RadioName);
-                        Base.Log.TextLogger.LogInfo("    Service   : " + Convert.ToString (ci.Service));
+                        TextLogger.LogInfo("Trying to connect to the saved bluetooth device:");
+                        TextLogger.LogInfo("    Address   : " + ci.BTAddress);
+                        TextLogger.LogInfo("    Instrument: " + Convert.ToString (ci.BTInstrument));
+                        TextLogger.LogInfo("    Radio     : " + ci.RadioName);
+                        TextLogger.LogInfo("    Service   : " + Convert.ToString (ci.Service));
 
                         // Get the Radio, if the radio is wrong the connect will fail! 
                         wcl.wclBluetoothRadios radios = new wcl.wclBluetoothRadios ();
@@ -267,7 +268,7 @@ namespace Obbera.Bluetooth
                             radio.GetName (ref radioname);
                             if (radioname == ci.RadioName)
                             {
-                                Base.Log.TextLogger.LogInfo("radio found");
+                                TextLogger.LogInfo("radio found");
                                 m_client.BluetoothParams.Radio = radio;
                                 break;
                             }
@@ -285,12 +286,12 @@ namespace Obbera.Bluetooth
                             device.Address = ci.BTAddress;
                             wcl.wclBluetoothServices services = new wcl.wclBluetoothServices ();
                             string stack = GetBtStackName(m_client);
-                            Base.Log.TextLogger.LogInfo("====== BT-Stack: " + stack);
+                            TextLogger.LogInfo("====== BT-Stack: " + stack);
                             int res = device.EnumServices (m_client.BluetoothParams.Radio, services, null);
-                            Base.Log.TextLogger.LogInfo(String.Format("Device.EnumServices found {0} services.", services.Count));
+                            TextLogger.LogInfo(String.Format("Device.EnumServices found {0} services.", services.Count));
                             if ((res == wcl.wclErrors.WCL_E_SUCCESS) && (services.Count > 0))
                             {
-                                Base.Log.TextLogger.LogInfo("Trying to connect");
+                                TextLogger.LogInfo("Trying to connect");
 
                                 m_client.BluetoothParams.Address = ci.BTAddress;
                                 m_client.BluetoothParams.Service = ci.Service;
@@ -299,12 +300,12 @@ namespace Obbera.Bluetooth
                                 res = m_client.Connect ();
                                 if (res == wcl.wclErrors.WCL_E_SUCCESS)
                                 {
-                                    Base.Log.TextLogger.LogInfo("connection successful");
+                                    TextLogger.LogInfo("connection successful");
                                     connectSuccess = true;
                                 }
                                 else
                                 {
-                                    Base.Log.TextLogger.LogError("connection failed with retval " + Convert.ToString (res));
+                                    TextLogger.LogError("connection failed with retval " + Convert.ToString (res));
                                     connectSuccess = false;
                                 }
                             }
@@ -320,22 +321,22 @@ namespace Obbera.Bluetooth
             }
             catch (Exception e)
             {
-                Base.Log.TextLogger.LogError("Automatic connection failed: " + e.Message);
-                Base.Log.TextLogger.LogInfo("-------------------------------------------------------------------------");
-                Base.Log.TextLogger.LogInfo(e.StackTrace);
-                Base.Log.TextLogger.LogInfo("-------------------------------------------------------------------------");
+                TextLogger.LogError("Automatic connection failed: " + e.Message);
+                TextLogger.LogInfo("-------------------------------------------------------------------------");
+                TextLogger.LogInfo(e.StackTrace);
+                TextLogger.LogInfo("-------------------------------------------------------------------------");
                 connectSuccess = false;
             }
             if (restartDevice)
             {
-                Base.Log.TextLogger.LogInfo("Device is restarting, throw an error.");
+                TextLogger.LogInfo("Device is restarting, throw an error.");
                 throw new BluetoothException(BluetoothError.None, "Restarting");
             }
             if (!connectSuccess)
             {
                 if (dialog.ShowDialog () != DialogResult.OK)
                 {
-                    Base.Log.TextLogger.LogInfo("BTWizard Dialog canceled.");
+                    TextLogger.LogInfo("BTWizard Dialog canceled.");
                     FreeResources ();
                     throw new BluetoothException (BluetoothError.DialogClosed, "ShowDialog failed");
                 }
@@ -344,13 +345,13 @@ namespace Obbera.Bluetooth
 
             if (!connectSuccess)
             {
-                Base.Log.TextLogger.LogInfo("No Automatic Connect.");
+                TextLogger.LogInfo("No Automatic Connect.");
                 m_uiAddress     = dialog.Address;
                 m_client        = dialog.BluetoothClient;
             }
 
             //open namedpipes with the desktop application
-            Base.Log.TextLogger.LogInfo("Trying to open the named pipe");
+            TextLogger.LogInfo("Trying to open the named pipe");
             string  pipename = "\\\\.\\pipe\\TESTOBLUETOOTH";
 
             uint iLength = 4096;
@@ -360,7 +361,7 @@ namespace Obbera.Bluetooth
             {
                 int i2 = GetLastError ();
                 FreeResources ();
-                Base.Log.TextLogger.LogError("CreateNamedPipe failed with LastError " + Convert.ToString (i2));
+                TextLogger.LogError("CreateNamedPipe failed with LastError " + Convert.ToString (i2));
                 throw new BluetoothException (BluetoothError.CreateNamedPipeFailed, "CreateNamedPipe failed with error code " + Convert.ToString (i2));
             }else
             {
@@ -368,7 +369,7 @@ namespace Obbera.Bluetooth
                 if (ConnectNamedPipe (m_hFile, System.IntPtr.Zero)  == 0)
                 {
                     int i2 = GetLastError ();
-                    Base.Log.TextLogger.LogError("ConnectNamedPipe failed with LastError " + Convert.ToString (i2));
+                    TextLogger.LogError("ConnectNamedPipe failed with LastError " + Convert.ToString (i2));
                     if (i2 != 535)
                     {
                         // ERROR_PIPE_CONNECTED, the pipe is already connected, but we do not care about that
@@ -382,7 +383,7 @@ namespace Obbera.Bluetooth
             m_client.OnData         += new wcl.wclDataEventHandler (OnDataReceived);
             m_client.OnDisconnect   += new EventHandler (OnDisconnect);
            
-            Base.Log.TextLogger.LogInfo("Start read thread.");
+            TextLogger.LogInfo("Start read thread.");
             m_bWaitForData = false;
             m_timeLastContactToBluetoothDevice = DateTime.Now;
             m_rxThread = new System.Threading.Thread (new System.Threading.ThreadStart (this.ReceiveThread));
@@ -422,10 +423,10 @@ namespace Obbera.Bluetooth
                     System.Threading.Thread.Sleep(10);
                     if (m_timeLastContactToBluetoothDevice.AddMilliseconds(m_iTimeoutInMilliSec) < DateTime.Now)
                     {
-                        Base.Log.TextLogger.LogInfo("BT Timeout. Bytes received " + m_data.Count.ToString() + " Timeout " + m_iTimeoutInMilliSec.ToString());
+                        TextLogger.LogInfo("BT Timeout. Bytes received " + m_data.Count.ToString() + " Timeout " + m_iTimeoutInMilliSec.ToString());
                         if (m_data.Count == 0 && m_bRetryingTransmissionToDevice == false)
                         {
-                            Base.Log.TextLogger.LogInfo("***** Resend data *****");
+                            TextLogger.LogInfo("***** Resend data *****");
                             m_data.Clear();
                             m_bRetryingTransmissionToDevice = true;
                             // send a command to resend the last command                        
@@ -435,7 +436,7 @@ namespace Obbera.Bluetooth
                         else
                         {
                             //now we give up, tell our dll that this transmissions failed
-                            Base.Log.TextLogger.LogInfo("***** stopping BTManager due to timeout *****");
+                            TextLogger.LogInfo("***** stopping BTManager due to timeout *****");
                             m_data.Clear();
                             m_data.Add(0xFF);
                             WriteDataIntoPipe();
@@ -471,7 +472,7 @@ namespace Obbera.Bluetooth
 
                                 if (log != null)
                                     closingmsg = "called from Bluetooth.cs method Close()";
-                                Base.Log.TextLogger.LogInfo("Bluetooth.cs method Close() called from EE");
+                                TextLogger.LogInfo("Bluetooth.cs method Close() called from EE");
                                 this.Close ();
                                 threadloop = false;                  
                                 break;
@@ -479,7 +480,7 @@ namespace Obbera.Bluetooth
                             case 2: // 2 bytes, this is not send to the device 
                                     //          it is the internal BTManager command and will be repsponded immediatly
                                     //          the command is to get the CAN-ID from BTManager
-                                Base.Log.TextLogger.LogInfo("  received 2 bytes, this is an internal BtManager command to get the CAN ID. returning CAN ID " + m_uiAddress.ToString());
+                                TextLogger.LogInfo("  received 2 bytes, this is an internal BtManager command to get the CAN ID. returning CAN ID " + m_uiAddress.ToString());
                                 m_data.Clear ();
                                 m_data.Add((byte) m_uiAddress);
                                 m_data.Add(0);
@@ -491,7 +492,7 @@ namespace Obbera.Bluetooth
                             default:    // data that go to the instrument                               
                                 SetTimeOut (uBytesRead);
                                 m_data.Clear ();                            
-                                Base.Log.TextLogger.LogInfo("BluetoothInstrument: " + m_bluetoothInstrument.ToString());
+                                TextLogger.LogInfo("BluetoothInstrument: " + m_bluetoothInstrument.ToString());
                                 m_bWaitForData = true;
                                 // write data into bluetooth                            
                                 m_bObbera350_2001_MB = false;
@@ -501,11 +502,11 @@ namespace Obbera.Bluetooth
                                 iError = m_client.Write (m_lpBuffer, uBytesRead);
                                 if (iError == 0)
                                 {
-                                    Base.Log.TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device without problems");
+                                    TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device without problems");
                                 }
                                 else
                                 {
-                                    Base.Log.TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device returned " + wcl.wclErrors.wclGetErrorMessage (iError));
+                                    TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device returned " + wcl.wclErrors.wclGetErrorMessage (iError));
                                 } 
                                 break;
                         }
@@ -517,12 +518,12 @@ namespace Obbera.Bluetooth
                         {
                             //Client is still connecting, wait a little                         
                             iCount++;
-                            Base.Log.TextLogger.LogInfo("BT Device still connecting, wait. Count: " + iCount);
+                            TextLogger.LogInfo("BT Device still connecting, wait. Count: " + iCount);
                             System.Threading.Thread.Sleep (100);
                         }
                         else
                         {
-                            Base.Log.TextLogger.LogError(string.Format("BT Device not connected ({0}), closing!", m_client.State));
+                            TextLogger.LogError(string.Format("BT Device not connected ({0}), closing!", m_client.State));
                             m_data.Add(0xFF);
                             WriteDataIntoPipe();
                             DeleteConnectionCache();
@@ -542,7 +543,7 @@ namespace Obbera.Bluetooth
             {
                 logInfo += String.Format("{0:X02} ", m_lpBuffer[i]);
             }
-            Base.Log.TextLogger.LogInfo(logInfo);
+            TextLogger.LogInfo(logInfo);
             return logInfo;
         }
 
@@ -573,7 +574,7 @@ namespace Obbera.Bluetooth
                         if (((m_bluetoothInstrument & ElnoRex.BluetoothInstrument.Obbera350_2010_CU) != 0) ||
                             ((m_bluetoothInstrument & ElnoRex.BluetoothInstrument.Obbera350_2010_MB) != 0))
                         {
-                            Base.Log.TextLogger.LogInfo("Command with short w: 350_2010_SetCanID");
+                            TextLogger.LogInfo("Command with short w: 350_2010_SetCanID");
                             Timeout = 5000;
                         }
                         break;
@@ -584,7 +585,7 @@ namespace Obbera.Bluetooth
                     case 0x290B:
                     case 0x290D:
                         int commandTimeoutSec = 120;
-                        Base.Log.TextLogger.LogInfo("Command with long timeout of " + commandTimeoutSec.ToString() + " sec");
+                        TextLogger.LogInfo("Command with long timeout of " + commandTimeoutSec.ToString() + " sec");
                         Timeout = commandTimeoutSec * 1000;
                         break;
 
@@ -611,7 +612,7 @@ namespace Obbera.Bluetooth
         #region Resources
         private void FreeResources ()
         {
-            Base.Log.TextLogger.LogInfo("FreeResources called");
+            TextLogger.LogInfo("FreeResources called");
                 if (m_bUnload) return;
                 m_bUnload = true;
 
@@ -623,7 +624,7 @@ namespace Obbera.Bluetooth
                 }
                 if ((m_hFile > 0) && (m_bIsDisconnected==false))
                 {
-                    Base.Log.TextLogger.LogInfo("Close named pipe");
+                    TextLogger.LogInfo("Close named pipe");
                     CloseHandle(m_hFile);
                 }
 
@@ -633,13 +634,13 @@ namespace Obbera.Bluetooth
                 {
                     try
                     {
-                        Base.Log.TextLogger.LogInfo("Disconnecting client");
+                        TextLogger.LogInfo("Disconnecting client");
                         m_client.Disconnect();
-                        Base.Log.TextLogger.LogInfo("Disconnected client");
+                        TextLogger.LogInfo("Disconnected client");
                     }
                     catch(Exception ex)
                     {
-                        Base.Log.TextLogger.LogError(Base.Format.Exception(ex));
+                        TextLogger.LogError(SydaTia.Format.Exception(ex));
                     }
                 }
                 
@@ -647,17 +648,17 @@ namespace Obbera.Bluetooth
                 {
                     try
                     {
-                        Base.Log.TextLogger.LogInfo("Unloading WCL API");
+                        TextLogger.LogInfo("Unloading WCL API");
                         m_wclAPI.Unload ();
-                        Base.Log.TextLogger.LogInfo("Unloaded WCL API");
+                        TextLogger.LogInfo("Unloaded WCL API");
                     }
                     catch(Exception ex)
                     {
-                        Base.Log.TextLogger.LogError(Base.Format.Exception(ex));
+                        TextLogger.LogError(SydaTia.Format.Exception(ex));
                         MessageBox.Show(ex.Message);
                     }
                 }
-                Base.Log.TextLogger.LogInfo("FreeResources complete");
+                TextLogger.LogInfo("FreeResources complete");
         }
 
         protected override void OnClosing (System.ComponentModel.CancelEventArgs e)
@@ -672,7 +673,7 @@ namespace Obbera.Bluetooth
         private void OnDataReceived (object sender, wcl.wclDataEventArgs e)
         {
             //this method is called after the write call of wclclient from ReceiveThread
-            Base.Log.TextLogger.LogInfo("OnDataReceived");
+            TextLogger.LogInfo("OnDataReceived");
                 //received data is put into pipe for INSPECT
                 m_bWaitForData = true;
                 m_timeLastContactToBluetoothDevice = DateTime.Now;
@@ -681,7 +682,7 @@ namespace Obbera.Bluetooth
 
                 if ((m_data.Count == 3) && (m_data[1] == 0x80))
                 {
-                    Base.Log.TextLogger.LogInfo("Block acknowledge");
+                    TextLogger.LogInfo("Block acknowledge");
                     //block acknowledge
                     WriteDataIntoPipe();
                     return;
@@ -689,7 +690,7 @@ namespace Obbera.Bluetooth
                 //check if this is a 350 with legacy interface (1st message should be ffbbcc rather than ff21)
                 if ((m_data.Count >= 2) && (m_data[0] == 0x7f) && (m_data [1] == 0x21))
                 {
-                    Base.Log.TextLogger.LogInfo("set m_bObbera350_2001_MB = true");
+                    TextLogger.LogInfo("set m_bObbera350_2001_MB = true");
                     m_bObbera350_2001_MB = true;
                 }
 
@@ -722,10 +723,10 @@ namespace Obbera.Bluetooth
                 {
                     log += String.Format("{0:X02} ", m_data[i]);
                 }
-                Base.Log.TextLogger.LogInfo(log);
+                TextLogger.LogInfo(log);
 
                 TimeSpan a = DateTime.Now - m_timeSentToDevice;
-                Base.Log.TextLogger.LogInfo("Sending and receiving took " + a.TotalMilliseconds.ToString ("F0") + " msec");
+                TextLogger.LogInfo("Sending and receiving took " + a.TotalMilliseconds.ToString ("F0") + " msec");
 
                 WriteFile(m_hFile, m_data.ToArray(), (uint) m_data.Count, out iBytesWritten, IntPtr.Zero);
             }
@@ -782,7 +783,7 @@ namespace Obbera.Bluetooth
                 string btstack = GetBtStackName(client);
                 string txt_savinginfo = "Saving Connection info: \n  Address: {0}\n  Geraet: {1}\n  Radio:  {2}\n  Service:  {3}\n  Treiber:  {4}";
 
-                Base.Log.TextLogger.LogInfo(String.Format (txt_savinginfo, client.BluetoothParams.Address, instrumentname, name, client.BluetoothParams.Service, btstack));
+                TextLogger.LogInfo(String.Format (txt_savinginfo, client.BluetoothParams.Address, instrumentname, name, client.BluetoothParams.Service, btstack));
                 
                 ConnectInfo ci = new ConnectInfo (client.BluetoothParams.Address, client.BluetoothParams.Service, m_bluetoothInstrument, name);                
                 ci.BTInstrument = m_bluetoothInstrument;
@@ -815,7 +816,7 @@ namespace Obbera.Bluetooth
         private void OnDisconnect (object sender, EventArgs e)
         {
             m_bIsDisconnected = true;
-            Base.Log.TextLogger.LogInfo("OnDisconnect from Bluetooth device called");
+            TextLogger.LogInfo("OnDisconnect from Bluetooth device called");
             if (m_bUnload == false)
             {
                 this.Close();

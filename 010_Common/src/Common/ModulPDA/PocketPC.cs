@@ -21,6 +21,8 @@ using Log = SydaTia.Log;
 
 namespace Obbera.Modul.PDA
 {
+	using ProgressEventArgs = Obbera.Mobile.ProgressEventArgs;
+	using ProgressEventHandler = Obbera.Mobile.ProgressEventHandler;
 	public class PocketPC : Interface
 	{
 		private struct MeasurementData

@@ -1,0 +1,9 @@
+namespace Obbera.Mobile
+{
+    /// <summary>Direction of a synchronisation.</summary>
+    public enum Mode
+    {
+        Get,
+        Send
+    }
+}
