@@ -116,7 +116,7 @@ namespace Obbera.Modul.Service
                         m_favorites.Items.Add(
                             info.Bitmap,
                             config.getValue("FavoriteDescription" + i.ToString(), string.Empty),
-                            info.Index);
+                            (ModulIndex)info.Index);
                         break;
                     }
                 }
