@@ -20,6 +20,7 @@ namespace ElnoRex.Obbera330General
         public override bool Connected { get { return m_bConnected; } }
         public override string Name { get { return "obbera " + (int)DeviceType; } }
         public override string SerialNumber { get { return m_memory.SerialNumber; } }
+        public override CountryVersion CountryVersion { get { return CountryVersion.D; } }
         public override DateTime DateTime { get { return m_memory.Clock; } set { m_memory.Clock = value; } }
         public override void Connect() { m_bConnected = true; OnLogMessage(SydaTia.Log.LogType.Info, 100, "Connect " + Name + " " + m_strConnection); }
         public override void Disconnect() { m_bConnected = false; }

@@ -17,10 +17,11 @@ namespace ElnoRex.Obbera330General
     {
         USB = 0,
         Bluetooth = 2,
-        Serial = 3
+        Serial = 3,
+        Default = USB, BT = Bluetooth
     }
 
-    public enum Obbera330Family {obbera330_2004, obbera330_2010, T330_335_340 = obbera330_2004}
+    public enum Obbera330Family {obbera330_2004, obbera330_2010, T335, T330_335_340 = obbera330_2004, T330 = obbera330_2004, Fluegas = T335}
 
     public partial class Obbera330General : Device, IObbera330
     {
@@ -285,6 +286,20 @@ namespace ElnoRex.Obbera330General
         public virtual bool UsesGlobalO2RefValue
         {
             get { return false; }
+        }
+
+        public virtual CountryVersion CountryVersion
+        {
+            get
+            {
+                ThrowError(DeviceError.NotImplementet);
+                return CountryVersion.Unknown;
+            }
+        }
+
+        public virtual String GetSensorName(String strCellType)
+        {
+            return Unit.GetIdentName(strCellType);
         }
 
         #endregion

@@ -35,6 +35,8 @@ namespace ElnoRex.Obbera350_2010
 		/// </summary>
 		/// <param name="bLogCommunication">true if communication should be logged</param>
         /// <param name="iSerialNumber">serial number as specified in planned object</param>
+        public Obbera324(Obbera350Connection connection324, bool bLogCommunication) : this(connection324, bLogCommunication, 0) { }
+
         public Obbera324(Obbera350Connection connection324, bool bLogCommunication, int iSerialNumber)
 		{
             m_iSerialNumber = iSerialNumber;

@@ -71,7 +71,7 @@ namespace ElnoRex
             return Unit.GetUnitName(unit);
         }
 
-        protected string GetUnitName(string strUnit)
+        public string GetUnitName(string strUnit)
         {
             return Unit.GetUnitName(strUnit);
         }
@@ -109,7 +109,9 @@ namespace ElnoRex
         public virtual string FirmwareVersion { get { return string.Empty; } }
         public virtual string FormatFirmwareVersion(ushort wVersion) { return (wVersion / 100) + "." + (wVersion % 100).ToString("D2"); }
         public virtual string FormatSerialNumber(uint dwSerialNumber) { return dwSerialNumber.ToString(); }
-        public virtual string GetChannelIdent(string strChannel) { return strChannel; }
+        public virtual string GetChannelIdent(string strChannel) { return Unit.GetIdentName(strChannel); }
+        public virtual string ActualRefrigerant { get { return NotImplemented<string>(); } }
+        public virtual int PressureMode { get { return NotImplemented<int>(); } }
         public virtual DateTime DateTime { get { return NotImplemented<DateTime>(); } set { NotImplemented<int>(); } }
         public virtual void SynchronizeTime() { DateTime = DateTime.Now; }
         public virtual int BatteryCapacity { get { return -1; } }
