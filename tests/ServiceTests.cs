@@ -91,6 +91,7 @@ namespace Tests
         {
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
             {
+                form.Show();
                 Assert.That(form.ActivateModul((int)ModulIndex.SystemConfiguration), Is.True);
                 Named<TextBox>(form, "Company").Text = "Heating Ltd";
                 Named<TextBox>(form, "Email").Text = "office@heating.example.org";
@@ -110,6 +111,7 @@ namespace Tests
         {
             using (MainForm form = new MainForm(m_database, ProgramType.ObberaCWT))
             {
+                form.Show();
                 form.ActivateModul((int)ModulIndex.SystemConfiguration);
                 Named<TextBox>(form, "Email").Text = "not a mail address";
                 Button ready = Named<Button>(form, "Ready");
