@@ -155,6 +155,33 @@ namespace Tests
             }
         }
 
+        static void SelectTab(MainForm form, string text)
+        {
+            TabControl tabs = All(form.ModulPanel).OfType<TabControl>().First();
+            tabs.SelectedIndex = tabs.TabPages.Cast<TabPage>().ToList().FindIndex(p => p.Text == text);
+        }
+
+        [Test]
+        public void Configure312ReadyWritesPrintTextAndClockChoice()
+        {
+            new Config(m_database).IsObbera312 = true;
+            using (MainForm form = new MainForm(m_database, ProgramType.ObberaComSoft))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
+                SelectTab(form, "Print text");
+                Named<TextBox>(form, "PrintLine0").Text = "Heating Ltd";
+                SelectTab(form, "Clock");
+                All(form.ModulPanel).OfType<CheckBox>().Single().Checked = true;
+                Named<Button>(form, "Ready").PerformClick();
+
+                var device = (ElnoRex.Obbera312.Obbera312)form.ActiveModul.GetType().GetField("m_obbera312", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
+                Assert.That(new Config(m_database).SynchronizeTime, Is.True);
+                Assert.That(Named<Button>(form, "Ready").Enabled, Is.False);
+            }
+        }
+
         [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
         public void InformationRendersPdf()
         {
