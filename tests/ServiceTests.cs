@@ -124,6 +124,7 @@ namespace Tests
 
         [TestCase("1", "IrDA")]
         [TestCase("7", "USB")]
+        [TestCase("514", "USB")]
         public void Instrument560PageDecodesTheConnection(string stored, string expected)
         {
             new Config(m_database).setValue("Obbera560.Connection", stored);
