@@ -361,6 +361,15 @@ namespace Infragistics.Documents.Reports.Report
             if (doc.PageCount == 0) doc.AddPage();
             doc.Save(fileName);
         }
+
+        /// <summary>Prints the report on the named printer: its PDF goes to the system's print spooler (CUPS lp); with wait, until the spooler took it.</summary>
+        public void Print(string printerName, bool wait)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "Report" + Guid.NewGuid().ToString("N") + ".pdf");
+            Publish(file, FileFormat.PDF);
+            var lp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lp", "-d \"" + printerName + "\" \"" + file + "\"") { UseShellExecute = false });
+            if (wait) lp.WaitForExit();
+        }
     }
 }
 

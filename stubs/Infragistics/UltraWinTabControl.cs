@@ -155,7 +155,7 @@ namespace Infragistics.Win.UltraWinTabControl
     public class UltraTabControl : TabControl
     {
         UltraTab current;
-        bool syncing, setting;
+        bool syncing, setting, chosen, choosing;
 
         public UltraTabControl()
         {
@@ -209,6 +209,7 @@ namespace Infragistics.Win.UltraWinTabControl
                 SelectedTabChanging?.Invoke(this, e);
                 if (e.Cancel) return;
                 setting = true;
+                chosen = true;
                 try { base.SelectedTab = value.TabPage; } finally { setting = false; }
                 Reconcile();
             }
@@ -278,11 +279,27 @@ namespace Infragistics.Win.UltraWinTabControl
                 finally { ResumeLayout(); syncing = false; }
             }
             Reconcile();
+            ChooseFirstLater();
+        }
+
+        /// <summary>As Infragistics: SelectedTab stays null after Tabs.Add; when the code has chosen none by the time the
+        /// window gets to it (after the current event), the first tab is selected.</summary>
+        void ChooseFirstLater()
+        {
+            if (chosen || choosing || TabPages.Count == 0 || !IsHandleCreated) return;
+            choosing = true;
+            BeginInvoke((Action)(() => { choosing = false; if (!chosen && TabPages.Count > 0) { chosen = true; Reconcile(); } }));
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            ChooseFirstLater();
         }
 
         void Reconcile()
         {
-            if (syncing) return;
+            if (syncing || !chosen) return;
             var page = SelectedIndex >= 0 && SelectedIndex < TabPages.Count ? TabPages[SelectedIndex] as UltraTabPageControl : null;
             var now = page?.Tab;
             if (now == current) return;
@@ -311,6 +328,7 @@ namespace Infragistics.Win.UltraWinTabControl
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
             base.OnSelectedIndexChanged(e);
+            if (!syncing && !setting) chosen = true;
             Reconcile();
         }
     }

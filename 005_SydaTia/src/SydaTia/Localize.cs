@@ -7,7 +7,15 @@ namespace SydaTia
     public static class Localize
     {
         private static CultureInfo s_language = CultureInfo.CurrentUICulture;
-        private static CultureInfo s_location = CultureInfo.CurrentCulture;
+        private static CultureInfo s_location = Specific(CultureInfo.CurrentCulture);
+
+        // a country's culture: the invariant one (a process without a locale, e.g. LANG=C) counts as en-US
+        private static CultureInfo Specific(CultureInfo culture)
+        {
+            if (culture.Equals(CultureInfo.InvariantCulture))
+                return CultureInfo.CreateSpecificCulture("en-US");
+            return culture.IsNeutralCulture ? CultureInfo.CreateSpecificCulture(culture.Name) : culture;
+        }
 
         public static CultureInfo Language
         {
@@ -23,7 +31,7 @@ namespace SydaTia
 
         public static CultureInfo Format
         {
-            get { return CultureInfo.CurrentCulture; }
+            get { return Specific(CultureInfo.CurrentCulture); }
         }
 
         /// <summary>File name prefix of the data entry forms of the current location ("D" + LCID in 6 digits).</summary>
