@@ -142,10 +142,15 @@ namespace Tests
 			template.AddField("TemplateName", "MeasureData.3040");
 			template.AddField("Description", "Compliance test");
 			Assert.AreEqual(DatabaseError.NoError, new Report(m_database).InsertUpdate(template));
-			new Config(m_database).setValueMachine("UserMeasType.10001", "My test");
+			Config config = new Config(m_database);
+			config.setValueMachine("UserMeasType.10001", "My test");
+			config.setValueMachine("UserMeasType.NextNumber", "10002");
+			config.setValueMachine("UserMeasType.10000.old", "Old name");
 			FieldList names = MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
+			Assert.AreEqual(2, names.Count, "only numeric user type keys");
+			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)

@@ -27,8 +27,11 @@ namespace DalmeRex
 			if (!bUserTypes)
 				return names;
 			string strPrefix = Config.MachinePrefix + "UserMeasType.";
+			int iType;
+			// the user's types are the numeric keys (beside them are e.g. NextNumber and <type>.old)
 			foreach (DataRow row in database.FillDataSet("SELECT ConfigKey, ConfigValue FROM Config WHERE ConfigKey LIKE '" + Customer.Text(strPrefix) + "%'").Tables[0].Rows)
-				names.SetField(((string)row[0]).Substring(strPrefix.Length), row[1]);
+				if (int.TryParse(((string)row[0]).Substring(strPrefix.Length), out iType))
+					names.SetField(((string)row[0]).Substring(strPrefix.Length), row[1]);
 			return names;
 		}
 

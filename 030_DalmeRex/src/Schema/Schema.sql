@@ -4,13 +4,31 @@ CREATE TABLE ConfigLong (ConfigKey TEXT PRIMARY KEY, ConfigValue TEXT);
 CREATE TABLE Customer (CustomerID TEXT PRIMARY KEY, CustomerIDShown TEXT, Title TEXT, FirstName TEXT, LastName TEXT, AddName TEXT,
   Street TEXT, ZIPCode TEXT, City TEXT, Region TEXT, Country TEXT, PostBox TEXT, PBZIPCode TEXT, PBCity TEXT,
   Phone TEXT, Phone2 TEXT, Fax TEXT, Mobile TEXT, Email TEXT, Remark TEXT, Special01 TEXT, Special02 TEXT, Special03 TEXT,
+  ComplThirdPCompanyName TEXT, ComplThirdPPerson TEXT, ComplThirdPStreet TEXT, ComplThirdPCity TEXT, ComplThirdPZipcode TEXT,
+  ComplThirdPPoBox TEXT, ComplThirdPPoZipCode TEXT, ComplThirdPPoCity TEXT, ComplThirdPPhone TEXT, ComplThirdPEmail TEXT,
   LastChange DATETIME, ReplikID TEXT);
 CREATE TABLE System (SystemID TEXT PRIMARY KEY, SystemIDShown TEXT, CustomerID TEXT, Identifier TEXT, ShortName TEXT, Recipient TEXT,
   OwnerAddress TEXT, Street TEXT, ZIPCode TEXT, City TEXT, Region TEXT, Country TEXT, Selection TEXT, Refrigerant TEXT,
   ContactPerson TEXT, Phone TEXT, Fax TEXT, Mobile TEXT, Email TEXT, Remark TEXT, Special01 TEXT, Special02 TEXT, Special03 TEXT,
   InstallDate DATETIME, LastMaintenance DATETIME, NextMaintenance DATETIME, MaintenanceInterval TEXT, FurnaceYear TEXT, BoilerYear TEXT,
   CrossSectionType TEXT, CrossDimA TEXT, CrossDimB TEXT, OffsetFactor TEXT, PitotFactor TEXT, AbsPressure TEXT,
-  TempAmbAir TEXT, HumAmbAir TEXT, DewpAmbAir TEXT, Altitude TEXT, DataSheet TEXT, LastChange DATETIME, ReplikID TEXT);
+  TempAmbAir TEXT, HumAmbAir TEXT, DewpAmbAir TEXT, Altitude TEXT,
+  Special04 TEXT, Special05 TEXT, Special06 TEXT, Special07 TEXT, Special08 TEXT, Special09 TEXT, Special10 TEXT, AltitudeUnit TEXT, PressureUnit TEXT, OffsetFactorDefault TEXT, FactoryNumber TEXT, NozzleSize TEXT, SprayAngle TEXT,
+  OilPressure TEXT, OperatingPressure TEXT, PipeType TEXT, PipeVolume TEXT, BoilerManufacturer TEXT, BoilerType TEXT,
+  BoilerPower TEXT, BoilerPowerUnit TEXT, BoilerPowerText TEXT, FurnaceManufacturer TEXT, FurnaceType TEXT, FurnaceFuel TEXT,
+  FurnaceOrderNumber TEXT, FurnaceSerialNumber TEXT, FurnacePower TEXT, FurnacePowerUnit TEXT, FurnacePowerText TEXT,
+  RefrigerantUnit TEXT, OilAmountUnit TEXT, FillupRefrigerant TEXT, FillupOil TEXT, MaxPressHigh TEXT, MaxPressLow TEXT,
+  TelltaleNumber TEXT, ComplDescription TEXT, ComplSicNaics TEXT, ComplThirdPSameasFolder TEXT, ComplThirdPCompanyName TEXT,
+  ComplThirdPPerson TEXT, ComplThirdPStreet TEXT, ComplThirdPCity TEXT, ComplThirdPZipcode TEXT, ComplThirdPPoBox TEXT,
+  ComplThirdPPoZipCode TEXT, ComplThirdPPoCity TEXT, ComplThirdPPhone TEXT, ComplThirdPEmail TEXT, ComplEquipment TEXT,
+  ComplEquipmentId TEXT, ComplEquipmentManufacturer TEXT, ComplEquipmentModel TEXT, ComplEquipmentSerial TEXT,
+  ComplEquipmentSiteRated TEXT, ComplEquipmentSiteRpm TEXT, ComplEquipmentEngineHorsePower TEXT, ComplEquipmentO2Correct TEXT,
+  ComplEquipmentPermitNo TEXT, ComplEquipmentPermitCo TEXT, ComplEquipmentPermitNOx TEXT, ComplEquipmentPermitLoad TEXT,
+  ComplEquipmentPermitUnit TEXT, ComplFuelType TEXT, ComplFuelName TEXT, ComplFuelFFactor TEXT, ComplFuelHeatInput TEXT,
+  ComplFuelEngineHorsepower TEXT, ComplFuelSpecificFuelComsumption TEXT, ComplTestDataType TEXT, ComplTestDataPoint TEXT,
+  ComplTestDataHourOperated TEXT, ComplTestDataFuelUsage TEXT, ComplTestDataFuelHeatContent TEXT, PowerUnit TEXT, PercentUnit TEXT,
+  FuelUsageUnit TEXT, TestDataFuelHeatCUnit TEXT, TestDataPSigUnit TEXT,
+  DataSheet TEXT, LastChange DATETIME, ReplikID TEXT);
 CREATE TABLE Measurement (MeasurementID TEXT PRIMARY KEY, SystemID TEXT, MeasureTime DATETIME, EndTime DATETIME, Type INTEGER,
   Remark TEXT, Signature TEXT, ParentID TEXT, Ranges TEXT, ApplicationData TEXT, FormularID TEXT,
   ComplPreCheckID TEXT, ComplPostCheckID TEXT, ComplRepeatabilityCheckID TEXT, ComplStabilityCheckID TEXT,
@@ -24,6 +42,6 @@ CREATE TABLE Employee (EmployeeID TEXT PRIMARY KEY, FirstName TEXT, LastName TEX
 CREATE TABLE Formular (FormularID TEXT PRIMARY KEY, Template TEXT, Name TEXT, Datum DATETIME, LastChange DATETIME);
 CREATE TABLE SystemData (SystemDataID TEXT PRIMARY KEY, SystemID TEXT, Datum DATETIME, Data TEXT, LastChange DATETIME);
 CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amount TEXT, UnitRefrigerant TEXT, ExecutionDate DATETIME,
-  BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Remark TEXT, LastChange DATETIME);
+  BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Recipient TEXT, ShortName TEXT, Type INTEGER, Remark TEXT, LastChange DATETIME);
 CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TEXT, TemplateXML TEXT, LastChange DATETIME, ReplikID TEXT);
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
