@@ -3,8 +3,8 @@ using System.Windows.Forms;
 
 namespace SydaTia
 {
-    /// <summary>Raises Arrived and Removed when the system reports a device added or removed (WM_DEVICECHANGE).</summary>
-    public class USBNotifier : NativeWindow, IDisposable
+    /// <summary>Raises Arrived and Removed when the system reports a device added or removed (WM_DEVICECHANGE to a hidden window).</summary>
+    public class USBNotifier : IDisposable
     {
         private const int WM_DEVICECHANGE = 0x0219;
         private const int DBT_DEVICEARRIVAL = 0x8000;
@@ -13,26 +13,40 @@ namespace SydaTia
         public event EventHandler Arrived;
         public event EventHandler Removed;
 
+        private readonly Window m_window;
+
         public USBNotifier()
         {
-            CreateHandle(new CreateParams { Caption = "USBNotifier" });
+            m_window = new Window(this);
         }
 
-        protected override void WndProc(ref Message m)
+        // a window of its own (a control's window, which Mono can also destroy)
+        private class Window : Control
         {
-            if (m.Msg == WM_DEVICECHANGE)
+            private readonly USBNotifier m_notifier;
+
+            public Window(USBNotifier notifier)
             {
-                if ((int)m.WParam == DBT_DEVICEARRIVAL && Arrived != null)
-                    Arrived(this, EventArgs.Empty);
-                else if ((int)m.WParam == DBT_DEVICEREMOVECOMPLETE && Removed != null)
-                    Removed(this, EventArgs.Empty);
+                m_notifier = notifier;
+                CreateHandle();
             }
-            base.WndProc(ref m);
+
+            protected override void WndProc(ref Message m)
+            {
+                if (m.Msg == WM_DEVICECHANGE)
+                {
+                    if ((int)m.WParam == DBT_DEVICEARRIVAL && m_notifier.Arrived != null)
+                        m_notifier.Arrived(m_notifier, EventArgs.Empty);
+                    else if ((int)m.WParam == DBT_DEVICEREMOVECOMPLETE && m_notifier.Removed != null)
+                        m_notifier.Removed(m_notifier, EventArgs.Empty);
+                }
+                base.WndProc(ref m);
+            }
         }
 
         public void Dispose()
         {
-            DestroyHandle();
+            m_window.Dispose();
         }
     }
 }
