@@ -66,11 +66,11 @@ namespace ElnoRex
         DEVTYPE_MARINE_FLUE_GAS = 1026,
         DEVTYPE_MARINE_FLUE_GAS350 = 1027,
         DEVTYPE_OTHER = 1028,
-        DT_obbera324_MULTI_1000 = 1029,
+        DT_obbera324_MULTI_1000 = Obbera324,
         DT_obbera330_2000 = 1030,
-        DT_obbera330_FREEWAY_M_USB = 1031,
+        DT_obbera330_FREEWAY_M_USB = Obbera330,
         DT_obbera350_M_MODBUS = 1032,
-        DT_obbera350_M_USB = 1033,
+        DT_obbera350_M_USB = Obbera350_2010,
         DT_obbera805 = 1034,
         DevconnMobile = 1035,
         DeviceType330_2010 = 1036,
@@ -186,6 +186,8 @@ namespace ElnoRex
         obbera350XL = 1139,
         obbera350_2010 = Obbera350_2010,
         obbera805 = 1140,
+        obbera335 = 335,
+        obbera330_1 = Obbera330,
         unknown = Unknown,
     }
 }
