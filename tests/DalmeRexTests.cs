@@ -127,7 +127,10 @@ namespace Tests
 			fields = new FieldList();
 			fields.AddField("CustomerID", "1");
 			fields.AddField("SystemIDShown", "12");
-			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields));
+			fields.AddField("LastName", "Meyer");
+			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields), "names the table lacks are left out");
+			fields.SetField("TelltaleNumber", "T1");
+			Assert.IsTrue(system.Update(fields));
 			Assert.AreEqual("2", system.GetNextSystemID());
 			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
 			Assert.IsTrue(system.AllSystemIDNumeric());

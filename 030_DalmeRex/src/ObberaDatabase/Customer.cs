@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using Mono.Data.Sqlite;
 using SydaTia;
@@ -49,6 +50,16 @@ namespace DalmeRex
 			return Scalar(database, "SELECT COUNT(*) FROM " + strTable + " WHERE " + strColumn + " = '' OR CAST(int(" + strColumn + ") AS TEXT) <> " + strColumn) == "0";
 		}
 
+		// the table's column names (the masks' field lists also carry shown values of other tables)
+		internal static HashSet<string> Columns(Database database, string strTable)
+		{
+			HashSet<string> columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			using (DbDataReader reader = database.CreateDbCommand("SELECT * FROM " + strTable + " WHERE 1 = 0").ExecuteReader())
+				for (int i = 0; i < reader.FieldCount; i++)
+					columns.Add(reader.GetName(i));
+			return columns;
+		}
+
 		internal static DatabaseError Insert(Database database, string strTable, FieldList fields)
 		{
 			fields.SetField("LastChange", database.CurrentTimestamp);
@@ -56,7 +67,12 @@ namespace DalmeRex
 				fields.AddField("ReplikID", Replication.NextReplikID());
 			try
 			{
-				database.CreateDbCommand(database.MakeInsert(strTable, fields)).ExecuteNonQuery();
+				HashSet<string> columns = Columns(database, strTable);
+				FieldList row = new FieldList();
+				for (int i = 0; i < fields.Count; i++)
+					if (columns.Contains(fields.GetFieldName(i)))
+						row.AddField(fields.GetFieldName(i), fields.GetField(i));
+				database.CreateDbCommand(database.MakeInsert(strTable, row)).ExecuteNonQuery();
 			}
 			catch (SqliteException e) when (e.ErrorCode == SQLiteErrorCode.Constraint)
 			{
@@ -73,11 +89,12 @@ namespace DalmeRex
 		internal static bool Update(Database database, string strTable, string strKey, FieldList fields)
 		{
 			string strSQL = "UPDATE " + strTable + " SET LastChange = '" + database.CurrentTimestamp + "'";
-			for (int i = 0; i < fields.Count; i++)
-				if (fields.GetFieldName(i) != strKey && fields.GetFieldName(i) != "LastChange")
-					strSQL += ", [" + fields.GetFieldName(i) + "] = '" + Text(fields.GetField(i)) + "'";
 			try
 			{
+				HashSet<string> columns = Columns(database, strTable);
+				for (int i = 0; i < fields.Count; i++)
+					if (fields.GetFieldName(i) != strKey && fields.GetFieldName(i) != "LastChange" && columns.Contains(fields.GetFieldName(i)))
+						strSQL += ", [" + fields.GetFieldName(i) + "] = '" + Text(fields.GetField(i)) + "'";
 				return database.CreateDbCommand(strSQL + " WHERE " + strKey + " = '" + Text(fields.GetField(strKey)) + "'").ExecuteNonQuery() == 1;
 			}
 			catch (DbException e)
