@@ -145,6 +145,7 @@ namespace Tests
 			template.AddField("TemplateName", "MeasureData.3040");
 			template.AddField("Description", "Compliance test");
 			Assert.AreEqual(DatabaseError.NoError, new Report(m_database).InsertUpdate(template));
+			Assert.IsNull(new Report(m_database).GetTemplate("MeasureData.1"), "no such template");
 			Config config = new Config(m_database);
 			config.setValueMachine("UserMeasType.10001", "My test");
 			config.setValueMachine("UserMeasType.NextNumber", "10002");

@@ -43,9 +43,10 @@ namespace DalmeRex
 			return Customer.Scalar(m_database, "SELECT COUNT(*)" + Where(strTemplateName)) != "0";
 		}
 
+		// null when there is no such template
 		public string GetTemplate(string strTemplateName)
 		{
-			return Customer.Scalar(m_database, "SELECT TemplateXML" + Where(strTemplateName));
+			return Customer.Scalar(m_database, "SELECT COUNT(*)" + Where(strTemplateName)) == "0" ? null : Customer.Scalar(m_database, "SELECT TemplateXML" + Where(strTemplateName));
 		}
 
 		public string GetDescription(string strTemplateName)
