@@ -50,7 +50,7 @@ namespace Tests
 
         static T Named<T>(MainForm form, string name) where T : Control
         {
-            return All(form.ModulPanel).OfType<T>().FirstOrDefault(c => c.Name == name || c.Text == name);
+            return All(form.ModulPanel).OfType<T>().FirstOrDefault(c => c.Name == name || c.Text == name || (c as Obbera.UI.Controls.TButtonX)?.Key == name);
         }
 
         string Value(string key) { return new Config(m_database).getValue(key, ""); }
@@ -180,6 +180,27 @@ namespace Tests
                 Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
                 Assert.That(new Config(m_database).SynchronizeTime, Is.True);
                 Assert.That(Named<Button>(form, "Ready").Enabled, Is.False);
+            }
+        }
+
+        [Test, Ignore("h-p12 TEMPORARY: 026 waits on 032 BrateVan and 028 CalibrationGraph")]
+        public void Configure330OwnerPrintTextGoesToTheDevice()
+        {
+            Config config = new Config(m_database);
+            config.IsObbera330 = true;
+            config.OwnerCompany = "Heating Ltd";
+            using (MainForm form = new MainForm(m_database, ProgramType.TDA))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
+                for (int i = 0; i < 100 && !Named<Button>(form, "DisconnectDevice").Visible; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }
+                SelectTab(form, "Print text");
+                Named<Button>(form, "Owner").PerformClick();
+                Named<Button>(form, "Apply").PerformClick();
+
+                var device = (ElnoRex.Obbera330General.Obbera330General)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
+                Assert.That(Named<Button>(form, "Apply").Enabled, Is.False);
             }
         }
 

@@ -482,7 +482,7 @@ namespace Obbera.Modul.Service
         {
             if (Error.showQuestion(m_rm, 19008))
             {
-                string sTempPath = System.Environment.GetEnvironmentVariable("temp") + "\\";
+                string sTempPath = Path.GetTempPath();
                 string sLogPath;
                 sLogPath = sTempPath + LOG_COM;
                 if (File.Exists(sLogPath))
