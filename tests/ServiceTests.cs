@@ -72,6 +72,20 @@ namespace Tests
         }
 
         [Test]
+        public void FavoriteClickLinksToItsModule()
+        {
+            using (MainForm form = new MainForm(m_database, ProgramType.Clip))
+            {
+                form.Show();
+                var favorites = All(form.ModulPanel).OfType<Obbera.UI.Favorites.TFavorites>().Single();
+                int row = favorites.Items.FindIndex(item => item.Index == ModulIndex.SystemConfiguration);
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(favorites, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 2 + row * 60 + 30, 0) });
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo((int)ModulIndex.SystemConfiguration));
+            }
+        }
+
+        [Test]
         public void ClipFavoritesFollowTheInstrumentFlags()
         {
             Config config = new Config(m_database);
