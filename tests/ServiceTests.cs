@@ -219,11 +219,12 @@ namespace Tests
         }
 
         [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
-        public void InformationRendersPdf()
+        public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
             {
+                form.Show();
                 Assert.That(form.ActivateModul((int)ModulIndex.SystemInformation), Is.True);
                 object information = form.ActiveModul;
                 Type type = information.GetType();
@@ -233,6 +234,12 @@ namespace Tests
                 report.Publish(pdf, Infragistics.Documents.Reports.Report.FileFormat.PDF);
                 Assert.That(File.ReadAllText(pdf).StartsWith("%PDF"), Is.True);
                 File.Copy(pdf, Path.Combine(Path.GetTempPath(), "ServiceTests-info.pdf"), true);
+
+                string outbox = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SydaTia", "Outbox");
+                DateTime before = DateTime.Now.AddSeconds(-1);
+                Named<Button>(form, "Email").PerformClick();
+                string mail = new DirectoryInfo(outbox).GetFiles("*.eml").Where(f => f.LastWriteTime >= before).Select(f => File.ReadAllText(f.FullName)).Single();
+                StringAssert.Contains(m_database.Directory, mail);
             }
         }
     }
