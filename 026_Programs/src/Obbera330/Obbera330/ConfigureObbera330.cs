@@ -89,6 +89,7 @@ namespace Obbera.Modul.Obbera330
 			string name = string.Empty;
 			switch (m_programType)
 			{
+				case ProgramType.tmh: // the 330-380 module (ConfigureObbera330380) has no name of its own
 				case ProgramType.TDA:
 					name = Localize.GetText(m_rm, "NameConfigure330");
 					break;
