@@ -31,11 +31,17 @@ namespace Tests
             Application.Idle -= CloseMessageBoxes;
         }
 
-        // answers the modal message boxes the modules show (restart hint, "saved") with their default button
+        static Action<Form> s_answer;
+
+        // answers the next modal dialog with s_answer, closes the message boxes the modules show (restart hint, "saved")
         static void CloseMessageBoxes(object sender, EventArgs e)
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                form.Close();
+            {
+                Action<Form> answer = s_answer ?? (f => f.Close());
+                s_answer = null;
+                answer(form);
+            }
         }
 
         static IEnumerable<Control> All(Control root)
@@ -133,6 +139,31 @@ namespace Tests
                 Assert.That(new Config(m_database).OwnerEmail, Is.Empty);
                 Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo((int)ModulIndex.SystemConfiguration));
                 Assert.That(ready.Enabled, Is.True);
+            }
+        }
+
+        [Test]
+        public void SpecialSystemFieldKeepsItsListEntries()
+        {
+            new Config(m_database).setValueMachine("UsageCount", "1");
+            using (MainForm form = new MainForm(m_database, ProgramType.EasyEmission))
+            {
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemConfiguration);
+                SelectTab(form, "Special system");
+                All(form.ModulPanel).OfType<RadioButton>().First(r => r.Text == "List").PerformClick();
+                s_answer = dialog =>
+                {
+                    foreach (string entry in new[] { "Oil", "Gas" })
+                    {
+                        All(dialog).OfType<TextBox>().Single().Text = entry;
+                        All(dialog).OfType<Obbera.UI.Controls.TButtonX>().Single(b => b.Key == "Add").PerformClick();
+                    }
+                    All(dialog).OfType<Obbera.UI.Controls.TButtonX>().Single(b => b.Key == "OK").PerformClick();
+                };
+                Named<Button>(form, "SystemList").PerformClick();
+                Named<Button>(form, "Ready").PerformClick();
+                Assert.That(new Config(m_database).getValueLong("System.Special01List", ""), Is.EqualTo("Oil$Gas"));
             }
         }
 
