@@ -130,7 +130,9 @@ namespace Tests
 			fields.AddField("LastName", "Meyer");
 			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields), "names the table lacks are left out");
 			fields.SetField("TelltaleNumber", "T1");
+			fields.SetField("InstallDate", new DateTime(2020, 3, 4).ToString("d"));
 			Assert.IsTrue(system.Update(fields));
+			Assert.AreEqual(new DateTime(2020, 3, 4), m_database.FillDataSet("SELECT InstallDate FROM System").Tables[0].Rows[0][0], "dates in the current culture are kept as dates");
 			Assert.AreEqual("2", system.GetNextSystemID());
 			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
 			Assert.IsTrue(system.AllSystemIDNumeric());

@@ -34,10 +34,10 @@ namespace SydaTia
             get { return Specific(CultureInfo.CurrentCulture); }
         }
 
-        /// <summary>File name prefix of the data entry forms of the current location ("D" + LCID in 6 digits).</summary>
+        /// <summary>File name prefix of the data entry forms of the current location ("E" + LCID in 6 digits).</summary>
         public static string DataEntryFormPrefix
         {
-            get { return "D" + Location.LCID.ToString().PadLeft(6, '0'); }
+            get { return "E" + Location.LCID.ToString().PadLeft(6, '0'); }
         }
 
         public static string GetText(ResourceManager rm, string key)

@@ -683,7 +683,7 @@ namespace DalmeRex
 
 		public DatabaseError UpdateEndTime( string strMeasurementID, DateTime timeEnd )
 		{
-			string strSQL  = "UPDATE Measurement SET EndTime = '" + timeEnd.ToString( "G" ) + "'";
+			string strSQL  = "UPDATE Measurement SET EndTime = '" + timeEnd.ToString( Database.DateFormat, System.Globalization.CultureInfo.InvariantCulture ) + "'";
 			strSQL += ", LastChange = '" + m_database.CurrentTimestamp + "'";
 			strSQL += " WHERE MeasurementID = '" + SqlText(strMeasurementID) + "'";
             

@@ -92,9 +92,10 @@ namespace DalmeRex
 			try
 			{
 				HashSet<string> columns = Columns(database, strTable);
+				HashSet<string> dates = database.DateColumns(strTable);
 				for (int i = 0; i < fields.Count; i++)
 					if (fields.GetFieldName(i) != strKey && fields.GetFieldName(i) != "LastChange" && columns.Contains(fields.GetFieldName(i)))
-						strSQL += ", [" + fields.GetFieldName(i) + "] = '" + Text(fields.GetField(i)) + "'";
+						strSQL += ", [" + fields.GetFieldName(i) + "] = '" + Text(dates.Contains(fields.GetFieldName(i)) ? Database.DateValue(fields.GetField(i)) : fields.GetField(i)) + "'";
 				return database.CreateDbCommand(strSQL + " WHERE " + strKey + " = '" + Text(fields.GetField(strKey)) + "'").ExecuteNonQuery() == 1;
 			}
 			catch (DbException e)

@@ -154,8 +154,27 @@ namespace DalmeRex
 			return fields;
 		}
 
+		// the DATETIME columns of the table
+		internal System.Collections.Generic.HashSet<string> DateColumns(string strTable)
+		{
+			System.Collections.Generic.HashSet<string> columns = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			using (DbDataReader reader = CreateDbCommand("SELECT * FROM " + strTable + " WHERE 1 = 0").ExecuteReader())
+				for (int i = 0; i < reader.FieldCount; i++)
+					if (reader.GetDataTypeName(i).Equals("DATETIME", StringComparison.OrdinalIgnoreCase))
+						columns.Add(reader.GetName(i));
+			return columns;
+		}
+
+		// a date given in the current culture's format as the database keeps it (others as they are)
+		internal static string DateValue(string strValue)
+		{
+			DateTime date;
+			return DateTime.TryParse(strValue, CultureInfo.CurrentCulture, DateTimeStyles.None, out date) ? date.ToString(DateFormat, CultureInfo.InvariantCulture) : strValue;
+		}
+
 		public string MakeInsert(string strTable, FieldList fields)
 		{
+			System.Collections.Generic.HashSet<string> dates = DateColumns(strTable);
 			string strNames = string.Empty;
 			string strValues = string.Empty;
 			for (int i = 0; i < fields.Count; i++)
@@ -166,7 +185,7 @@ namespace DalmeRex
 					strValues += ", ";
 				}
 				strNames += "[" + fields.GetFieldName(i) + "]";
-				strValues += "'" + fields.GetField(i).Replace("'", "''") + "'";
+				strValues += "'" + (dates.Contains(fields.GetFieldName(i)) ? DateValue(fields.GetField(i)) : fields.GetField(i)).Replace("'", "''") + "'";
 			}
 			return "INSERT INTO " + strTable + " (" + strNames + ") VALUES (" + strValues + ")";
 		}
