@@ -23,7 +23,7 @@ namespace DalmeRex
 		{
 			DbParameter param = cmd.CreateParameter();
 			param.ParameterName = strName;
-			param.Value = (strValue != null) ? strValue : string.Empty;
+			param.Value = (strValue != null) ? (m_database.DateColumns("Task").Contains(strName.TrimStart('@')) ? Database.DateValue(strValue) : strValue) : string.Empty;
 			cmd.Parameters.Add(param);
 		}
 		
