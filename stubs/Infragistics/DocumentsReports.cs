@@ -247,7 +247,8 @@ namespace Infragistics.Documents.Reports.Report
 
         protected XRect Box(XRect area, double naturalWidth, double naturalHeight)
         {
-            double w = Width is FixedWidth fw ? fw.Value : Math.Min(naturalWidth, area.Width - X);
+            // laid out within the page's content width
+            double w = Math.Min(Width is FixedWidth fw ? fw.Value : naturalWidth, area.Width - X);
             double h = Height is FixedHeight fh ? fh.Value : naturalHeight;
             return new XRect(area.X + X + Margins.Left, area.Y + Y + Margins.Top, w, h);
         }
@@ -407,7 +408,7 @@ namespace Infragistics.Documents.Reports.Report.Text
         {
             var font = Style.Font.X;
             var brush = Style.Brush.X;
-            double maxW = Width is FixedWidth fw ? fw.Value - Paddings.Left - Paddings.Right : area.Width - X;
+            double maxW = (Width is FixedWidth fw ? Math.Min(fw.Value, area.Width - X) : area.Width - X) - (Width is FixedWidth ? Paddings.Left + Paddings.Right : 0);
             var lines = new List<string>();
             foreach (var para in content.ToString().Replace("\r\n", "\n").Split('\n'))
             {
