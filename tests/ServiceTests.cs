@@ -250,6 +250,39 @@ namespace Tests
         }
 
         [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
+        public void InformationZipsTheLogsAndDeletesThem()
+        {
+            Config config = new Config(m_database);
+            config.LogApplication = true;
+            config.setValueMachine("UsageCount", "1");
+            string log = Path.Combine(m_database.Directory, "log");
+            Directory.CreateDirectory(log);
+            File.WriteAllText(Path.Combine(log, "app.log"), "started");
+            string zip = Path.Combine(m_database.Directory, "logs.zip");
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
+            {
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemInformation);
+                s_answer = save =>
+                {
+                    All(save).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = zip;
+                    s_answer = text => { All(text).OfType<TextBox>().Single().Text = "no values"; ((Button)text.AcceptButton).PerformClick(); };
+                    ((Button)save.AcceptButton).PerformClick();
+                };
+                Named<Button>(form, "GetLogs").PerformClick();
+                string entries = File.ReadAllText(zip);
+                Assert.That(new[] { "info.txt", "system.txt", "log/app.log" }.All(entries.Contains), Is.True);
+
+                Action<Form> yes = null;
+                yes = box => { s_answer = yes; All(box).OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick(); };
+                s_answer = yes;
+                Named<Button>(form, "KillLogs").PerformClick();
+                s_answer = null;
+                Assert.That(Directory.Exists(log), Is.False);
+            }
+        }
+
+        [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
         public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
