@@ -181,6 +181,23 @@ namespace Tests
         }
 
         [Test]
+        public void InstrumentChosenInTheSettingsIsAModuleAtTheNextStart()
+        {
+            new Config(m_database).setValueMachine("UsageCount", "1");
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
+            {
+                Assert.That(form.Moduls.Any(m => m.GetIndex() == (int)ModulIndex.Obbera312Configure), Is.False);
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemConfiguration);
+                Named<CheckBox>(form, "Obbera312").Checked = true;
+                Named<Button>(form, "Ready").PerformClick();
+            }
+            Assert.That(new Config(m_database).IsObbera312, Is.True);
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
+        }
+
+        [Test]
         public void NumericIdRuleOnlyOfferedWhileAllIdsAreNumeric()
         {
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
