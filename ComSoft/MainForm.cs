@@ -116,6 +116,9 @@ namespace ComSoft
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            // one start more: the start page greets only the first one
+            Config config = new Config(m_database);
+            config.setValueMachine("UsageCount", (Convert.ToInt32(config.getValueMachine("UsageCount", "0")) + 1).ToString());
             m_database.disconnect();
             base.OnFormClosed(e);
         }
