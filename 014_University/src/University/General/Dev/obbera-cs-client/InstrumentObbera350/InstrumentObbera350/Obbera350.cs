@@ -242,7 +242,8 @@ namespace ElnoRex.Obbera350
 		Rinsing = 0x0A, 
 		UndefinedPhase = 0xEE,
 		HasNoPhase = 0xFE,
-		AusschaltPhaseFinit	= 0xFF		  
+		AusschaltPhaseFinit	= 0xFF,
+		Messbox1 = Measuring, Messbox2 = FreshAir
 	};
 
 	public enum Country350 : ushort
