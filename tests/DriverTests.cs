@@ -84,6 +84,36 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera175_338_350_SpeakObberaProtokollWithInMemoryInstruments()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "175,338,350");
+            using (ElnoRex.Obbera175.Obbera175 logger = new ElnoRex.Obbera175.Obbera175(64))
+            {
+                logger.Connect();
+                Assert.That(logger.SerialNumber, Is.EqualTo("00012345"));
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(logger.ReadProtocol(logger.Protocols[0]));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("22.1"));
+                logger.SynchronizeTime();
+            }
+            using (ElnoRex.Obbera338.Obbera338 smoke = new ElnoRex.Obbera338.Obbera338())
+            {
+                smoke.Connect();
+                Assert.That(smoke.SerialNumber, Is.EqualTo("33800042"));
+                Assert.That(smoke.ReadProtocol(smoke.Protocols[0]), Does.Contain("<Ch3>42.75</Ch3>"));
+                CheckClock(smoke);
+            }
+            Obbera350Connection connection = new Obbera350Connection { Type = Obbera350ConnectionType.USB };
+            using (ElnoRex.Obbera350.Obbera350 analyser = new ElnoRex.Obbera350.Obbera350(connection, false, ElnoRex.Obbera350.Country350.D, false))
+            {
+                analyser.Connect();
+                Assert.That(analyser.SerialNumber, Does.StartWith("35012345"));
+                Assert.That(analyser.DeviceName, Is.EqualTo("obbera 350"));
+                CheckClock(analyser);
+            }
+        }
+
+        [Test]
         public void ConvertValueToString_InvalidValuesAndExponents()
         {
             using (Device device = new ElnoRex.Obbera312.Obbera312(1))

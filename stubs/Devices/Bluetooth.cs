@@ -1,5 +1,6 @@
 // Stand-in for the Bluetooth link through BTManager.exe (named pipe \\.\pipe\TESTOBLUETOOTH, WCL radio): this machine has no
-// radio, so opening a link reports Error and nothing is transacted.
+// radio, so opening a link reports Error and nothing is transacted; with the setting OBBERA_STANDIN_INSTRUMENTS naming 338 the
+// in-memory obbera 338 (InstrumentLink) is linked.
 using ElnoRex;
 
 namespace SydaTia.Communication
@@ -21,23 +22,27 @@ namespace SydaTia.Communication
         public ProductID ProductID { get; set; }
         public string SerialNumber { get; set; }
 
+        private InstrumentLink m_link;
+
         public BtConnectionResult Open(BluetoothInstrument instrument)
         {
-            return BtConnectionResult.Error;
+            m_link = instrument == BluetoothInstrument.StandLogger && InstrumentLink.IsAttached("338") ? Smoke338Link.Instance : null;
+            return m_link != null ? BtConnectionResult.Successful : BtConnectionResult.Error;
         }
 
         public byte[] Transact(byte[] bytesToSend)
         {
-            return null;
+            return m_link != null ? m_link.Transact(bytesToSend) : null;
         }
 
         public bool IsConnected()
         {
-            return false;
+            return m_link != null;
         }
 
         public void Close()
         {
+            m_link = null;
         }
 
         public void ClearConnectionCache()

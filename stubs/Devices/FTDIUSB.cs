@@ -1,5 +1,6 @@
 // Stand-in for FTDI's D2XX driver (FTD2XX.dll) behind SydaTia.Communication.FTDIUSB: no FTDI USB instrument is attached here,
-// so enumeration finds none and opening answers FT_DEVICE_NOT_FOUND, as the real driver does without a device.
+// so enumeration finds none and opening answers FT_DEVICE_NOT_FOUND, as the real driver does without a device; with the
+// setting OBBERA_STANDIN_INSTRUMENTS naming 175 (logger cable) or 350 (analyser) the in-memory instrument is on the cable.
 using System;
 
 namespace SydaTia.Communication
@@ -8,6 +9,8 @@ namespace SydaTia.Communication
     {
         public const int FT_OK = 0;
         public const int FT_DEVICE_NOT_FOUND = 2;
+
+        private InstrumentLink m_link;
 
         public FTDIUSB(bool bLog)
         {
@@ -18,26 +21,29 @@ namespace SydaTia.Communication
 
         public string[] GetSerialNumbers(int iLength, uint uBaudrate)
         {
-            return new string[0];
+            return InstrumentLink.IsAttached("350") ? new[] { Analyser350Link.SerialNumber } : new string[0];
         }
 
         public int OpenSingle(int iDevice, int iBaudrate)
         {
-            return FT_DEVICE_NOT_FOUND;
+            m_link = InstrumentLink.IsAttached("175") ? Logger175Link.Instance : null;
+            return m_link != null ? FT_OK : FT_DEVICE_NOT_FOUND;
         }
 
         public int OpenBySerialNumber(string strSerialNumber)
         {
-            return FT_DEVICE_NOT_FOUND;
+            m_link = InstrumentLink.IsAttached("350") && strSerialNumber == Analyser350Link.SerialNumber ? Analyser350Link.Instance : null;
+            return m_link != null ? FT_OK : FT_DEVICE_NOT_FOUND;
         }
 
         public byte[] Transact(byte[] bytesToSend)
         {
-            return null;
+            return m_link != null ? m_link.Transact(bytesToSend) : null;
         }
 
         public void Dispose()
         {
+            m_link = null;
         }
     }
 }
