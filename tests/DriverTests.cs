@@ -109,6 +109,7 @@ namespace Tests
                 analyser.Connect();
                 Assert.That(analyser.SerialNumber, Does.StartWith("35012345"));
                 Assert.That(analyser.DeviceName, Is.EqualTo("obbera 350"));
+                Assert.That(analyser.Protocols.Count, Is.EqualTo(0));
                 CheckClock(analyser);
             }
         }

@@ -1,5 +1,6 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink): ident and one box (CAN id 1); CAN objects
-// are kept as they are written (serial number, firmware, device name, codepage and clock preset) and read back.
+// are kept as they are written (serial number, firmware, device name, codepage and clock preset) and read back; its
+// memory enumeration ends at once (no folders, locations or protocols).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -18,6 +19,8 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2101, 0)] = new byte[] { 0x40, 0x01 };
             m_objects[Key(1, 0x2404, 0)] = BitConverter.GetBytes(1252);
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
+            m_objects[Key(1, 0x260e, 0)] = new byte[] { 0xff, 0xff };
+            m_objects[Key(1, 0x2612, 0)] = new byte[] { 0xff, 0xff };
             DateTime now = DateTime.Now;
             m_objects[Key(1, 0x5000, 0)] = BitConverter.GetBytes(now.Second | now.Minute << 6 | now.Hour << 12 | (now.DayOfYear - 1) << 17 | (now.Year - 1990) << 26);
         }
