@@ -125,6 +125,7 @@ namespace ElnoRex.Obbera350_2010
             SmokeNumber,
             HCT,
             Other,
+            CATBeforeAfter, BeforeCatFuel,
         }
   public struct MeasVal
   {
@@ -176,6 +177,7 @@ namespace ElnoRex.Obbera350_2010
             Start,
             Stop,
             Delete,
+            CLOSE_MESSBOX, INTERRUPT_MESSBOX,
         }
     public enum ProgramState
         {
@@ -187,6 +189,9 @@ namespace ElnoRex.Obbera350_2010
             WaitingForTestData = 5,
             WaitingForZeroing = 6,
             Invalid = 9,
+            PROGRAMSTATE_WAITING_ON_START = 10, PROGRAMSTATE_WAITING_ON_TRIGGER = 11, PROGRAMSTATE_WAITING_ON_USER_OK = 12,
+            PROGRAMSTATE_WAITING_ON_TRIGGER_WITH_LAT_REMAINING = 13, PROGRAMSTATE_WAITING = Waiting, PROGRAMSTATE_RUNNING = Running,
+            PROGRAMSTATE_FINISHED = Terminated, Measurement = Running,
         }
   public struct RusszOelWTT350
   {
@@ -279,6 +284,7 @@ namespace ElnoRex.Obbera350_2010
             H2S = 11,
             NO_NO2 = 12,
             NONE = -1,
+            CO2_IR = 13, CO2_Infra = CO2_IR,
         }
     public enum StatusBox : int
         {
@@ -303,6 +309,7 @@ namespace ElnoRex.Obbera350_2010
             UndefinedPhase = 238,
             HasNoPhase = 254,
             AusschaltPhaseFinit = 255,
+            MathesSonde = 18, SC = 19, STATBOX_STANDBY = Idle, MainMenu = Idle, Ready = Idle, ReadyToMeasure = Idle,
         }
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Explicit)]
     internal struct TMEASPROGEND

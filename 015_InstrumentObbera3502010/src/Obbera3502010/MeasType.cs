@@ -13,6 +13,8 @@ namespace ElnoRex.Obbera350_2010
 
         public sbyte sbyId { get { return (sbyte)eMeasType; } }
 
+        public bool IsBeforeAfterCat { get { return eMeasType == E_MEAS_TYPE.MEAS_FLUEGAS_CAT; } }
+
         public byte ToByte() { return unchecked((byte)eMeasType); }
 
         public override string ToString() { return IdToString.GetMeasType(true, eMeasType); }

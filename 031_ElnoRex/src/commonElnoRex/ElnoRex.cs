@@ -360,7 +360,9 @@ namespace ElnoRex
         Turbine = 9,
         BoilerFeedwaterPump, CombustionAirFan, GasBoilerIndoor, GasBoilerOutdoor, GasFiredWaterHeater, HotAirGenerator, InducedDraftFan,
         LowTemperatureRadiator, OilBoilerIndoor, OilBoilerOutdoor, OilFiredWaterHeater, OtherFuelBurningDevice, SpecialHeater,
-        Undefined = undefined, Unkown = undefined,
+        ImmersionHeater, CirculatingHeater, SafetyValve, ForcedAirWarmer, Dryer, RadiantHeater, BoilerWithIdleLoss,
+        emission350, emission340, emission335, emission325, emission350G_Marine, emission340G_Marine, emission335G_Marine, emission450, emission455,
+        Undefined = undefined, Unkown = undefined, Unknown = undefined, unknown = undefined,
     };
 
     /// <summary>
@@ -710,9 +712,9 @@ namespace ElnoRex
         Trigger,
         /// <summary> storage stops when given count of cycles is reicheed </summary>
         Cycles
-        , Manual, TriggerFlank, CyclesDecision, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
+        , Manual, TriggerFlank, CyclesRecord, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
         STOPMANUAL = Manual, STOP_MANUAL = Manual, INFINITE = MemoryFull, FullDecision = MemoryFull, STOPCOUNT = Counts,
-        STOP_CYCLES = Cycles, CyclesRecord = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
+        CyclesDecision = Counts, STOP_CYCLES = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
     }
 
     /// <summary>

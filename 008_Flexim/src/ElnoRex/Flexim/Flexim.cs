@@ -23,7 +23,7 @@ namespace ElnoRex.Flexim
 
             m_iPort = uSerialPort;
             m_ReceiveBuffer = new List<byte>();
-            m_strDataFile = System.IO.Path.GetTempPath().TrimEnd('\\') + "\\Flexim.txt";
+            m_strDataFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Flexim.txt");
             m_protocols = new Protocols(this);
             m_bProtocolIsLoaded = false;
         }

@@ -2,6 +2,9 @@ namespace ElnoRex.Obbera350_2010
 {
     public struct Constants350
     {
+        /// <summary>Box types of a 350 2010 system beside the analyser boxes.</summary>
+        public enum MessboxType { At355 = 355, At356 = 356, At358 = 358 }
+
         public const int RES_SMALL_RECEIVE_BUFFER = -205;
 
         public static uint INVALID_DEVICEID = uint.MaxValue; // (uint)-1

@@ -614,6 +614,9 @@ namespace ElnoRex.Obbera350_2010
     
     public class Messbox
     {
+        /// <summary>Box types of the 350 2010 system: T350 is the analyser box.</summary>
+        public static class Type { public const DeviceType T350 = DeviceType.DT_obbera350_M_USB; }
+
         private int m_iCanID;
         private int m_iNumOnlineChannels;
         private DeviceType m_deviceType;

@@ -220,7 +220,9 @@ namespace ElnoRex.Obbera350
 		AW_VERDUENN_FAKTOR  = 51,
 		AW_PROG_REST_ZEIT = 52,
 		AW_DURCHFLUSS = 53,
-		AW_INVALID	 =	255
+		AW_INVALID	 =	255,
+		Pressure = AW_ZUG, DifferentialPressure = AW_PDIFF, VolumeFlow = AW_VOLSTROM, CONCENTRATION_CO2 = AW_CO2, COMPUTED_IP_FLUE_GAS_LOSS_SIMPLE = AW_QA,
+		COMPUTED_IP_DILUTION_FACTOR = AW_VERDUENN_FAKTOR, COMPUTED_NO_DILUTED = AW_RNO
 	}
 
 	/// <summary>
@@ -243,7 +245,8 @@ namespace ElnoRex.Obbera350
 		UndefinedPhase = 0xEE,
 		HasNoPhase = 0xFE,
 		AusschaltPhaseFinit	= 0xFF,
-		Messbox1 = Measuring, Messbox2 = FreshAir
+		Messbox1 = Measuring, Messbox2 = FreshAir, Measurement = Measuring, DiffZeroing = FreshAir, CompareZeroing = Zeroing, Pitot = PDiff,
+		s1Blank = UndefinedPhase, STATUS_RESET = Initializing
 	};
 
 	public enum Country350 : ushort
@@ -304,7 +307,8 @@ namespace ElnoRex.Obbera350
 		Terminated = 0,
 		Waiting = 1,
 		Running = 2,
-		Invalid = 9
+		Invalid = 9,
+		Normal = Terminated, Idle = Terminated, STATE_SLEEPING = Terminated
 	};
 
 	/// <summary>
@@ -322,7 +326,9 @@ namespace ElnoRex.Obbera350
 		GradientCalculationPhase = 6,
 		Aborting = 7,
 		TestGasCheck = 7,
-		TtestGasCheckReady = 100
+		TtestGasCheckReady = 100,
+		Undefined = FinishPhase, AbortRecal = Aborting, PrepareZeroPointRecal = ZeropointStabilizationPhase, ZeroPointRecal = ZeropointMeasurementPhase,
+		PrepareGradientRecal = GradientStabilizationPhase, GradientRecal = GradientMeasurementPhase
 	}
 
 	/// <summary>
@@ -349,7 +355,12 @@ namespace ElnoRex.Obbera350
 		COH2_LONG = 0x19,
 		CO_MONOX = 0x1A,
 		H2 = 0xfe,
-		GESPERRT = 0xff
+		GESPERRT = 0xff,
+		None = NIL, Co2 = CO2, CoStandard = COH2, CoLow = COH2_LOW, Hc = CXHY_4P, cellTpIR = CO2_IR, CELL_CO = COH2,
+		// sensors and channels of the maritime, parallel and engine variants
+		CellTemperature = 0x20, CondUnCompensated, ResUnCompensated, CondCompensated, N2, PRESSURE, O2_15, O2_11, CO_21, CO_0_12, CO_22, CO_0_12H2,
+		CO_13, NO_0_4D, CO2_LOW, IEE2, HOTWIRE, U16CO_high, U31O2_high, Pitot, DpTube602, Airspeed, NH3, DruckdifferenzEP, SauerstoffNernst, Endwert,
+		SensorTemperatur, Ansaugdruck, Abgastemperatur, Abgastemperatur2, Ansaugtemperatur, CELL_O2_BATTERY, CELL_SO2_MARITIEM, CELL_CO_MARITIEM
 	}
 
 	/// <summary>
