@@ -196,6 +196,12 @@ namespace ElnoRex.Obbera330General
         qA1 = 0x00000B09,
         qA2 = 0x00000B0A,
         qA3 = 0x00000B0B,
+        // heat check (Feuerstaettenschau) names of the heating system module
+        Effective = qA, Gross = qA25, Hand = 0x0000FF4D, Einzelverlust = FnstSurfResult, RESIDUAL_HEIGHT = FnstSurfHeight,
+        RESIDUAL_LENGTH = FnstSurfDepth, RESIDUAL_WIDTH = FnstSurfWidth, ROOM_TEMP = FnstSurfAmbientTemp, TEMP_LEFT = FnstSurfArea1Temp,
+        TEMP_FRONT_UP = FnstSurfArea2Temp, TEMP_FRONT_DOWN = FnstSurfArea3Temp, TEMP_RIGHT = FnstSurfArea4Temp, TEMP_BACK_UP = FnstSurfArea5Temp,
+        TEMP_BACK_DOWN = FnstSurfArea6Temp, TEMP_LID = FnstSurfArea7Temp, TEMP_GROUND = FnstSurfArea8Temp, TEMP_BOILER = FnstSurfPower,
+        POWERTYPE_KAP = FnstVentQls,
 
         // ----------------------------------------------
         //
