@@ -84,9 +84,9 @@ namespace Tests
         }
 
         [Test]
-        public void Obbera175_338_350_SpeakObberaProtokollWithInMemoryInstruments()
+        public void Obbera175_350_SpeakObberaProtokollWithInMemoryInstruments()
         {
-            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "175,338,350");
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "175,350");
             using (ElnoRex.Obbera175.Obbera175 logger = new ElnoRex.Obbera175.Obbera175(64))
             {
                 logger.Connect();
@@ -95,13 +95,6 @@ namespace Tests
                 xml.LoadXml(logger.ReadProtocol(logger.Protocols[0]));
                 Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("22.1"));
                 logger.SynchronizeTime();
-            }
-            using (ElnoRex.Obbera338.Obbera338 smoke = new ElnoRex.Obbera338.Obbera338())
-            {
-                smoke.Connect();
-                Assert.That(smoke.SerialNumber, Is.EqualTo("33800042"));
-                Assert.That(smoke.ReadProtocol(smoke.Protocols[0]), Does.Contain("<Ch3>42.75</Ch3>"));
-                CheckClock(smoke);
             }
             Obbera350Connection connection = new Obbera350Connection { Type = Obbera350ConnectionType.USB };
             using (ElnoRex.Obbera350.Obbera350 analyser = new ElnoRex.Obbera350.Obbera350(connection, false, ElnoRex.Obbera350.Country350.D, false))

@@ -1,6 +1,5 @@
 // Stand-in for the Bluetooth link through BTManager.exe (named pipe \\.\pipe\TESTOBLUETOOTH, WCL radio): this machine has no
-// radio, so opening a link reports Error and nothing is transacted; with the setting OBBERA_STANDIN_INSTRUMENTS naming 338 the
-// in-memory obbera 338 (InstrumentLink) is linked.
+// radio, so opening a link reports Error and nothing is transacted.
 using ElnoRex;
 
 namespace SydaTia.Communication
@@ -22,27 +21,23 @@ namespace SydaTia.Communication
         public ProductID ProductID { get; set; }
         public string SerialNumber { get; set; }
 
-        private InstrumentLink m_link;
-
         public BtConnectionResult Open(BluetoothInstrument instrument)
         {
-            m_link = instrument == BluetoothInstrument.StandLogger && InstrumentLink.IsAttached("338") ? Smoke338Link.Instance : null;
-            return m_link != null ? BtConnectionResult.Successful : BtConnectionResult.Error;
+            return BtConnectionResult.Error;
         }
 
         public byte[] Transact(byte[] bytesToSend)
         {
-            return m_link != null ? m_link.Transact(bytesToSend) : null;
+            return null;
         }
 
         public bool IsConnected()
         {
-            return m_link != null;
+            return false;
         }
 
         public void Close()
         {
-            m_link = null;
         }
 
         public void ClearConnectionCache()

@@ -1,5 +1,5 @@
 // Stand-in for FTDI's D2XX driver (FTD2XX.dll) behind SydaTia.Communication.FTDIUSB: no FTDI USB instrument is attached here,
-// so enumeration finds none and opening answers FT_DEVICE_NOT_FOUND, as the real driver does without a device; with the
+// so enumeration finds none (null) and opening answers FT_DEVICE_NOT_FOUND, as the real driver does without a device; with the
 // setting OBBERA_STANDIN_INSTRUMENTS naming 175 (logger cable) or 350 (analyser) the in-memory instrument is on the cable.
 using System;
 
@@ -21,7 +21,7 @@ namespace SydaTia.Communication
 
         public string[] GetSerialNumbers(int iLength, uint uBaudrate)
         {
-            return InstrumentLink.IsAttached("350") ? new[] { Analyser350Link.SerialNumber } : new string[0];
+            return InstrumentLink.IsAttached("350") ? new[] { Analyser350Link.SerialNumber } : null;
         }
 
         public int OpenSingle(int iDevice, int iBaudrate)

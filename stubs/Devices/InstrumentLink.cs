@@ -1,6 +1,6 @@
-// Stand-in for an obbera instrument at the far end of the FTDI USB and Bluetooth transports: an in-memory instrument that
-// speaks ObberaProtokoll block frames (one frame per answer, CRC as the instrument makes it). It is attached only when the
-// setting OBBERA_STANDIN_INSTRUMENTS (environment, e.g. "175,338,350") names its family; the drivers are not changed.
+// Stand-in for an obbera instrument at the far end of the FTDI USB cable: an in-memory instrument that speaks ObberaProtokoll
+// block frames (one frame per answer, CRC as the instrument makes it). It is attached only when the setting
+// OBBERA_STANDIN_INSTRUMENTS (environment, e.g. "175,350") names its family; the drivers are not changed.
 using System;
 using System.Collections.Generic;
 using ElnoRex;

@@ -60,8 +60,15 @@ namespace ElnoRex
 
         public void DeleteProtocol(Protocol protocol) { m_protocolIds.Remove((int)protocol.ID); }
         public LocationDescr[] GetAllLocations() { return m_locations.ToArray(); }
-        public void LoadLocations(LocationDescr[] locations) { m_locations.Clear(); m_locations.AddRange(locations); }
-        public void ChangeLocation(LocationDescr location) { m_locations.RemoveAll(l => l.strLocation == location.strLocation); m_locations.Add(location); }
-        public void RemoveLocations(string[] strLocations) { m_locations.RemoveAll(l => Array.IndexOf(strLocations, l.strLocation) >= 0); }
+        /// <summary>Adds the locations; one with the same folder and name is replaced.</summary>
+        public void LoadLocations(LocationDescr[] locations) { foreach (LocationDescr location in locations) ChangeLocation(location); }
+        public void ChangeLocation(LocationDescr location) { m_locations.RemoveAll(l => l.strFolder == location.strFolder && l.strLocation == location.strLocation); m_locations.Add(location); }
+
+        /// <summary>Removes by "FOLDER\LOCATION" or the bare name, both upper-cased as LoadDevice passes them.</summary>
+        public void RemoveLocations(string[] strLocations)
+        {
+            m_locations.RemoveAll(l => Array.IndexOf(strLocations, (l.strFolder + "\\" + l.strLocation).ToUpperInvariant()) >= 0
+                || Array.IndexOf(strLocations, l.strLocation.ToUpperInvariant()) >= 0);
+        }
     }
 }
