@@ -339,7 +339,7 @@ namespace ElnoRex
         Centigrade = GradC, DegreeCelsius = GradC, GRAD_C = GradC, GRAD_F = GradF, Farenheit = GradF, DegK = Kelvin,
         DRUCK_KPA = DruckKPa, DRUCK_MM_WS = DruckmmW, EINHEIT_PPM = ppm, PPM = ppm, PPMH = ppmH,
         EINHEIT_PROZENT_VOL = VolProz, Prozent_Vol = VolProz, VOL_PROZ = VolProz, Relative = RelHumidity,
-        lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3, NODEF = Absolut, DEG_C = GradC,
+        lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3, NODEF = Absolut, DEG_C = GradC, Vol_Percent = VolProz, ppm_v = ppm,
         /// <summary>°C td (dew point)</summary>
         DEW_PNT = 1001,
     }
@@ -360,7 +360,9 @@ namespace ElnoRex
         Turbine = 9,
         BoilerFeedwaterPump, CombustionAirFan, GasBoilerIndoor, GasBoilerOutdoor, GasFiredWaterHeater, HotAirGenerator, InducedDraftFan,
         LowTemperatureRadiator, OilBoilerIndoor, OilBoilerOutdoor, OilFiredWaterHeater, OtherFuelBurningDevice, SpecialHeater,
-        Undefined = undefined, Unkown = undefined,
+        ImmersionHeater, CirculatingHeater, SafetyValve, ForcedAirWarmer, Dryer, RadiantHeater, BoilerWithIdleLoss,
+        emission350, emission340, emission335, emission325, emission350G_Marine, emission340G_Marine, emission335G_Marine, emission450, emission455,
+        Undefined = undefined, Unkown = undefined, Unknown = undefined, unknown = undefined,
     };
 
     /// <summary>
@@ -710,9 +712,9 @@ namespace ElnoRex
         Trigger,
         /// <summary> storage stops when given count of cycles is reicheed </summary>
         Cycles
-        , Manual, TriggerFlank, CyclesDecision, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
+        , Manual, TriggerFlank, CyclesRecord, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
         STOPMANUAL = Manual, STOP_MANUAL = Manual, INFINITE = MemoryFull, FullDecision = MemoryFull, STOPCOUNT = Counts,
-        STOP_CYCLES = Cycles, CyclesRecord = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
+        CyclesDecision = Counts, STOP_CYCLES = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
     }
 
     /// <summary>
