@@ -9,7 +9,7 @@ namespace Obbera.Bluetooth
     /// to establish a connection between the client and the
     /// BTManager.
     /// </summary>
-    [Serializable]
+    [Serializable, KnownType(typeof(BluetoothInstrument))]
     public class ConnectInfo : ISerializable
     {
         /// <summary>
