@@ -163,7 +163,7 @@ namespace Obbera.Mobile
             // Build the full pathname of the destination file on the PC
             string uniqueid = Guid.NewGuid().ToString();
 
-            string dstfullpath = tempPathLocal + "\\get" + uniqueid +
+            string dstfullpath = tempPathLocal + Path.DirectorySeparatorChar + "get" + uniqueid +
                 ".xml";
 
             // Copy the file /temp/get.xml from the device to tempPath
@@ -180,7 +180,7 @@ namespace Obbera.Mobile
         #region CopySignatures
         private void CopySignaturesFromDevice (RAPI myrapi, ref Hashtable htSignatures)
         {
-            string pcpath = tempPathLocal + "\\";
+            string pcpath = tempPathLocal + Path.DirectorySeparatorChar;
             string sgnfiles = "*.sgn";
 
             // Check if any signatures
@@ -226,7 +226,7 @@ namespace Obbera.Mobile
         {
            // Save xmlData to send.xml
             string uniqueid = Guid.NewGuid().ToString();
-            string dstfullpath = tempPathLocal + "\\send" + uniqueid +
+            string dstfullpath = tempPathLocal + Path.DirectorySeparatorChar + "send" + uniqueid +
                 ".xml";
             xmlData.Save(dstfullpath);
             
@@ -248,7 +248,7 @@ namespace Obbera.Mobile
             try
             {
                 int startPosition = tempPathLocal.Length + 1;
-                string pcpath = tempPathLocal + "\\";
+                string pcpath = tempPathLocal + Path.DirectorySeparatorChar;
                 string sgnfiles = "*.sgn";
                 string[] filePaths = Directory.GetFiles(pcpath, sgnfiles);
 
@@ -287,7 +287,7 @@ namespace Obbera.Mobile
                 IDictionaryEnumerator it = htSignatures.GetEnumerator();
                 while(it.MoveNext())
                 {
-                    string fileName = tempPathLocal + "\\" + it.Key+ ".sgn";
+                    string fileName = tempPathLocal + Path.DirectorySeparatorChar + it.Key+ ".sgn";
                     FileStream fs = 
                         new FileStream(fileName, FileMode.Create);
                     StreamWriter w = new StreamWriter(fs);
@@ -342,7 +342,7 @@ namespace Obbera.Mobile
             // Make sure we delete temporary files at the end of sync
             try
             {
-                string pcpath = tempPathLocal + "\\";
+                string pcpath = tempPathLocal + Path.DirectorySeparatorChar;
                 string[] getFilePaths = Directory.GetFiles(pcpath, "get*");
                 
                 foreach (string fileName in getFilePaths) 

@@ -255,7 +255,7 @@ namespace Obbera.Modul.PDA
 			OSInfo os = new OSInfo();
             try
             {
-                if (!File.Exists(Environment.SystemDirectory + "\\rapi.dll"))
+                if (!File.Exists(Path.Combine(Environment.SystemDirectory, "rapi.dll")))
                     throw new Exception("No RAPI");
 
 				// Verbindung mit der Pocket PC aufbauen und prüfen ob Easyheated Mobile installiert ist
@@ -664,7 +664,7 @@ namespace Obbera.Modul.PDA
 
 				if (bDebug)
 				{
-					string sPath = Path.GetTempPath() + "\\ObberaGet.xml";
+					string sPath = Path.Combine(Path.GetTempPath(), "ObberaGet.xml");
 					XmlTextWriter writer = new XmlTextWriter(sPath, System.Text.Encoding.UTF8);
 					writer.Formatting = Formatting.Indented;
 					dataFromPocketPC.WriteTo(writer);
@@ -678,7 +678,7 @@ namespace Obbera.Modul.PDA
 				this.HandleNewTasks(dataFromPocketPC, htSignatures);
 
 				m_infoSync.Text = Localize.GetText(m_rm, "Info.SyncSend.Text");
-				string sSendPath = Path.GetTempPath() + "\\ObberaSend.xml";
+				string sSendPath = Path.Combine(Path.GetTempPath(), "ObberaSend.xml");
 				
 				DataSet dataToPocketPC = this.PrepareData(dataFromPocketPC, m_dateLastSync);
 				dataToPocketPC.WriteXml(sSendPath);
@@ -811,7 +811,7 @@ namespace Obbera.Modul.PDA
 
 			// Messungen
 			string sSQL = "SELECT * FROM Measurement " +
-						"WHERE LastChange > #" + dateLastSync.ToString("G", DateTimeFormatInfo.InvariantInfo) + "# " +
+						"WHERE LastChange > '" + dateLastSync.ToString(Database.DateFormat, DateTimeFormatInfo.InvariantInfo) + "' " +
 						"ORDER BY SystemID, MeasureTime DESC";
 
 			DbDataAdapter adapter3 = m_database.CreateDbDataAdapter();
@@ -821,7 +821,7 @@ namespace Obbera.Modul.PDA
 			for (int i = 0; i < tables.Length; i++)
 			{
 				sSQL = "SELECT * FROM " + tables[i] + " " +
-						"WHERE LastChange > #" + dateLastSync.ToString("G", DateTimeFormatInfo.InvariantInfo) + "#";
+						"WHERE LastChange > '" + dateLastSync.ToString(Database.DateFormat, DateTimeFormatInfo.InvariantInfo) + "'";
 
 				DbDataAdapter adapter = m_database.CreateDbDataAdapter();
 				adapter.SelectCommand = m_database.CreateDbCommand(sSQL);
@@ -857,7 +857,7 @@ namespace Obbera.Modul.PDA
 			foreach(DataRow row in data.Tables["Measurement"].Rows)
 			{
 							
-				string path = m_database.Directory + "\\M";
+				string path = Path.Combine(m_database.Directory, "M");
 				string svalue = row["MeasurementID"].ToString();
 
 				try
@@ -896,7 +896,7 @@ namespace Obbera.Modul.PDA
 
 			//************ Delete-------------
 			// DeleteID
-			sSQL = "SELECT * FROM DeletedID WHERE DeleteTime > #" + dateLastSync.ToString("G", DateTimeFormatInfo.InvariantInfo) + "#";
+			sSQL = "SELECT * FROM DeletedID WHERE DeleteTime > '" + dateLastSync.ToString(Database.DateFormat, DateTimeFormatInfo.InvariantInfo) + "'";
 			DbDataAdapter adapter2 = m_database.CreateDbDataAdapter();
 			adapter2.SelectCommand = m_database.CreateDbCommand(sSQL);
 			adapter2.Fill(data, "DeletedID");

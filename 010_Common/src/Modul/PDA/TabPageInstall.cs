@@ -172,7 +172,7 @@ namespace Obbera.Modul.PDA
 
 			FileInfo fi = new FileInfo(this.GetType().Assembly.Location);
 			DirectoryInfo di = new DirectoryInfo(fi.DirectoryName);
-			string strConfigFile = di.FullName + "\\easyheat.mobile\\config.xml";
+			string strConfigFile = Path.Combine(di.FullName, "easyheat.mobile", "config.xml");
 			m_xmlConfig = new XmlDocument();
 			try
 			{
@@ -186,7 +186,7 @@ namespace Obbera.Modul.PDA
 
 			try
 			{
-				if (File.Exists(System.Environment.SystemDirectory + "\\rapi.dll") == false)
+				if (File.Exists(Path.Combine(System.Environment.SystemDirectory, "rapi.dll")) == false)
 				{
 					throw new Exception("No RAPI");
 				}
@@ -695,7 +695,7 @@ namespace Obbera.Modul.PDA
 
 			FileInfo fi = new FileInfo(this.GetType().Assembly.Location);
 			DirectoryInfo di = new DirectoryInfo(fi.DirectoryName);
-			string strINIPathFile = di.FullName + "\\easyheat.mobile\\" + strINIFile;
+			string strINIPathFile = Path.Combine(di.FullName, "easyheat.mobile", strINIFile);
 
 			if (File.Exists(strINIPathFile) == false)
 			{
