@@ -23,6 +23,9 @@ namespace Obbera.Modul.PDA
 {
 	using ProgressEventArgs = Obbera.Mobile.ProgressEventArgs;
 	using ProgressEventHandler = Obbera.Mobile.ProgressEventHandler;
+	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
 	public class PocketPC : Interface
 	{
 		private struct MeasurementData

@@ -10,6 +10,7 @@ using Obbera.UI.Errors;
 
 namespace Obbera.Modul.PDA
 {
+    using Customer = DalmeRex.Customer;
     /// <summary>
     /// Form for editing new Costumer
     /// </summary>

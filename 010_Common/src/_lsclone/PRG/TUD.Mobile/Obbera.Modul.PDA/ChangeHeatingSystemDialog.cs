@@ -11,6 +11,7 @@ using Obbera.UI.Errors;
 
 namespace Obbera.Modul.PDA
 {
+    using HeatingSystem = DalmeRex.HeatingSystem;
     /// <summary>
     /// Form for editing new heating system
     /// </summary>
