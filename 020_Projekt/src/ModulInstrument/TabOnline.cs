@@ -8,10 +8,10 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
-using NV.Controls;
-using Obbera.InstrumentBase.Data;
+// using NV.Controls;
+// using Obbera.InstrumentBase.Data;
 using Infragistics.Win.UltraWinTabControl;
-using Obbera.InstrumentBase;
+// using Obbera.InstrumentBase;
 using Obbera.UI.Option;
 
 namespace Obbera.Modul.Instrument

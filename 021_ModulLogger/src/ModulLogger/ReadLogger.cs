@@ -22,6 +22,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Logger
 {
+    using ProgressEventArgs = ElnoRex.ProgressEventArgs;
 	public class ReadLogger: Interface
 	{
 		private const int m_cChannels = 16;

@@ -1,5 +1,5 @@
 using SydaTia;
-using Obbera.Db;
+using DB = DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera350_2010;
 using Obbera.UI.Controls;

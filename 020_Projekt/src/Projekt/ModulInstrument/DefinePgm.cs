@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using SydaTia;
 using DalmeRex;
+using DB = DalmeRex;
 using Obbera.UI;
 using Obbera.UI.Errors;
 using Obbera.UI.Basic;

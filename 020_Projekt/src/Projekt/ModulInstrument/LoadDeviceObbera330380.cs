@@ -9,7 +9,7 @@ using Obbera.UI.Controls;
 using Obbera.UI.Errors;
 using DalmeRex;
 using ElnoRex;
-using ElnoRex.Obbera330GeneralUI;
+using Obbera330GeneralUI = ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 
 namespace Obbera.Modul.Instrument

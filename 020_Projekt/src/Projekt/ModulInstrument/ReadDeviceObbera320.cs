@@ -2,7 +2,7 @@ using System;
 using SydaTia;
 using DalmeRex;
 using ElnoRex;
-using ElnoRex.Obbera330Factory;
+using Obbera330Factory = ElnoRex.Obbera330Factory;
 using ElnoRex.Obbera330General;
 
 namespace Obbera.Modul.Instrument

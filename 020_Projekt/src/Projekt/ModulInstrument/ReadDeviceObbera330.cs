@@ -9,7 +9,7 @@ using Obbera.UI.Controls;
 using Obbera.UI.Errors;
 using DalmeRex;
 using ElnoRex;
-using ElnoRex.Obbera330Factory;
+using Obbera330Factory = ElnoRex.Obbera330Factory;
 using ElnoRex.Obbera330General;
 
 namespace Obbera.Modul.Instrument

@@ -7,6 +7,7 @@ using System.Threading;
 using Infragistics.Win.UltraWinTabControl;
 
 using SydaTia;
+using Base = SydaTia;
 using SydaTia.Communication;
 using SydaTia.Log;
 using DalmeRex;

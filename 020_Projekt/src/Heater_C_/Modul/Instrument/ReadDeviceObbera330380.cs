@@ -5,8 +5,8 @@ using System.Drawing;
 
 using SydaTia;
 using DalmeRex;
-using InstrumentObbera330;
-using ModulInterface;
+using InstrumentObbera330 = ElnoRex;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Instrument
 {

@@ -5,7 +5,7 @@ using System.Drawing;
 
 using SydaTia;
 using DalmeRex;
-using InstrumentObbera350;
+using InstrumentObbera350 = ElnoRex.Obbera350;
 
 namespace Obbera.Modul.Instrument
 {

@@ -16,6 +16,7 @@ using Infragistics.Win.UltraWinTabControl;
 using SydaTia;
 using SydaTia.Log;
 using DalmeRex;
+using DB = DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera350;
 using ElnoRex.Obbera350_2010;
@@ -822,6 +823,9 @@ namespace Obbera.Modul.Instrument
         case 350 :
           DB.Config config350 = new DB.Config(_database);
           return new ElnoRex.Obbera350.Obbera350(config350.Connection350, false, (Country350)config350.Country350, config350.LogCommunication);
+        case 560 :
+          DB.Config config560 = new DB.Config(_database);
+          return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config560.getValue("Obbera560.Connection", "0")), config560.Baudrate560);
         default  :
           return null;
       }

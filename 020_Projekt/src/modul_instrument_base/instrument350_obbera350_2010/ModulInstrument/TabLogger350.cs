@@ -2,7 +2,7 @@ using System;
 using System.Resources;
 using System.Windows.Forms;
 
-using Obbera.Modul.Interface;
+using Interface = Obbera.Modul.Interface;
 using Obbera.UI.Controls;
 
 using DalmeRex;

@@ -5,6 +5,7 @@ using System.Drawing;
 using SydaTia;
 using DalmeRex;
 using ElnoRex.Obbera175_176;
+using LoggerMode = ElnoRex.LoggerMode;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
 using Infragistics.Win.Misc;

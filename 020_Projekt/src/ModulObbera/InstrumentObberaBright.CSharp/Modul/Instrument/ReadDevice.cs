@@ -22,6 +22,7 @@ using MO = Infragistics.Win.Misc;
 
 namespace Obbera.Modul.Instrument
 {
+    using Log = SydaTia.Log;
 	public abstract class ReadDevice : Obbera.Modul.Interface
 	{
 		#region Konstanten
@@ -687,6 +688,11 @@ namespace Obbera.Modul.Instrument
                 {
                     DalmeRex.Config config   = new Config(m_database);
 				    return new Obbera350(config.Connection350, false, (Country350)config.Country350, config.LogCommunication);
+                }
+                case (int)InstrumentID.Obbera560_120:
+                {
+                    DalmeRex.Config config   = new Config(m_database);
+                    return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config.getValue("Obbera560.Connection", "0")), config.Baudrate560);
                 }
             }
             return null;
