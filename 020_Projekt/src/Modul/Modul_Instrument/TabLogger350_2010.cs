@@ -495,6 +495,28 @@ namespace Obbera.Modul.Instrument
 			SetCounts();
 		}
 
+		private void FillFromXML(string strUserMeasType, string strProgrammeXML)
+		{
+			LoggerProgramme2010 logProg = new LoggerProgramme2010(strProgrammeXML);
+			for (int i = 0; i < m_MeasTypes.Length; i++)
+				if (m_MeasTypes[i].sbyId == logProg.SubMeasType.sbyId)
+					m_comboSubType.SelectedIndex = i;
+			m_comboStartCondition.SelectedIndex = logProg.startCondition == StartCondition.TriggerFlank ? logProg.byTriggerStartMode + 1 : (int)logProg.startCondition;
+			m_comboStopCondition.SelectedIndex = logProg.stopCondition == StopCondition.TriggerFlank ? logProg.byTriggerStopMode + 2 : (int)logProg.stopCondition;
+			if (logProg.startTime > DateTimePicker.MinimumDateTime) m_startTimePicker.Value = logProg.startTime;
+			if (logProg.stopTime > DateTimePicker.MinimumDateTime) m_stopTimePicker.Value = logProg.stopTime;
+			m_updownCycles.Value = logProg.byCycles;
+			m_updownCycleTime.Value = logProg.iCycle;
+			m_updownGastime.Value = logProg.iGastime;
+			m_updownFreshAir.Value = logProg.iFreshAir;
+			m_updownRampUpPhase.Value = logProg.dwRampUpPhase;
+			m_updownRampUpDataRate.Value = logProg.dwRampUpDataRate;
+			m_updownRinseDataRate.Value = logProg.dwRiseDataRate;
+			m_checkPellistor.Checked = logProg.Pellistor;
+			m_checkMeanValue.Checked = logProg.MeanValue;
+			m_checkForAll.Checked = logProg.bForAllBoxes;
+		}
+
 		private LoggerProgramme2010 GetProgrammeFromUI()
 		{
 			LoggerProgramme2010 logProg = new LoggerProgramme2010();

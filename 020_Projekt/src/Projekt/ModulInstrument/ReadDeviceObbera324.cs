@@ -32,7 +32,7 @@ namespace Obbera.Modul.Instrument
 		{
 			Config config = new Config(m_database);
 			Device			= TypeDevice.Obbera324;
-			return new Obbera324(config.Connection324, config.LogCommunication);
+			return new Obbera324(config.Connection324, config.LogCommunication, 0);
 		}
 
 		protected override string GetHeader()
