@@ -2224,10 +2224,10 @@ namespace Obbera.Modul.Logger
             // save to directory
             DateTime time = DateTime.Now;
             //Flexim_Year_Month_Day_Hour_Minute_Second.txt
-            string path = m_database.Directory + "\\Flexim_" + time.Year + "_" + time.Month.ToString().PadLeft(2, '0') + "_" + time.Day.ToString().PadLeft(2, '0') + "_" + time.Hour.ToString().PadLeft(2, '0') + "_" + time.Minute.ToString().PadLeft(2, '0') + "_" + time.Second.ToString().PadLeft(2, '0') + ".txt";
+            string path = m_database.Directory + System.IO.Path.DirectorySeparatorChar + "Flexim_" + time.Year + "_" + time.Month.ToString().PadLeft(2, '0') + "_" + time.Day.ToString().PadLeft(2, '0') + "_" + time.Hour.ToString().PadLeft(2, '0') + "_" + time.Minute.ToString().PadLeft(2, '0') + "_" + time.Second.ToString().PadLeft(2, '0') + ".txt";
 
             string basedir =  System.IO.Path.GetTempPath();
-            System.IO.File.Copy(basedir.TrimEnd('\\') + "\\Flexim.txt", path);
+            System.IO.File.Copy(System.IO.Path.Combine(basedir, "Flexim.txt"), path);
 
             return bInserted;
         } // InsertProtocolFlexim

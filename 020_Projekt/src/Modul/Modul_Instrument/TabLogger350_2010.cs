@@ -1,4 +1,5 @@
 using SydaTia;
+using DalmeRex;
 using DB = DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera350_2010;
