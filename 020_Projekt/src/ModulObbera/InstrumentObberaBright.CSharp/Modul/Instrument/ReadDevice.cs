@@ -337,7 +337,7 @@ namespace Obbera.Modul.Instrument
 
             m_modulPanel.Resize += new EventHandler(this.OnResize);
 
-            panel.SuspendLayout();
+            panel.ResumeLayout();
 
             m_groupDevice.Show();
 
