@@ -142,6 +142,6 @@ namespace Tests
         }
 
         static System.Resources.ResourceManager Resources =>
-            new System.Resources.ResourceManager("Obbera.Modul.Instrument.ModulInstrument", typeof(Obbera.Modul.Instrument.DefinePgm).Assembly);
+            new System.Resources.ResourceManager("Obbera.Modul.Instrument.ModulInstrument", typeof(MainForm).Assembly);
     }
 }
