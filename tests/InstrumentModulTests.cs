@@ -35,7 +35,8 @@ namespace Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
             {
-                m_shown.Add(string.Join(" ", All(form).Select(c => c.Text)));
+                FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                m_shown.Add(text != null ? (string)text.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
                 form.Close();
             }
         }

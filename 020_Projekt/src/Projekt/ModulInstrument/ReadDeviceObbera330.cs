@@ -147,7 +147,7 @@ namespace Obbera.Modul.Instrument
 		{
 			get
 			{
-				return (Obbera330 != null && connection == Obbera330Connection.Default && Obbera330.DeviceType != TypeDevice.Obbera330);
+				return (Obbera330 != null && connection == Obbera330Connection.Default && (int)Obbera330.DeviceType != TypeDevice.Obbera330);
 			}
 		}
 

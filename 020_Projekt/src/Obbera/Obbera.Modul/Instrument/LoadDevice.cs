@@ -825,7 +825,7 @@ namespace Obbera.Modul.Instrument
           return new ElnoRex.Obbera350.Obbera350(config350.Connection350, false, (Country350)config350.Country350, config350.LogCommunication);
         case 560 :
           DB.Config config560 = new DB.Config(_database);
-          return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config560.getValue("Obbera560.Connection", "0")), (int)config560.Baudrate560);
+          return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config560.getValue("Obbera560.Connection", "0")), config560.Baudrate560);
         default  :
           return null;
       }

@@ -692,7 +692,7 @@ namespace Obbera.Modul.Instrument
                 case (int)InstrumentID.Obbera560_120:
                 {
                     DalmeRex.Config config   = new Config(m_database);
-                    return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config.getValue("Obbera560.Connection", "0")), (int)config.Baudrate560);
+                    return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config.getValue("Obbera560.Connection", "0")), config.Baudrate560);
                 }
             }
             return null;
