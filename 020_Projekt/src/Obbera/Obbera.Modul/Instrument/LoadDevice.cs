@@ -869,7 +869,7 @@ namespace Obbera.Modul.Instrument
         }
         if (m_dataListDevice != null)
         {
-          m_dataListDevice.Invoke(m_ReadLocations, ex.Message);
+          m_modulPanel.Invoke(m_ReadLocations, ex.Message);
         }
         return;
       }
@@ -879,14 +879,14 @@ namespace Obbera.Modul.Instrument
         m_device.Disconnect();
         if (m_dataListDevice != null)
         {
-          m_dataListDevice.Invoke(m_ReadLocations, ex.Message);
+          m_modulPanel.Invoke(m_ReadLocations, ex.Message);
         }
         return;
       }
       m_bInTimer = false;
       if (m_dataListDevice != null)
       {
-        m_dataListDevice.Invoke(m_ReadLocations, string.Empty);
+        m_modulPanel.Invoke(m_ReadLocations, string.Empty);
       }
     }
 

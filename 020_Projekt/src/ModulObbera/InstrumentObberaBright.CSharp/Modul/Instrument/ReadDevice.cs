@@ -761,11 +761,11 @@ namespace Obbera.Modul.Instrument
             {
 				m_bInTimer = false;
                 m_device.Disconnect();
-                if (m_dataListProts != null) m_dataListProts.Invoke(m_ReadInfo, new object[] { e.Message });
+                if (m_dataListProts != null) m_modulPanel.Invoke(m_ReadInfo, new object[] { e.Message });
                 return;
             }
 			m_bInTimer = false;
-            if (m_dataListProts != null) m_dataListProts.Invoke(m_ReadInfo, new object[] { string.Empty });
+            if (m_dataListProts != null) m_modulPanel.Invoke(m_ReadInfo, new object[] { string.Empty });
         }
         private void ReadInfoReadyMethod(string strInfoText)
         {
