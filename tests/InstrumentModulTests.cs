@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -24,6 +25,8 @@ namespace Tests
         {
             m_database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "InstrumentModulTests-" + Guid.NewGuid().ToString("N")));
             m_shown.Clear();
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(s_posts);
             Application.Idle += CloseMessageBoxes;
         }
 
@@ -37,7 +40,8 @@ namespace Tests
             {
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 m_shown.Add(text != null ? (string)text.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
-                form.Close();
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
+                if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
 
@@ -50,11 +54,19 @@ namespace Tests
             }
         }
 
-        static T Get<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        static T Get<T>(object o, string name)
+        {
+            Type type = o.GetType();
+            while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null) type = type.BaseType;
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
 
-        static object Call(object o, string name, params object[] args) =>
-            o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        static object Call(object o, string name, params object[] args)
+        {
+            Type type = o.GetType();
+            while (type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance) == null) type = type.BaseType;
+            return type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
 
         MainForm Start(ProgramType programType, Action<Config> setup)
         {
@@ -138,6 +150,133 @@ namespace Tests
                 cycle.Value = cycleSeconds;
                 Assert.That(Call(form.ActiveModul, "SaveMask"), Is.EqualTo(accepted));
                 Call(form.ActiveModul, "OnButtonCancel", null, EventArgs.Empty);
+                form.Close();
+            }
+        }
+
+        // BackgroundWorker completions of the module, run on the test thread (Mono posts WinForms' context to the first UI thread)
+        class Posts : System.Threading.SynchronizationContext
+        {
+            public readonly System.Collections.Concurrent.ConcurrentQueue<Action> Queue = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+            public override void Post(System.Threading.SendOrPostCallback d, object state) => Queue.Enqueue(() => d(state));
+        }
+        static readonly Posts s_posts = new Posts();
+
+        static void Pump(Func<bool> done)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(10); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            {
+                Application.DoEvents();
+                while (s_posts.Queue.TryDequeue(out Action action)) action();
+            }
+        }
+
+        static DataTable Rows(Database db, string sql) => db.FillDataSet(sql).Tables[0];
+
+        [TestCase(3052, "IsObbera312")]
+        [TestCase(4120, "IsObbera560")]
+        public void ReadDeviceReadsTwoProtocolsIntoNewLocations(int index, string instrument)
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => typeof(Config).GetProperty(instrument).SetValue(c, true)))
+            {
+                Assert.That(form.ActivateModul(index), Is.True);
+                ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
+                Pump(() => list.Items.Count == 2 && list.Visible);
+                foreach (ListViewItem item in list.Items) item.Checked = true;
+                Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Assert.That(m_shown, Has.Some.Contains("not in the database"));
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok").Or.StartWith("Read state duplicate"), string.Join(" / ", m_shown));
+                Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
+                Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void LoadDeviceCutsLongLocationNamesAfterAsking()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera560 = true))
+            {
+                Customer customers = new Customer(m_database);
+                HeatingSystem systems = new HeatingSystem(m_database);
+                foreach (string name in new[] { "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME" })
+                {
+                    FieldList customer = new FieldList(), system = new FieldList();
+                    customer.AddField("CustomerID", customers.GetNextCustomerID());
+                    customer.AddField("CustomerIDShown", "K" + name);
+                    customers.Insert(ProgramType.ObberaComSoft, customer);
+                    system.AddField("SystemID", systems.GetNextSystemID());
+                    system.AddField("SystemIDShown", name);
+                    system.AddField("CustomerID", customer.GetField("CustomerID"));
+                    systems.Insert(system);
+                }
+                Assert.That(form.ActivateModul(4110), Is.True);
+                ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
+                Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+                Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
+                foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
+                Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+                Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"));
+            }
+        }
+
+        [TestCase("", new string[0], true)]
+        [TestCase("Oil", new string[0], true)]
+        [TestCase("Oil", new[] { "Gas", "Oil" }, true)]
+        [TestCase("Wood", new[] { "Gas", "Oil" }, false)]
+        public void FuelIsOnDeviceWhenNamedThereOrNoneKnown(string fuel, string[] onDevice, bool available)
+        {
+            Obbera.Modul.Instrument.LoadDevice load = new Obbera.Modul.Instrument.LoadDeviceObbera560();
+            typeof(Obbera.Modul.Instrument.LoadDevice).GetField("m_strFuelNames", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(load, onDevice);
+            Assert.That(typeof(Obbera.Modul.Instrument.LoadDevice).GetMethod("IsFuelAvailableOnDevice", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(load, new object[] { fuel }), Is.EqualTo(available));
+        }
+
+        [TestCase(0, true)]
+        [TestCase(1, false)]
+        public void Obbera350CombinesOnlyProtocolsStartedTogether(int minutes, bool combined)
+        {
+            DateTime start = new DateTime(2026, 1, 16, 8, 55, 0);
+            object read350 = new Obbera.Modul.Instrument.ReadDeviceObbera350(), read312 = new Obbera.Modul.Instrument.ReadDeviceObbera312();
+            Assert.That(Call(read350, "IsCombiningAllowed", start, start.AddMinutes(minutes)), Is.EqualTo(combined));
+            Assert.That(Call(read312, "IsCombiningAllowed", start, start), Is.False);
+        }
+
+        [TestCase(350, 350, "350")]
+        [TestCase(350, 351, "346")]
+        public void CombinedMeasurementTakesTheCommonTypeElse346(int type1, int type2, string type)
+        {
+            Measurement measurement = new Measurement(m_database);
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", measurement.GetNextMeasurementID());
+            fields.AddField("SystemID", "1");
+            fields.AddField("Type", "0");
+            measurement.Insert(fields, string.Empty);
+            Type combine = typeof(Obbera.Modul.Instrument.ReadDevice).Assembly.GetType("Obbera.Modul.Instrument.ProtocolsCombine");
+            object c1 = Activator.CreateInstance(combine, true), c2 = Activator.CreateInstance(combine, true);
+            combine.GetField("Type").SetValue(c1, type1);
+            combine.GetField("Type").SetValue(c2, type2);
+            typeof(Obbera.Modul.Instrument.ReadDevice).GetMethod("UpdateMeasurementType", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { measurement, c1, fields.GetField("MeasurementID"), c2 });
+            Assert.That(Rows(m_database, "SELECT Type FROM Measurement").Rows[0][0].ToString(), Is.EqualTo(type));
+        }
+
+        [Test]
+        public void ConfigureDeviceLinkTestReportsAFailedConnection()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c =>
+            {
+                c.IsObbera314 = true;
+                Obbera350Connection connection = c.Connection350;
+                connection.Type = Obbera350ConnectionType.RS232;
+                c.Connection350 = connection;
+            }))
+            {
+                Assert.That(form.ActivateModul(3240), Is.True);
+                m_shown.Clear();
+                Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                Assert.That(m_shown, Has.Some.Contains("connection to the instrument failed"));
                 form.Close();
             }
         }
