@@ -15,6 +15,7 @@ using Obbera.Modul.HeatingSystem;
 
 namespace Obbera.Modul.HeatingSystem
 {
+    using Customer = DalmeRex.Customer;
     internal class SystemMask : Panel
     {
         #region Member

@@ -11,6 +11,7 @@ using Obbera.UI;
 
 namespace Obbera.Modul.HeatingSystem
 {
+  using Customer = DalmeRex.Customer;
   class TabPageReport : TabPageHeatingcheck
   {
     private Database m_database;

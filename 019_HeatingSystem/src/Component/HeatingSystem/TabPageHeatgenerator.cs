@@ -18,6 +18,7 @@ using Modultypes.HeatingSystem;
 
 namespace Obbera.Modul.HeatingSystem
 {
+	using Measurement = DalmeRex.Measurement;
 	class TabPageHeatgenerator : TabPageDataEntry
 	{
 		Database m_database;

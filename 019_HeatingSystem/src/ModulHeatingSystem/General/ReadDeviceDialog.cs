@@ -14,6 +14,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.HeatingSystem
 {
+	using Measurement = DalmeRex.Measurement;
 	/// <summary>
 	/// Read locations from device
 	/// </summary>

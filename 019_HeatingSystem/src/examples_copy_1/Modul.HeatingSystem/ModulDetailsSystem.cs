@@ -29,6 +29,8 @@ using PE = Obbera.UI.Errors.ProgramError;
 
 namespace Obbera.Modul.HeatingSystem
 {
+	using Customer = DalmeRex.Customer;
+	using Measurement = DalmeRex.Measurement;
 	/// <summary>
 	/// Systemdetails
 	/// </summary>
@@ -941,7 +943,7 @@ namespace Obbera.Modul.HeatingSystem
 				tabPageMeasure.Controls.Add(m_buttonCopyFormular);
 
 			ListViewItem mi;
-			SydaTia.FieldList fieldsMeasurement = Instrument.MeasureTypes.TranslateNames(m_database, m_programType);
+			SydaTia.FieldList fieldsMeasurement = MeasureTypes.TranslateNames(m_database, m_programType);
 			// Nur Tower:
 			int iFormElement = 0;
 			if (m_programType == ProgramType.TowerProject)
@@ -1638,7 +1640,7 @@ namespace Obbera.Modul.HeatingSystem
 			}
 
 			// Messarten der Messungen holen
-			FieldList fieldsMeasurementTypes			= Instrument.MeasureTypes.TranslateNames(m_database, m_programType);
+			FieldList fieldsMeasurementTypes			= MeasureTypes.TranslateNames(m_database, m_programType);
 
 			// Über alle Messungen gehen
 			for(int i = 0; i < m_dataListMeasurement.SelectedItems.Count; i++)

@@ -12,6 +12,7 @@ using Obbera.UI.Errors;
 
 namespace Obbera.Modul.Customer
 {
+    using HeatingSystem = DalmeRex.HeatingSystem;
     public class DetailsCustomer : Interface
     {
         #region Construction/Destruction

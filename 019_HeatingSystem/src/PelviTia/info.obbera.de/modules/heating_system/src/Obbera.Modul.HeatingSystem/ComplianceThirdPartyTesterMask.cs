@@ -11,6 +11,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.HeatingSystem
 {
+    using Customer = DalmeRex.Customer;
     internal class ComplianceThirdPartyTesterMask : TabPageSystem
     {
         public event SystemFinishedEventHandler finished;
