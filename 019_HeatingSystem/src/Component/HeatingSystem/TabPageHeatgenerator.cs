@@ -6,7 +6,6 @@ using DalmeRex;
 using BrateVan;
 using System.Reflection;
 using SydaTia;
-using Obbera.Const;
 using System.IO;
 using System.Xml;
 using System.Windows.Forms;
@@ -14,7 +13,6 @@ using Obbera.UI.Errors;
 using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex;
-using Modultypes.HeatingSystem;
 
 namespace Obbera.Modul.HeatingSystem
 {

@@ -13,6 +13,7 @@ using Obbera.UI.Errors;
 using System.Resources;
 using ElnoRex.Obbera330;
 using Infragistics.Documents.Excel;
+using ExcelExporter = Obbera.Modul.Customer.ExcelExporter;
 
 namespace Obbera.Modul.HeatingSystem
 { 

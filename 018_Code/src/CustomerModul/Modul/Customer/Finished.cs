@@ -1,5 +1,4 @@
 using System;
-using Obbera.Modul.Customer.Entity;
 
 namespace Obbera.Modul.Customer
 {
