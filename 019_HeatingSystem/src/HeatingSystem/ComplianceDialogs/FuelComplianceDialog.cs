@@ -22,9 +22,10 @@ namespace Obbera.Modul.HeatingSystem.ComplianceDialogs
             Fuel = fuel;
             m_textName = AddRow(Localize.GetText(rm, "Label.FuelName.Text"), new TextBox { Text = fuel.Name });
             m_comboType = AddRow(Localize.GetText(rm, "Label.FuelType.Text"), new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList });
-            foreach (FuelType type in new FuelType[] { FuelType.Solid, FuelType.Oil, FuelType.Gas })
-                m_comboType.Items.Add(Localize.GetText(rm, string.Format("Compliance.FuelType.{0}.Text", type)));
-            m_comboType.SelectedIndex = fuel.FuelType == FuelType.Unknown ? 2 : (int)fuel.FuelType - 1;
+            foreach (FuelType type in Enum.GetValues(typeof(FuelType)))
+                if (type != FuelType.Unknown)
+                    m_comboType.Items.Add(Localize.GetText(rm, string.Format("Compliance.FuelType.{0}.Text", type)));
+            m_comboType.SelectedIndex = fuel.FuelType == FuelType.Unknown ? m_comboType.Items.Count - 1 : (int)fuel.FuelType - 1;
             m_textFFactor = AddNumber("Label.FFactor.Text", fuel.FFactor);
             m_textHHV = AddNumber("Label.HHV.Text", fuel.HHV);
             AddButtons();
