@@ -17,6 +17,9 @@ using Obbera.UI.Errors;
 using SydaTia;
 using DalmeRex;
 using Alpha = Infragistics.Win.Alpha;
+using ModulInterface = Obbera.Modul;
+using DB = DalmeRex;
+using Base = SydaTia;
 
 namespace Obbera.Modul.Customer
 {
@@ -50,9 +53,9 @@ namespace Obbera.Modul.Customer
       m_arraySelectedCustomers = new ArrayList();
     }
 
-    public override bool ShowModul(Base.ProgramType programType, Base.UserRights userRights, DB.Config config)
+    public override bool ShowModul(Base.ProgramType programType, UserRights userRights, DB.Config config)
     {
-      if ((userRights & Base.UserRights.Read) == Base.UserRights.Unused)
+      if ((userRights & UserRights.Read) == UserRights.Unused)
         return false;
       m_programType = programType;
       if (!config.IsCustomerManagement)

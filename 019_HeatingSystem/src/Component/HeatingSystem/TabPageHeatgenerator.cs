@@ -6,6 +6,7 @@ using DalmeRex;
 using BrateVan;
 using System.Reflection;
 using SydaTia;
+using Obbera.Const;
 using System.IO;
 using System.Xml;
 using System.Windows.Forms;
@@ -13,6 +14,7 @@ using Obbera.UI.Errors;
 using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex;
+using Modultypes.HeatingSystem;
 
 namespace Obbera.Modul.HeatingSystem
 {

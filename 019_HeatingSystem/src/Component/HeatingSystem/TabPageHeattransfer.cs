@@ -4,11 +4,13 @@ using System.Resources;
 using DalmeRex;
 using BrateVan;
 using SydaTia;
+using Obbera.Const;
 using System.Windows.Forms;
 using Obbera.UI.Errors;
 using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex;
+using Modultypes.HeatingSystem;
 
 namespace Obbera.Modul.HeatingSystem
 {

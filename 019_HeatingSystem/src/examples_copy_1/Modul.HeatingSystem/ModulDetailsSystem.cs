@@ -34,7 +34,7 @@ namespace Obbera.Modul.HeatingSystem
 	/// <summary>
 	/// Systemdetails
 	/// </summary>
-	public class DetailsSystem : Obbera.UI.Modul.Interface
+	public class DetailsSystem : Interface
 	{
 		private ResourceManager				m_rm;
 		private DalmeRex.Database			m_database;

@@ -1,4 +1,5 @@
 using System;
+using Obbera.Modul.Customer.Entity;
 
 namespace Obbera.Modul.Customer
 {

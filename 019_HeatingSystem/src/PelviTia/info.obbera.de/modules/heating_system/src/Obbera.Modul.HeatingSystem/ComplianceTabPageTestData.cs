@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Data;
 using System.Windows.Forms;
 using System.Resources;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 using Infragistics.Win.UltraWinGrid;
 using SydaTia;
 using DalmeRex;

@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Resources;
 using Infragistics.Win.UltraWinGrid;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
