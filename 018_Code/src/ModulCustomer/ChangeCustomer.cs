@@ -185,7 +185,7 @@ namespace Obbera.Modul.Customer
             m_modulPanel.Resize += new EventHandler(OnResize);
 
             panel.ResumeLayout();
-            return Errors.NO_ERROR;
+            return 0;
         }
         
         /// <summary>

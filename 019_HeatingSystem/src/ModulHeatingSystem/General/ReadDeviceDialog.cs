@@ -211,7 +211,7 @@ namespace Obbera.Modul.HeatingSystem
 			catch
 			{
 				// device is unplugged, get out of here
-				Errors.Error.showError(m_rm, 11071);
+				UI.Errors.Error.showError(m_rm, 11071);
 				DialogResult = DialogResult.Cancel;
 				Close();
 			}

@@ -110,7 +110,7 @@ namespace Obbera.Modul.Customer
             OnModulHeader(Localize.GetText(m_rm, m_programType == ProgramType.Soilsampler ? "InsertNewCustomerSS" : "InsertNewCustomer"));
 
             m_tabControl = new UltraTabControl();
-            m_tabControl.ViewStyle = ViewStyle.Office2007;
+            m_tabControl.ViewStyle = Infragistics.Win.UltraWinTabControl.ViewStyle.Office2007;
             m_tabControl.Style = UltraTabControlStyle.VisualStudio2005;
 
             m_modulPanel.Controls.Add(m_tabControl);
