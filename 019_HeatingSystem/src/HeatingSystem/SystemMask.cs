@@ -77,13 +77,13 @@ namespace Obbera.Modul.HeatingSystem
         private TButtonX m_buttonApply;
         private TButtonX m_buttonCopyFrom;
 
-        private UnitConversion.Units m_unitsTemp;
-        private UnitConversion.Units m_unitsLength;
-        private UnitConversion.Units m_unitsArea;
-        private UnitConversion.Units m_unitsPressure;
-        private UnitConversion.Units m_unitsAltitude;
-        private UnitConversion.Units m_unitsRefrigerant;
-        private UnitConversion.Units m_unitsOilAmount;
+        private Units m_unitsTemp;
+        private Units m_unitsLength;
+        private Units m_unitsArea;
+        private Units m_unitsPressure;
+        private Units m_unitsAltitude;
+        private Units m_unitsRefrigerant;
+        private Units m_unitsOilAmount;
 
         private float fMinDim;
         private float fMaxDim = (float)99.99;
@@ -142,97 +142,97 @@ namespace Obbera.Modul.HeatingSystem
             String strTemp = config.PreferedTemperature;
             if (strTemp == "1")
             {
-                m_unitsTemp = UnitConversion.Units.TemperatureF;
+                m_unitsTemp = Units.TemperatureF;
             }
             else
             {
-                m_unitsTemp = UnitConversion.Units.TemperatureC;
+                m_unitsTemp = Units.TemperatureC;
             }
 
             String strAltitude = config.PreferedAltitude;
             if (strAltitude == "1")
             {
-                m_unitsAltitude = UnitConversion.Units.AltitudeFt;
+                m_unitsAltitude = Units.AltitudeFt;
             }
             else
             {
-                m_unitsAltitude = UnitConversion.Units.AltitudeM;
+                m_unitsAltitude = Units.AltitudeM;
             }
 
             String strRefrigerant = config.PreferedRefrigerant;
-            m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantPound;
+            m_unitsRefrigerant = Units.KoolRefrigerantPound;
             if (strRefrigerant == "1")
             {
-                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantKilogram;
+                m_unitsRefrigerant = Units.KoolRefrigerantKilogram;
             }
             if (strRefrigerant == "2")
             {
-                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantOunces;
+                m_unitsRefrigerant = Units.KoolRefrigerantOunces;
             }
             if (strRefrigerant == "3")
             {
-                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantGram;
+                m_unitsRefrigerant = Units.KoolRefrigerantGram;
             }
 
             String strOilAmount = config.PreferedOilAmount;
             if (strOilAmount == "1")
             {
-                m_unitsOilAmount = UnitConversion.Units.KoolOilAmount;
+                m_unitsOilAmount = Units.KoolOilAmount;
             }
             else
             {
-                m_unitsOilAmount = UnitConversion.Units.KoolOilAmountPound;
+                m_unitsOilAmount = Units.KoolOilAmountPound;
             }
 
             String strLength = config.PreferedLength;
             if (strLength == "1")
             {
-                m_unitsLength = UnitConversion.Units.LengthIN;
-                m_unitsArea = UnitConversion.Units.AreaYD;
+                m_unitsLength = Units.LengthIN;
+                m_unitsArea = Units.AreaYD;
             }
             else if (strLength == "2")
             {
-                m_unitsLength = UnitConversion.Units.LengthInch;
-                m_unitsArea = UnitConversion.Units.AreaInch;
+                m_unitsLength = Units.LengthInch;
+                m_unitsArea = Units.AreaInch;
             }
             else
             {
-                m_unitsLength = UnitConversion.Units.LengthMM;
-                m_unitsArea = UnitConversion.Units.AreaCM;
+                m_unitsLength = Units.LengthMM;
+                m_unitsArea = Units.AreaCM;
             }
 
             String strPressure = config.PreferedPressure;
             if (strPressure == "1")
             {
-                m_unitsPressure = UnitConversion.Units.PressureHPa;
+                m_unitsPressure = Units.PressureHPa;
             }
             else if (strPressure == "2")
             {
-                m_unitsPressure = UnitConversion.Units.PressureMBar;
+                m_unitsPressure = Units.PressureMBar;
             }
             else if (strPressure == "3")
             {
-                m_unitsPressure = UnitConversion.Units.PressureOzPerSqIn;
+                m_unitsPressure = Units.PressureOzPerSqIn;
             }
             else if (strPressure == "4")
             {
-                m_unitsPressure = UnitConversion.Units.PressurePsi;
+                m_unitsPressure = Units.PressurePsi;
             }
             else if (strPressure == "5")
             {
-                m_unitsPressure = UnitConversion.Units.PressureHg;
+                m_unitsPressure = Units.PressureHg;
             }
             else if (strPressure == "6")
             {
-                m_unitsPressure = UnitConversion.Units.PressureHgInch;
+                m_unitsPressure = Units.PressureHgInch;
             }
             else if (strPressure == "7")
             {
-                m_unitsPressure = UnitConversion.Units.PressureAtm;
+                m_unitsPressure = Units.PressureAtm;
             }
             else
             {
-                m_unitsPressure = UnitConversion.Units.PressureKPa;
+                m_unitsPressure = Units.PressureKPa;
             }
 
             CreateTabControl();

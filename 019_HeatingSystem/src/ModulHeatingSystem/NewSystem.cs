@@ -161,13 +161,13 @@ namespace Obbera.Modul.HeatingSystem
       //Kontrolle ob Daten geändert
       if (m_systemMask.IsDirty())
       {
-        switch (UI.Errors.Error.showYesNoCancel(m_rm, 11000))
+        switch (Obbera.UI.Errors.Error.showYesNoCancel(m_rm, 11000))
         {
           case DialogResult.Yes:
             m_bNoLink = true;
             if (!m_systemMask.SaveData())
             {
-              UI.Errors.Error.showInfo(m_rm, 11002);
+              Obbera.UI.Errors.Error.showInfo(m_rm, 11002);
               return false;
             }
             break;

@@ -211,7 +211,7 @@ namespace Obbera.Modul.HeatingSystem
 			catch
 			{
 				// device is unplugged, get out of here
-				UI.Errors.Error.showError(m_rm, 11071);
+				Obbera.UI.Errors.Error.showError(m_rm, 11071);
 				DialogResult = DialogResult.Cancel;
 				Close();
 			}
