@@ -39,17 +39,21 @@ namespace Infragistics.Win
     public enum ToolTipDisplayStyle { Standard, BalloonTip, Office2007, WindowsVista }
     public enum HeaderStyle { Default, Standard, XPThemed, WindowsXPCommand, Office2007, WindowsVista }
 
-    /// <summary>Look of an element; the stand-in controls apply BackColor, ForeColor, Image and the bold font.</summary>
-    public class Appearance
+    public class Appearance : AppearanceBase
     {
         public Appearance() { }
         public Appearance(string key) { Key = key; }
+    }
+
+    /// <summary>Look of an element; the stand-in controls apply BackColor, ForeColor, Image and the bold font.</summary>
+    public abstract class AppearanceBase
+    {
         public string Key { get; set; }
         Color back = Color.Empty, fore = Color.Empty;
         public Color BackColor { get => back; set { back = value; Changed?.Invoke(this); } }
         public Color BackColor2 { get; set; } = Color.Empty;
         public Color ForeColor { get => fore; set { fore = value; Changed?.Invoke(this); } }
-        internal Action<Appearance> Changed;
+        internal Action<AppearanceBase> Changed;
         public Color BorderColor { get; set; } = Color.Empty;
         public GradientStyle BackGradientStyle { get; set; }
         public GradientAlignment BackGradientAlignment { get; set; }
@@ -123,6 +127,15 @@ namespace Infragistics.Win
         {
             if (owner == null) return;
             tip.Show(ToolTipText ?? string.Empty, owner, owner.PointToClient(screenPoint) + new Size(0, 20));
+            IsOpen = true;
+        }
+        /// <summary>Shows the tip at the point; with autoPop it hides after AutoPopDelay (delay, fades and exclusion are not drawn by the stand-in).</summary>
+        public void Show(Point screenPoint, int initialDelay, bool autoPop, bool fadeIn, bool fadeOut, Rectangle exclusionRect, bool onTop, bool onlyIfVisible)
+        {
+            if (owner == null) return;
+            Point point = owner.PointToClient(screenPoint) + new Size(0, 20);
+            if (autoPop) tip.Show(ToolTipText ?? string.Empty, owner, point, AutoPopDelay);
+            else tip.Show(ToolTipText ?? string.Empty, owner, point);
             IsOpen = true;
         }
         public void Hide()
