@@ -208,7 +208,7 @@ namespace Obbera.Modul.Customer
       // save layout
       if (m_ultraGridList != null)
       {
-        string xmlFileName = Path.GetTempPath() + "\\UltraGridLayout.xml";
+        string xmlFileName = Path.GetTempPath() + Path.DirectorySeparatorChar + "UltraGridLayout.xml";
         m_ultraGridList.DisplayLayout.SaveAsXml(xmlFileName, PropertyCategories.All);
         using (StreamReader sr = new StreamReader(xmlFileName))
         {
@@ -364,7 +364,7 @@ namespace Obbera.Modul.Customer
         string xmlContent = config.getValueLong("SearchCustomer.UltraGrid", string.Empty);
         if (xmlContent.Length > 0)
         {
-          string xmlFileName = Path.GetTempPath() + "\\UltraGridLayout.xml";
+          string xmlFileName = Path.GetTempPath() + Path.DirectorySeparatorChar + "UltraGridLayout.xml";
           using (StreamWriter sw = new StreamWriter(xmlFileName))
           {
             sw.Write(xmlContent);

@@ -64,7 +64,7 @@ namespace Obbera.Modul.HeatingSystem
             Tag = "DataEntryHeatingcheck";
 
             Bitmap image = (Bitmap)m_rm.GetObject("Question.Bitmap16");
-            image.MakeTransparent(image.GetPixel(0, 0));
+            image?.MakeTransparent(image.GetPixel(0, 0));
             Appearance.Image = image;
 
             m_state = HeatingcheckState.Empty;
@@ -158,9 +158,9 @@ namespace Obbera.Modul.HeatingSystem
 
             // read report
             m_report = new TReport(m_database);
-            string strFileName = m_database.Directory + "\\D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + strIDFormularID + ".xml";
+            string strFileName = m_database.Directory + Path.DirectorySeparatorChar + "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + strIDFormularID + ".xml";
             if (!File.Exists(strFileName))
-                strFileName = m_database.Directory + "\\D000000" + strIDFormularID + ".xml";
+                strFileName = m_database.Directory + Path.DirectorySeparatorChar + "D000000" + strIDFormularID + ".xml";
             m_report.ReadTemplate(strFileName, ReportType.DataInput, m_programType);  
 
             // set report to form
@@ -331,7 +331,7 @@ namespace Obbera.Modul.HeatingSystem
             if (m_formEditControl.CheckEmpty())
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("Pencil.Bitmap16");
-                image.MakeTransparent(image.GetPixel(0, 0));
+                image?.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
                 
                 m_infoBoxState.Text = Localize.GetText(m_rm , "Info.FormEmpty.Text");
@@ -358,7 +358,7 @@ namespace Obbera.Modul.HeatingSystem
             if (bOK)
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("OK.Bitmap16");
-                image.MakeTransparent(image.GetPixel(0, 0));
+                image?.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
 
                 m_infoBoxState.Text = Localize.GetText(m_rm , "Info.FormularOK.Text");
@@ -369,7 +369,7 @@ namespace Obbera.Modul.HeatingSystem
             else
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-                image.MakeTransparent(image.GetPixel(0, 0));
+                image?.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
 
                 m_infoBoxState.Icon = (Icon)m_rm.GetObject("Error.Icon");

@@ -1526,11 +1526,11 @@ namespace Obbera.Modul.HeatingSystem
 			form.WriteData(strFormularIDPaste, allData);
 
 			string strDir = m_database.Directory;
-			string strFileDataActual = strDir + "\\T" + strFormular.PadLeft(8,'0') + ".xml";
-			string strFileImageActual = strDir + "\\T" + strFormular.PadLeft(8,'0') + ".bmp";
+			string strFileDataActual = strDir + Path.DirectorySeparatorChar + "T" + strFormular.PadLeft(8,'0') + ".xml";
+			string strFileImageActual = strDir + Path.DirectorySeparatorChar + "T" + strFormular.PadLeft(8,'0') + ".bmp";
 
-			string strFileDataPaste = strDir + "\\T" + strFormularIDPaste.PadLeft(8,'0') + ".xml";
-			string strFileImagePaste = strDir + "\\T" + strFormularIDPaste.PadLeft(8,'0') + ".bmp";
+			string strFileDataPaste = strDir + Path.DirectorySeparatorChar + "T" + strFormularIDPaste.PadLeft(8,'0') + ".xml";
+			string strFileImagePaste = strDir + Path.DirectorySeparatorChar + "T" + strFormularIDPaste.PadLeft(8,'0') + ".bmp";
 
 			// Zusatzdatei aktualisieren
 			try
@@ -1649,7 +1649,7 @@ namespace Obbera.Modul.HeatingSystem
 				FieldList fields					= measurement.GetMeasurementDetails(strID, config.CheckMeasurementSignature, false);
 				string strMeasType					= fields.GetField("Type");
 				// Protokoll der Messung holen
-				string strFilename					= m_database.Directory + "\\M" + strID.PadLeft(8,'0') + ".XML";
+				string strFilename					= m_database.Directory + Path.DirectorySeparatorChar + "M" + strID.PadLeft(8,'0') + ".XML";
 				DataTable dataTableAppend			= combine.ReadProtocol(strFilename, string.Empty, fieldsMeasurementTypes.GetField(strMeasType));
 				// Spaltennamen der Variablen überschreiben
 				for (int iCol = 1; iCol < dataTableAppend.Columns.Count; iCol++)
@@ -1734,7 +1734,7 @@ namespace Obbera.Modul.HeatingSystem
 				}
 			}
 			
-			string strFilenameOut	= m_database.Directory + "\\M" + strMeasurementID.PadLeft(8,'0') + ".XML";
+			string strFilenameOut	= m_database.Directory + Path.DirectorySeparatorChar + "M" + strMeasurementID.PadLeft(8,'0') + ".XML";
 			combine.WriteProtocol(m_database, dataTable, strFilenameOut, strMeasurementID, true);
 
 			// Messungen anzeigen mit Markierung auf letzte Messung

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ComSoft;
+using DalmeRex;
+using NUnit.Framework;
+using SydaTia;
+
+namespace Tests
+{
+    // Jobs of issue 7 run through the main window as the program creates the modules (018 customers, 019 heating systems).
+    [TestFixture, Apartment(System.Threading.ApartmentState.STA)]
+    public class CustomerSystemTests
+    {
+        private Database m_db;
+        private MainForm m_form;
+        private readonly List<string> m_dialogs = new List<string>();
+        private readonly Timer m_timer = new Timer { Interval = 200 };
+
+        [SetUp]
+        public void Start()
+        {
+            m_db = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "H7-" + Guid.NewGuid().ToString("N")));
+            Config config = new Config(m_db) { HasFolder = true, HasHeizungscheck = true, IsObbera330 = true };
+            m_form = new MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
+            m_form.Show();
+            m_dialogs.Clear();
+            m_timer.Tick += CloseDialogs;
+            m_timer.Start();
+        }
+
+        [TearDown]
+        public void Stop()
+        {
+            m_timer.Stop();
+            m_timer.Tick -= CloseDialogs;
+            m_form.Dispose();
+            m_db.disconnect();
+        }
+
+        // message boxes answer No (e.g. "save the changes?") and are recorded
+        private void CloseDialogs(object sender, EventArgs e)
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != m_form && f.Modal).ToList())
+            {
+                m_dialogs.Add(string.Join(" ", All(f).Select(c => c.Text)));
+                f.DialogResult = DialogResult.No;
+            }
+        }
+
+        private static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
+
+        private void Set(string name, string text) { All(m_form).First(c => c.Name == name && c.Visible).Text = text; }
+
+        private void Click(string text) { All(m_form).OfType<Button>().First(b => b.Visible && b.Text == text).PerformClick(); Application.DoEvents(); }
+
+        private object Private(string field) { return m_form.ActiveModul.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_form.ActiveModul); }
+
+        private string Scalar(string sql) { return Convert.ToString(m_db.FillDataSet(sql).Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault()); }
+
+        private void NewCustomer(string id, string lastName, string city)
+        {
+            Assert.That(m_form.ActivateModul(40), Is.True);
+            Set("CustomerIDShown", id);
+            Set("LastName", lastName);
+            Set("City", city);
+            Click("Ready");
+        }
+
+        private void NewSystem(string identifier)
+        {
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            Set("Identifier", identifier);
+            Click("Ready");
+        }
+
+        [Test]
+        public void NewCustomerSavesRefusesEmptyNameAndUsedId()
+        {
+            NewCustomer("100", "", "Berlin");
+            Assert.That(Scalar("SELECT COUNT(*) FROM Customer"), Is.EqualTo("0"));
+            NewCustomer("100", "Miller", "Berlin");
+            NewCustomer("100", "Other", "Bonn");
+            Assert.That(m_dialogs.Count, Is.EqualTo(1));
+            Assert.That(Scalar("SELECT LastName || '/' || City FROM Customer WHERE CustomerIDShown = '100'"), Is.EqualTo("Miller/Berlin"));
+            Assert.That(Scalar("SELECT COUNT(*) FROM Customer"), Is.EqualTo("1"));
+        }
+
+        [Test]
+        public void ChangeCustomerUpdatesTheRow()
+        {
+            NewCustomer("7", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(30), Is.True);
+            Set("City", "Hamburg");
+            Click("Ready");
+            Assert.That(Scalar("SELECT City FROM Customer"), Is.EqualTo("Hamburg"));
+        }
+
+        [Test]
+        public void SearchCustomerListsAllCustomers()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("2", "Schmidt", "Munich");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            object grid = Private("m_ultraGridList");
+            System.Data.DataSet list = (System.Data.DataSet)grid.GetType().GetProperty("DataSource").GetValue(grid);
+            Assert.That(list.Tables[0].Rows.Count, Is.EqualTo(2));
+        }
+
+        [Test]
+        public void NewSystemSavesAndDetailsShowIt()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Assert.That(Scalar("SELECT Identifier FROM System"), Is.EqualTo("Boiler room"));
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(110));
+            Assert.That(m_form.ActivateModul(20), Is.True);
+        }
+
+        [Test]
+        public void SystemMaskRefusesAbsolutePressureOutOfRange()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            object mask = Private("m_systemMask");
+            MethodInfo setPressure = mask.GetType().GetMethod("SetAbsolutePressure", BindingFlags.Instance | BindingFlags.NonPublic);
+            object[] args = { new FieldList() };
+            ((FieldList)args[0]).AddField("AbsPressure", "50");
+            Assert.That(setPressure.Invoke(mask, args), Is.False); // kPa by default: 500 hPa is under 590
+            ((FieldList)args[0]).SetField("AbsPressure", "100");
+            Assert.That(setPressure.Invoke(mask, args), Is.True);
+            Assert.That(float.Parse(((FieldList)args[0]).GetField("AbsPressure")), Is.EqualTo(1000f));
+            MethodInfo boilerYear = mask.GetType().GetMethod("IsBoilerYearValid", BindingFlags.Instance | BindingFlags.NonPublic);
+            object[] year = { new FieldList() };
+            ((FieldList)year[0]).AddField("BoilerYear", (DateTime.Now.Year + 1).ToString());
+            Assert.That(boilerYear.Invoke(mask, year), Is.False);
+        }
+
+        [Test]
+        public void SystemModulsShowForTheirProgramType()
+        {
+            Assert.That(m_form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 10, 20, 30, 40, 90, 110, 130, 140, 150 }));
+            Assert.That(m_form.ActivateModul(150), Is.True);
+        }
+    }
+}
