@@ -732,7 +732,7 @@ namespace Obbera.Modul.ReportDesign
 			m_buttonExport.Enabled = false;
 
 			DalmeRex.Config config = new DalmeRex.Config(m_database);
-			m_translateType = ElnoRex.MeasureTypes.TranslateNames(m_database, m_programType);
+			m_translateType = MeasureTypes.TranslateNames(m_database, m_programType);
 			// Spezialmessung (online) ist nicht Loggerprogramm: aus Liste der Messtypen entfernen
 			m_translateType.RemoveField("349");
 			for (int i=0; i<m_translateType.Count; i++)

@@ -15,6 +15,7 @@ using Obbera.UI;
 //////////////////////////////////////////////////////////////////////
 namespace BrateVan
 {
+#if BRATEVAN_SECOND_COPY // built from BrateVan/Events.cs
 	#region TFieldAddedEventArgs
 
 	public class TFieldAddedEventArgs : EventArgs
@@ -79,6 +80,7 @@ namespace BrateVan
 
 	#endregion
 
+#endif
 	#region TActualFieldCanegdEventArgs
 
 	/////////////////////////////////////////////////////////

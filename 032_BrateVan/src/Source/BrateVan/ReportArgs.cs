@@ -16,7 +16,13 @@ namespace BrateVan
 		/// <summary>
 		/// Generic DataSheet
 		/// </summary>
-		DataSheet
+		DataSheet,
+
+		// names other versions' callers use for the same report kinds
+		Report = PrintReport, ReportOriginal = PrintReport, Print = PrintReport, Log = PrintReport, Data = PrintReport,
+		MeasureData = PrintReport, Form = PrintReport, Ansi = PrintReport, REFRIGERANT = PrintReport,
+		Entry = EntryReport, DataEntryForm = EntryReport, dataEntry = EntryReport, SaveToDatabase = EntryReport,
+		HeatingSystem = DataSheet, DataInput = DataSheet, Inspection = DataSheet
 	}
 	#endregion
 
@@ -44,7 +50,9 @@ namespace BrateVan
 		/// <summary>
 		/// Time.
 		/// </summary>
-		time
+		time,
+
+		Alphanumeric = alphanumeric, Numeric = numeric, Digits = digits, Time = time
 	}
 	#endregion
 
@@ -58,7 +66,13 @@ namespace BrateVan
 		tableField,
 		entryField,
 		checkBoxField,
-		button
+		button,
+
+		Text = staticField, Field = dataField, Graphics = graphicsField, Chart = chartField, Table = tableField,
+		Entry = entryField, CheckBox = checkBoxField, Button = button,
+		InputField = entryField, TRFT_TextBox = entryField, TRFT_NewTextBox = entryField,
+		/// <summary>Computed field of other versions; no template of this library has it.</summary>
+		Formula
 	}
 	#endregion
 
@@ -71,7 +85,9 @@ namespace BrateVan
 		standard,
 		special,
 		barcode,
-		crossbox
+		crossbox,
+
+		Standard = standard, Special = special, Barcode = barcode, CrossBox = crossbox
 	}
 	#endregion
 

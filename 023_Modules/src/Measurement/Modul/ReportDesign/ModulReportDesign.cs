@@ -13,7 +13,7 @@ using Obbera.UI;
 using Obbera.UI.Errors;
 using Obbera.UI.Vista;
 using Obbera.UI.Controls;
-using ElnoRex;
+using DB = DalmeRex;
 
 namespace Obbera.Modul.ReportDesign
 {
@@ -308,10 +308,10 @@ namespace Obbera.Modul.ReportDesign
 			this.OnReportTemplateChanged(this, EventArgs.Empty);
 			m_report.ReportFields.ValueChanged += new EventHandler(this.OnReportTemplateChanged);
 
-			m_designControl.FieldAdded += new TFieldAddedEventHandler(this.OnFieldAdded);
-			m_designControl.FieldDeleted += new TFieldDeletedEventHandler(this.OnFieldDeleted);
+			m_designControl.FieldAdded += new TDesignControl.TFieldAddedEventHandler(this.OnFieldAdded);
+			m_designControl.FieldDeleted += new TDesignControl.TFieldDeletedEventHandler(this.OnFieldDeleted);
 			m_designControl.FieldMoved += new EventHandler(this.OnFieldMoved);
-			m_designControl.ActualFieldChanged += new TActualFieldChangedEventHandler(this.OnActualFieldChanged);
+			m_designControl.ActualFieldChanged += new TDesignControl.TActualFieldChangedEventHandler(this.OnActualFieldChanged);
 
 			m_previewControl = new PrintPreviewControl();
 			pagePreview.Controls.Add(m_previewControl);

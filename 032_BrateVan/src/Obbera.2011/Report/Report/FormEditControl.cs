@@ -40,6 +40,11 @@ namespace BrateVan {
 		public Bitmap Chart
 		{
 			get {return chart;}
+			set {chart=value;}
+		}
+		public bool IsColor
+		{
+			get {return bLoadChart;}
 		}
 		private bool bLoadChart;
 		private string strParameter;
@@ -48,6 +53,7 @@ namespace BrateVan {
 
 	public delegate void FormButtonEventHandler(Object sender, FormButtonEventArgs e);
 
+#if BRATEVAN_SECOND_COPY // built from C++NET2010/BrateVan/FormButtonEventArgs.cs
 	public class FormButtonEventArgs: System.EventArgs
 	{
 		public FormButtonEventArgs(string buttonID)
@@ -60,9 +66,11 @@ namespace BrateVan {
 		}
 		private string buttonID;
 	}
+#endif
 
 	public delegate void EntryFieldChangedEventHandler(Object sender, EntryFieldChangedEventArgs e);
 
+#if BRATEVAN_SECOND_COPY // built from C++NET2010/BrateVan/EntryFieldChangedEventArgs.cs
 	public class EntryFieldChangedEventArgs: System.EventArgs
 	{
 		public EntryFieldChangedEventArgs(bool bRequired, float fMinValue, float fMaxValue, string strHint)
@@ -93,6 +101,7 @@ namespace BrateVan {
 		private float maxValue;
 		private string hint;
 	}
+#endif
 	#endregion
 
 	public class FormEditControl: System.Windows.Forms.UserControl

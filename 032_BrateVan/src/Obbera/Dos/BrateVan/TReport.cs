@@ -7,6 +7,7 @@ using System.Resources;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.IO;
+using Base = SydaTia;
 
 namespace BrateVan
 {

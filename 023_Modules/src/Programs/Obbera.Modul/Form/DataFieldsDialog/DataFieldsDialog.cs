@@ -7,6 +7,7 @@ using EReport = BrateVan;
 using EUI = Obbera.UI;
 using Infragistics.Win.UltraWinToolbars;
 using ControlDrawing = System.Drawing;
+using Bitmap = Obbera.Modul.ReportDesign.DataFieldImage;
 using System.Windows.Forms;
 namespace Obbera.Modul.ReportDesign
 {
