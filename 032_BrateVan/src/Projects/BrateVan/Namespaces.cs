@@ -1,2 +1,2 @@
-// Namespace that DataTablePrinter.cs names in a `using` line (another version's layout); nothing of it is used.
+// Namespace that DataTablePrinter.cs imports; no type of it is used.
 namespace Obbera.Data { }
