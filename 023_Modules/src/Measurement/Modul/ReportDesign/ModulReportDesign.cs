@@ -13,6 +13,7 @@ using Obbera.UI;
 using Obbera.UI.Errors;
 using Obbera.UI.Vista;
 using Obbera.UI.Controls;
+using ElnoRex;
 using DB = DalmeRex;
 
 namespace Obbera.Modul.ReportDesign
