@@ -926,6 +926,7 @@ namespace Obbera.Modul.ReportDesign
         private TreeView            m_treeView;
         private EUI.Controls.TInfoBox         m_infoField;
         private EUI.Controls.TButtonX         m_buttonOK;
+        private TreeNode m_nodeChosen;
         private EUI.Controls.TButtonX         m_buttonCancel;
 
         /// <summary>
@@ -1004,10 +1005,10 @@ namespace Obbera.Modul.ReportDesign
             Controls.Add(m_panel);
 
             ImageList imageList = new ImageList();
-            ControlDrawing.Bitmap bmFolder = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Folder16");
+            ControlDrawing.Bitmap bmFolder = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Folder16") ?? new ControlDrawing.Bitmap(16, 16);
 			bmFolder.MakeTransparent(bmFolder.GetPixel(0, 0));
             imageList.Images.Add(bmFolder);
-            ControlDrawing.Bitmap bmText = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Text16");
+            ControlDrawing.Bitmap bmText = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Text16") ?? new ControlDrawing.Bitmap(16, 16);
 			bmText.MakeTransparent(bmText.GetPixel(0, 0));
             imageList.Images.Add(bmText);
 
@@ -1411,6 +1412,7 @@ namespace Obbera.Modul.ReportDesign
         private void OnButtonOK(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;
+            m_nodeChosen = m_treeView.SelectedNode; // Mono clears SelectedNode when the dialog closes
             ClearEventHandlers();
             Close();
         }
@@ -1466,10 +1468,10 @@ namespace Obbera.Modul.ReportDesign
         {
             get
             {
-                if (m_treeView.SelectedNode == null)
+                if (m_nodeChosen == null)
                     return null;
 
-                string strInternationalName = (string)m_treeView.SelectedNode.Tag;
+                string strInternationalName = (string)m_nodeChosen.Tag;
                 return strInternationalName;
             }
         }
@@ -1481,10 +1483,10 @@ namespace Obbera.Modul.ReportDesign
         {
             get
             {
-                if (m_treeView.SelectedNode == null)
+                if (m_nodeChosen == null)
                     return null;
 
-                string strName = (string)m_treeView.SelectedNode.Tag;
+                string strName = (string)m_nodeChosen.Tag;
 
                 string strFeldName = m_fieldsReport.GetField(strName);
                 if (strFeldName.Length == 0 )
