@@ -4,13 +4,14 @@ using System.Data;
 using System.Windows.Forms;
 using System.Resources;
 using Infragistics.Win.UltraWinGrid;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 
 namespace Obbera.Modul.HeatingSystem
 {
+    using Customer = DalmeRex.Customer;
     internal class ComplianceThirdPartyTesterMask : TabPageSystem
     {
         public event SystemFinishedEventHandler finished;
