@@ -107,5 +107,67 @@ namespace Tests
                 form.Close();
             }
         }
+    
+        /// <summary>Types the file name into Mono's file dialog and confirms it.</summary>
+        static void AnswerFileDialog(Form f, string file)
+        {
+            ComboBox name = FindAll<ComboBox>(f).First(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            name.Text = file;
+            ((Button)f.AcceptButton).PerformClick();
+        }
+
+        static System.Collections.Generic.IEnumerable<T> FindAll<T>(Control parent) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is T) yield return (T)c;
+                foreach (T inner in FindAll<T>(c)) yield return inner;
+            }
+        }
+
+        [Test]
+        public void UserMeasureTypeIsCreatedExportedAndImported()
+        {
+            string folder = NewFolder();
+            Database database = Program.OpenDatabase(folder);
+            Config config = new Config(database);
+            config.IsObbera350 = true;
+            config.setValueLongMachine("UserMeasPgm.350.10000", "<Program><StopCondition>1</StopCondition><Cycle>2</Cycle><Counts>50</Counts></Program>");
+            using (MainForm form = new MainForm(database, ProgramType.ProgramLoggerEvaluation))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(2000), Is.True);
+                object modul = form.ActiveModul;
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Flue test"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonNew").PerformClick();
+                ListView list = Get<ListView>(modul, "m_dataListSelect");
+                ListViewItem item = list.Items.Cast<ListViewItem>().First(i => i.Text == "Flue test");
+                Assert.That(item.SubItems[2].Text, Is.EqualTo("10000"));
+                item.Selected = true;
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageLoggerProgramm").Tab.Selected = true;
+                FieldList programme = Get<Obbera.UI.Controls.TDisplayList>(modul, "m_displayLoggerProgramm").FieldList;
+                Assert.That(programme.GetField("Cycle"), Is.EqualTo("2"));
+                Assert.That(programme.GetField("Counts"), Is.EqualTo("50"));
+
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageMeasureRanges").Tab.Selected = true;
+                Get<RadioButton>(modul, "m_radioDefaultRanges").Checked = true;
+                Get<NumericUpDown>(modul, "m_numericStart1").Value = 3;
+                Get<NumericUpDown>(modul, "m_numericCount1").Value = 4;
+                Get<Button>(modul, "m_buttonSaveRanges").PerformClick();
+                Assert.That(config.getValueLongMachine("MeasureRanges.10000", ""), Does.StartWith("2$4$"));
+
+                string zip = Path.Combine(folder, "Flue test copy.zip");
+                OnNextDialog(f => AnswerFileDialog(f, zip));
+                Get<Button>(modul, "m_buttonExport").PerformClick();
+                Assert.That(File.Exists(zip), Is.True);
+
+                OnNextDialog(f => AnswerFileDialog(f, zip));
+                Get<Button>(modul, "m_buttonImport").PerformClick();
+                Assert.That(list.Items.Cast<ListViewItem>().Any(i => i.Text == "Flue test copy" && i.SubItems[2].Text == "10001"), Is.True);
+                Assert.That(config.getValueLongMachine("MeasureRanges.10001", ""), Is.EqualTo(config.getValueLongMachine("MeasureRanges.10000", "")));
+                form.Close();
+            }
+        }
     }
 }
+
