@@ -13,7 +13,7 @@ using Obbera.Modul.Compliance.TabPages;
 
 namespace Obbera.Modul.Compliance
 {
-    public class PreCalibration : Obbera.Modul.Compliance.Interface
+    public class PreCalibration : Obbera.Modul.Interface
     {
         private const string CalibrationSettingConfigName = "PreCaliCalibrationSetting";
         private const string MeasurementSettingConfigName = "PreCaliMeasurementSetting";
@@ -35,7 +35,7 @@ namespace Obbera.Modul.Compliance
             _rm = new ResourceManager("Obbera.Modul.Compliance.ModulCompliance", this.GetType().Assembly);
         }
 
-        public override bool ShowModul(ProgramType programType, SydaTia.UserRights userRights, Config config)
+        public override bool ShowModul(ProgramType programType, UserRights userRights, Config config)
         {
             return (config.HasComplianceTest);
         }

@@ -13,7 +13,7 @@ using Obbera.Modul.Compliance.TabPages;
 
 namespace Obbera.Modul.Compliance
 {
-    public class Repeatability : Obbera.Modul.Compliance.Interface
+    public class Repeatability : Obbera.Modul.Interface
     {
         private const string CalibrationSettingConfigName = "RepeatabilityCalibrationSetting";
         private const string MeasurementSettingConfigName = "RepeatabilityCaliMeasurementSetting";
@@ -37,7 +37,7 @@ namespace Obbera.Modul.Compliance
             _rm = new ResourceManager("Obbera.Modul.Compliance.ModulCompliance", this.GetType().Assembly);
         }
 
-        public override bool ShowModul(ProgramType programType, SydaTia.UserRights userRights, Config config)
+        public override bool ShowModul(ProgramType programType, UserRights userRights, Config config)
         {
             _config = config;
             return (config.HasComplianceTest);

@@ -8,6 +8,7 @@ using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using NValidate.Framework;
 using DalmeRex;
+using Instrument = ElnoRex;
 
 namespace Obbera.Modul.Compliance.TabPages
 {

@@ -15,6 +15,8 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTabControl;
+using ViewStyle = Infragistics.Win.UltraWinGrid.ViewStyle;
+using ToolTip = System.Windows.Forms.ToolTip;
 
 namespace Obbera.Modul.Compliance {
 class TabPageMeasurement : UltraTab {

@@ -328,7 +328,7 @@ namespace Obbera.Modul.Compliance
 
         private void FillComboBoxWithAvailableTemplates()
         {
-            Report report = new Report(_database);
+            DalmeRex.Report report = new DalmeRex.Report(_database);
             string measurementType = new Config(_database).ComplianceCustomTemplateType.ToString();
             string longestType = "";
             for (int i = 0; i < _translateType.Count; i++)

@@ -11,6 +11,10 @@ namespace Obbera.Modul.Compliance
         EPA        = 1,
         ASTM6522   = 2,
         UserDefined = 99,
+        Off         = 100,
+        Unknown     = 101,
+        Automatic   = 102,
+        Manual3     = 103,
     }
 
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Obbera.UI.Controls;
 using Obbera.UI.Graph;
+using Base = SydaTia;
 
 namespace Obbera.Modul.Compliance.TabPages
 {

@@ -19,6 +19,7 @@ using ElnoRex;
 using Obbera.UI.Controls;
 using BrateVan;
 using NValidate;
+using ViewStyle = Infragistics.Win.UltraWinGrid.ViewStyle;
 
 namespace Obbera.Modul.Compliance
 {

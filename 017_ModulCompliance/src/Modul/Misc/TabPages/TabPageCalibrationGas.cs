@@ -8,6 +8,7 @@ using Infragistics.Win.UltraWinTabControl;
 using ObberaD = DalmeRex;
 using SydaTia;
 using Obbera.UI.Controls;
+using ColumnStyle = System.Windows.Forms.ColumnStyle;
 
 
 namespace Obbera.Modul.Compliance.TabPages

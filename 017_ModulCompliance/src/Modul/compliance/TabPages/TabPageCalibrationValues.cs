@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using SydaTia;
 using DalmeRex;
 using Obbera.UI;
+using Obbera.UI.Controls;
+using ColumnStyle = System.Windows.Forms.ColumnStyle;
 
 namespace Obbera.Modul.Compliance.TabPages
 {

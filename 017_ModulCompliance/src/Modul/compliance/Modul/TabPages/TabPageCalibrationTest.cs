@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using SydaTia;
-using Obbera.Modul.Compliance.UserControls;
+
 using Obbera.UI;
 using Obbera.UI.Controls;
 using System.Resources;

@@ -34,6 +34,7 @@ namespace Obbera.Modul.Compliance
     [Flags]
     internal enum ReportParts : uint
     {
+        None                =  0,
         TestResults         =  1,
         RecordedData        =  2,
         PrePostTest         =  4,
