@@ -17,6 +17,7 @@ using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTabControl;
 using ViewStyle = Infragistics.Win.UltraWinGrid.ViewStyle;
 using ToolTip = System.Windows.Forms.ToolTip;
+using AppearanceBase = Infragistics.Win.Appearance;
 
 namespace Obbera.Modul.Compliance {
 class TabPageMeasurement : UltraTab {

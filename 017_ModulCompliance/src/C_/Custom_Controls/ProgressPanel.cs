@@ -293,7 +293,7 @@ namespace Obbera.Modul.Compliance.TabPages
         {
             TableLayoutPanel grid = new TableLayoutPanel();
             grid.SuspendLayout();
-            grid.Dock = DockStyle.Fill;
+            grid.Dock = DockStyle.Fill; grid.ColumnCount = 6; grid.RowCount = 4;
             grid.Location = new Point(0, 0);
             grid.RowStyles.Add(new RowStyle(SizeType.Absolute, 2f));
             grid.RowStyles.Add(new RowStyle(SizeType.Absolute, 40f));

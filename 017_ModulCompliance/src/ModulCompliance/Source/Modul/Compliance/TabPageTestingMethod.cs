@@ -44,6 +44,7 @@ namespace Obbera.Modul.Compliance
             _radioEPA.Text = Localize.GetText(_rm, "Radio.EPA.Text");
             _radioEPA.Left = _radioCTM034.Left;
             _radioEPA.Top = _radioCTM034.Bottom + 8;
+            TabPage.Controls.Add(_radioEPA);
 
             // create ASTM6522 option
             _radioASTM6522 = new RadioButton();
@@ -51,6 +52,7 @@ namespace Obbera.Modul.Compliance
             _radioASTM6522.Text = Localize.GetText(_rm, "Radio.ASTM6522.Text");
             _radioASTM6522.Left = _radioCTM034.Left;
             _radioASTM6522.Top = _radioEPA.Bottom + 8;
+            TabPage.Controls.Add(_radioASTM6522);
 
             // create User Defined option
             _radioUserDefined = new RadioButton();
@@ -58,7 +60,7 @@ namespace Obbera.Modul.Compliance
             _radioUserDefined.Enabled = true;
             _radioUserDefined.Text = Localize.GetText(_rm, "Radio.UserDefined.Text");
             _radioUserDefined.Left = _radioCTM034.Left;
-            _radioUserDefined.Top = _radioCTM034.Bottom + 8;
+            _radioUserDefined.Top = _radioASTM6522.Bottom + 8;
             TabPage.Controls.Add(_radioUserDefined);
 
             // set radio button according to the entry in the config table
