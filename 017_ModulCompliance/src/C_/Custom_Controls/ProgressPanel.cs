@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Obbera.UI.Controls;
 using Obbera.UI.Graph;
+using Base = SydaTia;
 
 namespace Obbera.Modul.Compliance.TabPages
 {
@@ -292,7 +293,7 @@ namespace Obbera.Modul.Compliance.TabPages
         {
             TableLayoutPanel grid = new TableLayoutPanel();
             grid.SuspendLayout();
-            grid.Dock = DockStyle.Fill;
+            grid.Dock = DockStyle.Fill; grid.ColumnCount = 6; grid.RowCount = 4;
             grid.Location = new Point(0, 0);
             grid.RowStyles.Add(new RowStyle(SizeType.Absolute, 2f));
             grid.RowStyles.Add(new RowStyle(SizeType.Absolute, 40f));
