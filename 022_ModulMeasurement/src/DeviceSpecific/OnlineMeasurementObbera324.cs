@@ -13,7 +13,7 @@ using ElnoRex;
 using ElnoRex.Obbera350_2010;
 using ElnoRex.Obbera330Factory;
 using ElnoRex.FluegasMatrix;
-using ElnoRex.DeviceGraphics;
+using DB = DalmeRex;
 using Obbera.Modul;
 using Obbera.UI.Controls;
 using NValidate.Framework;

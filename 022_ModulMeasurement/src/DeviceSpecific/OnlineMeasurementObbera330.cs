@@ -16,7 +16,7 @@ using ElnoRex;
 using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex.FluegasMatrix;
-using ElnoRex.DeviceGraphics;
+using DB = DalmeRex;
 using Obbera.Modul;
 using Obbera.UI.Controls;
 

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using InstrumentObbera312;
+using ElnoRex.Obbera312;
 using SydaTia;
 using DalmeRex;
 using System.Resources;

@@ -8,6 +8,7 @@ using Infragistics.Win.UltraWinTabControl;
 
 namespace Obbera.Modul.Measurement
 {
+    using Instrument = ElnoRex;
     public class OnlineMeasurementObbera320 : OnlineMeasurementObbera330
     {
         public OnlineMeasurementObbera320()

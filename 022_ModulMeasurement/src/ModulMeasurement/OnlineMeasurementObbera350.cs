@@ -6,8 +6,8 @@ using Obbera.UI;
 using Obbera.UI.Controls;
 using SydaTia;
 using ElnoRex;
-using InstrumentObbera350;
-using InstrumentObbera350_2010;
+using ElnoRex.Obbera350;
+using ElnoRex.Obbera350_2010;
 
 using System.Reflection;
 

@@ -11,7 +11,7 @@ using SydaTia;
 using ElnoRex;
 using ElnoRex.UnitConversion;
 using BrateVan;
-using Obbera.Modul.Interface;
+using DB = DalmeRex;
 using DalmeRex;
 using System.Data.Common;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
@@ -24,7 +24,7 @@ using Infragistics.Win;
 
 namespace Obbera.Modul.Measurement
 {
-	public partial class ViewMeasurement : Obbera.Modul.Interface.Interface
+	public partial class ViewMeasurement : Interface
 	{
 		public FieldList[] GetAllFields(int iMeasureType)
 		{

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
 using SydaTia;
-using Obbera.Modul.Interface;
+using Obbera.Modul;
 using DalmeRex;
 using Obbera.UI;
 using Obbera.UI.Controls;

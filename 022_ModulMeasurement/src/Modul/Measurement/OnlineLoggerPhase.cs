@@ -3,8 +3,6 @@ using System.Data.OleDb;
 using System.Windows.Forms;
 
 using Obbera;
-using ElnoRex.Base;
-using ElnoRex.Comm;
 
 namespace Obbera.Modul.Measurement
 {

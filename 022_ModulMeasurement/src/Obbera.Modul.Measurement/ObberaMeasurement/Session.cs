@@ -75,7 +75,7 @@ namespace Obbera.Modul.Measurement
         /// <summary>
         /// Display values in a list.
         /// </summary>
-        public Obbera.UI.TListView ListTable;
+        public TListView ListTable;
         /// <summary>
         /// Display values in a graph.
         /// </summary>

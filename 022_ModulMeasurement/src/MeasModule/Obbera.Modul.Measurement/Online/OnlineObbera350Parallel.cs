@@ -26,9 +26,11 @@ using Obbera.UI.Forms;
 using Obbera.UI.DisplayOrder;
 using ElnoRex.Obbera350;
 using SydaTia.Log;
+using DB = DalmeRex;
 
 namespace Obbera.Modul.Measurement
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
 	/// <summary>
 	/// Parallel measurement with the obbera 350 M
 	/// </summary>

@@ -7,6 +7,8 @@ using SydaTia;
 using ElnoRex;
 using Obbera.UI.Errors;
 using DalmeRex;
+using DB = DalmeRex;
+using Obbera.Module.Measurement.Formula;
 
 namespace Obbera.Modul.Measurement
 {
