@@ -15,7 +15,7 @@ using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinScrollBar;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
-using ICSharpCode.SharpZipLib.Checksum;
+using ICSharpCode.SharpZipLib.Checksums;
 using ICSharpCode.SharpZipLib.Zip;
 using Obbera.UI;
 using Obbera.UI.Vista;
