@@ -14,6 +14,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.HeatingSystem
 {
+	using Measurement = DalmeRex.Measurement;
 	/// <summary>
 	/// Read locations from device
 	/// </summary>
@@ -210,7 +211,7 @@ namespace Obbera.Modul.HeatingSystem
 			catch
 			{
 				// device is unplugged, get out of here
-				Errors.Error.showError(m_rm, 11071);
+				UI.Errors.Error.showError(m_rm, 11071);
 				DialogResult = DialogResult.Cancel;
 				Close();
 			}
