@@ -17,6 +17,7 @@ using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex.FluegasMatrix;
 using DB = DalmeRex;
+using Base = SydaTia;
 using Obbera.Modul;
 using Obbera.UI.Controls;
 

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using Infragistics.Win;
 using System.Data;
 using DalmeRex;
+using DB = DalmeRex;
+using Appearance = Infragistics.Win.Appearance;
 using System.Threading;
 using BrateVan;
 using System.IO;

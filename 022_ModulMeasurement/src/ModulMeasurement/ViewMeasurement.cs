@@ -33,7 +33,7 @@ namespace Obbera.Modul.Measurement
 
 			#region Company and Customer
 
-			FieldList measureTypeNames = ElnoRex.MeasureTypes.TranslateNames(m_database, m_programType);
+			FieldList measureTypeNames = DalmeRex.MeasureTypes.TranslateNames(m_database, m_programType);
 			string strMeasureEditType = measureTypeNames.GetField(this.m_iType.ToString());
 			fieldlist[0].AddField("Print.MeasureType", strMeasureEditType);
 			string strMeasurePrintType = measureTypeNames.GetField(iMeasureType.ToString());

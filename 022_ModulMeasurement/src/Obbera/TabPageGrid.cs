@@ -15,6 +15,7 @@ using Infragistics.Win.UltraWinGrid;
 
 namespace Obbera.Modul.Measurement
 {
+	using Instrument = ElnoRex;
 	internal class TabPageGrid : TabPageView
 	{
 		#region members

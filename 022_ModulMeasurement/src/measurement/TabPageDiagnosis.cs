@@ -4,6 +4,7 @@ using Obbera.Modul;
 using DalmeRex;
 using Obbera.UI.Errors;
 using Infragistics.Win;
+using Appearance = Infragistics.Win.Appearance;
 using Infragistics.Win.UltraWinTabControl;
 using Obbera.UI.Controls;
 using System.Resources;

@@ -10,6 +10,7 @@ using System.Resources;
 using System.Windows.Forms;
 using SydaTia;
 using DalmeRex;
+using DB = DalmeRex;
 using ElnoRex;
 using ElnoRex.UnitConversion;
 using BrateVan;

@@ -27,6 +27,7 @@ using ElnoRex;
 
 namespace Obbera.Modul.Measurement
 {
+	using SortComparerInteger = Obbera.Modul.Customer.SortComparerInteger;
 	/// <summary>
 	/// Summary description for SearchMeasurement.
 	/// </summary>

@@ -284,7 +284,7 @@ namespace Obbera.Modul.Measurement
           fields.AddField(Localize.GetText(m_rm, "Label.ZIP330.Text"), fieldSystem.GetField("ZIPCode"));
         }
         fields.AddField(string.Empty, string.Empty);
-        FieldList fieldMeasureType = ElnoRex.MeasureTypes.TranslateNames(m_database, m_programType);
+        FieldList fieldMeasureType = DalmeRex.MeasureTypes.TranslateNames(m_database, m_programType);
         string sType = fieldMeasureType.GetField(m_iType.ToString());
         fields.AddField(Localize.GetText(m_rm, "Column.Type.Text"), sType);
 

@@ -29,9 +29,12 @@ using ElnoRex.Obbera312;
 using ElnoRex.Obbera350;
 using Obbera.Module.Measurement.Formula;
 using BrateVan;
+using DB = DalmeRex;
+using Log = SydaTia.Log;
 
 namespace Obbera.Modul.Measurement
 {
+	using Customer = DalmeRex.Customer;
 	public abstract class OnlineMeasurement : Interface
 	{
 		private const int MAX_SESSIONS = 9;
