@@ -12,6 +12,7 @@ using Obbera.Module.Measurement.Formula;
 
 namespace Obbera.Modul.Measurement
 {
+	using UI = Obbera.UI;
 	/// <summary>
 	/// Modul for calculating user defined additional columns with formulas.
 	/// </summary>
