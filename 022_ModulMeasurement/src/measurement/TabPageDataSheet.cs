@@ -15,6 +15,7 @@ using System.Windows.Forms;
 
 namespace Obbera.Modul.Measurement
 {
+	using HeatingSystem = DalmeRex.HeatingSystem;
     class TabPageDataSheet : TabPageView
     {
         private Database m_database;

@@ -29,6 +29,7 @@ using Localize = SydaTia.Localize;
 
 namespace Obbera.Modul.Measurement
 {
+	using HeatingSystem = DalmeRex.HeatingSystem;
 	public partial class ViewMeasurement : Interface
 	{
 		public override int Activate ( System.Windows.Forms.Panel panel, DalmeRex.Database database )

@@ -28,6 +28,7 @@ using ElnoRex;
 namespace Obbera.Modul.Measurement
 {
 	using SortComparerInteger = Obbera.Modul.Customer.SortComparerInteger;
+	using HeatingSystem = DalmeRex.HeatingSystem;
 	/// <summary>
 	/// Summary description for SearchMeasurement.
 	/// </summary>

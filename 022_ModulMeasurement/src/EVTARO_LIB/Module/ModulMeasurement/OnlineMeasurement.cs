@@ -35,6 +35,7 @@ using Log = SydaTia.Log;
 namespace Obbera.Modul.Measurement
 {
 	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
 	public abstract class OnlineMeasurement : Interface
 	{
 		private const int MAX_SESSIONS = 9;

@@ -31,6 +31,8 @@ using DB = DalmeRex;
 namespace Obbera.Modul.Measurement
 {
 	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using MeasureTypes = DalmeRex.MeasureTypes;
+	using FormulaTranslation = Obbera.Module.Measurement.Formula.FormulaTranslation;
 	/// <summary>
 	/// Parallel measurement with the obbera 350 M
 	/// </summary>
