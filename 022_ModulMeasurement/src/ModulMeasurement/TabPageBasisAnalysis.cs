@@ -396,7 +396,7 @@ namespace Obbera.Modul.Measurement
             DirectoryInfo directoryInfo = new DirectoryInfo(fileInfo.DirectoryName);
 
             Process process = new Process();
-            process.StartInfo.FileName = directoryInfo + "\\EMonAnalysis.exe";
+            process.StartInfo.FileName = Path.Combine(directoryInfo.FullName, "EMonAnalysis.exe");
             process.StartInfo.Arguments = "'" + eMonFileName + "' '" + eMonResult + "'";
 
             OnProgress(1, 30, false);

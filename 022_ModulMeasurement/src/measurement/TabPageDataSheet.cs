@@ -155,10 +155,10 @@ namespace Obbera.Modul.Measurement
             // Formular laden
             this.m_report = new TReport(m_database);
 
-            string strTemplatePath = m_database.Directory + "\\D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
+            string strTemplatePath = m_database.Directory + Path.DirectorySeparatorChar + "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
             if (!File.Exists(strTemplatePath))
             {
-                strTemplatePath = m_database.Directory + "\\D0000001000.xml";
+                strTemplatePath = m_database.Directory + Path.DirectorySeparatorChar + "D0000001000.xml";
             }
             m_report.ReadTemplate(strTemplatePath, ReportType.Inspection, m_programType);
 

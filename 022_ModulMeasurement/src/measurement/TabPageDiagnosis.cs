@@ -156,7 +156,7 @@ namespace Obbera.Modul.Measurement
             zipFile.Write(buffer, 0, buffer.Length);
 
             // Hydraulische Anlage (Bild)
-            string systemImagePath = m_database.Directory + "\\T" + strFormularID.PadLeft(8, '0') + ".bmp";
+            string systemImagePath = m_database.Directory + Path.DirectorySeparatorChar + "T" + strFormularID.PadLeft(8, '0') + ".bmp";
             if (File.Exists(systemImagePath))
             {
                 stream = File.OpenRead(systemImagePath);
@@ -195,7 +195,7 @@ namespace Obbera.Modul.Measurement
                 sw.WriteEndElement();
                 sw.WriteEndDocument();
                 sw.Close();
-                string strPath = Path.GetTempPath() + "\\$Formular$.xml";
+                string strPath = Path.GetTempPath() + "$Formular$.xml";
                 try
                 {
                     StreamWriter file = new StreamWriter(strPath);
@@ -225,7 +225,7 @@ namespace Obbera.Modul.Measurement
 
 
             // Hydraulische Anlage (schematisch)
-            string systemPath = m_database.Directory + "\\T" + strFormularID.PadLeft(8, '0') + ".xml";
+            string systemPath = m_database.Directory + Path.DirectorySeparatorChar + "T" + strFormularID.PadLeft(8, '0') + ".xml";
             if (File.Exists(systemPath))
             {
                 stream = File.OpenRead(systemPath);

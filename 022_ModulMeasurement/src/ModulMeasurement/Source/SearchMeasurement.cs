@@ -327,7 +327,7 @@ namespace Obbera.Modul.Measurement
 				string strXml					= cfg.getValueLong("TreeViewMeasurement.UltraGridList", string.Empty);
 				if (strXml.Length > 0)
 				{
-					string strFileName			= System.IO.Path.GetTempPath() + "\\UltraGridLayout.xml";
+					string strFileName			= System.IO.Path.GetTempPath() + "UltraGridLayout.xml";
 					strFileName					= strFileName.Replace(@"\\", @"\");
 					using (StreamWriter sw		= new StreamWriter(strFileName))
 					{
@@ -486,7 +486,7 @@ namespace Obbera.Modul.Measurement
 				string strXml					= config.getValueLong("TreeViewMeasurement.UltraGridTree", string.Empty);
 				if (strXml.Length > 0)
 				{
-					string strFileName			= System.IO.Path.GetTempPath() + "\\UltraGridLayout.xml";
+					string strFileName			= System.IO.Path.GetTempPath() + "UltraGridLayout.xml";
 					strFileName					= strFileName.Replace(@"\\", @"\");
 					using (StreamWriter sw		= new StreamWriter(strFileName))
 					{
@@ -608,7 +608,7 @@ namespace Obbera.Modul.Measurement
 			
 			if (m_ultraGridTree != null)
 			{
-				string strFileName			= System.IO.Path.GetTempPath() + "\\UltraGridLayout.xml";
+				string strFileName			= System.IO.Path.GetTempPath() + "UltraGridLayout.xml";
 				m_ultraGridTree.DisplayLayout.SaveAsXml(strFileName, PropertyCategories.All);
 				using (StreamReader sr = new StreamReader(strFileName))
 				{
@@ -620,7 +620,7 @@ namespace Obbera.Modul.Measurement
 			}
 			if (m_ultraGridList != null)
 			{
-				string strFileName			= System.IO.Path.GetTempPath() + "\\UltraGridLayout.xml";
+				string strFileName			= System.IO.Path.GetTempPath() + "UltraGridLayout.xml";
 				m_ultraGridList.DisplayLayout.SaveAsXml(strFileName, PropertyCategories.All);
 
 				using (StreamReader sr = new StreamReader(strFileName))
@@ -1029,14 +1029,14 @@ namespace Obbera.Modul.Measurement
 				string measurementID		= (string) m_arraySelectedMeasurements[i];
 				FieldList info				= measurement.GetMeasurementDetails(measurementID, config.CheckMeasurementSignature, false);
 				string type					= info.GetField("Type");
-				string fileName				= stringPath + "\\M" + measurementID.PadLeft(8, '0') + ".XML";
+				string fileName				= stringPath + Path.DirectorySeparatorChar + "M" + measurementID.PadLeft(8, '0') + ".XML";
 				DataTable dataTable			= createProtocol.ReadProtocol(fileName, string.Empty,  fieldListTypes.GetField(type));
 
 				SynchronizeColumnLayout(dataCombine, dataTable);
 				InsertRowsBelow(dataCombine, dataTable);
 			}
 
-			string fileNameNew				= stringPath + "\\M" + strNewMeasurementId.PadLeft(8, '0') + ".XML";
+			string fileNameNew				= stringPath + Path.DirectorySeparatorChar + "M" + strNewMeasurementId.PadLeft(8, '0') + ".XML";
 			createProtocol.WriteProtocol(m_database, dataCombine, fileNameNew, strNewMeasurementId, true);
 			//
 			// get the end time of the (virtual) measurement
@@ -1276,7 +1276,7 @@ namespace Obbera.Modul.Measurement
 							mWriter.WriteEndElement();
 							mWriter.WriteEndDocument();
 							mWriter.Close();
-							string fileNameTempformular		= System.IO.Path.GetTempPath() + "\\$Formular$.xml";
+							string fileNameTempformular		= System.IO.Path.GetTempPath() + "$Formular$.xml";
 							StreamWriter sw;  
 							try 
 							{    
@@ -1307,7 +1307,7 @@ namespace Obbera.Modul.Measurement
 						//
 						// write the image-file
 						//
-						string     fileNameImage			= m_database.Directory+"\\T"+formularID.PadLeft(8, '0')+".bmp";
+						string     fileNameImage			= m_database.Directory+Path.DirectorySeparatorChar + "T"+formularID.PadLeft(8, '0')+".bmp";
 						if (File.Exists(fileNameImage))
 						{
 							FileStream fileStreamImage		= File.OpenRead(fileNameImage);
@@ -1328,7 +1328,7 @@ namespace Obbera.Modul.Measurement
 						//
 						// write the system-stream-data
 						//
-						string     fileNameSystem			= m_database.Directory+"\\T"+formularID.PadLeft(8, '0')+".xml";
+						string     fileNameSystem			= m_database.Directory+Path.DirectorySeparatorChar + "T"+formularID.PadLeft(8, '0')+".xml";
 						if (File.Exists(fileNameSystem))
 						{
 							FileStream fileStreamSystem		= File.OpenRead(fileNameSystem);
@@ -1392,7 +1392,7 @@ namespace Obbera.Modul.Measurement
 						while ((theEntry = s.GetNextEntry()) != null)
 						{
 							string entryFileName	= Path.GetFileName(theEntry.Name).ToUpper().Trim();
-							string fileNameTempMeasureData	= Path.GetTempPath() + "\\$zip$";
+							string fileNameTempMeasureData	= Path.GetTempPath() + "$zip$";
 							//
 							// extract from zip
 							//
@@ -1495,7 +1495,7 @@ namespace Obbera.Modul.Measurement
 								//
 								if (formularID != null)
 								{
-									string     fileNameSystem	= m_database.Directory+"\\T"+formularID.PadLeft(8, '0')+".xml";
+									string     fileNameSystem	= m_database.Directory+Path.DirectorySeparatorChar + "T"+formularID.PadLeft(8, '0')+".xml";
 									File.Copy(fileNameTempMeasureData, fileNameSystem, true);
 								}
 								ok					= true;
@@ -1507,7 +1507,7 @@ namespace Obbera.Modul.Measurement
 								//
 								if (formularID != null)
 								{
-									string     fileNameImage	= m_database.Directory+"\\T"+formularID.PadLeft(8, '0')+".bmp";
+									string     fileNameImage	= m_database.Directory+Path.DirectorySeparatorChar + "T"+formularID.PadLeft(8, '0')+".bmp";
 									File.Copy(fileNameTempMeasureData, fileNameImage, true);
 								}
 								ok					= true;

@@ -384,13 +384,13 @@ namespace Obbera.Modul.Measurement
 			if (m_iOnlineDisplayZoom < 50)
 				m_iOnlineDisplayZoom = 100;
 
-			string strLogPath = m_database.Directory + "\\Log";
+			string strLogPath = m_database.Directory + Path.DirectorySeparatorChar + "Log";
 			System.IO.Directory.CreateDirectory(strLogPath);
 			
 			m_strLogFile = new string[MAX_SESSIONS];
 			for (int i = 0; i < MAX_SESSIONS; ++i)
 			{
-				m_strLogFile[i] = strLogPath + "\\Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
+				m_strLogFile[i] = strLogPath + Path.DirectorySeparatorChar + "Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
 			}
 
 			AskAndDeleteOldLogFiles();

@@ -551,12 +551,12 @@ namespace Obbera.Modul.Measurement
 			m_bAdmin = config.IsAdmin;
 			m_bLargeOnlineDisplay = config.getValue("Online.LargeDisplay", "0") == "1";
 
-			string strPath = m_database.Directory + "\\Log";
+			string strPath = m_database.Directory + Path.DirectorySeparatorChar + "Log";
 			Directory.CreateDirectory(strPath);
 			m_strLogFile = new string [MaxSessions];
 			for (int i = 0; i < MaxSessions; i++)
 			{
-				m_strLogFile[i] = strPath + "\\Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
+				m_strLogFile[i] = strPath + Path.DirectorySeparatorChar + "Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
 			}
 
 			panel.SuspendLayout();
