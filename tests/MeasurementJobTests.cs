@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ComSoft;
+using DalmeRex;
+using ElnoRex;
+using Infragistics.Win.UltraWinGrid;
+using NUnit.Framework;
+using SydaTia;
+
+namespace Tests
+{
+    // 022 jobs from the main window on a data folder with one customer, one system and two measurements.
+    [TestFixture, Apartment(System.Threading.ApartmentState.STA)]
+    public class MeasurementJobTests
+    {
+        private string m_strFolder;
+        private Database m_database;
+        private MainForm m_form;
+
+        [SetUp]
+        public void Open()
+        {
+            m_strFolder = Path.Combine(Path.GetTempPath(), "MeasurementJobTests-" + Guid.NewGuid().ToString("N"));
+            m_database = Program.OpenDatabase(m_strFolder);
+            FieldList fields = new FieldList();
+            fields.AddField("CustomerIDShown", "K-1");
+            fields.AddField("LastName", "Meier");
+            new Customer(m_database).Insert(ProgramType.ObberaComSoft, fields);
+            fields = new FieldList();
+            fields.AddField("CustomerID", "1");
+            fields.AddField("SystemID", "1");
+            fields.AddField("SystemIDShown", "A-1");
+            new HeatingSystem(m_database).Insert(fields);
+            AddMeasurement("1", new DateTime(2024, 1, 8, 10, 0, 0), "O2", new[] { 3f, 4f, 5f, 8f });
+            AddMeasurement("2", new DateTime(2024, 1, 8, 11, 0, 0), "CO", new[] { 10f, 20f });
+            m_form = new MainForm(m_database, ProgramType.ObberaComSoft);
+        }
+
+        [TearDown]
+        public void Close()
+        {
+            m_form.Dispose();
+            m_database.disconnect();
+            Directory.Delete(m_strFolder, true);
+        }
+
+        private void AddMeasurement(string strID, DateTime start, string strChannel, float[] values)
+        {
+            XmlProtocol protocol = new XmlProtocol("obbera 350", start, start.AddMinutes(values.Length), null);
+            protocol.AddChannel(strChannel, "%", -1);
+            for (int i = 0; i < values.Length; i++)
+                protocol.AddValues(start.AddMinutes(i), new[] { values[i] });
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", strID);
+            fields.AddField("SystemID", "1");
+            fields.AddField("Type", "3");
+            fields.AddField("MeasureTime", start.ToString("G"));
+            fields.AddField("EndTime", start.AddMinutes(values.Length).ToString("G"));
+            Assert.AreEqual(DatabaseError.NoError, new Measurement(m_database).Insert(fields, protocol.FinalizeString()));
+        }
+
+        internal static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        internal static void Click(object o, string name, EventArgs e = null)
+        {
+            o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new object[] { null, e ?? EventArgs.Empty });
+        }
+
+        // Answers the modal dialogs the next click opens: message boxes with the button text, file dialogs with a file name.
+        internal static Timer Answer(params string[] answers)
+        {
+            int next = 0;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null || next >= answers.Length)
+                    return;
+                Control[] all = All(dialog).ToArray();
+                ComboBox name = all.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name != null && answers[next].Contains("/"))
+                    name.Text = answers[next];
+                string text = name != null ? (answers[next].Contains("/") ? "Save" : answers[next]) : answers[next];
+                Button button = all.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == text);
+                if (button != null) { next++; button.PerformClick(); }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            foreach (Control child in c.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                    yield return grandChild;
+            }
+        }
+
+        [Test]
+        public void SearchListsTreeExportsZipAndDeletes()
+        {
+            Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 210), "SearchMeasurement (210) is built once ElnoRex.ImportExportXML/XLS exist");
+            Assert.IsTrue(m_form.ActivateModul(210));
+            object modul = m_form.ActiveModul;
+            UltraGrid list = Field<UltraGrid>(modul, "m_ultraGridList");
+            Assert.AreEqual(2, list.Rows.Count);
+
+            list.Rows[0].Selected = true;
+            Click(modul, "OnSelectChangedList", new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
+            string zip = Path.Combine(m_strFolder, "export.zip");
+            using (Answer(zip))
+                Click(modul, "OnExportClick");
+            Assert.IsTrue(File.Exists(zip));
+
+            using (Answer("Yes"))
+                Click(modul, "OnDeleteClick");
+            Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
+        }
+    }
+}
