@@ -59,6 +59,7 @@ namespace Tests
             fields.AddField("Type", "3");
             fields.AddField("MeasureTime", start.ToString("G"));
             fields.AddField("EndTime", start.AddMinutes(values.Length).ToString("G"));
+            fields.AddField("Ranges", "0$2$2$2$0$0");
             Assert.AreEqual(DatabaseError.NoError, new Measurement(m_database).Insert(fields, protocol.FinalizeString()));
         }
 
@@ -123,6 +124,22 @@ namespace Tests
             using (Answer("Yes"))
                 Click(modul, "OnDeleteClick");
             Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
+        }
+
+        [Test]
+        public void ViewShowsStatisticsPerRange()
+        {
+            Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");
+            Config config = new Config(m_database);
+            foreach (string strKey in new[] { "MeasureMin.3", "MeasureMax.3", "MeasureMean.3", "MeasureStdDev.3" })
+                config.setValue(strKey, "1");
+            Obbera.Modul.Interface view = m_form.Moduls.First(m => m.GetIndex() == 230);
+            view.SetActualMeasurement("1");
+            Assert.IsTrue(m_form.ActivateModul(230));
+            System.Data.DataTable results = Field<System.Data.DataTable>(view, "m_dataResults");
+            string[] column = results.Rows.Cast<System.Data.DataRow>().Select(r => ((string)r[1]).Replace(',', '.')).ToArray();
+            // whole measurement 3,4,5,8; range 1 = rows 0-1 (3,4); range 2 = rows 2-3 (5,8)
+            Assert.AreEqual(new[] { "3.0", "8.0", "5.0", "1.9", "3.0", "4.0", "3.5", "0.5", "5.0", "8.0", "6.5", "1.5" }, column);
         }
     }
 }
