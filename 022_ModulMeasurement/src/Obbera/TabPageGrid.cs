@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
 using SydaTia;
-using Obbera.Modul.Interface;
+using Obbera.Modul;
 using DalmeRex;
 using Obbera.UI;
 using Obbera.UI.Controls;
@@ -15,6 +15,7 @@ using Infragistics.Win.UltraWinGrid;
 
 namespace Obbera.Modul.Measurement
 {
+	using Instrument = ElnoRex;
 	internal class TabPageGrid : TabPageView
 	{
 		#region members
@@ -82,7 +83,7 @@ namespace Obbera.Modul.Measurement
 
 			Text = Localize.GetText(m_rm, "Tab.Table.Text");
 			Bitmap bmp = (Bitmap)m_rm.GetObject("Tab.Table.Image");
-			bmp.MakeTransparent(bmp.GetPixel(0, 0));
+			bmp?.MakeTransparent(bmp.GetPixel(0, 0));
 			Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
 			appearance.Image = bmp;
 			Appearance = appearance;

@@ -7,9 +7,12 @@ using SydaTia;
 using ElnoRex;
 using Obbera.UI.Errors;
 using DalmeRex;
+using DB = DalmeRex;
+using Obbera.Module.Measurement.Formula;
 
 namespace Obbera.Modul.Measurement
 {
+	using UI = Obbera.UI;
 	/// <summary>
 	/// Modul for calculating user defined additional columns with formulas.
 	/// </summary>
