@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
 using SydaTia;
-using Obbera.Modul.Interface;
+using Obbera.Modul;
 using DalmeRex;
 using Obbera.UI;
 using Obbera.UI.Controls;
@@ -15,6 +15,7 @@ using Infragistics.Win.UltraWinGrid;
 
 namespace Obbera.Modul.Measurement
 {
+	using Instrument = ElnoRex;
 	internal class TabPageGrid : TabPageView
 	{
 		#region members
