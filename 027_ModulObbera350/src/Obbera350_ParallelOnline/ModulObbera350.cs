@@ -424,7 +424,7 @@ namespace Obbera.Modul.Obbera350
         /// </summary>
         /// <param name="sender">Senden-Objekt</param>
         /// <param name="e">Log-Eintrag</param>
-        private void OnNewLog(object sender, ProtocolEventArgs e)
+        private void OnNewLog(object sender, TabPages350Parallel.ProtocolEventArgs e)
         {
             foreach (TabPageObbera350Parallel page in m_tabPages)
             {

@@ -274,11 +274,11 @@ namespace Obbera.Modul.Obbera350_2010
 
         private void Device_Progress(object sender, ElnoRex.ProgressEventArgs progressEventArgs)
         {
-            tabPageConfig_Progress(sender, new Obbera.Modul.Obbera350_2010.ProgressEventArgs(
+            tabPageConfig_Progress(sender, new Obbera.Modul.ProgressEventArgs(
                                                progressEventArgs.Percent, 100, true));
         }
 
-        private void tabPageConfig_Progress(object sender, ProgressEventArgs progressEvent)
+        private void tabPageConfig_Progress(object sender, Obbera.Modul.ProgressEventArgs progressEvent)
         {
             OnProgress(progressEvent.Value, progressEvent.Maximum, progressEvent.ShowPercent);
         }

@@ -21,7 +21,6 @@ using Obbera.UI.Errors;
 using ElnoRex.Obbera350;
 using BrateVan;
 using Obbera.UI.Controls;
-using Obbera.Modul.UI.Controls;
 
 using Infragistics.Win.Misc;
 using Infragistics.Documents.Excel;

@@ -1,8 +1,5 @@
 using System;
 
-using SydaTia = SydaTia;
-using DalmeRex = DalmeRex;
-using ElnoRex = ElnoRex;
 using ObberaUI = Obbera.UI;
 
 namespace Obbera.Modul.Obbera350.TabPages

@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using SydaTia = SydaTia;
-using DalmeRex = DalmeRex;
-using ElnoRex = ElnoRex;
 using ObberaUI = Obbera.UI;
-using BrateVan = BrateVan;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {

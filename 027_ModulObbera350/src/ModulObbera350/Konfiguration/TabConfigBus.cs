@@ -1,10 +1,6 @@
 using System;
 
-using SydaTia = SydaTia;
-using DalmeRex = DalmeRex;
-using ElnoRex = ElnoRex;
 using ObberaUI = Obbera.UI;
-using BrateVan = BrateVan;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {

@@ -9,7 +9,6 @@ using System.Resources;
 using ElnoRex.Obbera350;
 using ElnoRex;
 using SydaTia;
-using ElnoRex.Clima;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {

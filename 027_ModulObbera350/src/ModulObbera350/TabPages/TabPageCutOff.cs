@@ -8,7 +8,6 @@ using Obbera.UI.Errors;
 using ElnoRex.Obbera350;
 using ElnoRex;
 using SydaTia;
-using ElnoRex.Clima;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {

@@ -2,14 +2,13 @@ using System;
 using System.Windows.Forms;
 using System.Resources;
 
-using NUnit.Framework;
 
 using SydaTia;
 using DalmeRex;
 using Obbera.UI;
 using Obbera.UI.Controls;
     using ElnoRex;
-    using ModulInterface;
+    using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Obbera350.TabPages350Parallel
 {

@@ -23,6 +23,7 @@ using DalmeRex;
 
 namespace Obbera.Modul.Obbera350_2010.TabPages2010
 {
+  using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
   /// <summary>
   /// Tab für die Sensoren
   /// </summary>

@@ -13,7 +13,6 @@ using ElnoRex.Obbera350_2010;
 using Obbera.UI.Forms;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
-using Obbera.Modul.UI.Controls;
 using NValidate.Framework;
 
 namespace Obbera.Modul.Obbera350_2010

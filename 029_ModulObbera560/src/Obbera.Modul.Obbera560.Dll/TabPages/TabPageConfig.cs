@@ -6,7 +6,6 @@ using System.Resources;
 using System.Windows.Forms;
 using SydaTia;
 using DalmeRex;
-using ElnoRex.Menu;
 using ElnoRex.Obbera560;
 using Obbera.UI;
 using Obbera.UI.Controls;

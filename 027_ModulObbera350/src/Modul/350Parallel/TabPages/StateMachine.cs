@@ -13,7 +13,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel
 
         ConfigObbera350Parallel m_configObbera350Parallel;
 
-        Instrument.Obbera350.Obbera350 m_device;
+        ElnoRex.Obbera350.Obbera350 m_device;
 
         public event EventHandler StateChanged;
         

@@ -14,6 +14,7 @@ using Obbera.UI.Errors;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {
+  using Obbera350 = ElnoRex.Obbera350.Obbera350;
 	internal class TabPageFuel: TabPageConfig
 	{
 		private ResourceManager	m_rm;

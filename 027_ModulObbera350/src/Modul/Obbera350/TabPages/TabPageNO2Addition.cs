@@ -11,6 +11,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {
+  using Obbera350 = ElnoRex.Obbera350.Obbera350;
 	internal class TabPageNO2Addition : TabPageConfig
 	{
 		private ResourceManager	m_rm;

@@ -12,6 +12,7 @@ using Obbera.UI.Errors;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {
+  using Obbera350 = ElnoRex.Obbera350.Obbera350;
 	internal class TabPagePassword : TabPageConfig
 	{
 		private ResourceManager	m_rm;

@@ -19,7 +19,7 @@ namespace Obbera.Modul.Obbera350.TabPages {
 	internal class TabPagePrintText : TabPageConfig {
 		private ResourceManager			m_rm;
 		private Database				m_database;
-		private Instrument.Obbera350.Obbera350			m_device;
+		private ElnoRex.Obbera350.Obbera350			m_device;
 		private TInfoBox				m_infoBox;
 		private bool					m_bConnected;
 		private Messbox					m_messbox;
@@ -84,7 +84,7 @@ namespace Obbera.Modul.Obbera350.TabPages {
 		/// <summary>
 		/// Messgerät wird gesetzt
 		/// </summary>
-		public override Instrument.Obbera350.Obbera350 Device {
+		public override ElnoRex.Obbera350.Obbera350 Device {
 			get {
 				return m_device;
 			}
@@ -107,7 +107,7 @@ namespace Obbera.Modul.Obbera350.TabPages {
 		/// Messbox setzen
 		/// </summary>
 		/// <param name="messbox">Messbox mit den aktuellen Daten.</param>
-		public override void SetActualMessbox(Instrument.Obbera350.Messbox messbox) {
+		public override void SetActualMessbox(ElnoRex.Obbera350.Messbox messbox) {
 			m_messbox = messbox;
 			ReadActualData();
 		}

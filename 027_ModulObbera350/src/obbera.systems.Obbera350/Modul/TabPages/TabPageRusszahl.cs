@@ -17,8 +17,8 @@ namespace Obbera.Modul.Obbera350.TabPages {
 	/// </summary>
 	internal class TabPageRusszahl : TabPageConfig{
 		private ResourceManager			m_rm;
-		private DB.Database				m_database;
-		private Instrument.Obbera350.Obbera350			m_device;
+		private DalmeRex.Database				m_database;
+		private ElnoRex.Obbera350.Obbera350			m_device;
 		private bool					m_bConnected;
 		private Messbox					m_messbox;
 		private TInfoBox				m_infoBox;
@@ -31,7 +31,7 @@ namespace Obbera.Modul.Obbera350.TabPages {
 		/// </summary>
 		/// <param name="rm">Resource-Manager für die Sprachunterstützung</param>
 		/// <param name="database">Datenbank</param>
-		public TabPageRusszahl(ResourceManager rm, DB.Database database){
+		public TabPageRusszahl(ResourceManager rm, DalmeRex.Database database){
 			m_rm = rm;
 			m_database = database;
 			m_messbox = null;
@@ -77,7 +77,7 @@ namespace Obbera.Modul.Obbera350.TabPages {
 		/// <summary>
 		/// Messgerät wird gesetzt
 		/// </summary>
-		public override Instrument.Obbera350.Obbera350 Device {
+		public override ElnoRex.Obbera350.Obbera350 Device {
 			get {
 				return m_device;
 			}

@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 
 using SydaTia;
 using DalmeRex;

@@ -9,7 +9,7 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Obbera560
 {

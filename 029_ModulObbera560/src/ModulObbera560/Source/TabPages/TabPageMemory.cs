@@ -9,7 +9,6 @@ using SydaTia;
 using DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera560;
-using BrateVan.Element;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
 using Obbera.UI.Vista;

@@ -23,7 +23,7 @@ namespace Obbera.Modul.Obbera350
     private Panel m_modulPanel;
     private UltraTabControl m_tabControl;
     private List<TabPageObbera350Maritime> m_tabPages;
-    private Instrument.Obbera350.Obbera350 m_obbera350;
+    private ElnoRex.Obbera350.Obbera350 m_obbera350;
     private ConfigObbera350Maritime m_configObbera350Maritime;
     private bool m_bFirstActivation;
 

@@ -4,6 +4,7 @@ using DalmeRex;
 
 namespace Obbera.Modul.Obbera350.TabPages350Parallel
 {
+  using Obbera350 = ElnoRex.Obbera350.Obbera350;
     /// <summary>
     /// Basisklasse, die die Funktionalität der 350XL TabPage definiert. Davon leiten sich 
     /// alle Tabpages ab.
