@@ -14,6 +14,8 @@ using Obbera.Modul.Obbera350.TabPages350Parallel;
 // Parallel-Messung am Obbera 350
 namespace Obbera.Modul.Obbera350
 {
+    using ProtocolEventHandler = TabPages350Parallel.ProtocolEventHandler;
+    using ProtocolEventArgs = TabPages350Parallel.ProtocolEventArgs;
     /// <summary>
     /// Klasse fuer die Ereignismeldung MessboxChanged
     /// enthält die Argumente: alle Infos der geänderten Messbox
@@ -424,7 +426,7 @@ namespace Obbera.Modul.Obbera350
         /// </summary>
         /// <param name="sender">Senden-Objekt</param>
         /// <param name="e">Log-Eintrag</param>
-        private void OnNewLog(object sender, TabPages350Parallel.ProtocolEventArgs e)
+        private void OnNewLog(object sender, ProtocolEventArgs e)
         {
             foreach (TabPageObbera350Parallel page in m_tabPages)
             {

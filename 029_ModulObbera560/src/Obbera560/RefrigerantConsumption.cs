@@ -14,6 +14,8 @@ using Obbera.Modul.Obbera350;
 
 namespace Obbera.Modul.Obbera350
 {       
+    using Customer = DalmeRex.Customer;
+    using HeatingSystem = DalmeRex.HeatingSystem;
     /// <summary>
     /// Kältemittelverbrauch
     /// </summary>

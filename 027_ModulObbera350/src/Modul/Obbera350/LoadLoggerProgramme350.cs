@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using DeviceType = ElnoRex.DeviceType;
 using System.Resources;
 using System.Windows.Forms;
 using System.Threading;

@@ -1,4 +1,5 @@
 using System;
+using Tab = Infragistics.Win.UltraWinTabControl.UltraTab;
 using System.Resources;
 using System.Windows.Forms;
 using System.Data;

@@ -17,6 +17,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Obbera350.TabPages350Parallel
 {
+    using HeatingSystem = DalmeRex.HeatingSystem;
 	internal class TabPageConfigure:TabPageObbera350Parallel
 	{
 		private System.Resources.ResourceManager	m_rm					= null;

@@ -1,5 +1,6 @@
 #region
 using System;
+using Log = SydaTia.Log;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
@@ -228,7 +229,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
     /// <param name="e">Parameter</param>
     private void OnButtonOwnerClicked(object sender, EventArgs e)
     {
-      DB.Config config = new DB.Config(m_database);
+      DalmeRex.Config config = new DalmeRex.Config(m_database);
       FieldList fl = new FieldList();
       fl.AddField("1", config.OwnerCompany);
       fl.AddField("2", config.OwnerStreet);

@@ -1,5 +1,6 @@
 #region
 using System;
+using Log = SydaTia.Log;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,5 @@
 using System;
+using Base = SydaTia;
 using System.Collections;
 using System.Windows.Forms;
 using System.Resources;

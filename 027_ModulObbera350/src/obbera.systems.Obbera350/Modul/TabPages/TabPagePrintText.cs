@@ -1,6 +1,7 @@
 #region
 
 using System;
+using Base = SydaTia;
 using System.Resources;
 using Infragistics.Win.UltraWinTabControl;
 using SydaTia;

@@ -1,6 +1,7 @@
 #region
 
 using System;
+using Base = SydaTia;
 using System.Resources;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinTabControl;

@@ -1,4 +1,5 @@
 using System;
+using Log = SydaTia.Log;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Resources;

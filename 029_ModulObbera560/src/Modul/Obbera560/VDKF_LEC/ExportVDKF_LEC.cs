@@ -13,6 +13,7 @@ using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Obbera560
 {
+    using HeatingSystem = DalmeRex.HeatingSystem;
     /// <summary>
     /// Custom modul exporting data in VDKF_LEC format
     /// </summary>

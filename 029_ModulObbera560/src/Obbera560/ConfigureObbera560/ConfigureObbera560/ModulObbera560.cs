@@ -410,7 +410,7 @@ namespace Obbera.Modul.Obbera560
             return bRetVal;
         }
 
-        private void OnProgressProtocoll(object sender, ProgressEventArgs e)
+        private void OnProgressProtocoll(object sender, ElnoRex.ProgressEventArgs e)
         { 
             OnProgress (e.Percent, 100, true);
         }

@@ -1,4 +1,5 @@
 using System;
+using ViewStyle = Infragistics.Win.UltraWinTabControl.ViewStyle;
 using System.Collections;
 using System.Drawing;
 using System.Resources;
