@@ -1,0 +1,146 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ComSoft;
+using DalmeRex;
+using NUnit.Framework;
+using Obbera.Modul;
+using Obbera.UI.Controls;
+using SydaTia;
+
+namespace Tests
+{
+    // 029 jobs from the main window: configure the 560 (stand-in), book refrigerant movements, VDKF export.
+    [TestFixture, Apartment(ApartmentState.STA)]
+    public class Obbera560Tests
+    {
+        private string m_folder;
+        private Database m_database;
+
+        [SetUp]
+        public void SetUp()
+        {
+            m_folder = Path.Combine(Path.GetTempPath(), "Obbera560Tests-" + Guid.NewGuid().ToString("N"));
+            m_database = Program.OpenDatabase(m_folder);
+            Application.Idle += CloseMessageBoxes;
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            Application.Idle -= CloseMessageBoxes;
+        }
+
+        static void CloseMessageBoxes(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                form.Close();
+        }
+
+        static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+        }
+
+        private MainForm Open(ProgramType programType, int index)
+        {
+            MainForm form = new MainForm(m_database, programType);
+            form.Show();
+            Assert.That(form.ActivateModul(index), Is.True);
+            return form;
+        }
+
+        [Test]
+        public void ConfigureObbera560WritesPrintTextsToTheInstrument()
+        {
+            new Config(m_database).IsObbera560 = true;
+            using (MainForm form = Open(ProgramType.ObberaComSoft, 4150))
+            {
+                Interface modul = form.ActiveModul;
+                ElnoRex.Obbera560.Obbera560 device = Field<ElnoRex.Obbera560.Obbera560>(modul, "m_device");
+                Assert.That(device.Connected, Is.True);
+                var tabs = Field<System.Collections.IList>(modul, "m_tabPages");
+                object printPage = tabs.Cast<object>().Single(t => t.GetType().Name == "TabPagePrintText");
+                Call(printPage, "ReadActualData");
+                TEntryMask mask = Field<TEntryMask>(printPage, "m_entryPrint");
+                FieldList lines = new FieldList();
+                lines.AddField("1", "Cold Ltd");
+                lines.AddField("2", "Ice Road 1");
+                mask.Fill(lines);
+                Assert.That(Call(modul, "SaveDataToDevice"), Is.True);
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Cold Ltd"));
+                Assert.That(device.GetPrintText(1), Is.EqualTo("Ice Road 1"));
+            }
+        }
+
+        private static void Book(Interface modul, string radio, string amount, string shortName)
+        {
+            Field<TTextBox>(modul, "m_textAmount").Text = amount;
+            Field<TTextBox>(modul, "m_textShortName").Text = shortName;
+            Field<TTextBox>(modul, "m_textRecipient").Text = "Cold Ltd";
+            Field<RadioButton>(modul, radio).Checked = true;
+        }
+
+        [Test, Ignore("h-p13 TEMPORARY: waits for RefrigerantStock.Recipient/ShortName/Type columns (needs-h-db.md)")]
+        public void RefrigerantConsumptionBooksMovementsAndRefusesOneWithoutAmount()
+        {
+            using (MainForm form = Open(ProgramType.CO2toRefrigerant, (int)ModulIndex.Obbera560_RefrigerantConsumption))
+            {
+                Interface modul = form.ActiveModul;
+                Field<TComboBox>(modul, "m_comboRefrigerant").Text = "R134a";
+                Book(modul, "m_radioInitial", "10", "AB");
+                Assert.That(Call(modul, "SaveData"), Is.True);
+                Book(modul, "m_radioUnloading", "3", "AB");
+                Assert.That(Call(modul, "SaveData"), Is.True);
+                Book(modul, "m_radioLoading", "", "AB");
+                Assert.That(Call(modul, "SaveData"), Is.False);
+                form.Close();
+            }
+            DataTable stock = m_database.FillDataSet("SELECT Amount, Type, Refrigerant FROM RefrigerantStock ORDER BY EntryID").Tables[0];
+            Assert.That(stock.Rows.Cast<DataRow>().Select(r => r[0] + "/" + r[1] + "/" + r[2]), Is.EqualTo(new[] { "10/1/R134a", "3/3/R134a" }));
+        }
+
+        [Test]
+        public void ExportVDKFWritesQuotedSemicolonLines()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                FieldList customer = new FieldList();
+                customer.AddField("CustomerID", "K1");
+                customer.AddField("LastName", "Kalt");
+                customer.AddField("Street", "Eisweg 1");
+                customer.AddField("ZIPCode", "12345");
+                customer.AddField("City", "Berlin");
+                Assert.That(new Customer(m_database).Insert(ProgramType.Industrie, customer), Is.EqualTo(DatabaseError.NoError));
+                string file = Path.Combine(m_folder, "kunden.txt");
+                using (MainForm form = Open(ProgramType.Industrie, 9100))
+                {
+                    Interface modul = form.ActiveModul;
+                    Field<TTextBox>(modul, "m_textCustomer").Text = file;
+                    Field<TCheckBox>(modul, "m_checkCustomer").Checked = true;
+                    Field<TCheckBox>(modul, "m_checkLocation").Checked = false;
+                    Field<TCheckBox>(modul, "m_checkRefrigerant").Checked = false;
+                    Call(modul, "OnButtonExport", null, EventArgs.Empty);
+                    form.Close();
+                }
+                Assert.That(File.ReadAllLines(file), Is.EqualTo(new[] { "\"K1\";\"Kalt\";\"Eisweg 1\";\"D\";\"12345\";\"Berlin\";\"\";\"\";\"\";\"\";\"Kalt\";\"\";\"\";\"\"" }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+    }
+}
