@@ -574,7 +574,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel
 
 		private void SetMaxCOText()
 		{
-			if (m_configObbera350Parallel.COSensor == InstrumentObbera350Parallel.Obbera350Parallel.GasSensorRange.Unbenutzt)
+			if (m_configObbera350Parallel.COSensor == COSensor.None)
 			{
 				m_comboDilution.Enabled = false;
 				m_labelMaxCO.Text = string.Empty;
