@@ -80,6 +80,7 @@ namespace Tests
                 Assert.That(Call(modul, "SaveDataToDevice"), Is.True);
                 Assert.That(device.GetPrintText(0), Is.EqualTo("Cold Ltd"));
                 Assert.That(device.GetPrintText(1), Is.EqualTo("Ice Road 1"));
+                form.Close();
             }
         }
 
@@ -91,7 +92,7 @@ namespace Tests
             Field<RadioButton>(modul, radio).Checked = true;
         }
 
-        [Test, Ignore("h-p13 TEMPORARY: waits for RefrigerantStock.Recipient/ShortName/Type columns (needs-h-db.md)")]
+        [Test]
         public void RefrigerantConsumptionBooksMovementsAndRefusesOneWithoutAmount()
         {
             using (MainForm form = Open(ProgramType.CO2toRefrigerant, (int)ModulIndex.Obbera560_RefrigerantConsumption))
