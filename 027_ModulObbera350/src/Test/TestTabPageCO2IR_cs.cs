@@ -10,18 +10,17 @@ using ElnoRex;
 
 namespace Obbera.Modul.Obbera350.TabPages.Test
 {
-	[SetUpFixture]
 	public class TestTabPageBase
 	{
 		protected TestFakeObbera350 targetDevice;
 		protected Database targetDatabase;
 		protected ResourceManager ResMan;
 		
-		[TestFixtureSetUp]
+		[OneTimeSetUp]
 		public void InitAll()
 		{
 			targetDatabase = new Database();
-			targetDatabase.connectJET(@"C:\svn\pcsoftware\easysoft\ModulObbera350_2010\Test\easysoft.mdb");
+			targetDatabase.connectJET(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TestCO2IR-" + Guid.NewGuid().ToString("N")));
 			ResMan = new ResourceManager("Obbera.Modul.Obbera350.ModulObbera350", typeof(ConfigureObbera350).Assembly);
 		}
 		
@@ -31,7 +30,7 @@ namespace Obbera.Modul.Obbera350.TabPages.Test
 			targetDevice.ReturnConnect = DeviceError.none;
 		}
 		
-		[TestFixtureTearDown]
+		[OneTimeTearDown]
 		public void KillKillKill()
 		{
 			targetDatabase.disconnect();

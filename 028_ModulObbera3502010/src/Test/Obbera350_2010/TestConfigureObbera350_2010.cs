@@ -28,11 +28,11 @@ namespace Obbera.Modul.Obbera350_2010
         private Database database = null;
         private int interval = 500; // milliseconds
         
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public void InitAll()
         {
             database = new Database();
-            database.connectJET(@"C:\svn\pcsoftware\easysoft\ModulObbera350_2010\Test\easysoft.mdb");
+            database.connectJET(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "TestConfigure2010-" + System.Guid.NewGuid().ToString("N")));
         }
 
         [SetUp]
