@@ -6,8 +6,6 @@ using System.Resources;
 using Infragistics.Win.Misc;
 
 using SydaTia;
-using Obbera.Messtechnik;
-using Obbera.Messtechnik.Berechnung;
 using ElnoRex;
 using Obbera.UI.Controls;
 using Obbera.UI;

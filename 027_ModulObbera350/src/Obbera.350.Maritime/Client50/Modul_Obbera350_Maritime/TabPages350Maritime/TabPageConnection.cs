@@ -6,10 +6,7 @@ using System.Resources;
 using SydaTia;
 using DalmeRex;
 using ElnoRex;
-using Obbera.Messtechnik;
-using Obbera.Messtechnik.Berechnung;
 using Obbera.UI.Controls;
-using Obbera.Modul.Interface;
 using Obbera.UI;
 
 namespace Obbera.Modul.Obbera350.TabPages350Maritime

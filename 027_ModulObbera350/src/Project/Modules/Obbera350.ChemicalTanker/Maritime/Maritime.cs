@@ -7,12 +7,15 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTabControl;
 using ElnoRex.Obbera350;
-using BrateVan.Excel;
 using Obbera.Modul.Obbera350.TabPages350Maritime;
 using Obbera.Modul.Obbera350.TabPages350Parallel;
 
 namespace Obbera.Modul.Obbera350
 {
+    using TabPageConnection = TabPages350Maritime.TabPageConnection;
+    using TabPageConfigure = TabPages350Maritime.TabPageConfigure;
+    using TabPageTable = TabPages350Maritime.TabPageTable;
+    using TabPageDisplay = TabPages350Maritime.TabPageDisplay;
   public class Maritime : Obbera.Modul.Interface
   {
     private System.Resources.ResourceManager m_rm;
