@@ -507,9 +507,9 @@ namespace Obbera.Modul.Obbera350
             for (int i = 0; i < m_messboxes.Count; i++)
             {
                 Messbox messbox = ( m_messboxes.GetByIndex(i) as Messbox);
-				if ((messbox.DeviceType ==(int) MeasureDeviceType.Probe) 
-					|| (messbox.DeviceType == (int) MeasureDeviceType.ProbeNPT)
-					|| (messbox.DeviceType == (int) MeasureDeviceType.ProbeBarcode))
+				if (((int)messbox.DeviceType ==(int) MeasureDeviceType.Probe) 
+					|| ((int)messbox.DeviceType == (int) MeasureDeviceType.ProbeNPT)
+					|| ((int)messbox.DeviceType == (int) MeasureDeviceType.ProbeBarcode))
 				{
 					continue;
 				}
@@ -542,9 +542,9 @@ namespace Obbera.Modul.Obbera350
                     for (int j = 0; j < m_messboxes.Count; j++)
                     {
                         Messbox messbox = ( m_messboxes.GetByIndex(j) as Messbox);
-						if ((messbox.DeviceType == (int) MeasureDeviceType.Probe) 
-							|| (messbox.DeviceType == (int) MeasureDeviceType.ProbeNPT)
-							|| (messbox.DeviceType == (int) MeasureDeviceType.ProbeBarcode))
+						if (((int)messbox.DeviceType == (int) MeasureDeviceType.Probe) 
+							|| ((int)messbox.DeviceType == (int) MeasureDeviceType.ProbeNPT)
+							|| ((int)messbox.DeviceType == (int) MeasureDeviceType.ProbeBarcode))
 						{
 							continue;
 						}

@@ -1,4 +1,5 @@
 using System;
+using Obbera.UI;
 using System.IO;
 using System.Data;
 using System.Drawing;
@@ -17,6 +18,7 @@ using Ident350=ElnoRex.Obbera350.Ident350;
 
 namespace Obbera.Modul.Obbera350.TabPages350Parallel
 {
+    using Instrument = ElnoRex;
 	internal class TabPageTable : TabPageObbera350Parallel
 	{
 		private	ResourceManager					m_rm							= null;									// resource
@@ -831,7 +833,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel
 			}
 			// Measurement
 			DalmeRex.Measurement measurement								= new DalmeRex.Measurement(m_database);
-			ElnoRex.MeasureTypes.TranslateNames(m_database, m_programType);
+			DalmeRex.MeasureTypes.TranslateNames(m_database, m_programType);
 			SydaTia.FieldList fieldListMeasurement						= new SydaTia.FieldList();
 			string strIndex													= measurement.GetNextMeasurementID();
 			fieldListMeasurement.AddField("MeasurementID", strIndex);
