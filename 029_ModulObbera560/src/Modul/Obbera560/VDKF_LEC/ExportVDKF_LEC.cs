@@ -9,10 +9,11 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
-using ModulInterface;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Obbera560
 {
+    using HeatingSystem = DalmeRex.HeatingSystem;
     /// <summary>
     /// Custom modul exporting data in VDKF_LEC format
     /// </summary>
