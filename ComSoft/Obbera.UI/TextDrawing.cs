@@ -7,6 +7,11 @@ namespace Obbera.UI
     {
         public static void Write(Graphics g, string text, Color color, Font font, Rectangle rect, TextDrawAlign align)
         {
+            Write(g, text, color, font, (RectangleF)rect, align);
+        }
+
+        public static void Write(Graphics g, string text, Color color, Font font, RectangleF rect, TextDrawAlign align)
+        {
             using (StringFormat format = new StringFormat())
             using (SolidBrush brush = new SolidBrush(color))
             {

@@ -12,6 +12,7 @@ using Instrument = ElnoRex;
 
 namespace Obbera.Modul.Compliance.TabPages
 {
+	using Instrument = ElnoRex;
     public class CalibrationGasGridView : UltraGrid
     {
         private const int IDENTIFIERCOLUMN = 0;

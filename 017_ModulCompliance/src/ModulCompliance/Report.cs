@@ -11,6 +11,7 @@ using Obbera.Modul;
 
 namespace Obbera.Modul.Compliance
 {
+	using Measurement = DalmeRex.Measurement;
     /// <summary>
     /// Modul Report der Prüfungen gem. TA-Luft & 17. BImSchV
     /// </summary>

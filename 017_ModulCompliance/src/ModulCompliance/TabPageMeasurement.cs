@@ -20,6 +20,9 @@ using ToolTip = System.Windows.Forms.ToolTip;
 using AppearanceBase = Infragistics.Win.Appearance;
 
 namespace Obbera.Modul.Compliance {
+	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
 class TabPageMeasurement : UltraTab {
 
     private class CalculationResult {

@@ -19,6 +19,8 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Compliance
 {
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
     internal class TabPageSelect : Infragistics.Win.UltraWinTabControl.UltraTab
     {
         private ResourceManager _rm;

@@ -22,6 +22,9 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Logger
 {
+	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
     using ProgressEventArgs = ElnoRex.ProgressEventArgs;
 	public class ReadLogger: Interface
 	{

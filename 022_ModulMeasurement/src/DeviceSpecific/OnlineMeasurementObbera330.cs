@@ -18,6 +18,7 @@ using ElnoRex.Obbera330Factory;
 using ElnoRex.FluegasMatrix;
 using DB = DalmeRex;
 using Base = SydaTia;
+using Obbera330Factory = ElnoRex.Obbera330Factory;
 using Obbera.Modul;
 using Obbera.UI.Controls;
 

@@ -336,7 +336,7 @@ namespace ElnoRex
         CO2_GAS = 526,
         Percent = 527,
         Prozent = Percent,
-        Centigrade = GradC, DegreeCelsius = GradC, GRAD_C = GradC, GRAD_F = GradF, Farenheit = GradF, DegK = Kelvin,
+        Centigrade = GradC, CELSIUS = GradC, PA = Pa, DegreeCelsius = GradC, GRAD_C = GradC, GRAD_F = GradF, Farenheit = GradF, DegK = Kelvin,
         DRUCK_KPA = DruckKPa, DRUCK_MM_WS = DruckmmW, EINHEIT_PPM = ppm, PPM = ppm, PPMH = ppmH,
         EINHEIT_PROZENT_VOL = VolProz, Prozent_Vol = VolProz, VOL_PROZ = VolProz, Relative = RelHumidity,
         lit = Liter, mg_kWh = mgperkWh, mg_m3 = mgperm3, NODEF = Absolut, DEG_C = GradC, Vol_Percent = VolProz, ppm_v = ppm,

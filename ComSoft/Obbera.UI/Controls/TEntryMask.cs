@@ -195,6 +195,15 @@ namespace Obbera.UI.Controls
             NextLine(text);
         }
 
+        /// <summary>The combo's entries are the values of a FieldList.</summary>
+        public void AddLineTextCombo(string label, string name, int width, int maxLength, TEntryMaskFilter filter, bool required,
+            string comboName, int comboWidth, int comboMaxLength, SydaTia.FieldList items)
+        {
+            string[] values = new string[items.Count];
+            for (int i = 0; i < items.Count; i++) values[i] = items.GetField(i);
+            AddLineTextCombo(label, name, width, maxLength, filter, required, comboName, comboWidth, comboMaxLength, values);
+        }
+
         /// <summary>Check box; while it is checked (or unchecked when enableWhenChecked) the dependent fields are disabled.</summary>
         public void AddLineCheckBox(string label, string name, int width, string[] dependentFields, bool disableWhenChecked)
         {

@@ -13,6 +13,9 @@ using System.Data;
 
 namespace Obbera.Modul.Compliance
 {
+	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
     /// <summary>
     /// Report view of the measure data
     /// </summary>

@@ -11,7 +11,7 @@ using Obbera.UI.Controls;
 using System.Runtime.InteropServices;
 using Obbera.UI.Errors;
 using System.Resources;
-using ElnoRex.Obbera330;
+using ElnoRex.Obbera330General;
 using Infragistics.Documents.Excel;
 using ExcelExporter = Obbera.Modul.Customer.ExcelExporter;
 

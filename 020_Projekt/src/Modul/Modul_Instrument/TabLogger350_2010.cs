@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using System.Resources;
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
 	class TabLogger350_2010 : TabPageLoggerPgm
 	{
 		private ResourceManager m_rm;

@@ -18,6 +18,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
     public class ConfigureDevice : Interface
     {
         private ProgramType		m_programType;

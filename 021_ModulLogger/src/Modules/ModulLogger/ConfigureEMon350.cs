@@ -18,6 +18,7 @@ using ElnoRex.Obbera350;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
     public class ConfigureEMon350: Interface
     {
         private static int m_uMaxSerialPorts = 64;

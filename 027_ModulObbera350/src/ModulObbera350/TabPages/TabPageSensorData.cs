@@ -20,6 +20,7 @@ using ElnoRex.Obbera350;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {
+	using Report = BrateVan;
 	class TabPageSensorData: TabPageConfig
 	{
 		private ResourceManager m_rm;

@@ -5,6 +5,7 @@ using DalmeRex;
 
 namespace Obbera.Modul.Compliance
 {
+	using Measurement = DalmeRex.Measurement;
     /// <summary>
     /// Report tab: choose the pre check and the post check (calibration tests of the same instrument) of a source test
     /// </summary>

@@ -4,6 +4,7 @@ using DalmeRex;
 
 namespace Obbera.Modul.Compliance
 {
+	using Measurement = DalmeRex.Measurement;
     /// <summary>
     /// Report tab: choose the repeatability check and the stability check of the instrument before a source test
     /// </summary>

@@ -13,6 +13,8 @@ using Infragistics.Win.UltraWinTabControl;
 
 namespace Obbera.Modul.Compliance
 {
+	using Measurement = DalmeRex.Measurement;
+	using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
     /// <summary>
     /// Tabpage reading protocol datas
     /// </summary>

@@ -5,6 +5,7 @@ using ElnoRex.Obbera350_2010;
 
 namespace Obbera.Modul.Compliance
 {
+	using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
     class AnalyzerConnector
     {
         public event EventHandler Connected;

@@ -27,6 +27,10 @@ using Obbera.UI.Forms;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Customer = DalmeRex.Customer;
+	using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
+	using HeatingSystem = DalmeRex.HeatingSystem;
   public abstract class LoadDevice : Interface
   {
     private delegate void ReadLocationsReady(string strInfoText);

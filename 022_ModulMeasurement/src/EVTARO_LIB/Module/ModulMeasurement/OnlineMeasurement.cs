@@ -34,6 +34,8 @@ using Log = SydaTia.Log;
 
 namespace Obbera.Modul.Measurement
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Obbera312 = ElnoRex.Obbera312.Obbera312;
 	using Customer = DalmeRex.Customer;
 	using HeatingSystem = DalmeRex.HeatingSystem;
 	public abstract class OnlineMeasurement : Interface

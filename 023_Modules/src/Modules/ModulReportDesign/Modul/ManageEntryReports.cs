@@ -10,6 +10,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.ReportDesign
 {
+	using Measurement = DalmeRex.Measurement;
 	public class ManageEntryReports : Interface
 	{
 		private ResourceManager m_rm;

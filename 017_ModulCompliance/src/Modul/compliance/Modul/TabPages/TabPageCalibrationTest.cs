@@ -16,6 +16,7 @@ using Infragistics.Win;
 
 namespace Obbera.Modul.Compliance.TabPages
 {
+	using Customer = DalmeRex.Customer;
     /// <summary>
     /// Tab page for calibration tests
     /// </summary>

@@ -22,6 +22,9 @@ using MO = Infragistics.Win.Misc;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Obbera312 = ElnoRex.Obbera312.Obbera312;
+	using HeatingSystem = DalmeRex.HeatingSystem;
     using Log = SydaTia.Log;
 	public abstract class ReadDevice : Obbera.Modul.Interface
 	{
