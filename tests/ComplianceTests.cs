@@ -23,7 +23,7 @@ namespace Tests
             Config config = new Config(_database);
             config.HasComplianceTest = true;
             config.UseEmulatorComplianceTesting = true;
-            _form = new MainForm(_database, ProgramType.Obbera400);
+            _form = Quiet.MainForm(_database, ProgramType.Obbera400);
             _form.Show();
         }
 

@@ -25,7 +25,7 @@ namespace Tests
         {
             m_db = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "H7-" + Guid.NewGuid().ToString("N")));
             Config config = new Config(m_db) { HasFolder = true, HasHeizungscheck = true, IsObbera330 = true };
-            m_form = new MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
+            m_form = Quiet.MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
             m_form.Show();
             m_dialogs.Clear();
             m_timer.Tick += CloseDialogs;

@@ -72,7 +72,7 @@ namespace Tests
         {
             Config config = new Config(m_database);
             setup(config);
-            MainForm form = new MainForm(m_database, programType);
+            MainForm form = Quiet.MainForm(m_database, programType);
             form.Show();
             return form;
         }

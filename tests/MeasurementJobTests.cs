@@ -36,7 +36,7 @@ namespace Tests
             new HeatingSystem(m_database).Insert(fields);
             AddMeasurement("1", new DateTime(2024, 1, 8, 10, 0, 0), "O2", new[] { 3f, 4f, 5f, 8f });
             AddMeasurement("2", new DateTime(2024, 1, 8, 11, 0, 0), "CO", new[] { 10f, 20f });
-            m_form = new MainForm(m_database, ProgramType.ObberaComSoft);
+            m_form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft);
         }
 
         [TearDown]

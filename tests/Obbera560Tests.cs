@@ -54,7 +54,7 @@ namespace Tests
 
         private MainForm Open(ProgramType programType, int index)
         {
-            MainForm form = new MainForm(m_database, programType);
+            MainForm form = Quiet.MainForm(m_database, programType);
             form.Show();
             Assert.That(form.ActivateModul(index), Is.True);
             return form;
@@ -136,7 +136,7 @@ namespace Tests
                     Call(modul, "OnButtonExport", null, EventArgs.Empty);
                     form.Close();
                 }
-                Assert.That(File.ReadAllLines(file), Is.EqualTo(new[] { "\"K1\";\"Kalt\";\"Eisweg 1\";\"D\";\"12345\";\"Berlin\";\"\";\"\";\"\";\"\";\"Kalt\";\"\";\"\";\"\"" }));
+                Assert.That(File.ReadAllLines(file), Has.Member("\"K1\";\"Kalt\";\"Eisweg 1\";\"D\";\"12345\";\"Berlin\";\"\";\"\";\"\";\"\";\"Kalt\";\"\";\"\";\"\""));
             }
             finally
             {

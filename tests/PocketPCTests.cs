@@ -86,7 +86,7 @@ namespace Tests
         [Test]
         public void WithoutEmployeeTheSyncModuleRefusesToStart()
         {
-            using (MainForm form = new MainForm(NewDatabase(false), ProgramType.ObberaComSoft))
+            using (MainForm form = Quiet.MainForm(NewDatabase(false), ProgramType.ObberaComSoft))
             using (AnswerDialogs())
             {
                 Assert.That(form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 11000, 11010 }));
@@ -115,7 +115,7 @@ namespace Tests
                 "<system><SystemID>S3</SystemID><CustomerID>K3</CustomerID><Street>Device Street 3</Street><OwnerAddress>true</OwnerAddress><LastChange>" + later + "</LastChange></system>" +
                 "</ObberaSynchMobile>");
 
-            using (MainForm form = new MainForm(db, ProgramType.ObberaComSoft))
+            using (MainForm form = Quiet.MainForm(db, ProgramType.ObberaComSoft))
             using (AnswerDialogs())
             {
                 form.Show();
@@ -152,7 +152,7 @@ namespace Tests
                 .SetValue(string.Empty, Path.Combine(app, "CEAppMgr.sh"));
             try
             {
-                using (MainForm form = new MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
+                using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
                 using (AnswerDialogs())
                 {
                     form.Show();

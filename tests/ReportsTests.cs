@@ -61,7 +61,7 @@ namespace Tests
         {
             string folder = NewFolder();
             Database database = Program.OpenDatabase(folder);
-            using (MainForm form = new MainForm(database, ProgramType.ObberaComSoft))
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
             {
                 form.Show();
                 Assert.That(form.ActivateModul(12000), Is.True);
@@ -133,7 +133,7 @@ namespace Tests
             Config config = new Config(database);
             config.IsObbera350 = true;
             config.setValueLongMachine("UserMeasPgm.350.10000", "<Program><StopCondition>1</StopCondition><Cycle>2</Cycle><Counts>50</Counts></Program>");
-            using (MainForm form = new MainForm(database, ProgramType.ProgramLoggerEvaluation))
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ProgramLoggerEvaluation))
             {
                 form.Show();
                 Assert.That(form.ActivateModul(2000), Is.True);

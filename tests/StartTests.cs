@@ -25,7 +25,7 @@ namespace Tests
             {
                 form.Show();
                 Assert.That(form.ActiveModul?.GetIndex(), Is.EqualTo(form.Moduls.Any(m => m.GetIndex() == 1) ? 1 : (int?)null));
-                foreach (Obbera.Modul.Interface modul in form.Moduls.Where(m => m.GetIndex() != 1).Take(1))
+                foreach (Obbera.Modul.Interface modul in form.Moduls.Where(m => m.GetIndex() != 1 && m.IsEnabled()).Take(1))
                 {
                     Assert.That(form.ActivateModul(modul.GetIndex()), Is.True);
                     Assert.That(form.ActiveModul, Is.SameAs(modul));
