@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using DalmeRex;
 using SydaTia;
 
+// the tests check rules of internal classes of the parts
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
 namespace ComSoft

@@ -8,9 +8,11 @@ using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using NValidate.Framework;
 using DalmeRex;
+using Instrument = ElnoRex;
 
 namespace Obbera.Modul.Compliance.TabPages
 {
+	using Instrument = ElnoRex;
     public class CalibrationGasGridView : UltraGrid
     {
         private const int IDENTIFIERCOLUMN = 0;

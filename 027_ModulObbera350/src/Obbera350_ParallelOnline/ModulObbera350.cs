@@ -14,6 +14,8 @@ using Obbera.Modul.Obbera350.TabPages350Parallel;
 // Parallel-Messung am Obbera 350
 namespace Obbera.Modul.Obbera350
 {
+    using ProtocolEventHandler = TabPages350Parallel.ProtocolEventHandler;
+    using ProtocolEventArgs = TabPages350Parallel.ProtocolEventArgs;
     /// <summary>
     /// Klasse fuer die Ereignismeldung MessboxChanged
     /// enthält die Argumente: alle Infos der geänderten Messbox

@@ -1,5 +1,6 @@
 #region
 using System;
+using Log = SydaTia.Log;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data;
@@ -23,6 +24,7 @@ using DalmeRex;
 
 namespace Obbera.Modul.Obbera350_2010.TabPages2010
 {
+  using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
   /// <summary>
   /// Tab für die Sensoren
   /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using Log = SydaTia.Log;
 using System.Data;
 using System.Windows.Forms;
 using System.Globalization;
@@ -13,7 +14,6 @@ using ElnoRex.Obbera350_2010;
 using Obbera.UI.Forms;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
-using Obbera.Modul.UI.Controls;
 using NValidate.Framework;
 
 namespace Obbera.Modul.Obbera350_2010

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using SydaTia;
-using Obbera.Modul.Compliance.UserControls;
+
 using Obbera.UI;
 using Obbera.UI.Controls;
 using System.Resources;
@@ -16,6 +16,7 @@ using Infragistics.Win;
 
 namespace Obbera.Modul.Compliance.TabPages
 {
+	using Customer = DalmeRex.Customer;
     /// <summary>
     /// Tab page for calibration tests
     /// </summary>
@@ -673,7 +674,7 @@ namespace Obbera.Modul.Compliance.TabPages
 
             PictureBox pictureBox = new PictureBox();
             Bitmap img = (Bitmap)(_rm.GetObject("Bitmap.OK"));
-            img.MakeTransparent(img.GetPixel(0, 0));
+            img?.MakeTransparent(img.GetPixel(0, 0));
             pictureBox.Image = img;
 
             _isTestedSymbols.Add(dicKey, pictureBox);

@@ -7,12 +7,15 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTabControl;
 using ElnoRex.Obbera350;
-using BrateVan.Excel;
 using Obbera.Modul.Obbera350.TabPages350Maritime;
 using Obbera.Modul.Obbera350.TabPages350Parallel;
 
 namespace Obbera.Modul.Obbera350
 {
+    using TabPageConnection = TabPages350Maritime.TabPageConnection;
+    using TabPageConfigure = TabPages350Maritime.TabPageConfigure;
+    using TabPageTable = TabPages350Maritime.TabPageTable;
+    using TabPageDisplay = TabPages350Maritime.TabPageDisplay;
   public class Maritime : Obbera.Modul.Interface
   {
     private System.Resources.ResourceManager m_rm;
@@ -23,7 +26,7 @@ namespace Obbera.Modul.Obbera350
     private Panel m_modulPanel;
     private UltraTabControl m_tabControl;
     private List<TabPageObbera350Maritime> m_tabPages;
-    private Instrument.Obbera350.Obbera350 m_obbera350;
+    private ElnoRex.Obbera350.Obbera350 m_obbera350;
     private ConfigObbera350Maritime m_configObbera350Maritime;
     private bool m_bFirstActivation;
 
