@@ -22,6 +22,7 @@ namespace Tests
         public void SetUp()
         {
             m_database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "ServiceTests-" + Guid.NewGuid().ToString("N")));
+            new Config(m_database).setValueMachine("UsageCount", "1"); // no welcome question (its timer outlives the test)
             Application.Idle += CloseMessageBoxes;
         }
 
@@ -145,7 +146,6 @@ namespace Tests
         [Test]
         public void SpecialSystemFieldKeepsItsListEntries()
         {
-            new Config(m_database).setValueMachine("UsageCount", "1");
             using (MainForm form = new MainForm(m_database, ProgramType.EasyEmission))
             {
                 form.Show();
@@ -183,7 +183,6 @@ namespace Tests
         [Test]
         public void InstrumentChosenInTheSettingsIsAModuleAtTheNextStart()
         {
-            new Config(m_database).setValueMachine("UsageCount", "1");
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
             {
                 Assert.That(form.Moduls.Any(m => m.GetIndex() == (int)ModulIndex.Obbera312Configure), Is.False);
@@ -245,7 +244,7 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p12 TEMPORARY: 026 waits on 032 BrateVan and 028 CalibrationGraph")]
+        [Test, Ignore("h-p12 TEMPORARY: Apply stays disabled until TEntryMask raises the UserControl's TextChanged (needs-h-ui.md, h-base)")]
         public void Configure330OwnerPrintTextGoesToTheDevice()
         {
             Config config = new Config(m_database);
@@ -266,12 +265,11 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
+        [Test]
         public void InformationZipsTheLogsAndDeletesThem()
         {
             Config config = new Config(m_database);
             config.LogApplication = true;
-            config.setValueMachine("UsageCount", "1");
             string log = Path.Combine(m_database.Directory, "log");
             Directory.CreateDirectory(log);
             File.WriteAllText(Path.Combine(log, "app.log"), "started");
@@ -299,7 +297,7 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
+        [Test]
         public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
