@@ -611,6 +611,13 @@ namespace Infragistics.Win.UltraWinGrid
         readonly Label footer = new Label { Dock = DockStyle.Bottom, AutoSize = false, Height = 0 };
         object dataSource;
 
+        bool disposing;
+        protected override void Dispose(bool disposing)
+        {
+            this.disposing = true;
+            base.Dispose(disposing);
+        }
+
         public UltraGrid()
         {
             DisplayLayout = new UltraGridLayout(this);
@@ -622,7 +629,8 @@ namespace Infragistics.Win.UltraWinGrid
             View.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             View.BackgroundColor = SystemColors.Window;
             View.DataBindingComplete += (s, e) => ApplyLayout();
-            View.SelectionChanged += (s, e) => AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
+            // as Infragistics: not when the grid goes away (Mono's DataGridView clears its selection on Dispose)
+            View.SelectionChanged += (s, e) => { if (!disposing) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow))); };
             View.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DoubleClickRow?.Invoke(this, new DoubleClickRowEventArgs(RowOf(View.Rows[e.RowIndex]))); };
             View.CellValidating += OnCellValidating;
             View.CellEndEdit += (s, e) => AfterCellUpdate?.Invoke(this, EventArgs.Empty);
