@@ -84,6 +84,30 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera175_350_SpeakObberaProtokollWithInMemoryInstruments()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "175,350");
+            using (ElnoRex.Obbera175.Obbera175 logger = new ElnoRex.Obbera175.Obbera175(64))
+            {
+                logger.Connect();
+                Assert.That(logger.SerialNumber, Is.EqualTo("00012345"));
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(logger.ReadProtocol(logger.Protocols[0]));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("22.1"));
+                logger.SynchronizeTime();
+            }
+            Obbera350Connection connection = new Obbera350Connection { Type = Obbera350ConnectionType.USB };
+            using (ElnoRex.Obbera350.Obbera350 analyser = new ElnoRex.Obbera350.Obbera350(connection, false, ElnoRex.Obbera350.Country350.D, false))
+            {
+                analyser.Connect();
+                Assert.That(analyser.SerialNumber, Does.StartWith("35012345"));
+                Assert.That(analyser.DeviceName, Is.EqualTo("obbera 350"));
+                Assert.That(analyser.Protocols.Count, Is.EqualTo(0));
+                CheckClock(analyser);
+            }
+        }
+
+        [Test]
         public void ConvertValueToString_InvalidValuesAndExponents()
         {
             using (Device device = new ElnoRex.Obbera312.Obbera312(1))

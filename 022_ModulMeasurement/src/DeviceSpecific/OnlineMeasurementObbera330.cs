@@ -16,7 +16,9 @@ using ElnoRex;
 using ElnoRex.Obbera330General;
 using ElnoRex.Obbera330Factory;
 using ElnoRex.FluegasMatrix;
-using ElnoRex.DeviceGraphics;
+using DB = DalmeRex;
+using Base = SydaTia;
+using Obbera330Factory = ElnoRex.Obbera330Factory;
 using Obbera.Modul;
 using Obbera.UI.Controls;
 

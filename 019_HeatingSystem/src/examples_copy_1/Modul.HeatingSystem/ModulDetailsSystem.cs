@@ -29,10 +29,12 @@ using PE = Obbera.UI.Errors.ProgramError;
 
 namespace Obbera.Modul.HeatingSystem
 {
+	using Customer = DalmeRex.Customer;
+	using Measurement = DalmeRex.Measurement;
 	/// <summary>
 	/// Systemdetails
 	/// </summary>
-	public class DetailsSystem : Obbera.UI.Modul.Interface
+	public class DetailsSystem : Interface
 	{
 		private ResourceManager				m_rm;
 		private DalmeRex.Database			m_database;
@@ -941,7 +943,7 @@ namespace Obbera.Modul.HeatingSystem
 				tabPageMeasure.Controls.Add(m_buttonCopyFormular);
 
 			ListViewItem mi;
-			SydaTia.FieldList fieldsMeasurement = Instrument.MeasureTypes.TranslateNames(m_database, m_programType);
+			SydaTia.FieldList fieldsMeasurement = MeasureTypes.TranslateNames(m_database, m_programType);
 			// Nur Tower:
 			int iFormElement = 0;
 			if (m_programType == ProgramType.TowerProject)
@@ -1524,11 +1526,11 @@ namespace Obbera.Modul.HeatingSystem
 			form.WriteData(strFormularIDPaste, allData);
 
 			string strDir = m_database.Directory;
-			string strFileDataActual = strDir + "\\T" + strFormular.PadLeft(8,'0') + ".xml";
-			string strFileImageActual = strDir + "\\T" + strFormular.PadLeft(8,'0') + ".bmp";
+			string strFileDataActual = strDir + Path.DirectorySeparatorChar + "T" + strFormular.PadLeft(8,'0') + ".xml";
+			string strFileImageActual = strDir + Path.DirectorySeparatorChar + "T" + strFormular.PadLeft(8,'0') + ".bmp";
 
-			string strFileDataPaste = strDir + "\\T" + strFormularIDPaste.PadLeft(8,'0') + ".xml";
-			string strFileImagePaste = strDir + "\\T" + strFormularIDPaste.PadLeft(8,'0') + ".bmp";
+			string strFileDataPaste = strDir + Path.DirectorySeparatorChar + "T" + strFormularIDPaste.PadLeft(8,'0') + ".xml";
+			string strFileImagePaste = strDir + Path.DirectorySeparatorChar + "T" + strFormularIDPaste.PadLeft(8,'0') + ".bmp";
 
 			// Zusatzdatei aktualisieren
 			try
@@ -1638,7 +1640,7 @@ namespace Obbera.Modul.HeatingSystem
 			}
 
 			// Messarten der Messungen holen
-			FieldList fieldsMeasurementTypes			= Instrument.MeasureTypes.TranslateNames(m_database, m_programType);
+			FieldList fieldsMeasurementTypes			= MeasureTypes.TranslateNames(m_database, m_programType);
 
 			// Über alle Messungen gehen
 			for(int i = 0; i < m_dataListMeasurement.SelectedItems.Count; i++)
@@ -1647,7 +1649,7 @@ namespace Obbera.Modul.HeatingSystem
 				FieldList fields					= measurement.GetMeasurementDetails(strID, config.CheckMeasurementSignature, false);
 				string strMeasType					= fields.GetField("Type");
 				// Protokoll der Messung holen
-				string strFilename					= m_database.Directory + "\\M" + strID.PadLeft(8,'0') + ".XML";
+				string strFilename					= m_database.Directory + Path.DirectorySeparatorChar + "M" + strID.PadLeft(8,'0') + ".XML";
 				DataTable dataTableAppend			= combine.ReadProtocol(strFilename, string.Empty, fieldsMeasurementTypes.GetField(strMeasType));
 				// Spaltennamen der Variablen überschreiben
 				for (int iCol = 1; iCol < dataTableAppend.Columns.Count; iCol++)
@@ -1732,7 +1734,7 @@ namespace Obbera.Modul.HeatingSystem
 				}
 			}
 			
-			string strFilenameOut	= m_database.Directory + "\\M" + strMeasurementID.PadLeft(8,'0') + ".XML";
+			string strFilenameOut	= m_database.Directory + Path.DirectorySeparatorChar + "M" + strMeasurementID.PadLeft(8,'0') + ".XML";
 			combine.WriteProtocol(m_database, dataTable, strFilenameOut, strMeasurementID, true);
 
 			// Messungen anzeigen mit Markierung auf letzte Messung

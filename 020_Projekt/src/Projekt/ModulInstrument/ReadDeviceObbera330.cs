@@ -9,7 +9,7 @@ using Obbera.UI.Controls;
 using Obbera.UI.Errors;
 using DalmeRex;
 using ElnoRex;
-using ElnoRex.Obbera330Factory;
+using Obbera330Factory = ElnoRex.Obbera330Factory;
 using ElnoRex.Obbera330General;
 
 namespace Obbera.Modul.Instrument
@@ -147,7 +147,7 @@ namespace Obbera.Modul.Instrument
 		{
 			get
 			{
-				return (Obbera330 != null && connection == Obbera330Connection.Default && Obbera330.DeviceType != TypeDevice.Obbera330);
+				return (Obbera330 != null && connection == Obbera330Connection.Default && (int)Obbera330.DeviceType != TypeDevice.Obbera330);
 			}
 		}
 

@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using DeviceType = ElnoRex.DeviceType;
 using System.Resources;
 using System.Windows.Forms;
 using System.Threading;
@@ -21,7 +22,6 @@ using Obbera.UI.Errors;
 using ElnoRex.Obbera350;
 using BrateVan;
 using Obbera.UI.Controls;
-using Obbera.Modul.UI.Controls;
 
 using Infragistics.Win.Misc;
 using Infragistics.Documents.Excel;

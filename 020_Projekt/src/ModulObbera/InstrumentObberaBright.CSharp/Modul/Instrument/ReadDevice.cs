@@ -22,6 +22,10 @@ using MO = Infragistics.Win.Misc;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Obbera312 = ElnoRex.Obbera312.Obbera312;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+    using Log = SydaTia.Log;
 	public abstract class ReadDevice : Obbera.Modul.Interface
 	{
 		#region Konstanten
@@ -336,7 +340,7 @@ namespace Obbera.Modul.Instrument
 
             m_modulPanel.Resize += new EventHandler(this.OnResize);
 
-            panel.SuspendLayout();
+            panel.ResumeLayout();
 
             m_groupDevice.Show();
 
@@ -688,6 +692,11 @@ namespace Obbera.Modul.Instrument
                     DalmeRex.Config config   = new Config(m_database);
 				    return new Obbera350(config.Connection350, false, (Country350)config.Country350, config.LogCommunication);
                 }
+                case (int)InstrumentID.Obbera560_120:
+                {
+                    DalmeRex.Config config   = new Config(m_database);
+                    return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config.getValue("Obbera560.Connection", "0")), config.Baudrate560);
+                }
             }
             return null;
         }
@@ -755,11 +764,11 @@ namespace Obbera.Modul.Instrument
             {
 				m_bInTimer = false;
                 m_device.Disconnect();
-                if (m_dataListProts != null) m_dataListProts.Invoke(m_ReadInfo, new object[] { e.Message });
+                if (m_dataListProts != null) m_modulPanel.Invoke(m_ReadInfo, new object[] { e.Message });
                 return;
             }
 			m_bInTimer = false;
-            if (m_dataListProts != null) m_dataListProts.Invoke(m_ReadInfo, new object[] { string.Empty });
+            if (m_dataListProts != null) m_modulPanel.Invoke(m_ReadInfo, new object[] { string.Empty });
         }
         private void ReadInfoReadyMethod(string strInfoText)
         {
