@@ -213,7 +213,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal void Apply()
         {
-            string filter = string.Join(" AND ", filters.Values.SelectMany(f => f.FilterConditions.Select(c => c.Expression(f.Key))));
+            var conditions = filters.Values.SelectMany(f => f.FilterConditions.Select(c => c.Expression(f.Key)));
+            if (band.Index == 0) conditions = conditions.Concat(band.Layout.Grid.FilterRowExpressions());
+            string filter = string.Join(" AND ", conditions);
             if (band.Table != null) band.Table.DefaultView.RowFilter = filter;
             var shown = band.Index == 0 ? band.Layout.Grid.ShownView : null;
             if (shown != null) shown.RowFilter = filter;
@@ -611,6 +613,44 @@ namespace Infragistics.Win.UltraWinGrid
         readonly Label footer = new Label { Dock = DockStyle.Bottom, AutoSize = false, Height = 0 };
         object dataSource;
 
+        /// <summary>With FilterUIType.FilterRow: a text box per shown column above the rows (named after the column key);
+        /// band 0 shows the rows whose column text starts with each typed text (case-insensitive).</summary>
+        readonly Panel filterRow = new Panel { Dock = DockStyle.Top, Height = 0 };
+
+        internal IEnumerable<string> FilterRowExpressions() => filterRow.Controls.Cast<TextBox>().Where(t => t.Text.Length > 0)
+            .Select(t => "CONVERT([" + t.Name.Replace("]", "\\]") + "], 'System.String') LIKE '" + System.Text.RegularExpressions.Regex.Replace(t.Text.Replace("'", "''"), @"[\*%\[\]]", "[$0]") + "*'");
+
+        void BuildFilterRow()
+        {
+            bool show = DisplayLayout.Override.FilterUIType == FilterUIType.FilterRow;
+            var keys = show ? View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => string.IsNullOrEmpty(c.DataPropertyName) ? c.Name : c.DataPropertyName).ToList() : new List<string>();
+            if (!keys.SequenceEqual(filterRow.Controls.Cast<Control>().Select(c => c.Name)))
+            {
+                filterRow.Controls.Clear();
+                foreach (var key in keys)
+                {
+                    var box = new TextBox { Name = key };
+                    box.TextChanged += (s, e) => { if (DisplayLayout.Override.FilterEvaluationTrigger == FilterEvaluationTrigger.OnCellValueChange) DisplayLayout.Bands[0].ColumnFilters.Apply(); };
+                    box.Leave += (s, e) => DisplayLayout.Bands[0].ColumnFilters.Apply();
+                    box.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) DisplayLayout.Bands[0].ColumnFilters.Apply(); };
+                    filterRow.Controls.Add(box);
+                }
+            }
+            filterRow.Height = keys.Count == 0 ? 0 : filterRow.Controls[0].Height;
+            PlaceFilterRow();
+        }
+
+        void PlaceFilterRow()
+        {
+            int left = (View.RowHeadersVisible ? View.RowHeadersWidth : 0) - View.HorizontalScrollingOffset;
+            foreach (var c in View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex))
+            {
+                var box = filterRow.Controls[string.IsNullOrEmpty(c.DataPropertyName) ? c.Name : c.DataPropertyName];
+                if (box != null) { box.Left = left; box.Width = c.Width; }
+                left += c.Width;
+            }
+        }
+
         bool disposing;
         protected override void Dispose(bool disposing)
         {
@@ -645,7 +685,10 @@ namespace Infragistics.Win.UltraWinGrid
             View.MouseUp += (s, e) => OnMouseUp(e);
             View.RowsAdded += (s, e) => RefreshSummaries();
             View.RowsRemoved += (s, e) => RefreshSummaries();
+            View.ColumnWidthChanged += (s, e) => PlaceFilterRow();
+            View.Scroll += (s, e) => PlaceFilterRow();
             Controls.Add(View);
+            Controls.Add(filterRow);
             Controls.Add(footer);
         }
 
@@ -736,6 +779,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (o.HeaderAppearance != null) { View.EnableHeadersVisualStyles = o.HeaderAppearance.BackColor.IsEmpty; o.HeaderAppearance.ApplyTo(View.ColumnHeadersDefaultCellStyle); }
             var back = DisplayLayout.Appearance.BackColor;
             if (!back.IsEmpty && back.A == 255) View.BackgroundColor = back;
+            BuildFilterRow();
             RefreshSummaries();
         }
 
