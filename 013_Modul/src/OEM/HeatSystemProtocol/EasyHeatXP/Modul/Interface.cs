@@ -273,10 +273,11 @@ namespace Obbera.Modul
         Administrator   = 4,
         Daldazo            = 8,
         UserRightClip   = 16,
+        Operate         = 32,
         // names used by the modules of other versions
         None = 0, Unused = None, UserRightNone = None, UserRights_none = None,
         Read = Standard, READ = Standard, reading = Standard, ReadOnly = Standard, View = Standard, URView = Standard, CommonView = Standard,
-        RightsToShow = Standard, Modul = Standard, Use = Standard, Ok = Standard, Logged = Standard, Users = Standard, Operate = Standard,
+        RightsToShow = Standard, Modul = Standard, Use = Standard, Ok = Standard, Logged = Standard, Users = Standard,
         Instruments = Standard, Write = Standard, RIGHT_WRITE = Standard, Edit = Standard, Print = Standard, Program = Standard,
         CHANGE_PARAMETER = Standard, UserRights_change = Standard, CanAddPrintPostproc = Standard, CanAddModifyMeas = Standard,
         ADMIN = Administrator, Supervisor = Administrator, Config = Administrator, ConfigSystem = Administrator, Settings = Administrator, Macro = Administrator
