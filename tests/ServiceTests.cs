@@ -244,6 +244,30 @@ namespace Tests
             }
         }
 
+        static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }
+        }
+
+        [Test]
+        public void Configure335ReconnectsOverTheChosenConnection()
+        {
+            new Config(m_database).IsObbera330 = true;
+            using (MainForm form = new MainForm(m_database, ProgramType.Thermo))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                Named<Button>(form, "DisconnectDevice").PerformClick();
+                Assert.That(Named<RadioButton>(form, "Bluetooth").Visible, Is.True);
+                Named<RadioButton>(form, "Bluetooth").PerformClick();
+                Assert.That(Value("Obbera330.Connection"), Is.EqualTo("2"));
+                Named<Button>(form, "ConnectNewDevice").PerformClick();
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                Assert.That(Named<Button>(form, "DisconnectDevice").Visible && !Named<RadioButton>(form, "Bluetooth").Visible, Is.True);
+            }
+        }
+
         [Test, Ignore("h-p12 TEMPORARY: Apply stays disabled until TEntryMask raises the UserControl's TextChanged (needs-h-ui.md, h-base)")]
         public void Configure330OwnerPrintTextGoesToTheDevice()
         {
@@ -254,7 +278,7 @@ namespace Tests
             {
                 form.Show();
                 Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
-                for (int i = 0; i < 100 && !Named<Button>(form, "DisconnectDevice").Visible; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
                 SelectTab(form, "Print text");
                 Named<Button>(form, "Owner").PerformClick();
                 Named<Button>(form, "Apply").PerformClick();
