@@ -676,7 +676,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			txtName.Width = new Infragistics.Documents.Reports.Report.FixedWidth(fWidth);
 			txtName.Height = new Infragistics.Documents.Reports.Report.FixedHeight(14);
 			txtName.Style = new Infragistics.Documents.Reports.Report.Text.Style(
-				new Infragistics.Documents.Reports.Graphics.Font(Report.PDFWriter.GetEasternFontName("Arial"), 10, 
+				new Infragistics.Documents.Reports.Graphics.Font(BrateVan.PDFWriter.GetEasternFontName("Arial"), 10, 
 				Infragistics.Documents.Reports.Graphics.FontStyle.Regular), 
 				Infragistics.Documents.Reports.Graphics.Brushes.Black);
 			txtName.AddContent(strText);
@@ -689,7 +689,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			txtName.Width = new Infragistics.Documents.Reports.Report.FixedWidth(fWidth);
 			txtName.Height = new Infragistics.Documents.Reports.Report.FixedHeight(24);
 			txtName.Style = new Infragistics.Documents.Reports.Report.Text.Style(
-				new Infragistics.Documents.Reports.Graphics.Font(Report.PDFWriter.GetEasternFontName("Arial"), 20, 
+				new Infragistics.Documents.Reports.Graphics.Font(BrateVan.PDFWriter.GetEasternFontName("Arial"), 20, 
 				Infragistics.Documents.Reports.Graphics.FontStyle.Bold), 
 				Infragistics.Documents.Reports.Graphics.Brushes.Black);
 			txtName.Alignment.Horizontal = Infragistics.Documents.Reports.Report.Alignment.Center;
