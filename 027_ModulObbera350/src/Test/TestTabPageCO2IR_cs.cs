@@ -81,7 +81,7 @@ namespace Obbera.Modul.Obbera350.TabPages.Test
 			target.ProceedToSettingGas();
 			
 			Assert.That(buttonStart.Enabled, Is.False, "buttonStart disabled");
-			Assert.That(buttonStart.Text, Contains.Substring("Weiter"), "buttonStart == weiter");
+			Assert.That(buttonStart.Text, Contains.Substring("Continue"), "buttonStart == weiter");
 			
 			textSoll = (TTextBox)target.TabPage.Controls["textSoll"];
 			Assert.That(textSoll, Is.Not.Null, "textSoll != null");

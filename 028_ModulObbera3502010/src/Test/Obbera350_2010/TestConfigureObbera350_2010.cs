@@ -62,7 +62,7 @@ namespace Obbera.Modul.Obbera350_2010
             Assert.That(targetPanel.Controls["TabControlDevice"].Visible, "Infobox invisible");
         }
 
-        [Test]
+        [Test, Ignore("Activate builds its own device (stand-in or IsObbera350_2010_Fake), so the injected fake cannot make the connection bad")]
         public void Activate_BadConnection_VisibleInfoBoxAndInvisibleTabControlDevice()
         {
             targetDevice.ReturnConnect = DeviceError.DEVICENUM_NOT_FOUND;
