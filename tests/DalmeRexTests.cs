@@ -127,7 +127,12 @@ namespace Tests
 			fields = new FieldList();
 			fields.AddField("CustomerID", "1");
 			fields.AddField("SystemIDShown", "12");
-			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields));
+			fields.AddField("LastName", "Meyer");
+			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields), "names the table lacks are left out");
+			fields.SetField("TelltaleNumber", "T1");
+			fields.SetField("InstallDate", new DateTime(2020, 3, 4).ToString("d"));
+			Assert.IsTrue(system.Update(fields));
+			Assert.AreEqual(new DateTime(2020, 3, 4), m_database.FillDataSet("SELECT InstallDate FROM System").Tables[0].Rows[0][0], "dates in the current culture are kept as dates");
 			Assert.AreEqual("2", system.GetNextSystemID());
 			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
 			Assert.IsTrue(system.AllSystemIDNumeric());
@@ -142,6 +147,7 @@ namespace Tests
 			template.AddField("TemplateName", "MeasureData.3040");
 			template.AddField("Description", "Compliance test");
 			Assert.AreEqual(DatabaseError.NoError, new Report(m_database).InsertUpdate(template));
+			Assert.IsNull(new Report(m_database).GetTemplate("MeasureData.1"), "no such template");
 			Config config = new Config(m_database);
 			config.setValueMachine("UserMeasType.10001", "My test");
 			config.setValueMachine("UserMeasType.NextNumber", "10002");

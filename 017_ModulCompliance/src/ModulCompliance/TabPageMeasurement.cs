@@ -15,8 +15,14 @@ using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinTabControl;
+using ViewStyle = Infragistics.Win.UltraWinGrid.ViewStyle;
+using ToolTip = System.Windows.Forms.ToolTip;
+using AppearanceBase = Infragistics.Win.Appearance;
 
 namespace Obbera.Modul.Compliance {
+	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
 class TabPageMeasurement : UltraTab {
 
     private class CalculationResult {

@@ -19,6 +19,8 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Compliance
 {
+	using HeatingSystem = DalmeRex.HeatingSystem;
+	using Measurement = DalmeRex.Measurement;
     internal class TabPageSelect : Infragistics.Win.UltraWinTabControl.UltraTab
     {
         private ResourceManager _rm;
@@ -328,7 +330,7 @@ namespace Obbera.Modul.Compliance
 
         private void FillComboBoxWithAvailableTemplates()
         {
-            Report report = new Report(_database);
+            DalmeRex.Report report = new DalmeRex.Report(_database);
             string measurementType = new Config(_database).ComplianceCustomTemplateType.ToString();
             string longestType = "";
             for (int i = 0; i < _translateType.Count; i++)

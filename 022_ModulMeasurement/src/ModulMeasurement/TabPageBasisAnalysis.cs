@@ -24,6 +24,7 @@ using Infragistics.Win.UltraWinTabControl;
 
 namespace Obbera.Modul.Measurement
 {
+	using ImportExportXML = ElnoRex.ImportExportXML;
     class TabPageBasisAnalysis : TabPageView
     {
         DalmeRex.Database m_database;
@@ -95,7 +96,7 @@ namespace Obbera.Modul.Measurement
 
             Bitmap bitmap = (Bitmap)m_rm.GetObject("Tab.ShortAnalysis.Image");
 
-            bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
+            bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
             Appearance appearance = new Appearance();
             appearance.Image = bitmap;
             this.Appearance = appearance;
@@ -396,7 +397,7 @@ namespace Obbera.Modul.Measurement
             DirectoryInfo directoryInfo = new DirectoryInfo(fileInfo.DirectoryName);
 
             Process process = new Process();
-            process.StartInfo.FileName = directoryInfo + "\\EMonAnalysis.exe";
+            process.StartInfo.FileName = Path.Combine(directoryInfo.FullName, "EMonAnalysis.exe");
             process.StartInfo.Arguments = "'" + eMonFileName + "' '" + eMonResult + "'";
 
             OnProgress(1, 30, false);

@@ -15,6 +15,7 @@ using System.Windows.Forms;
 
 namespace Obbera.Modul.Measurement
 {
+	using HeatingSystem = DalmeRex.HeatingSystem;
     class TabPageDataSheet : TabPageView
     {
         private Database m_database;
@@ -42,7 +43,7 @@ namespace Obbera.Modul.Measurement
             this.Text = Localize.GetText(m_rm, "Tab.DataSheet.Text");
 
             Bitmap bmp = (Bitmap)rm.GetObject("DataSheet.Bitmap16");
-            bmp.MakeTransparent(bmp.GetPixel(0, 0));
+            bmp?.MakeTransparent(bmp.GetPixel(0, 0));
             Appearance app = new Appearance();
             app.Image = bmp;
             this.Appearance = app;
@@ -154,10 +155,10 @@ namespace Obbera.Modul.Measurement
             // Formular laden
             this.m_report = new TReport(m_database);
 
-            string strTemplatePath = m_database.Directory + "\\D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
+            string strTemplatePath = m_database.Directory + Path.DirectorySeparatorChar + "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
             if (!File.Exists(strTemplatePath))
             {
-                strTemplatePath = m_database.Directory + "\\D0000001000.xml";
+                strTemplatePath = m_database.Directory + Path.DirectorySeparatorChar + "D0000001000.xml";
             }
             m_report.ReadTemplate(strTemplatePath, ReportType.Inspection, m_programType);
 

@@ -15,6 +15,7 @@ using System.Xml;
 
 namespace Obbera.Modul.Measurement
 {
+	using ImportExportXML = ElnoRex.ImportExportXML;
     class TabPageDiagnosis : TabPageView
     {
         private Database m_database;
@@ -39,7 +40,7 @@ namespace Obbera.Modul.Measurement
             this.Text = Localize.GetText(m_rm, "Tab.Diagnosis.Text");
 
             Bitmap bmp = (Bitmap)m_rm.GetObject("Tab.EnergyMonitor.Image");
-            bmp.MakeTransparent(bmp.GetPixel(0, 0));
+            bmp?.MakeTransparent(bmp.GetPixel(0, 0));
             Appearance app = new Appearance();
             app.Image = bmp;
             this.Appearance = app;
@@ -156,7 +157,7 @@ namespace Obbera.Modul.Measurement
             zipFile.Write(buffer, 0, buffer.Length);
 
             // Hydraulische Anlage (Bild)
-            string systemImagePath = m_database.Directory + "\\T" + strFormularID.PadLeft(8, '0') + ".bmp";
+            string systemImagePath = m_database.Directory + Path.DirectorySeparatorChar + "T" + strFormularID.PadLeft(8, '0') + ".bmp";
             if (File.Exists(systemImagePath))
             {
                 stream = File.OpenRead(systemImagePath);
@@ -195,7 +196,7 @@ namespace Obbera.Modul.Measurement
                 sw.WriteEndElement();
                 sw.WriteEndDocument();
                 sw.Close();
-                string strPath = Path.GetTempPath() + "\\$Formular$.xml";
+                string strPath = Path.GetTempPath() + "$Formular$.xml";
                 try
                 {
                     StreamWriter file = new StreamWriter(strPath);
@@ -225,7 +226,7 @@ namespace Obbera.Modul.Measurement
 
 
             // Hydraulische Anlage (schematisch)
-            string systemPath = m_database.Directory + "\\T" + strFormularID.PadLeft(8, '0') + ".xml";
+            string systemPath = m_database.Directory + Path.DirectorySeparatorChar + "T" + strFormularID.PadLeft(8, '0') + ".xml";
             if (File.Exists(systemPath))
             {
                 stream = File.OpenRead(systemPath);

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Obbera.UI;
 using Obbera.UI.Controls;
 using Obbera.UI.Vista;
-using BrateVan;
 using SydaTia;
 using DalmeRex;
 

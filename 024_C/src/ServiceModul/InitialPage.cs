@@ -8,6 +8,7 @@ using SydaTia;
 using DalmeRex;
 using Obbera.UI.Controls;
 using Obbera.UI.Errors;
+using ModulInterface = Obbera.Modul;
 
 namespace Obbera.Modul.Service
 {
@@ -115,7 +116,7 @@ namespace Obbera.Modul.Service
                         m_favorites.Items.Add(
                             info.Bitmap,
                             config.getValue("FavoriteDescription" + i.ToString(), string.Empty),
-                            info.Index);
+                            (ModulIndex)info.Index);
                         break;
                     }
                 }
@@ -135,7 +136,7 @@ namespace Obbera.Modul.Service
 
 			if (!config.HasFolder)
 			{
-				Customer customer = new Customer(database);
+				DalmeRex.Customer customer = new DalmeRex.Customer(database);
 				string strCustomerID = customer.GetCustomerID("NONAME");
 				if (strCustomerID.Length == 0)
 				{

@@ -34,7 +34,10 @@ using Log = SydaTia.Log;
 
 namespace Obbera.Modul.Measurement
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Obbera312 = ElnoRex.Obbera312.Obbera312;
 	using Customer = DalmeRex.Customer;
+	using HeatingSystem = DalmeRex.HeatingSystem;
 	public abstract class OnlineMeasurement : Interface
 	{
 		private const int MAX_SESSIONS = 9;
@@ -256,9 +259,9 @@ namespace Obbera.Modul.Measurement
 			Cursor.Current = Cursors.WaitCursor;
 
 			Bitmap bmUp = (Bitmap)m_rm.GetObject("Up16.Bitmap");
-			bmUp.MakeTransparent(bmUp.GetPixel(0,0));
+			bmUp?.MakeTransparent(bmUp.GetPixel(0,0));
 			Bitmap bmDown = (Bitmap)m_rm.GetObject("Down16.Bitmap");
-			bmDown.MakeTransparent(bmDown.GetPixel(0,0));
+			bmDown?.MakeTransparent(bmDown.GetPixel(0,0));
 
 			m_ribbonGroupSessions = new RibbonGroup("RibbonGroupOnlineSessions."+m_iDevice.ToString());
 			m_ribbonGroupSessions.Caption = Localize.GetText(m_rm, "Group.Sessions.Text");
@@ -301,7 +304,7 @@ namespace Obbera.Modul.Measurement
 			for (int i = 0; i < m_buttonSession.Length; i++)
 			{
 				Bitmap bm = (Bitmap)m_rm.GetObject("Session" + (i+1).ToString() + ".Bitmap");
-				bm.MakeTransparent(bm.GetPixel(0,0));
+				bm?.MakeTransparent(bm.GetPixel(0,0));
 
 				m_buttonSession[i] = new StateButtonTool("ButtonOnlineSession." + i.ToString() + "." + (m_iDevice).ToString());
 				m_buttonSession[i].InstanceProps.AppearancesSmall.Appearance.Image = bm; 
@@ -383,13 +386,13 @@ namespace Obbera.Modul.Measurement
 			if (m_iOnlineDisplayZoom < 50)
 				m_iOnlineDisplayZoom = 100;
 
-			string strLogPath = m_database.Directory + "\\Log";
+			string strLogPath = m_database.Directory + Path.DirectorySeparatorChar + "Log";
 			System.IO.Directory.CreateDirectory(strLogPath);
 			
 			m_strLogFile = new string[MAX_SESSIONS];
 			for (int i = 0; i < MAX_SESSIONS; ++i)
 			{
-				m_strLogFile[i] = strLogPath + "\\Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
+				m_strLogFile[i] = strLogPath + Path.DirectorySeparatorChar + "Online" + m_iDevice.ToString() + "." + i.ToString() + ".csv";
 			}
 
 			AskAndDeleteOldLogFiles();
@@ -3042,7 +3045,7 @@ namespace Obbera.Modul.Measurement
 
 			if (b != null)
 			{
-				b.MakeTransparent(b.GetPixel(0,0));
+				b?.MakeTransparent(b.GetPixel(0,0));
 				m_pictureBox.Image = b;
 				m_pictureBox.Show();
 			}
