@@ -334,7 +334,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
 
       for (int i = 0; i < m_iMeasureColumns; i++)
       {
-        if( m_channels[i].Ident != 255 )
+        if( (int)m_channels[i].Ident != 255 )
           {
             string strUnit = ElnoRex.Unit.GetUnitName( m_channels[i].Unit.ToString() );
             string strColumnTitle = strUnit + " " + m_channels[i].Name;
@@ -475,7 +475,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
 
           for( int iColumn = 0; iColumn < m_channels.Length; iColumn++ )
             {
-              if (m_channels[iColumn].Ident == 255)
+              if ((int)m_channels[iColumn].Ident == 255)
               {
                 iDecice++;
               }
@@ -534,7 +534,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
                   int iIdent = 9999;
 
                   if( iColumn <= m_channels.Length - iDecice)
-                    iIdent = m_channels[iColumn-1].Ident;
+                    iIdent = (int)m_channels[iColumn-1].Ident;
                   else if( iColumn > m_channels.Length - iDecice && iColumn <= m_channels.Length + m_strModbusValues.Length - iDecice)
                     iIdent = 1000 + (iColumn - m_channels.Length);
                   else
