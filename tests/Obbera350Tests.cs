@@ -110,13 +110,37 @@ namespace Tests
         }
 
         [TestCase(ProgramType.Logger, 3710)]
-        public void LoadLoggerProgrammeShowsOnTheStandIn(ProgramType programType, int index)
+        [TestCase(ProgramType.PROGRAM_SIMPLE_MEASUREMENT, 3520)]
+        [TestCase(ProgramType.Device, 3590)]
+        public void ModuleActivatesOnTheStandIn(ProgramType programType, int index)
         {
             using (MainForm form = new MainForm(m_database, programType))
             {
                 Interface modul = Activate(form, index);
                 Assert.That(modul.Deactivate(), Is.True);
             }
+        }
+
+        [Test]
+        public void CO2IRTestGasMustLieBetween1And50PercentWithTwoDecimals()
+        {
+            var page = new Obbera.Modul.Obbera350.TabPages.TabPageCalibrationCO2IR(new System.Resources.ResourceManager("Obbera.Modul.Obbera350.ModulObbera350", typeof(Interface).Assembly), m_database);
+            page.Init();
+            var device = new ElnoRex.Obbera350.TestFakeObbera350();
+            page.Device = device;
+            device.Connect();
+            page.Connected = true;
+            page.AddIstSollBoxes();
+            TTextBox soll = (TTextBox)Field(page, "m_textSoll");
+            string sep = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            foreach (string text in new[] { "0" + sep + "5", "50" + sep + "5", "x" })
+            {
+                soll.Text = text;
+                Assert.That(page.CorrectExpectedValueEntered(), Is.False, text);
+            }
+            soll.Text = "12" + sep + "345";
+            Assert.That(page.CorrectExpectedValueEntered(), Is.True);
+            Assert.That(soll.Text, Is.EqualTo("12" + sep + "34"));
         }
     }
 }
