@@ -143,5 +143,32 @@ namespace Tests
                 Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Test, Ignore("h-p13 open: under Mono the module's GetDataSet (DataAdapter.Fill with the SQL text as source table) returns no rows while the same SELECT through FillDataSet does")]
+        public void RefrigerantStockListRunsTheStockFromTheInitialValue()
+        {
+            using (MainForm form = Open(ProgramType.COLDRET, 9010))
+            {
+                Interface modul = form.ActiveModul;
+                TComboBox combo = Field<TComboBox>(modul, "m_comboRefrigerant");
+                combo.SelectedIndex = combo.Items.Count > 0 ? 0 : combo.Items.Add("R404A");
+                RefrigerantStock stock = new RefrigerantStock(m_database);
+                string[][] movements = { new[] { "1", "10" }, new[] { "2", "4" }, new[] { "3", "3" }, new[] { "4", "0.5" } };
+                for (int i = 0; i < movements.Length; i++)
+                {
+                    FieldList fields = new FieldList();
+                    fields.AddField("EntryID", stock.GetNextEntryID());
+                    fields.AddField("Refrigerant", combo.Text);
+                    fields.AddField("Type", movements[i][0]);
+                    fields.AddField("Amount", movements[i][1].Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
+                    fields.AddField("ExecutionDate", new DateTime(2020, 1, 1 + i).ToString("G"));
+                    fields.AddField("BookingDate", new DateTime(2020, 1, 1 + i).ToString("G"));
+                    Assert.That(stock.Insert(fields), Is.EqualTo(DatabaseError.NoError));
+                }
+                DataTable table = ((DataSet)Call(modul, "GetDataSet")).Tables[0];
+                Assert.That(table.Rows.Cast<DataRow>().Select(r => r["StockAfter"].ToString().Replace(',', '.')), Is.EqualTo(new[] { "10.00", "14.00", "11.00", "11.50" }));
+                Assert.That(table.Rows[0]["StockBefore"], Is.EqualTo("-"));
+            }
+        }
     }
 }
