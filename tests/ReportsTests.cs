@@ -43,12 +43,22 @@ namespace Tests
         }
 
         /// <summary>Answers the next modal dialog (message box, entry dialog) with the given action.</summary>
+        static readonly System.Collections.Generic.List<Timer> s_timers = new System.Collections.Generic.List<Timer>();
+
+        [TearDown]
+        public void StopDialogAnswers()
+        {
+            s_timers.ForEach(t => t.Dispose());
+            s_timers.Clear();
+        }
+
         static void OnNextDialog(Action<Form> answer)
         {
             Timer timer = new Timer { Interval = 100 };
+            s_timers.Add(timer);
             timer.Tick += delegate
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
                 if (dialog == null) return;
                 timer.Stop();
                 answer(dialog);
@@ -168,6 +178,86 @@ namespace Tests
                 form.Close();
             }
         }
+    
+        /// <summary>An entry form "Inspection" with a required field Flue (0..100) and a field Note, saved through TReport.</summary>
+        static void CreateEntryTemplate(Database database)
+        {
+            TReport template = new TReport(database);
+            Assert.That(template.GenerateNewEntryTemplate("Inspection"), Is.True);
+            Assert.That(template.ReadTemplate("Inspection", ReportType.EntryReport, ProgramType.EntryCC), Is.True);
+            TReportField flue = template.ReportFields.Add(1, 100, 200, 600, 60);
+            flue.Type = TReportFieldType.entryField;
+            flue.FieldID = "Flue";
+            flue.Required = true;
+            flue.MinValue = 0;
+            flue.MaxValue = 100;
+            TReportField note = template.ReportFields.Add(1, 100, 300, 600, 60);
+            note.Type = TReportFieldType.entryField;
+            note.FieldID = "Note";
+            Assert.That(template.SaveTemplate(ReportType.EntryReport, null), Is.True);
+        }
+
+        static void AnswerMessage(Form f, string button, Action<string> text)
+        {
+            text((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f)); // Mono's MessageBoxForm paints its text
+            FindAll<Button>(f).First(b => b.Text.Replace("&", "") == button).PerformClick();
+        }
+
+        [Test]
+        public void ManageEntryReportsCreatesAndFillsForm()
+        {
+            string folder = NewFolder();
+            Database database = Program.OpenDatabase(folder);
+            CreateEntryTemplate(database);
+            using (MainForm form = new MainForm(database, ProgramType.EntryCC))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(240), Is.True);
+                object modul = form.ActiveModul;
+                string question = null;
+                OnNextDialog(f =>
+                {
+                    ListBox templates = Get<ListBox>(f, "m_listTemplate");
+                    templates.SelectedIndex = templates.Items.IndexOf("Inspection");
+                    Get<TextBox>(f, "m_textName").Text = "Boiler room";
+                    OnNextDialog(edit =>
+                    {
+                        FormEditControl control = Get<FormEditControl>(edit, "m_formEditControl");
+                        Assert.That(control.CheckRequired(), Is.False);
+                        control.FieldsData.SetField("Flue", "150");
+                        control.FieldsData.SetField("Note", "soot");
+                        Assert.That(control.CheckRequired(), Is.True);
+                        Assert.That(control.CheckLimits(), Is.False);
+                        OnNextDialog(box => AnswerMessage(box, "Yes", t => question = t));
+                        Get<Button>(edit, "m_buttonOK").PerformClick();
+                    });
+                    Get<Button>(f, "m_buttonOK").PerformClick();
+                });
+                Get<Button>(modul, "m_buttonNew").PerformClick();
+                Assert.That(question, Does.Contain("outside their limits"));
+
+                ListView list = Get<ListView>(modul, "m_dataList");
+                Assert.That(list.Items.Count, Is.EqualTo(1));
+                FieldList data = new FieldList();
+                new Formular(database).GetFormularDetails(list.Items[0].Text, false, data);
+                Assert.That(data.GetField("Flue"), Is.EqualTo("150"));
+                Assert.That(data.GetField("Note"), Is.EqualTo("soot"));
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void SaveTemplateRefusesFieldIdNotStartingWithLetter()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            CreateEntryTemplate(database);
+            TReport template = new TReport(database);
+            template.ReadTemplate("Inspection", ReportType.EntryReport, ProgramType.EntryCC);
+            template.ReportFields[0].FieldID = "1Flue";
+            string message = null;
+            OnNextDialog(box => AnswerMessage(box, "OK", t => message = t));
+            Assert.That(template.SaveTemplate(ReportType.EntryReport, null), Is.False);
+            Assert.That(message, Does.Contain("must begin with a letter").And.Contain("1Flue"));
+        }
     }
 }
-

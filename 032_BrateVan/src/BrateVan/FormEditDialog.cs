@@ -429,8 +429,8 @@ namespace BrateVan
 				m_process = null;
 			}
 
-			string filename = m_database.Directory + "\\T" + m_strFormularID.PadLeft( 8, '0') + ".xml";
-			string filename2 = m_database.Directory + "\\T" + m_strFormularID.PadLeft( 8, '0') + ".bmp";
+			string filename = m_database.Directory + System.IO.Path.DirectorySeparatorChar + "T" + m_strFormularID.PadLeft( 8, '0') + ".xml";
+			string filename2 = m_database.Directory + System.IO.Path.DirectorySeparatorChar + "T" + m_strFormularID.PadLeft( 8, '0') + ".bmp";
 			System.IO.FileInfo f = new System.IO.FileInfo(this.GetType().Assembly.Location);
 			System.IO.DirectoryInfo dir = new System.IO.DirectoryInfo(f.DirectoryName);
 			m_process = new System.Diagnostics.Process();
@@ -486,7 +486,7 @@ namespace BrateVan
 			// return hydra graphics
 			lock (this)
 			{
-				string filename = m_database.Directory + "\\T" + m_strFormularID.PadLeft( 8, '0') + ".bmp";
+				string filename = m_database.Directory + System.IO.Path.DirectorySeparatorChar + "T" + m_strFormularID.PadLeft( 8, '0') + ".bmp";
 				if (System.IO.File.Exists(filename))
 				{		// load graphics, if exists
 					try

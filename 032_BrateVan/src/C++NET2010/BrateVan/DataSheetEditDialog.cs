@@ -131,9 +131,9 @@ namespace BrateVan
             system.GetDataSheet(m_strSystemID, fieldList);
 
             m_report = new TReport(m_database);
-            String sFile = m_database.Directory + "\\D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
+            String sFile = m_database.Directory + System.IO.Path.DirectorySeparatorChar + "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml";
             if (!File.Exists(sFile))
-                sFile = m_database.Directory + "\\D0000001000.xml";
+                sFile = System.IO.Path.Combine(m_database.Directory, "D0000001000.xml");
             m_report.ReadTemplate(sFile, ReportType.DataSheet, programType);
             m_report.Zoom = Convert.ToInt32(config.getValue("DataSheetEditDialog.Zoom", "100"));
 

@@ -299,10 +299,10 @@ namespace Obbera.Modul.ReportDesign
 			formular.WriteData(strNewID, list);
 
 			string directory = this.m_database.Directory;
-			string source = directory + "\\T" + strOldID.PadLeft(8, '0') + ".xml";
-			string source1 = directory + "\\T" + strOldID.PadLeft(8, '0') + ".bmp";
-			string dest = directory + "\\T" + strNewID.PadLeft(8, '0') + ".xml";
-			string dest1 = directory + "\\T" + strNewID.PadLeft(8, '0') + ".bmp";
+			string source = directory + System.IO.Path.DirectorySeparatorChar + "T" + strOldID.PadLeft(8, '0') + ".xml";
+			string source1 = directory + System.IO.Path.DirectorySeparatorChar + "T" + strOldID.PadLeft(8, '0') + ".bmp";
+			string dest = directory + System.IO.Path.DirectorySeparatorChar + "T" + strNewID.PadLeft(8, '0') + ".xml";
+			string dest1 = directory + System.IO.Path.DirectorySeparatorChar + "T" + strNewID.PadLeft(8, '0') + ".bmp";
 			try
 			{
 				if (System.IO.File.Exists(source))

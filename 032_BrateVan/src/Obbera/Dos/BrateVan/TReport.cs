@@ -2378,7 +2378,7 @@ namespace BrateVan
         /// <returns>Dateiname und Pfad der Vorlage.</returns>
         public string GetDataEntryFormFileNameLocal(string strTemplateName)
         {
-            return m_database.Directory + "\\E" + SydaTia.Localize.Location.LCID.ToString().PadLeft(6, '0') + strTemplateName + ".xml";
+            return m_database.Directory + Path.DirectorySeparatorChar + "E" + SydaTia.Localize.Location.LCID.ToString().PadLeft(6, '0') + strTemplateName + ".xml";
         }
 
 		/// <summary>
@@ -2720,7 +2720,7 @@ namespace BrateVan
 
                             try
                             {
-                                StreamWriter streamWriter = new StreamWriter(strDirectoryName + "\\" + strFilename);
+                                StreamWriter streamWriter = new StreamWriter(Path.Combine(strDirectoryName, strFilename));
                                 streamWriter.Write(stringWriter.ToString());
                                 streamWriter.Close();
                             }
