@@ -127,7 +127,10 @@ namespace Tests
 			fields = new FieldList();
 			fields.AddField("CustomerID", "1");
 			fields.AddField("SystemIDShown", "12");
-			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields));
+			fields.AddField("LastName", "Meyer");
+			Assert.AreEqual(DatabaseError.NoError, system.Insert(fields), "names the table lacks are left out");
+			fields.SetField("TelltaleNumber", "T1");
+			Assert.IsTrue(system.Update(fields));
 			Assert.AreEqual("2", system.GetNextSystemID());
 			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
 			Assert.IsTrue(system.AllSystemIDNumeric());
@@ -142,10 +145,16 @@ namespace Tests
 			template.AddField("TemplateName", "MeasureData.3040");
 			template.AddField("Description", "Compliance test");
 			Assert.AreEqual(DatabaseError.NoError, new Report(m_database).InsertUpdate(template));
-			new Config(m_database).setValueMachine("UserMeasType.10001", "My test");
+			Assert.IsNull(new Report(m_database).GetTemplate("MeasureData.1"), "no such template");
+			Config config = new Config(m_database);
+			config.setValueMachine("UserMeasType.10001", "My test");
+			config.setValueMachine("UserMeasType.NextNumber", "10002");
+			config.setValueMachine("UserMeasType.10000.old", "Old name");
 			FieldList names = MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
+			Assert.AreEqual(2, names.Count, "only numeric user type keys");
+			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)
