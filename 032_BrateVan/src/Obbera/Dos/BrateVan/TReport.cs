@@ -920,7 +920,7 @@ namespace BrateVan
 							}
 							else
 							{
-                                Obbera.UI.TextDrawing.Write(graphics, strText, reportField.Color, font, rec, reportField.Alignment);
+                                Obbera.UI.TextDrawing.Write(graphics, strText, reportField.Color, font, Rectangle.Round(rec), reportField.Alignment);
 							}
 							break;
 						case TReportFieldType.dataField:
@@ -961,7 +961,7 @@ namespace BrateVan
 										}
 										break;
 									default:
-                                        Obbera.UI.TextDrawing.Write(graphics, strText, reportField.Color, font, rec, reportField.Alignment);
+                                        Obbera.UI.TextDrawing.Write(graphics, strText, reportField.Color, font, Rectangle.Round(rec), reportField.Alignment);
 										break;
 								}
 							}
