@@ -259,5 +259,19 @@ namespace Tests
             Assert.That(template.SaveTemplate(ReportType.EntryReport, null), Is.False);
             Assert.That(message, Does.Contain("must begin with a letter").And.Contain("1Flue"));
         }
+    
+        [TestCase(1, "Minimum", "1.5", "-"), TestCase(2, "Maximum", "3.5", "8"), TestCase(3, "Average", "2.5", "7"), SetCulture("en-US")]
+        public void DataTablePrinterSummaryRowSkipsDashesAndStars(int tableType, string label, string first, string second)
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Time"); table.Columns.Add("O2"); table.Columns.Add("CO");
+            table.Rows.Add("10:00", "1.5", "-");
+            table.Rows.Add("10:01", "*3.5", tableType == 1 ? "-" : "6");
+            table.Rows.Add("10:02", "2.5", tableType == 1 ? "-" : "8");
+            BrateVan.Printing.DataTablePrinter printer = new BrateVan.Printing.DataTablePrinter(table, true) { TableType = tableType, TableRange = 0 };
+            typeof(BrateVan.Printing.DataTablePrinter).GetMethod("AddSummary", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(printer, null);
+            System.Data.DataRow summary = Get<System.Data.DataTable>(printer, "m_dataTable").Rows[3];
+            Assert.That(summary.ItemArray, Is.EqualTo(new object[] { label, first, second }));
+        }
     }
 }
