@@ -7,6 +7,7 @@ using System.Threading;
 using Infragistics.Win.UltraWinTabControl;
 
 using SydaTia;
+using Base = SydaTia;
 using SydaTia.Communication;
 using SydaTia.Log;
 using DalmeRex;
@@ -17,6 +18,7 @@ using Obbera.UI.Controls;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
     public class ConfigureDevice : Interface
     {
         private ProgramType		m_programType;

@@ -1,4 +1,5 @@
 using System;
+using Tab = Infragistics.Win.UltraWinTabControl.UltraTab;
 using System.Resources;
 using System.Windows.Forms;
 using System.Data;
@@ -19,6 +20,7 @@ using ElnoRex.Obbera350;
 
 namespace Obbera.Modul.Obbera350.TabPages
 {
+	using Report = BrateVan;
 	class TabPageSensorData: TabPageConfig
 	{
 		private ResourceManager m_rm;

@@ -16,6 +16,7 @@ using Infragistics.Win.UltraWinTabControl;
 using SydaTia;
 using SydaTia.Log;
 using DalmeRex;
+using DB = DalmeRex;
 using ElnoRex;
 using ElnoRex.Obbera350;
 using ElnoRex.Obbera350_2010;
@@ -26,6 +27,10 @@ using Obbera.UI.Forms;
 
 namespace Obbera.Modul.Instrument
 {
+	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using Customer = DalmeRex.Customer;
+	using Obbera350_2010 = ElnoRex.Obbera350_2010.Obbera350_2010;
+	using HeatingSystem = DalmeRex.HeatingSystem;
   public abstract class LoadDevice : Interface
   {
     private delegate void ReadLocationsReady(string strInfoText);
@@ -822,6 +827,9 @@ namespace Obbera.Modul.Instrument
         case 350 :
           DB.Config config350 = new DB.Config(_database);
           return new ElnoRex.Obbera350.Obbera350(config350.Connection350, false, (Country350)config350.Country350, config350.LogCommunication);
+        case 560 :
+          DB.Config config560 = new DB.Config(_database);
+          return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config560.getValue("Obbera560.Connection", "0")), config560.Baudrate560);
         default  :
           return null;
       }
@@ -865,7 +873,7 @@ namespace Obbera.Modul.Instrument
         }
         if (m_dataListDevice != null)
         {
-          m_dataListDevice.Invoke(m_ReadLocations, ex.Message);
+          m_modulPanel.Invoke(m_ReadLocations, ex.Message);
         }
         return;
       }
@@ -875,14 +883,14 @@ namespace Obbera.Modul.Instrument
         m_device.Disconnect();
         if (m_dataListDevice != null)
         {
-          m_dataListDevice.Invoke(m_ReadLocations, ex.Message);
+          m_modulPanel.Invoke(m_ReadLocations, ex.Message);
         }
         return;
       }
       m_bInTimer = false;
       if (m_dataListDevice != null)
       {
-        m_dataListDevice.Invoke(m_ReadLocations, string.Empty);
+        m_modulPanel.Invoke(m_ReadLocations, string.Empty);
       }
     }
 
@@ -1769,7 +1777,7 @@ namespace Obbera.Modul.Instrument
         if (m_iDevice == 3502010)
         {
           Obbera350_2010 dev = (Obbera350_2010)m_device;
-          foreach (Messbox box in dev.Messboxes.Values)
+          foreach (ElnoRex.Obbera350_2010.Messbox box in dev.Messboxes.Values)
           {
             for (int i = 0; i < ids.Count; i++)
             {
