@@ -22,6 +22,7 @@ namespace Tests
         public void SetUp()
         {
             m_database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "ServiceTests-" + Guid.NewGuid().ToString("N")));
+            new Config(m_database).setValueMachine("UsageCount", "1"); // no welcome question (its timer outlives the test)
             Application.Idle += CloseMessageBoxes;
         }
 
@@ -31,11 +32,17 @@ namespace Tests
             Application.Idle -= CloseMessageBoxes;
         }
 
-        // answers the modal message boxes the modules show (restart hint, "saved") with their default button
+        static Action<Form> s_answer;
+
+        // answers the next modal dialog with s_answer, closes the message boxes the modules show (restart hint, "saved")
         static void CloseMessageBoxes(object sender, EventArgs e)
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                form.Close();
+            {
+                Action<Form> answer = s_answer ?? (f => f.Close());
+                s_answer = null;
+                answer(form);
+            }
         }
 
         static IEnumerable<Control> All(Control root)
@@ -50,7 +57,7 @@ namespace Tests
 
         static T Named<T>(MainForm form, string name) where T : Control
         {
-            return All(form.ModulPanel).OfType<T>().FirstOrDefault(c => c.Name == name || c.Text == name);
+            return All(form.ModulPanel).OfType<T>().FirstOrDefault(c => c.Name == name || c.Text == name || (c as Obbera.UI.Controls.TButtonX)?.Key == name);
         }
 
         string Value(string key) { return new Config(m_database).getValue(key, ""); }
@@ -68,6 +75,20 @@ namespace Tests
                 Assert.That(Value("Favorites"), Is.EqualTo("1"));
                 Assert.That(new DalmeRex.Customer(m_database).GetCustomerID("NONAME"), Is.Not.Empty);
                 form.Close();
+            }
+        }
+
+        [Test]
+        public void FavoriteClickLinksToItsModule()
+        {
+            using (MainForm form = new MainForm(m_database, ProgramType.Clip))
+            {
+                form.Show();
+                var favorites = All(form.ModulPanel).OfType<Obbera.UI.Favorites.TFavorites>().Single();
+                int row = favorites.Items.FindIndex(item => item.Index == ModulIndex.SystemConfiguration);
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(favorites, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 2 + row * 60 + 30, 0) });
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo((int)ModulIndex.SystemConfiguration));
             }
         }
 
@@ -122,8 +143,33 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void SpecialSystemFieldKeepsItsListEntries()
+        {
+            using (MainForm form = new MainForm(m_database, ProgramType.EasyEmission))
+            {
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemConfiguration);
+                SelectTab(form, "Special system");
+                All(form.ModulPanel).OfType<RadioButton>().First(r => r.Text == "List").PerformClick();
+                s_answer = dialog =>
+                {
+                    foreach (string entry in new[] { "Oil", "Gas" })
+                    {
+                        All(dialog).OfType<TextBox>().Single().Text = entry;
+                        All(dialog).OfType<Obbera.UI.Controls.TButtonX>().Single(b => b.Key == "Add").PerformClick();
+                    }
+                    All(dialog).OfType<Obbera.UI.Controls.TButtonX>().Single(b => b.Key == "OK").PerformClick();
+                };
+                Named<Button>(form, "SystemList").PerformClick();
+                Named<Button>(form, "Ready").PerformClick();
+                Assert.That(new Config(m_database).getValueLong("System.Special01List", ""), Is.EqualTo("Oil$Gas"));
+            }
+        }
+
         [TestCase("1", "IrDA")]
         [TestCase("7", "USB")]
+        [TestCase("514", "USB")]
         public void Instrument560PageDecodesTheConnection(string stored, string expected)
         {
             new Config(m_database).setValue("Obbera560.Connection", stored);
@@ -132,6 +178,22 @@ namespace Tests
                 form.ActivateModul((int)ModulIndex.SystemConfiguration);
                 Assert.That(Named<RadioButton>(form, expected).Checked, Is.True);
             }
+        }
+
+        [Test]
+        public void InstrumentChosenInTheSettingsIsAModuleAtTheNextStart()
+        {
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
+            {
+                Assert.That(form.Moduls.Any(m => m.GetIndex() == (int)ModulIndex.Obbera312Configure), Is.False);
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemConfiguration);
+                Named<CheckBox>(form, "Obbera312").Checked = true;
+                Named<Button>(form, "Ready").PerformClick();
+            }
+            Assert.That(new Config(m_database).IsObbera312, Is.True);
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
         }
 
         [Test]
@@ -155,12 +217,93 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p12 TEMPORARY: Information.cs waits on 032 BrateVan")]
-        public void InformationRendersPdf()
+        static void SelectTab(MainForm form, string text)
+        {
+            TabControl tabs = All(form.ModulPanel).OfType<TabControl>().First();
+            tabs.SelectedIndex = tabs.TabPages.Cast<TabPage>().ToList().FindIndex(p => p.Text == text);
+        }
+
+        [Test]
+        public void Configure312ReadyWritesPrintTextAndClockChoice()
+        {
+            new Config(m_database).IsObbera312 = true;
+            using (MainForm form = new MainForm(m_database, ProgramType.ObberaComSoft))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
+                SelectTab(form, "Print text");
+                Named<TextBox>(form, "PrintLine0").Text = "Heating Ltd";
+                SelectTab(form, "Clock");
+                All(form.ModulPanel).OfType<CheckBox>().Single().Checked = true;
+                Named<Button>(form, "Ready").PerformClick();
+
+                var device = (ElnoRex.Obbera312.Obbera312)form.ActiveModul.GetType().GetField("m_obbera312", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
+                Assert.That(new Config(m_database).SynchronizeTime, Is.True);
+                Assert.That(Named<Button>(form, "Ready").Enabled, Is.False);
+            }
+        }
+
+        [Test, Ignore("h-p12 TEMPORARY: Apply stays disabled until TEntryMask raises the UserControl's TextChanged (needs-h-ui.md, h-base)")]
+        public void Configure330OwnerPrintTextGoesToTheDevice()
+        {
+            Config config = new Config(m_database);
+            config.IsObbera330 = true;
+            config.OwnerCompany = "Heating Ltd";
+            using (MainForm form = new MainForm(m_database, ProgramType.TDA))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
+                for (int i = 0; i < 100 && !Named<Button>(form, "DisconnectDevice").Visible; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }
+                SelectTab(form, "Print text");
+                Named<Button>(form, "Owner").PerformClick();
+                Named<Button>(form, "Apply").PerformClick();
+
+                var device = (ElnoRex.Obbera330General.Obbera330General)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
+                Assert.That(Named<Button>(form, "Apply").Enabled, Is.False);
+            }
+        }
+
+        [Test]
+        public void InformationZipsTheLogsAndDeletesThem()
+        {
+            Config config = new Config(m_database);
+            config.LogApplication = true;
+            string log = Path.Combine(m_database.Directory, "log");
+            Directory.CreateDirectory(log);
+            File.WriteAllText(Path.Combine(log, "app.log"), "started");
+            string zip = Path.Combine(m_database.Directory, "logs.zip");
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
+            {
+                form.Show();
+                form.ActivateModul((int)ModulIndex.SystemInformation);
+                s_answer = save =>
+                {
+                    All(save).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = zip;
+                    s_answer = text => { All(text).OfType<TextBox>().Single().Text = "no values"; ((Button)text.AcceptButton).PerformClick(); };
+                    ((Button)save.AcceptButton).PerformClick();
+                };
+                Named<Button>(form, "GetLogs").PerformClick();
+                string entries = File.ReadAllText(zip);
+                Assert.That(new[] { "info.txt", "system.txt", "log/app.log" }.All(entries.Contains), Is.True);
+
+                Action<Form> yes = null;
+                yes = box => { s_answer = yes; All(box).OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick(); };
+                s_answer = yes;
+                Named<Button>(form, "KillLogs").PerformClick();
+                s_answer = null;
+                Assert.That(Directory.Exists(log), Is.False);
+            }
+        }
+
+        [Test]
+        public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
             using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
             {
+                form.Show();
                 Assert.That(form.ActivateModul((int)ModulIndex.SystemInformation), Is.True);
                 object information = form.ActiveModul;
                 Type type = information.GetType();
@@ -170,6 +313,12 @@ namespace Tests
                 report.Publish(pdf, Infragistics.Documents.Reports.Report.FileFormat.PDF);
                 Assert.That(File.ReadAllText(pdf).StartsWith("%PDF"), Is.True);
                 File.Copy(pdf, Path.Combine(Path.GetTempPath(), "ServiceTests-info.pdf"), true);
+
+                string outbox = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SydaTia", "Outbox");
+                DateTime before = DateTime.Now.AddSeconds(-1);
+                Named<Button>(form, "Email").PerformClick();
+                string mail = new DirectoryInfo(outbox).GetFiles("*.eml").Where(f => f.LastWriteTime >= before).Select(f => File.ReadAllText(f.FullName)).Single();
+                StringAssert.Contains(m_database.Directory, mail);
             }
         }
     }
