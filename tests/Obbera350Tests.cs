@@ -75,7 +75,7 @@ namespace Tests
         [TestCase(ProgramType.Common, 3580)]
         public void ConfigureModuleConnectsToTheStandIn(ProgramType programType, int index)
         {
-            using (MainForm form = new MainForm(m_database, programType))
+            using (MainForm form = Quiet.MainForm(m_database, programType))
             {
                 Interface modul = Activate(form, index);
                 Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
@@ -89,7 +89,7 @@ namespace Tests
         {
             m_config.setValue("InstrumentGroup.1", "Boiler");
             m_config.setValue("InstrumentGroup.NextNumber", "2");
-            using (MainForm form = new MainForm(m_database, ProgramType.Basis))
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Basis))
             {
                 Interface modul = Activate(form, 3790);
                 ArrayList boxes = (ArrayList)Field(modul, "m_channelBoxes");
@@ -114,7 +114,7 @@ namespace Tests
         [TestCase(ProgramType.Device, 3590)]
         public void ModuleActivatesOnTheStandIn(ProgramType programType, int index)
         {
-            using (MainForm form = new MainForm(m_database, programType))
+            using (MainForm form = Quiet.MainForm(m_database, programType))
             {
                 Interface modul = Activate(form, index);
                 Assert.That(modul.Deactivate(), Is.True);

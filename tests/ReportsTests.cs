@@ -209,7 +209,7 @@ namespace Tests
             string folder = NewFolder();
             Database database = Program.OpenDatabase(folder);
             CreateEntryTemplate(database);
-            using (MainForm form = new MainForm(database, ProgramType.EntryCC))
+            using (MainForm form = Quiet.MainForm(database, ProgramType.EntryCC))
             {
                 form.Show();
                 Assert.That(form.ActivateModul(240), Is.True);

@@ -291,7 +291,7 @@ namespace ElnoRex.Obbera350_2010
             Initializing = 0,
             Balancing = 1,
             Zeroing = 2,
-            Measuring = 3,
+            Measuring = 3, InMeasurement = Measuring,
             Charging = 4,
             GasCalibration = 5,
             FreshAir = 6,

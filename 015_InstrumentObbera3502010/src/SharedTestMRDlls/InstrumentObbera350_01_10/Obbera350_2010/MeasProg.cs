@@ -616,6 +616,7 @@ namespace ElnoRex.Obbera350_2010
     {
         /// <summary>Box types of the 350 2010 system: T350 is the analyser box.</summary>
         public static class Type { public const DeviceType T350 = DeviceType.DT_obbera350_M_USB; }
+        public enum TypeEnum { Obbera350Top = (int)DeviceType.DT_obbera350_M_USB }
 
         private int m_iCanID;
         private int m_iNumOnlineChannels;

@@ -127,7 +127,7 @@ namespace Obbera.Modul.Instrument
             int id = 0;
 
            foreach (Messbox box in this.m_t350.Messboxes.Values)
-                if (box.DeviceType == (int)Messbox.TypeEnum.Obbera350Top)
+                if ((int)box.DeviceType == (int)Messbox.TypeEnum.Obbera350Top)
                 {
                     cnt++;
                     id = box.CanID;
