@@ -341,8 +341,8 @@ namespace Tests
                 string outbox = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SydaTia", "Outbox");
                 DateTime before = DateTime.Now.AddSeconds(-1);
                 Named<Button>(form, "Email").PerformClick();
-                string mail = new DirectoryInfo(outbox).GetFiles("*.eml").Where(f => f.LastWriteTime >= before).Select(f => File.ReadAllText(f.FullName)).Single();
-                StringAssert.Contains(m_database.Directory, mail);
+                Assert.That(new DirectoryInfo(outbox).GetFiles("*.eml").Where(f => f.LastWriteTime >= before)
+                    .Count(f => File.ReadAllText(f.FullName).Contains("Data directory: " + m_database.Directory)), Is.EqualTo(1));
             }
         }
     }
