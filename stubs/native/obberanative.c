@@ -2,7 +2,8 @@
    ComSoft.exe.config): the vendor's id-to-text converters IDTOSTRCONVERTER.dll, IDTOSTRCONVERTER_t330.dll and
    IDTOSTRCONVERTER_t324.dll (one table for the three: texts of the ids the stand-in instruments report), and the
    Windows SetupAPI/user32 calls of the 175/176 (2010) USB search, which finds the stand-in logger when the environment
-   variable OBBERA_STANDIN_LOGGER is set. Strings are UTF-16 (CharSet.Unicode). Results: >= 0 found, -1 unknown id. */
+   variable OBBERA_STANDIN_LOGGER is set; gdi32 GetDeviceCaps of the print paths. Strings are UTF-16 (CharSet.Unicode). Results: >= 0 found, -1 unknown id. */
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -96,3 +97,30 @@ intptr_t FindWindow(const char *class_name, const char *window_name) { return 0;
 int ShowWindow(intptr_t window, int32_t show) { return 1; }
 void CoFreeUnusedLibraries(void) {}
 int IsDebuggerPresent(void) { return 0; }
+
+/* gdi32 GetDeviceCaps on a printer page: the hdc is Mono's Graphics.GetHdc, the libgdiplus graphics. Its origin is the
+   paper's corner (physical offsets 0); HORZRES/VERTRES: its visible area in pixels, or A4 at its resolution where
+   libgdiplus gives the page no bounds (PostScript pages). */
+typedef struct { float x, y, width, height; } rectf;
+
+int GetDeviceCaps(void *hdc, int32_t index)
+{
+    if (index != 8 && index != 10)
+        return 0;
+    void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+    int (*get_unit)(void *, int *) = dlsym(gdiplus, "GdipGetPageUnit");
+    int (*set_unit)(void *, int) = dlsym(gdiplus, "GdipSetPageUnit");
+    int (*get_bounds)(void *, rectf *) = dlsym(gdiplus, "GdipGetVisibleClipBounds");
+    int (*get_dpi)(void *, float *) = dlsym(gdiplus, index == 8 ? "GdipGetDpiX" : "GdipGetDpiY");
+    int unit = 2;
+    rectf bounds = {0, 0, 0, 0};
+    float dpi = 96;
+    get_unit(hdc, &unit);
+    set_unit(hdc, 2);
+    get_bounds(hdc, &bounds);
+    set_unit(hdc, unit);
+    get_dpi(hdc, &dpi);
+    if (bounds.width > 0 && bounds.height > 0)
+        return (int)(index == 8 ? bounds.width : bounds.height);
+    return (int)((index == 8 ? 210 : 297) / 25.4 * dpi);
+}

@@ -24,7 +24,7 @@ namespace BrateVan.Printing
 		private const int PHYSICALOFFSETY = 113;
 
 		[System.Runtime.InteropServices.DllImport("gdi32.dll")]
-		private static extern int GetDeviceCaps(int hdc, int capindex);
+		private static extern int GetDeviceCaps(IntPtr hdc, int capindex);
 
 		private	DataTable				m_dataTable = null;
 		private	Font					m_font = null;
@@ -341,8 +341,8 @@ namespace BrateVan.Printing
 		{
 			// Resolution
 			IntPtr hDC = g.GetHdc();
-			m_iHorzRes = GetDeviceCaps(hDC.ToInt32(), HORZRES);
-			m_iVertRes = GetDeviceCaps(hDC.ToInt32(), VERTRES);
+			m_iHorzRes = GetDeviceCaps(hDC, HORZRES);
+			m_iVertRes = GetDeviceCaps(hDC, VERTRES);
 			g.ReleaseHdc(hDC);
 
 			// Line width (1 pixel for 100 dpi)
