@@ -76,7 +76,7 @@ namespace Tests
             DateTime start = DateTime.Now;
             Assert.That(bluetooth.Transact(frame), Is.Null, "0xFF after the 10 s timeout");
             Assert.That(DateTime.Now - start, Is.GreaterThan(TimeSpan.FromSeconds(9)));
-            Assert.That(File.Exists(ConnectionFile), Is.False);
+            Assert.That(() => File.Exists(ConnectionFile), Is.False.After(5000, 100), "BTManager forgets the connection as it exits");
         }
     }
 }
