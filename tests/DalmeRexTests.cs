@@ -59,6 +59,11 @@ namespace Tests
 			Config config = new Config(m_database);
 			Assert.IsTrue(config.CheckMeasurementSignature);
 			Assert.AreEqual(Obbera350ConnectionType.USB, config.Connection350.Type);
+			Assert.AreEqual(Obbera350ConnectionType.IRDA, config.Connection324.Type);
+			Assert.AreEqual(new object[] { 9600u, 12, SyncConflict.HigherTime, 1 }, new object[] { config.Baudrate560, config.LoggerIntervall, config.SyncStrategie, config.SerialPortLogger });
+			config.SerialPortLogger = 3;
+			Assert.AreEqual("3", config.getValueMachine("SerialPortLogger", ""), "a machine key");
+			Assert.AreEqual("", config.getValue("SerialPortLogger", ""));
 			config.IsObbera350 = true;
 			Obbera350Connection connection = new Obbera350Connection();
 			connection.Type = Obbera350ConnectionType.BLUETOOTH;
@@ -120,7 +125,18 @@ namespace Tests
 			fields.AddField("LastName", "Meyer");
 			Assert.AreEqual(DatabaseError.NoError, customer.Insert(ProgramType.ObberaComSoft, fields));
 			Assert.AreEqual("1", customer.GetCustomerID("K-7"));
+			Assert.IsTrue(customer.IsCustomerIDUsed("K-7") && customer.IsCustomerIDOriginUsed("1") && !customer.IsCustomerIDOriginUsed("K-7"));
 			Assert.IsFalse(customer.AllCustomerIDNumeric());
+			foreach (string strID in new[] { "9", "10" })
+			{
+				fields = new FieldList();
+				fields.AddField("CustomerID", strID);
+				Assert.AreEqual(DatabaseError.NoError, customer.Insert(ProgramType.ObberaComSoft, fields));
+			}
+			Assert.AreEqual("11", customer.GetNextCustomerID(), "IDs count as numbers");
+			Assert.IsTrue(customer.IsCustomerIDUsed("9"), "the shown ID defaults to the ID");
+			customer.Delete("9");
+			customer.Delete("10");
 			fields = new FieldList();
 			fields.AddField("CustomerIDShown", "K-7");
 			Assert.AreEqual(DatabaseError.DuplicateKey, customer.Insert(ProgramType.ObberaComSoft, fields));
@@ -136,12 +152,14 @@ namespace Tests
 			Assert.AreEqual("2", system.GetNextSystemID());
 			Assert.AreEqual("1", system.GetSystemID("K-7", "12"));
 			Assert.IsTrue(system.AllSystemIDNumeric());
+			Assert.IsTrue(system.IsSystemIDUsed("1"));
 			Assert.IsTrue(customer.Delete("1"));
 			Assert.IsFalse(system.IsSystemIDUsed("1"));
 		}
 
-		[Test]
-		public void MeasureTypeNamesFromTemplatesAndUserTypes()
+		[TestCase(ProgramType.ObberaComSoft)]
+		[TestCase(ProgramType.Compliance)]
+		public void MeasureTypeNamesFromTemplatesAndUserTypes(ProgramType programType)
 		{
 			FieldList template = new FieldList();
 			template.AddField("TemplateName", "MeasureData.3040");
@@ -152,11 +170,11 @@ namespace Tests
 			config.setValueMachine("UserMeasType.10001", "My test");
 			config.setValueMachine("UserMeasType.NextNumber", "10002");
 			config.setValueMachine("UserMeasType.10000.old", "Old name");
-			FieldList names = MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft);
+			FieldList names = MeasureTypes.TranslateNames(m_database, programType);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
 			Assert.AreEqual(2, names.Count, "only numeric user type keys");
-			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, ProgramType.ObberaComSoft, false).Count);
+			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, programType, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)
