@@ -20,11 +20,17 @@ namespace Tests
             Assert.That(device.DateTime, Is.EqualTo(time).Within(TimeSpan.FromSeconds(5)));
         }
 
-        [Test]
-        public void Obbera350_2010_ReadsStoredProtocolAsXml()
+        private static Device Create2010(string strFamily)
         {
             Obbera350Connection connection = new Obbera350Connection { Type = Obbera350ConnectionType.USB };
-            using (Obbera350_2010 device = new Obbera350_2010(connection, false))
+            return strFamily == "324" ? (Device)new Obbera324(connection, false) : new Obbera350_2010(connection, false);
+        }
+
+        [TestCase("350_2010")]
+        [TestCase("324")]
+        public void Obbera350_2010_ReadsStoredProtocolAsXml(string strFamily)
+        {
+            using (Device device = Create2010(strFamily))
             {
                 device.Connect();
                 Assert.That(device.SerialNumber, Is.Not.Empty);
@@ -37,6 +43,40 @@ namespace Tests
                 Assert.That(xml.SelectSingleNode("/MeasProtocol/M2/Ch1").InnerText, Is.EqualTo("3.4"));
                 CheckClock(device);
             }
+        }
+
+        [Test]
+        public void Obbera350_2010_SettingsAndStorageRefuseUnknownBoxLocationAndIllegalNames()
+        {
+            using (Obbera350_2010 device = (Obbera350_2010)Create2010("350_2010"))
+            {
+                device.Connect();
+                var error = Assert.Throws<DeviceException>(() => device.CanID = 2, "Settings select only a box that is there");
+                Assert.That(error.DeviceError, Is.EqualTo(DeviceError.DEVERR_INVALIDPARAM));
+                Assert.That(Array.Exists(device.GetAllLocations(), l => l.strFolder == "Customer" && l.strLocation == "Boiler"), Is.True);
+                error = Assert.Throws<DeviceException>(() => device.LoadLocations(new[] { new LocationDescr { CanID = 1, strFolder = "A", strLocation = "B\u00e4r" } }));
+                Assert.That(error.DeviceError, Is.EqualTo(DeviceError.ContainsIllegalCharacters));
+                error = Assert.Throws<DeviceException>(() => device.ChangeLocation(new LocationDescr { CanID = 1, strFolder = "Nobody", strLocation = "X" }));
+                Assert.That(error.DeviceError, Is.EqualTo(DeviceError.NotFoundInStorage));
+                device.DeleteProtocol(device.Protocols[0]);
+                Assert.That(device.Protocols.Count, Is.EqualTo(0));
+            }
+        }
+
+        [TestCase(DeviceType.Obbera350_2010, 131u, ExpectedResult = "ppm")]
+        [TestCase(DeviceType.Obbera324, 99u, ExpectedResult = "", Description = "unit 99: none")]
+        [TestCase(DeviceType.Obbera330, 9999u, ExpectedResult = "Unit_9999", Description = "unknown id")]
+        public string IdToString_UnitLookup(DeviceType deviceType, uint uID)
+        {
+            return IdToString.GetUnit(deviceType, uID);
+        }
+
+        [Test]
+        public void IdToString_IdentFuelAndUnsupportedDevice()
+        {
+            Assert.That(IdToString.GetIdent(DeviceType.Obbera320, 2305), Is.EqualTo("O2"));
+            Assert.That(IdToString.GetFuel(DeviceType.Obbera350, 3), Is.EqualTo("Wood"));
+            Assert.Throws<NotImplementedException>(() => IdToString.GetUnit(DeviceType.Flexim, 1));
         }
 
         [Test]
@@ -91,10 +131,15 @@ namespace Tests
             {
                 logger.Connect();
                 Assert.That(logger.SerialNumber, Is.EqualTo("00012345"));
+                Assert.That(logger.DeviceType, Is.EqualTo(DeviceType.Instr175T1), "logger header 1");
+                Assert.That(logger.BatteryCapacity, Is.EqualTo(80), "logger header 2");
+                Protocol protocol = logger.Protocols[0];
+                DateTime start = new DateTime(2026, 1, 15, 8, 0, 0, DateTimeKind.Utc).ToLocalTime();
+                Assert.That(new[] { protocol.StartTime, protocol.EndTime }, Is.EqualTo(new[] { start, start.AddMinutes(2) }), "protocol header: 3 values, 60 s");
                 XmlDocument xml = new XmlDocument();
-                xml.LoadXml(logger.ReadProtocol(logger.Protocols[0]));
+                xml.LoadXml(logger.ReadProtocol(protocol));
                 Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("22.1"));
-                logger.SynchronizeTime();
+                logger.DateTime = new DateTime(2030, 5, 6, 7, 8, 9); // the 175 has no clock read command
             }
             Obbera350Connection connection = new Obbera350Connection { Type = Obbera350ConnectionType.USB };
             using (ElnoRex.Obbera350.Obbera350 analyser = new ElnoRex.Obbera350.Obbera350(connection, false, ElnoRex.Obbera350.Country350.D, false))
@@ -120,10 +165,11 @@ namespace Tests
         }
 
         [Test]
-        public void StandInDrivers_312_330_560_KeepClockAndProtocols()
+        public void StandInDrivers_312_330_320_560_KeepClockAndProtocols()
         {
             Device[] devices = { new ElnoRex.Obbera312.Obbera312(1), new ElnoRex.Obbera560.Obbera560(1, 19200),
-                ElnoRex.Obbera330Factory.FactoryObbera330.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera330Connection.USB, false) };
+                ElnoRex.Obbera330Factory.FactoryObbera330.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera330Connection.USB, false),
+                ElnoRex.Obbera330Factory.FactoryObbera320.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera320Connection.USB, false) };
             foreach (Device device in devices)
             {
                 device.Connect();
