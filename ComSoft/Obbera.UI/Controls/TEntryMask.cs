@@ -63,6 +63,7 @@ namespace Obbera.UI.Controls
             Controls.Add(control);
             control.TextChanged += OnControlChanged;
             if (control is CheckBox) ((CheckBox)control).CheckedChanged += OnControlChanged;
+            if (control is ComboBox) ((ComboBox)control).SelectedIndexChanged += OnControlChanged; // Mono raises no TextChanged on a pick
             if (control is NumericUpDown) ((NumericUpDown)control).ValueChanged += OnControlChanged;
             return field;
         }
@@ -195,13 +196,14 @@ namespace Obbera.UI.Controls
             NextLine(text);
         }
 
-        /// <summary>The combo's entries are the values of a FieldList.</summary>
+        /// <summary>The combo shows the texts of the translation list and keeps the field names as values.</summary>
         public void AddLineTextCombo(string label, string name, int width, int maxLength, TEntryMaskFilter filter, bool required,
-            string comboName, int comboWidth, int comboMaxLength, SydaTia.FieldList items)
+            string comboName, int comboWidth, int comboMaxLength, SydaTia.FieldList translate)
         {
-            string[] values = new string[items.Count];
-            for (int i = 0; i < items.Count; i++) values[i] = items.GetField(i);
+            string[] values = new string[translate.Count];
+            for (int i = 0; i < translate.Count; i++) values[i] = translate.GetField(i);
             AddLineTextCombo(label, name, width, maxLength, filter, required, comboName, comboWidth, comboMaxLength, values);
+            m_fields[m_fields.Count - 1].Translate = translate;
         }
 
         /// <summary>Check box; while it is checked (or unchecked when enableWhenChecked) the dependent fields are disabled.</summary>
