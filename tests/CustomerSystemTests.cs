@@ -19,6 +19,8 @@ namespace Tests
         private MainForm m_form;
         private readonly List<string> m_dialogs = new List<string>();
         private readonly Timer m_timer = new Timer { Interval = 200 };
+        private DialogResult m_answer;
+        private string m_saveAs;
 
         [SetUp]
         public void Start()
@@ -28,6 +30,7 @@ namespace Tests
             m_form = Quiet.MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
             m_form.Show();
             m_dialogs.Clear();
+            m_answer = DialogResult.No;
             m_timer.Tick += CloseDialogs;
             m_timer.Start();
         }
@@ -41,13 +44,15 @@ namespace Tests
             m_db.disconnect();
         }
 
-        // message boxes answer No (e.g. "save the changes?") and are recorded
+        // message boxes answer m_answer (No: e.g. "save the changes?") and are recorded; a file dialog gets the name m_saveAs
         private void CloseDialogs(object sender, EventArgs e)
         {
             foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != m_form && f.Modal).ToList())
             {
                 m_dialogs.Add(string.Join(" ", All(f).Select(c => c.Text)));
-                f.DialogResult = DialogResult.No;
+                ComboBox fileName = All(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (m_saveAs != null && fileName != null) { fileName.Text = m_saveAs; All(f).OfType<Button>().First(b => b.Text == "Save").PerformClick(); }
+                else f.DialogResult = m_answer;
             }
         }
 
@@ -108,6 +113,41 @@ namespace Tests
             object grid = Private("m_ultraGridList");
             System.Data.DataSet list = (System.Data.DataSet)grid.GetType().GetProperty("DataSource").GetValue(grid);
             Assert.That(list.Tables[0].Rows.Count, Is.EqualTo(2));
+        }
+
+        [Test]
+        public void SearchCustomerExportsTheChosenRowsToExcel()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("2", "Schmidt", "Munich");
+            NewCustomer("3", "Mueller", "Bonn");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            var grid = (Infragistics.Win.UltraWinGrid.UltraGrid)Private("m_ultraGridList");
+            foreach (var row in grid.Rows) row.Selected = (string)row.Cells["Last name"].Value != "Mueller";
+            m_saveAs = Path.Combine(m_db.Directory, "export.xlsx");
+            Click("Export customer");
+            var sheet = Infragistics.Documents.Excel.Workbook.Load(m_saveAs).Worksheets[0];
+            Assert.That(Enumerable.Range(0, 4).Select(r => Convert.ToString(sheet.Rows[r].Cells[3].Value)), Is.EqualTo(new[] { "Last name", "Miller", "Schmidt", "" }));
+        }
+
+        [Test]
+        public void ImportCustomerInsertsNewAndUpdatesExistingRows()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            string file = Path.Combine(m_db.Directory, "import.csv");
+            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n1;Miller;Hamburg\r\n");
+            Assert.That(m_form.ActivateModul(90), Is.True);
+            ((Control)Private("m_textBoxFile")).Text = file;
+            Click("Next");
+            string[] fields = { "Customer no.", "Last name", "City" };
+            List<ComboBox> combos = All((Control)Private("m_entryColumns")).OfType<ComboBox>().ToList();
+            for (int i = 0; i < combos.Count; i++) combos[i].SelectedItem = fields[i];
+            CheckBox firstLine = (CheckBox)Private("m_checkFirstLine"); // ticked off and on: the preview follows (Mono's combos raise no TextChanged, needs-h-ui.md)
+            firstLine.Checked = false;
+            firstLine.Checked = true;
+            m_answer = DialogResult.Yes; // import although one row has no name
+            Click("Apply");
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("1/Miller/Hamburg 10/Meyer; Karl/Bonn"));
         }
 
         [Test]
