@@ -98,6 +98,7 @@ namespace Tests
         public void ChangeCustomerUpdatesTheRow()
         {
             NewCustomer("7", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(10), Is.True); // leaving the search keeps the chosen customer
             Assert.That(m_form.ActivateModul(30), Is.True);
             Set("City", "Hamburg");
             Click("Ready");
@@ -148,6 +149,31 @@ namespace Tests
             m_answer = DialogResult.Yes; // import although one row has no name
             Click("Apply");
             Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("1/Miller/Hamburg 10/Meyer; Karl/Bonn"));
+        }
+
+        [Test]
+        public void PrintBarcodeFindsSystemsByCustomerAndPrintsTheTickedOnes()
+        {
+            if (System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count == 0)
+                System.Diagnostics.Process.Start("sh", Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../stubs/Printer/pdf-printer.sh")).WaitForExit();
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            NewCustomer("2", "Schmidt", "Munich");
+            NewSystem("Roof");
+            Assert.That(m_form.ActivateModul(140), Is.True);
+            ((Control)Private("m_textCustomerName")).Text = "Mil";
+            Click("Search system");
+            ListView found = (ListView)Private("m_dataSelected");
+            Assert.That(found.Items.Count, Is.EqualTo(1));
+            found.Items[0].Checked = true;
+            string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            m_answer = DialogResult.OK;
+            Click("Print barcodes");
+            Func<bool> printed = () => Directory.Exists(pdfs) && Directory.GetFiles(pdfs).Any(f => File.GetLastWriteTime(f) >= start);
+            for (int i = 0; i < 50 && !printed(); i++)
+                System.Threading.Thread.Sleep(200);
+            Assert.That(printed(), Is.True, "no label PDF in " + pdfs);
         }
 
         [Test]
