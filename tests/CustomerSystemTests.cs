@@ -206,6 +206,33 @@ namespace Tests
         }
 
         [Test]
+        public void HeatingCheckReportScoresTheNewHistoryEntry()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Assert.That(m_form.ActivateModul(150), Is.True); // the missing report template is not created (No)
+            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
+            tabs.Tabs[1].Selected = true;
+            Click("Next"); // leaving the history with "new" ticked creates the entry
+            string id = Scalar("SELECT SystemDataID FROM SystemData");
+            FieldList entered = new FieldList();
+            entered.AddField("Abgasverlust", "14");
+            entered.AddField("BrennwertNein", "1");
+            new SystemData(m_db).SetSystemData(id, entered);
+            object report = tabs.Tabs[7];
+            report.GetType().GetProperty("SystemDataID").SetValue(report, id); // as Heatingcheck hands a chosen history entry to the pages
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                FieldList fields = (FieldList)report.GetType().GetMethod("GetAllFields", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(report, null);
+                Assert.That(fields.GetField("Identifier"), Is.EqualTo("Boiler room"));
+                Assert.That(fields.GetField("Heizungscheck.PunkteWaermeerzeuger"), Is.EqualTo("20"));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        [Test]
         public void SystemModulsShowForTheirProgramType()
         {
             Assert.That(m_form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 10, 20, 30, 40, 90, 110, 130, 140, 150 }));
