@@ -260,6 +260,33 @@ namespace Tests
             Assert.That(message, Does.Contain("must begin with a letter").And.Contain("1Flue"));
         }
     
+        [Test]
+        public void DataSheetDesignerOpensSheetAndSavesEntryField()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            new Config(database).IsDataSheet = true;
+            string sheet = Path.Combine(database.Directory, "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml");
+            TReport template = new TReport(database);
+            Assert.That(template.ReadTemplate(sheet, ReportType.DataSheet, ProgramType.WinObberaCC), Is.True);
+            template.ReportFields.Add(1, 100, 200, 600, 60).Text = "Boiler data";
+            Assert.That(template.SaveTemplate(ReportType.DataSheet, null), Is.True);
+            using (MainForm form = Quiet.MainForm(database, ProgramType.WinObberaCC))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(12010), Is.True);
+                object modul = form.ActiveModul;
+                Assert.That(Get<TReport>(modul, "m_report").ReportFields.Count, Is.EqualTo(1));
+                Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 300, 600, 60)));
+                Get<RadioButton>(modul, "m_radioEntry").PerformClick();
+                Get<TextBox>(modul, "m_textEntry").Text = "Burner";
+                Get<Button>(modul, "m_buttonSave").PerformClick();
+                form.Close();
+            }
+            TReport reopened = new TReport(database);
+            reopened.ReadTemplate(sheet, ReportType.DataSheet, ProgramType.WinObberaCC);
+            Assert.That(reopened.ReportFields.Cast<TReportField>().Any(f => f.Type == TReportFieldType.Entry && f.FieldID == "Burner"), Is.True);
+        }
+
         [TestCase(1, "Minimum", "1.5", "-"), TestCase(2, "Maximum", "3.5", "8"), TestCase(3, "Average", "2.5", "7"), SetCulture("en-US")]
         public void DataTablePrinterSummaryRowSkipsDashesAndStars(int tableType, string label, string first, string second)
         {

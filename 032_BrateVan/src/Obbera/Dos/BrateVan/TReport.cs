@@ -2710,7 +2710,7 @@ namespace BrateVan
                         {
                             FileInfo fileInfo = new System.IO.FileInfo(strTemplateName);
                             string strDirectoryName = fileInfo.Directory.ToString();
-                            string strFilename = fileInfo.Name.ToUpper();
+                            string strFilename = fileInfo.Name;
 
                             if (strFilename.StartsWith("D000000"))
                             {
