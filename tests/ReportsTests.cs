@@ -260,6 +260,80 @@ namespace Tests
             Assert.That(message, Does.Contain("must begin with a letter").And.Contain("1Flue"));
         }
     
+        /// <summary>The report design on a new print template "Service report" (MeasureData.10000) with one text field.</summary>
+        static object DesignNewTemplate(MainForm form)
+        {
+            form.Show();
+            Assert.That(form.ActivateModul(12000), Is.True);
+            object modul = form.ActiveModul;
+            OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Service report"; f.DialogResult = DialogResult.OK; });
+            Get<Button>(modul, "m_buttonNew").PerformClick();
+            Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 300, 800, 60)));
+            Get<TextBox>(modul, "m_textStatic").Text = "First text";
+            Get<Button>(modul, "m_buttonSave").PerformClick();
+            return modul;
+        }
+
+        [Test]
+        public void ReportDesignBacksUpAndRestoresTemplate()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                object modul = DesignNewTemplate(form);
+                OnNextDialog(f =>
+                {
+                    Get<TextBox>(f, "m_textNew").Text = "Before changes";
+                    OnNextDialog(info => AnswerMessage(info, "OK", t => { }));
+                    ((Button)f.AcceptButton).PerformClick();
+                });
+                Get<Button>(modul, "m_buttonBackup").PerformClick();
+                Assert.That(new Report(database).SavedTemplates().GetField("Backup.1"), Is.EqualTo("Before changes"));
+
+                TReport report = Get<TReport>(modul, "m_report");
+                report.ReportFields.Clear();
+                OnNextDialog(f => { ListView list = Get<ListView>(f, "m_listAvailable"); list.Items[0].Selected = true; ((Button)f.AcceptButton).PerformClick(); });
+                Get<Button>(modul, "m_buttonRestore").PerformClick();
+                Assert.That(report.ReportFields.Cast<TReportField>().Select(x => x.Text), Is.EqualTo(new[] { "First text" }));
+                OnNextDialog(f => AnswerMessage(f, "No", t => { }));
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void ReportDesignCopiesRenamesAndDeletesTemplates()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                DesignNewTemplate(form);
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(12000), Is.True);
+                object modul = form.ActiveModul;
+                ListBox select = Get<ListBox>(modul, "m_listBoxSelect");
+                select.SelectedItem = "Service report";
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Service copy"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonCopy").PerformClick();
+                Assert.That(Get<TReport>(modul, "m_report").ReportFields.Cast<TReportField>().Select(x => x.Text), Is.EqualTo(new[] { "First text" }));
+
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(12000), Is.True);
+                modul = form.ActiveModul;
+                select = Get<ListBox>(modul, "m_listBoxSelect");
+                select.SelectedItem = "Service copy";
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Boiler report"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonRename").PerformClick();
+                Assert.That(new Report(database).GetDescription("MeasureData.10001"), Is.EqualTo("Boiler report"));
+
+                select.SelectedItem = "Service report";
+                string question = null;
+                OnNextDialog(f => AnswerMessage(f, "Yes", t => question = t));
+                Get<Button>(modul, "m_buttonDelete").PerformClick();
+                Assert.That(question, Does.Contain("Service report"));
+                Assert.That(select.Items.Cast<string>(), Does.Contain("Boiler report").And.No.Contain("Service report"));
+                Assert.That(new Report(database).GetTemplate("MeasureData.10000"), Is.Null.Or.Empty);
+                form.Close();
+            }
+        }
+
         [Test]
         public void DataSheetDesignerOpensSheetAndSavesEntryField()
         {
