@@ -361,6 +361,53 @@ namespace Tests
             Assert.That(reopened.ReportFields.Cast<TReportField>().Any(f => f.Type == TReportFieldType.Entry && f.FieldID == "Burner"), Is.True);
         }
 
+        [Test, SetCulture("de-DE")]
+        public void EntryTemplateXmlRoundTripKeepsFieldProperties()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            TReport template = new TReport(database);
+            Assert.That(template.GenerateNewEntryTemplate("Round trip"), Is.True);
+            template.ReadTemplate("Round trip", ReportType.EntryReport, ProgramType.EntryCC);
+            TReportField entry = template.ReportFields.Add(2, 100, 200, 600, 60);
+            entry.Type = TReportFieldType.entryField;
+            entry.FieldID = "Flue"; entry.Hint = "Flue loss"; entry.Required = true; entry.MinValue = 0.5f; entry.MaxValue = 12.25f; entry.Copy = true;
+            entry.FontType = TReportFieldFont.special; entry.FontName = "Courier New"; entry.FontSize = 14; entry.Bold = true;
+            entry.BorderLeft = 2; entry.RoundedRectangle = true; entry.Color = Color.Blue; entry.Alignment = Obbera.UI.TextDrawAlign.Right;
+            TReportField box = template.ReportFields.Add(1, 100, 300, 60, 60);
+            box.Type = TReportFieldType.checkBoxField;
+            box.FieldID = "Soot"; box.CheckBoxGroup = "G1"; box.SetOtherCheckbox = "Clean";
+            Assert.That(template.SaveTemplate(ReportType.EntryReport, null), Is.True);
+
+            TReport reopened = new TReport(database);
+            Assert.That(reopened.ReadTemplate("Round trip", ReportType.EntryReport, ProgramType.EntryCC), Is.True);
+            Func<TReportField, string> show = f => string.Join("|", f.Page, f.Rectangle, f.Type, f.FieldID, f.Hint, f.Required, f.MinValue, f.MaxValue, f.Copy,
+                f.FontType, f.FontName, f.FontSize, f.Bold, f.BorderLeft, f.RoundedRectangle, f.Color.ToArgb(), f.Alignment, f.CheckBoxGroup, f.SetOtherCheckbox);
+            Assert.That(reopened.ReportFields.Cast<TReportField>().Select(show), Is.EquivalentTo(new[] { show(entry), show(box) }));
+        }
+
+        [Test]
+        public void FormEditControlTabsThroughEntriesRowByRowOnThePage()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            TReport template = new TReport(database);
+            template.GenerateNewEntryTemplate("Order");
+            template.ReadTemplate("Order", ReportType.EntryReport, ProgramType.EntryCC);
+            foreach (var f in new[] { Tuple.Create("B", 900, 200, 1), Tuple.Create("A", 100, 200, 1), Tuple.Create("C", 100, 400, 1), Tuple.Create("P2", 100, 100, 2), Tuple.Create("", 50, 100, 1) })
+            {
+                TReportField field = template.ReportFields.Add(f.Item4, f.Item2, f.Item3, 300, 60);
+                field.Type = f.Item1 == "C" ? TReportFieldType.checkBoxField : f.Item1 == "" ? TReportFieldType.staticField : TReportFieldType.entryField;
+                field.FieldID = f.Item1;
+            }
+            FormEditControl control = new FormEditControl(database) { Report = template, FieldsData = new FieldList() };
+            Func<string, string> step = name =>
+            {
+                if (name != null) typeof(FormEditControl).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
+                return Get<TReportField>(control, "m_reportFieldActual").FieldID;
+            };
+            Assert.That(new[] { step(null), step("GotoNextField"), step("GotoNextField"), step("GotoPreviousField"), step("GotoNextField"), step("GotoNextField"), step("GotoPreviousField") },
+                Is.EqualTo(new[] { "A", "B", "C", "B", "C", "A", "A" }));
+        }
+
         [TestCase(1, "Minimum", "1.5", "-"), TestCase(2, "Maximum", "3.5", "8"), TestCase(3, "Average", "2.5", "7"), SetCulture("en-US")]
         public void DataTablePrinterSummaryRowSkipsDashesAndStars(int tableType, string label, string first, string second)
         {
