@@ -247,6 +247,38 @@ namespace Tests
         }
 
         [Test]
+        public void ManageEntryReportsCopiesOnlyFieldsMarkedCopy()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            CreateEntryTemplate(database);
+            TReport template = new TReport(database);
+            template.ReadTemplate("Inspection", ReportType.EntryReport, ProgramType.EntryCC);
+            template.ReportFields.Cast<TReportField>().First(f => f.FieldID == "Flue").Copy = false;
+            template.SaveTemplate(ReportType.EntryReport, null);
+            Formular formular = new Formular(database);
+            string id = formular.Create("Inspection", "Boiler room", DateTime.Now);
+            FieldList data = new FieldList();
+            data.AddField("Flue", "7"); data.AddField("Note", "soot");
+            formular.WriteData(id, data);
+            using (MainForm form = Quiet.MainForm(database, ProgramType.EntryCC))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(240), Is.True);
+                object modul = form.ActiveModul;
+                ListView list = Get<ListView>(modul, "m_dataList");
+                list.Items[0].Selected = true;
+                OnNextDialog(f => { Get<TextBox>(f, "m_textName").Text = "Boiler room copy"; Get<Button>(f, "m_buttonOK").PerformClick(); });
+                Get<Button>(modul, "m_buttonCopyForm").PerformClick();
+                Assert.That(list.Items.Count, Is.EqualTo(2));
+                string copy = list.Items.Cast<ListViewItem>().Select(i => i.Text).First(t => t != id);
+                FieldList copied = new FieldList();
+                formular.GetFormularDetails(copy, false, copied);
+                Assert.That(new[] { copied.GetField("Note"), copied.GetField("Flue") }, Is.EqualTo(new[] { "soot", "" }));
+                form.Close();
+            }
+        }
+
+        [Test]
         public void SaveTemplateRefusesFieldIdNotStartingWithLetter()
         {
             Database database = Program.OpenDatabase(NewFolder());
