@@ -118,6 +118,19 @@ namespace Tests
             }
         }
     
+        [Test]
+        public void PdfImageWriterPutsTheBitmapOnAnA4Page()
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), "ReportsTests-" + Guid.NewGuid().ToString("N") + ".pdf");
+            using (Bitmap chart = new Bitmap(300, 150))
+            {
+                using (Graphics g = Graphics.FromImage(chart)) g.Clear(Color.Red);
+                PDFImageWriter.SaveBitmapAsPDF(chart, pdf);
+            }
+            string text = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
+            Assert.That(text, Does.StartWith("%PDF-").And.Contain("/Subtype /Image").And.Contain("595"));
+        }
+
         /// <summary>Types the file name into Mono's file dialog and confirms it.</summary>
         static void AnswerFileDialog(Form f, string file)
         {

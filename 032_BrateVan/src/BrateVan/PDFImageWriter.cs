@@ -13,7 +13,7 @@ namespace BrateVan
 
 		static public void SaveBitmapAsPDF(Bitmap source, string fileName)
 		{
-			string tempFile = System.IO.Path.GetTempPath() + "\\Valdalor.gif";
+			string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Valdalor.gif");
 			source.Save(tempFile, ImageFormat.Gif);
 			
 			// Create Infragistics report at page size A4
