@@ -453,6 +453,18 @@ namespace Tests
                 Is.EqualTo(new[] { "A", "B", "C", "B", "C", "A", "A" }));
         }
 
+        [TestCase(4, 0, "Overall minimum", "2.5"), TestCase(5, 0, "Overall maximum", "7.5"), TestCase(6, 0, "Overall average", "4.8"),
+         TestCase(1, 2, "Minimum", "3.5"), TestCase(2, 1, "Maximum", "5.0"), SetCulture("en-US")]
+        public void DataTablePrinterSummarisesTheMeasureRanges(int tableType, int tableRange, string label, string o2)
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Time"); table.Columns.Add("O2");
+            foreach (string value in new[] { "5.0", "4.0", "3.5", "6.0", "2.5", "7.5" }) table.Rows.Add("10:00", value);
+            BrateVan.Printing.DataTablePrinter printer = new BrateVan.Printing.DataTablePrinter(table, true) { TableType = tableType, TableRange = tableRange, Ranges = new[] { 0, 2, 2, 2, 4, 2 } };
+            typeof(BrateVan.Printing.DataTablePrinter).GetMethod("AddSummary", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(printer, null);
+            Assert.That(Get<System.Data.DataTable>(printer, "m_dataTable").Rows[6].ItemArray, Is.EqualTo(new object[] { label, o2 }));
+        }
+
         [TestCase(1, "Minimum", "1.5", "-"), TestCase(2, "Maximum", "3.5", "8"), TestCase(3, "Average", "2.5", "7"), SetCulture("en-US")]
         public void DataTablePrinterSummaryRowSkipsDashesAndStars(int tableType, string label, string first, string second)
         {
