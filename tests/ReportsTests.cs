@@ -380,6 +380,33 @@ namespace Tests
         }
 
         [Test]
+        public void ReportDesignTakesPicturesUpTo250PixelsAndSavesThem()
+        {
+            string folder = NewFolder();
+            Database database = Program.OpenDatabase(folder);
+            string big = Path.Combine(folder, "big.png"), logo = Path.Combine(folder, "logo.png");
+            using (Bitmap b = new Bitmap(300, 20)) b.Save(big, System.Drawing.Imaging.ImageFormat.Png);
+            using (Bitmap b = new Bitmap(40, 20)) { b.SetPixel(3, 4, Color.Red); b.Save(logo, System.Drawing.Imaging.ImageFormat.Png); }
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                object modul = DesignNewTemplate(form);
+                Get<RadioButton>(modul, "m_radioGraphics").PerformClick();
+                string error = null;
+                OnNextDialog(f => { OnNextDialog(box => AnswerMessage(box, "OK", t => error = t)); AnswerFileDialog(f, big); });
+                Call(modul, "OnGraphicsFileClicked", modul, EventArgs.Empty);
+                Assert.That(error, Is.Not.Null);
+                OnNextDialog(f => AnswerFileDialog(f, logo));
+                Call(modul, "OnGraphicsFileClicked", modul, EventArgs.Empty);
+                Get<Button>(modul, "m_buttonSave").PerformClick();
+                TReport reopened = new TReport(database);
+                reopened.ReadTemplate("MeasureData.10000", ReportType.PrintReport, ProgramType.ObberaComSoft);
+                Bitmap picture = (Bitmap)reopened.ReportFields[0].Bitmap;
+                Assert.That(new object[] { picture.Width, picture.GetPixel(3, 4).ToArgb() }, Is.EqualTo(new object[] { 40, Color.Red.ToArgb() }));
+                form.Close();
+            }
+        }
+
+        [Test]
         public void DataSheetDesignerOpensSheetAndSavesEntryField()
         {
             Database database = Program.OpenDatabase(NewFolder());
