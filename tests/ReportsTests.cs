@@ -118,6 +118,19 @@ namespace Tests
             }
         }
     
+        [Test]
+        public void PdfImageWriterPutsTheBitmapOnAnA4Page()
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), "ReportsTests-" + Guid.NewGuid().ToString("N") + ".pdf");
+            using (Bitmap chart = new Bitmap(300, 150))
+            {
+                using (Graphics g = Graphics.FromImage(chart)) g.Clear(Color.Red);
+                PDFImageWriter.SaveBitmapAsPDF(chart, pdf);
+            }
+            string text = System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
+            Assert.That(text, Does.StartWith("%PDF-").And.Contain("/Subtype /Image").And.Contain("595"));
+        }
+
         /// <summary>Types the file name into Mono's file dialog and confirms it.</summary>
         static void AnswerFileDialog(Form f, string file)
         {
@@ -247,6 +260,38 @@ namespace Tests
         }
 
         [Test]
+        public void ManageEntryReportsCopiesOnlyFieldsMarkedCopy()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            CreateEntryTemplate(database);
+            TReport template = new TReport(database);
+            template.ReadTemplate("Inspection", ReportType.EntryReport, ProgramType.EntryCC);
+            template.ReportFields.Cast<TReportField>().First(f => f.FieldID == "Flue").Copy = false;
+            template.SaveTemplate(ReportType.EntryReport, null);
+            Formular formular = new Formular(database);
+            string id = formular.Create("Inspection", "Boiler room", DateTime.Now);
+            FieldList data = new FieldList();
+            data.AddField("Flue", "7"); data.AddField("Note", "soot");
+            formular.WriteData(id, data);
+            using (MainForm form = Quiet.MainForm(database, ProgramType.EntryCC))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(240), Is.True);
+                object modul = form.ActiveModul;
+                ListView list = Get<ListView>(modul, "m_dataList");
+                list.Items[0].Selected = true;
+                OnNextDialog(f => { Get<TextBox>(f, "m_textName").Text = "Boiler room copy"; Get<Button>(f, "m_buttonOK").PerformClick(); });
+                Get<Button>(modul, "m_buttonCopyForm").PerformClick();
+                Assert.That(list.Items.Count, Is.EqualTo(2));
+                string copy = list.Items.Cast<ListViewItem>().Select(i => i.Text).First(t => t != id);
+                FieldList copied = new FieldList();
+                formular.GetFormularDetails(copy, false, copied);
+                Assert.That(new[] { copied.GetField("Note"), copied.GetField("Flue") }, Is.EqualTo(new[] { "soot", "" }));
+                form.Close();
+            }
+        }
+
+        [Test]
         public void SaveTemplateRefusesFieldIdNotStartingWithLetter()
         {
             Database database = Program.OpenDatabase(NewFolder());
@@ -260,6 +305,193 @@ namespace Tests
             Assert.That(message, Does.Contain("must begin with a letter").And.Contain("1Flue"));
         }
     
+        /// <summary>The report design on a new print template "Service report" (MeasureData.10000) with one text field.</summary>
+        static object DesignNewTemplate(MainForm form)
+        {
+            form.Show();
+            Assert.That(form.ActivateModul(12000), Is.True);
+            object modul = form.ActiveModul;
+            OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Service report"; f.DialogResult = DialogResult.OK; });
+            Get<Button>(modul, "m_buttonNew").PerformClick();
+            Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 300, 800, 60)));
+            Get<TextBox>(modul, "m_textStatic").Text = "First text";
+            Get<Button>(modul, "m_buttonSave").PerformClick();
+            return modul;
+        }
+
+        [Test]
+        public void ReportDesignBacksUpAndRestoresTemplate()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                object modul = DesignNewTemplate(form);
+                OnNextDialog(f =>
+                {
+                    Get<TextBox>(f, "m_textNew").Text = "Before changes";
+                    OnNextDialog(info => AnswerMessage(info, "OK", t => { }));
+                    ((Button)f.AcceptButton).PerformClick();
+                });
+                Get<Button>(modul, "m_buttonBackup").PerformClick();
+                Assert.That(new Report(database).SavedTemplates().GetField("Backup.1"), Is.EqualTo("Before changes"));
+
+                TReport report = Get<TReport>(modul, "m_report");
+                report.ReportFields.Clear();
+                OnNextDialog(f => { ListView list = Get<ListView>(f, "m_listAvailable"); list.Items[0].Selected = true; ((Button)f.AcceptButton).PerformClick(); });
+                Get<Button>(modul, "m_buttonRestore").PerformClick();
+                Assert.That(report.ReportFields.Cast<TReportField>().Select(x => x.Text), Is.EqualTo(new[] { "First text" }));
+                OnNextDialog(f => AnswerMessage(f, "No", t => { }));
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void ReportDesignCopiesRenamesAndDeletesTemplates()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                DesignNewTemplate(form);
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(12000), Is.True);
+                object modul = form.ActiveModul;
+                ListBox select = Get<ListBox>(modul, "m_listBoxSelect");
+                select.SelectedItem = "Service report";
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Service copy"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonCopy").PerformClick();
+                Assert.That(Get<TReport>(modul, "m_report").ReportFields.Cast<TReportField>().Select(x => x.Text), Is.EqualTo(new[] { "First text" }));
+
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(12000), Is.True);
+                modul = form.ActiveModul;
+                select = Get<ListBox>(modul, "m_listBoxSelect");
+                select.SelectedItem = "Service copy";
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Boiler report"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonRename").PerformClick();
+                Assert.That(new Report(database).GetDescription("MeasureData.10001"), Is.EqualTo("Boiler report"));
+
+                select.SelectedItem = "Service report";
+                string question = null;
+                OnNextDialog(f => AnswerMessage(f, "Yes", t => question = t));
+                Get<Button>(modul, "m_buttonDelete").PerformClick();
+                Assert.That(question, Does.Contain("Service report"));
+                Assert.That(select.Items.Cast<string>(), Does.Contain("Boiler report").And.No.Contain("Service report"));
+                Assert.That(new Report(database).GetTemplate("MeasureData.10000"), Is.Null.Or.Empty);
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void ReportDesignTakesPicturesUpTo250PixelsAndSavesThem()
+        {
+            string folder = NewFolder();
+            Database database = Program.OpenDatabase(folder);
+            string big = Path.Combine(folder, "big.png"), logo = Path.Combine(folder, "logo.png");
+            using (Bitmap b = new Bitmap(300, 20)) b.Save(big, System.Drawing.Imaging.ImageFormat.Png);
+            using (Bitmap b = new Bitmap(40, 20)) { b.SetPixel(3, 4, Color.Red); b.Save(logo, System.Drawing.Imaging.ImageFormat.Png); }
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                object modul = DesignNewTemplate(form);
+                Get<RadioButton>(modul, "m_radioGraphics").PerformClick();
+                string error = null;
+                OnNextDialog(f => { OnNextDialog(box => AnswerMessage(box, "OK", t => error = t)); AnswerFileDialog(f, big); });
+                Call(modul, "OnGraphicsFileClicked", modul, EventArgs.Empty);
+                Assert.That(error, Is.Not.Null);
+                OnNextDialog(f => AnswerFileDialog(f, logo));
+                Call(modul, "OnGraphicsFileClicked", modul, EventArgs.Empty);
+                Get<Button>(modul, "m_buttonSave").PerformClick();
+                TReport reopened = new TReport(database);
+                reopened.ReadTemplate("MeasureData.10000", ReportType.PrintReport, ProgramType.ObberaComSoft);
+                Bitmap picture = (Bitmap)reopened.ReportFields[0].Bitmap;
+                Assert.That(new object[] { picture.Width, picture.GetPixel(3, 4).ToArgb() }, Is.EqualTo(new object[] { 40, Color.Red.ToArgb() }));
+                form.Close();
+            }
+        }
+
+        [Test]
+        public void DataSheetDesignerOpensSheetAndSavesEntryField()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            new Config(database).IsDataSheet = true;
+            string sheet = Path.Combine(database.Directory, "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml");
+            TReport template = new TReport(database);
+            Assert.That(template.ReadTemplate(sheet, ReportType.DataSheet, ProgramType.WinObberaCC), Is.True);
+            template.ReportFields.Add(1, 100, 200, 600, 60).Text = "Boiler data";
+            Assert.That(template.SaveTemplate(ReportType.DataSheet, null), Is.True);
+            using (MainForm form = Quiet.MainForm(database, ProgramType.WinObberaCC))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(12010), Is.True);
+                object modul = form.ActiveModul;
+                Assert.That(Get<TReport>(modul, "m_report").ReportFields.Count, Is.EqualTo(1));
+                Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 300, 600, 60)));
+                Get<RadioButton>(modul, "m_radioEntry").PerformClick();
+                Get<TextBox>(modul, "m_textEntry").Text = "Burner";
+                Get<Button>(modul, "m_buttonSave").PerformClick();
+                form.Close();
+            }
+            TReport reopened = new TReport(database);
+            reopened.ReadTemplate(sheet, ReportType.DataSheet, ProgramType.WinObberaCC);
+            Assert.That(reopened.ReportFields.Cast<TReportField>().Any(f => f.Type == TReportFieldType.Entry && f.FieldID == "Burner"), Is.True);
+        }
+
+        [Test, SetCulture("de-DE")]
+        public void EntryTemplateXmlRoundTripKeepsFieldProperties()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            TReport template = new TReport(database);
+            Assert.That(template.GenerateNewEntryTemplate("Round trip"), Is.True);
+            template.ReadTemplate("Round trip", ReportType.EntryReport, ProgramType.EntryCC);
+            TReportField entry = template.ReportFields.Add(2, 100, 200, 600, 60);
+            entry.Type = TReportFieldType.entryField;
+            entry.FieldID = "Flue"; entry.Hint = "Flue loss"; entry.Required = true; entry.MinValue = 0.5f; entry.MaxValue = 12.25f; entry.Copy = true;
+            entry.FontType = TReportFieldFont.special; entry.FontName = "Courier New"; entry.FontSize = 14; entry.Bold = true;
+            entry.BorderLeft = 2; entry.RoundedRectangle = true; entry.Color = Color.Blue; entry.Alignment = Obbera.UI.TextDrawAlign.Right;
+            TReportField box = template.ReportFields.Add(1, 100, 300, 60, 60);
+            box.Type = TReportFieldType.checkBoxField;
+            box.FieldID = "Soot"; box.CheckBoxGroup = "G1"; box.SetOtherCheckbox = "Clean";
+            Assert.That(template.SaveTemplate(ReportType.EntryReport, null), Is.True);
+
+            TReport reopened = new TReport(database);
+            Assert.That(reopened.ReadTemplate("Round trip", ReportType.EntryReport, ProgramType.EntryCC), Is.True);
+            Func<TReportField, string> show = f => string.Join("|", f.Page, f.Rectangle, f.Type, f.FieldID, f.Hint, f.Required, f.MinValue, f.MaxValue, f.Copy,
+                f.FontType, f.FontName, f.FontSize, f.Bold, f.BorderLeft, f.RoundedRectangle, f.Color.ToArgb(), f.Alignment, f.CheckBoxGroup, f.SetOtherCheckbox);
+            Assert.That(reopened.ReportFields.Cast<TReportField>().Select(show), Is.EquivalentTo(new[] { show(entry), show(box) }));
+        }
+
+        [Test]
+        public void FormEditControlTabsThroughEntriesRowByRowOnThePage()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            TReport template = new TReport(database);
+            template.GenerateNewEntryTemplate("Order");
+            template.ReadTemplate("Order", ReportType.EntryReport, ProgramType.EntryCC);
+            foreach (var f in new[] { Tuple.Create("B", 900, 200, 1), Tuple.Create("A", 100, 200, 1), Tuple.Create("C", 100, 400, 1), Tuple.Create("P2", 100, 100, 2), Tuple.Create("", 50, 100, 1) })
+            {
+                TReportField field = template.ReportFields.Add(f.Item4, f.Item2, f.Item3, 300, 60);
+                field.Type = f.Item1 == "C" ? TReportFieldType.checkBoxField : f.Item1 == "" ? TReportFieldType.staticField : TReportFieldType.entryField;
+                field.FieldID = f.Item1;
+            }
+            FormEditControl control = new FormEditControl(database) { Report = template, FieldsData = new FieldList() };
+            Func<string, string> step = name =>
+            {
+                if (name != null) typeof(FormEditControl).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, null);
+                return Get<TReportField>(control, "m_reportFieldActual").FieldID;
+            };
+            Assert.That(new[] { step(null), step("GotoNextField"), step("GotoNextField"), step("GotoPreviousField"), step("GotoNextField"), step("GotoNextField"), step("GotoPreviousField") },
+                Is.EqualTo(new[] { "A", "B", "C", "B", "C", "A", "A" }));
+        }
+
+        [TestCase(4, 0, "Overall minimum", "2.5"), TestCase(5, 0, "Overall maximum", "7.5"), TestCase(6, 0, "Overall average", "4.8"),
+         TestCase(1, 2, "Minimum", "3.5"), TestCase(2, 1, "Maximum", "5.0"), SetCulture("en-US")]
+        public void DataTablePrinterSummarisesTheMeasureRanges(int tableType, int tableRange, string label, string o2)
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Time"); table.Columns.Add("O2");
+            foreach (string value in new[] { "5.0", "4.0", "3.5", "6.0", "2.5", "7.5" }) table.Rows.Add("10:00", value);
+            BrateVan.Printing.DataTablePrinter printer = new BrateVan.Printing.DataTablePrinter(table, true) { TableType = tableType, TableRange = tableRange, Ranges = new[] { 0, 2, 2, 2, 4, 2 } };
+            typeof(BrateVan.Printing.DataTablePrinter).GetMethod("AddSummary", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(printer, null);
+            Assert.That(Get<System.Data.DataTable>(printer, "m_dataTable").Rows[6].ItemArray, Is.EqualTo(new object[] { label, o2 }));
+        }
+
         [TestCase(1, "Minimum", "1.5", "-"), TestCase(2, "Maximum", "3.5", "8"), TestCase(3, "Average", "2.5", "7"), SetCulture("en-US")]
         public void DataTablePrinterSummaryRowSkipsDashesAndStars(int tableType, string label, string first, string second)
         {
