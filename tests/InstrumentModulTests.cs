@@ -173,15 +173,20 @@ namespace Tests
 
         static DataTable Rows(Database db, string sql) => db.FillDataSet(sql).Tables[0];
 
-        [TestCase(3052, "IsObbera312")]
-        [TestCase(4120, "IsObbera560")]
-        public void ReadDeviceReadsTwoProtocolsIntoNewLocations(int index, string instrument)
+        [TestCase(3052, "IsObbera312", ProgramType.ObberaComSoft)]
+        [TestCase(4120, "IsObbera560", ProgramType.ObberaComSoft)]
+        [TestCase(3182, "IsObbera324", ProgramType.Measure)]
+        [TestCase(3304, "IsObbera330", ProgramType.ObberaComSoft)]
+        [TestCase(3161, "IsObbera320", ProgramType.Measure)]
+        [TestCase(3382, "IsObbera330_380", ProgramType.ReadProgram)]
+        public void ReadDeviceReadsTwoProtocolsIntoNewLocations(int index, string instrument, ProgramType programType)
         {
-            using (MainForm form = Start(ProgramType.ObberaComSoft, c => typeof(Config).GetProperty(instrument).SetValue(c, true)))
+            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
             {
                 Assert.That(form.ActivateModul(index), Is.True);
                 ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
                 Pump(() => list.Items.Count == 2 && list.Visible);
+                Assert.That(list.Items.Count, Is.EqualTo(2));
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
                 Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel,
-// folders and measuring places) and gives back one stored protocol and a set of online values. Results: 0 = OK.
+// folders and measuring places) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -93,14 +93,17 @@ namespace ElnoRex.Obbera350_2010
             place.stMeasPlaceHeader.eApplication = E_APPLICATION.APPLICATION_BURNER;
             place.stMeasParams.fuelID = 1;
             instrument.Places.Add(place);
-            TMEMPROT prot = new TMEMPROT();
-            prot.StartTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, 0, 0));
-            prot.EndTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, 1, 0));
-            prot.bySubProtType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
-            prot.byNumChannels = (byte)ProtocolIdents.Length;
-            prot.dwNumVal = (uint)(ProtocolValues.Length / ProtocolIdents.Length);
-            prot.fuelID = 1;
-            instrument.Protocols.Add(prot);
+            for (int iMinute = 0; iMinute <= 5; iMinute += 5)
+            {
+                TMEMPROT prot = new TMEMPROT();
+                prot.StartTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute, 0));
+                prot.EndTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute + 1, 0));
+                prot.bySubProtType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
+                prot.byNumChannels = (byte)ProtocolIdents.Length;
+                prot.dwNumVal = (uint)(ProtocolValues.Length / ProtocolIdents.Length);
+                prot.fuelID = 1;
+                instrument.Protocols.Add(prot);
+            }
             instrument.Status.byMeasState = (byte)StatusBox.Idle;
             dwDeviceID = s_nextDeviceId++;
             s_instruments[dwDeviceID] = instrument;

@@ -1,5 +1,5 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
-// texts in an InstrumentMemory and holds one stored protocol.
+// texts in an InstrumentMemory and holds its two stored protocols.
 using System;
 
 namespace ElnoRex.Obbera330General

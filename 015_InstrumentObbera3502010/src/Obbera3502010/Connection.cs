@@ -24,7 +24,7 @@ namespace ElnoRex.Obbera350_2010
             Helper2010.HandleError(iResult, "Connect " + m_settings.Connection.Type, m_settings.Device);
             m_settings.DeviceID = dwDeviceId;
             m_settings.Messboxes.Clear();
-            m_settings.Messboxes.Add(1, family == DeviceFamily.obbera324 ? DeviceType.DT_obbera324_MULTI_1000 : DeviceType.DT_obbera350_M_USB, ActualSerialNumber, DeviceName);
+            m_settings.Messboxes.Add(1, family == DeviceFamily.obbera324 || m_settings.Device.DeviceType == DeviceType.obbera324 ? DeviceType.DT_obbera324_MULTI_1000 : DeviceType.DT_obbera350_M_USB, ActualSerialNumber, DeviceName);
             m_settings.CanID = 1;
         }
 
