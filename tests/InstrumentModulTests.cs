@@ -19,12 +19,14 @@ namespace Tests
     {
         Database m_database;
         List<string> m_shown = new List<string>();
+        string m_pick;  // the value chosen in a list dialog (none: the dialog is closed)
 
         [SetUp]
         public void SetUp()
         {
             m_database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "InstrumentModulTests-" + Guid.NewGuid().ToString("N")));
             m_shown.Clear();
+            m_pick = null;
             WindowsFormsSynchronizationContext.AutoInstall = false;
             System.Threading.SynchronizationContext.SetSynchronizationContext(s_posts);
             Application.Idle += CloseMessageBoxes;
@@ -40,7 +42,9 @@ namespace Tests
             {
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 m_shown.Add(text != null ? (string)text.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
-                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
+                ComboBox list = All(form).OfType<ComboBox>().FirstOrDefault();
+                if (list != null && m_pick != null) list.SelectedItem = m_pick;
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == (list != null && m_pick != null ? "OK" : "Yes"));
                 if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
@@ -198,33 +202,58 @@ namespace Tests
             }
         }
 
-        [Test]
-        public void LoadDeviceCutsLongLocationNamesAfterAsking()
+        [TestCase(4110, "IsObbera560", ProgramType.ObberaComSoft)]
+        [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
+        [TestCase(3381, "IsObbera330_380", ProgramType.Measure)]
+        [TestCase(3160, "IsObbera320", ProgramType.Measure)]
+        public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
         {
-            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera560 = true))
+            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
             {
-                Customer customers = new Customer(m_database);
-                HeatingSystem systems = new HeatingSystem(m_database);
-                foreach (string name in new[] { "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME" })
-                {
-                    FieldList customer = new FieldList(), system = new FieldList();
-                    customer.AddField("CustomerID", customers.GetNextCustomerID());
-                    customer.AddField("CustomerIDShown", "K" + name);
-                    customers.Insert(ProgramType.ObberaComSoft, customer);
-                    system.AddField("SystemID", systems.GetNextSystemID());
-                    system.AddField("SystemIDShown", name);
-                    system.AddField("CustomerID", customer.GetField("CustomerID"));
-                    systems.Insert(system);
-                }
-                Assert.That(form.ActivateModul(4110), Is.True);
-                ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
-                Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
-                Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
-                foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
-                Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+                ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
                 Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
-                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"));
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
             }
+        }
+
+        [TestCase("Light oil", "Light oil")]
+        [TestCase(null, "Wood")]
+        public void FuelCheckOffersTheInstrumentsFuelsAndKeepsTheChoice(string pick, string fuelAfter)
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera330 = true))
+            {
+                m_pick = pick;
+                ElnoRex.Device device = LoadSystems(form, 3302, "Wood", "WOODSTOVE");
+                Assert.That(m_shown, Has.Some.Contains("Wood"));
+                Assert.That(device.GetAllLocations().Where(l => l.strLocation == "WOODSTOVE").Select(l => l.Fuel), pick == null ? Is.Empty : (NUnit.Framework.Constraints.IResolveConstraint)Has.Member(pick));
+                Assert.That(Rows(m_database, "SELECT FurnaceFuel FROM System").Rows[0][0], Is.EqualTo(fuelAfter));
+            }
+        }
+
+        // one customer and system per name, all checked in the load module and added to its instrument
+        ElnoRex.Device LoadSystems(MainForm form, int index, string fuel, params string[] names)
+        {
+            Customer customers = new Customer(m_database);
+            HeatingSystem systems = new HeatingSystem(m_database);
+            foreach (string name in names)
+            {
+                FieldList customer = new FieldList(), system = new FieldList();
+                customer.AddField("CustomerID", customers.GetNextCustomerID());
+                customer.AddField("CustomerIDShown", "K" + name);
+                customers.Insert(ProgramType.ObberaComSoft, customer);
+                system.AddField("SystemID", systems.GetNextSystemID());
+                system.AddField("SystemIDShown", name);
+                system.AddField("CustomerID", customer.GetField("CustomerID"));
+                system.AddField("FurnaceFuel", fuel);
+                systems.Insert(system);
+            }
+            Assert.That(form.ActivateModul(index), Is.True);
+            ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
+            Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+            Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
+            foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
+            Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+            return device;
         }
 
         [TestCase("", new string[0], true)]

@@ -1,5 +1,5 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
-// texts in an InstrumentMemory and holds its two stored protocols.
+// texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas and oil at first).
 using System;
 
 namespace ElnoRex.Obbera330General
@@ -35,5 +35,6 @@ namespace ElnoRex.Obbera330General
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
         public override int MaxAllowedLocations { get { return 100; } }
+        public override FuelData[] FuelList { get; set; } = { new FuelData { Name = "Natural gas" }, new FuelData { Name = "Light oil" } };
     }
 }
