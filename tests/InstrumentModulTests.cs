@@ -43,8 +43,11 @@ namespace Tests
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 m_shown.Add(text != null ? (string)text.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
                 ComboBox list = All(form).OfType<ComboBox>().FirstOrDefault();
+                ListView rows = All(form).OfType<ListView>().FirstOrDefault(l => !l.CheckBoxes);
                 if (list != null && m_pick != null) list.SelectedItem = m_pick;
-                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == (list != null && m_pick != null ? "OK" : "Yes"));
+                if (rows != null && m_pick != null)
+                    rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text == m_pick)).Selected = true;
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? (Control)rows) != null && m_pick != null ? "OK" : "Yes"));
                 if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
@@ -187,18 +190,57 @@ namespace Tests
         {
             using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
             {
-                Assert.That(form.ActivateModul(index), Is.True);
-                ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
-                Pump(() => list.Items.Count == 2 && list.Visible);
+                ListView list = ReadList(form, index);
                 Assert.That(list.Items.Count, Is.EqualTo(2));
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
                 Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
                 Assert.That(m_shown, Has.Some.Contains("not in the database"));
-                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok").Or.StartWith("Read state duplicate"), string.Join(" / ", m_shown));
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok"), string.Join(" / ", m_shown));
                 Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
                 Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
                 form.Close();
+            }
+        }
+
+        ListView ReadList(MainForm form, int index)
+        {
+            Assert.That(form.ActivateModul(index), Is.True);
+            ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
+            Pump(() => list.Items.Count == 2 && list.Visible);
+            return list;
+        }
+
+        [Test]
+        public void ProtocolsSavedAsAChosenLocationGoUnderIt()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
+            {
+                AddSystems("", "HOUSE-7");
+                m_pick = "HOUSE-7";
+                ListView list = ReadList(form, 3052);
+                foreach (ListViewItem item in list.Items) item.Checked = true;
+                Call(form.ActiveModul, "OnButtonSaveAsLocationClicked", form, EventArgs.Empty);
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Assert.That(Rows(m_database, "SELECT DISTINCT SystemID FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()),
+                    Is.EqualTo(new[] { Rows(m_database, "SELECT SystemID FROM System").Rows[0][0].ToString() }), string.Join(" / ", m_shown));
+                Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2), string.Join(" / ", m_shown.Concat(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text))));
+            }
+        }
+
+        [Test]
+        public void ProtocolsDeletedOneAfterTheOtherAreMarkedAndGone()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
+            {
+                ListView list = ReadList(form, 3052);
+                for (int i = 0; i < 2; i++)
+                {
+                    foreach (ListViewItem item in list.Items) item.Checked = item.Index == i;
+                    Call(form.ActiveModul, "OnButtonDeleteClicked", form, EventArgs.Empty);
+                }
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[6].Text), Has.All.EqualTo("* Deleted *"));
+                Assert.That(Get<ElnoRex.Device>(form.ActiveModul, "m_device").Protocols.Count, Is.EqualTo(0));
             }
         }
 
@@ -233,6 +275,18 @@ namespace Tests
         // one customer and system per name, all checked in the load module and added to its instrument
         ElnoRex.Device LoadSystems(MainForm form, int index, string fuel, params string[] names)
         {
+            AddSystems(fuel, names);
+            Assert.That(form.ActivateModul(index), Is.True);
+            ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
+            Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+            Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
+            foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
+            Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+            return device;
+        }
+
+        void AddSystems(string fuel, params string[] names)
+        {
             Customer customers = new Customer(m_database);
             HeatingSystem systems = new HeatingSystem(m_database);
             foreach (string name in names)
@@ -247,13 +301,6 @@ namespace Tests
                 system.AddField("FurnaceFuel", fuel);
                 systems.Insert(system);
             }
-            Assert.That(form.ActivateModul(index), Is.True);
-            ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
-            Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
-            Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
-            foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
-            Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
-            return device;
         }
 
         [TestCase("", new string[0], true)]

@@ -8,7 +8,7 @@ namespace ElnoRex
 {
     public class InstrumentMemory
     {
-        public const string StoredProtocolXml = "<?xml version=\"1.0\"?><Protocol><Instrument>{0}</Instrument><SerialNumber>{1}</SerialNumber>"
+        public const string StoredProtocolXml = "<?xml version=\"1.0\"?><Protocol><Instrument>{0}</Instrument><SerialNumber>{1}</SerialNumber><Start>{2:s}</Start>"
             + "<Value Name=\"O2\" Unit=\"%\">3.2</Value><Value Name=\"CO\" Unit=\"ppm\">12</Value></Protocol>";
 
         private TimeSpan m_clockOffset = TimeSpan.Zero;
@@ -53,9 +53,9 @@ namespace ElnoRex
             return protocols;
         }
 
-        public string ReadProtocol(Device device)
+        public string ReadProtocol(Device device, Protocol protocol)
         {
-            return string.Format(StoredProtocolXml, device.Name, SerialNumber);
+            return string.Format(StoredProtocolXml, device.Name, SerialNumber, protocol.StartTime);
         }
 
         public void DeleteProtocol(Protocol protocol) { m_protocolIds.Remove((int)protocol.ID); }

@@ -33,7 +33,7 @@ namespace ElnoRex.Obbera312
         public override LoggerProgramme GetLoggerPgm(int iPgm) { return m_memory.GetLoggerPgm(iPgm); }
         public override void SetLoggerPgm(int iPgm, LoggerProgramme loggerPgm) { m_memory.SetLoggerPgm(iPgm, loggerPgm); }
         public override Protocols Protocols { get { return m_memory.Protocols(this); } }
-        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this, protocol); }
         public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
         public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }

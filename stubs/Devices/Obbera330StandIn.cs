@@ -28,7 +28,7 @@ namespace ElnoRex.Obbera330General
         public override string GetPrintText(int iLine) { return m_memory.GetPrintText(iLine); }
         public override void SetPrintText(int iLine, string strText) { m_memory.SetPrintText(iLine, strText); }
         public override Protocols Protocols { get { return m_memory.Protocols(this); } }
-        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this, protocol); }
         public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
         public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }

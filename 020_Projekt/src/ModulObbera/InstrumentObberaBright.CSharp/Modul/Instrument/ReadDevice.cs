@@ -1825,7 +1825,7 @@ namespace Obbera.Modul.Instrument
 						if (iIndex >= 0)
 						{
 							// get measurement data
-							DataRow dataRow          = dataTable.Rows[iIndex];
+							DataRow dataRow          = dataTable.Rows[Convert.ToInt32(m_dataListProts.Items[iCountChecked].SubItems[ColumnOrderID].Text)];
 
 							// delete protocol
 							dataRow["SystemID"]      = "* " + Localize.GetText(m_rm, "Deleted.Text") + " *";
