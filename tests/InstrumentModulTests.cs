@@ -171,7 +171,7 @@ namespace Tests
 
         static void Pump(Func<bool> done)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(10); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            for (DateTime end = DateTime.Now.AddSeconds(done() ? 0 : 10); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
             {
                 Application.DoEvents();
                 while (s_posts.Queue.TryDequeue(out Action action)) action();
@@ -359,6 +359,77 @@ namespace Tests
                 Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
                 Assert.That(m_shown, Has.Some.Contains("connection to the instrument failed"));
                 form.Close();
+            }
+        }
+
+        static void UsbStandIns(string instruments)
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", instruments);
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_LOGGER", instruments == null ? null : "1");
+        }
+
+        static void BusAddress(Config config, Obbera350ConnectionType type)
+        {
+            Obbera350Connection connection = config.Connection350;
+            connection.Type = type;
+            connection.Address = 3;
+            config.Connection350 = connection;
+        }
+
+        [Test]
+        public void ReadLoggerAsksForASystemFirstThenListsItsChannels()
+        {
+            using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))
+            {
+                Assert.That(form.ActivateModul(3210), Is.True);
+                Assert.That(m_shown, Has.Some.Contains("Create a system first"));
+                AddSystems("", "HOUSE-1");
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(3210), Is.True);
+                Assert.That(Get<ListView>(form.ActiveModul, "m_dataProts").Items.Count, Is.EqualTo(13));
+            }
+        }
+
+        [Test]
+        public void Logger1752010RestartsWithNewCycleAndChannelNames()
+        {
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera400, c => c.IsLogger = true))
+                {
+                    Assert.That(form.ActivateModul(3225), Is.True);
+                    Get<NumericUpDown>(form.ActiveModul, "_upDownCycle").Value = 120;
+                    Get<ComboBox>(form.ActiveModul, "_comboChannel1").Text = "Flow";
+                    Call(form.ActiveModul, "OnRestart", null, EventArgs.Empty);
+                    Assert.That(m_shown, Has.Some.Contains("was restarted"));
+                    Call(form.ActiveModul, "OnShowDeviceData", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox>(form.ActiveModul, "_comboChannel1").Text, Is.EqualTo("Flow"));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [TestCase(3220, ProgramType.ConfigurationSoftware, "connection to the logger failed")]
+        [TestCase(3230, ProgramType.Logger, "connection to the logger failed")]
+        public void LoggerLinkTestWithoutInstrumentSaysSo(int index, ProgramType programType, string text)
+        {
+            using (MainForm form = Start(programType, c => { c.IsLogger = true; BusAddress(c, Obbera350ConnectionType.RS232); }))
+            {
+                Assert.That(form.ActivateModul(index), Is.True);
+                Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                Assert.That(m_shown, Has.Some.Contains(text));
+            }
+        }
+
+        [TestCase(3220, ProgramType.ConfigurationSoftware, "SerialPortLogger")]
+        [TestCase(3235, ProgramType.ObberaRage, "SerialPortFlexim")]
+        public void LoggerPortChosenIsKept(int index, ProgramType programType, string setting)
+        {
+            using (MainForm form = Start(programType, c => c.IsLogger = true))
+            {
+                Assert.That(form.ActivateModul(index), Is.True);
+                Call(form.ActiveModul, "OnRadioCOMClicked", Get<RadioButton[]>(form.ActiveModul, "m_radioCOM")[2], EventArgs.Empty);
+                Assert.That(typeof(Config).GetProperty(setting).GetValue(new Config(m_database)), Is.EqualTo(3));
             }
         }
 

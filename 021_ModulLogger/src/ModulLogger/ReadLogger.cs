@@ -1445,7 +1445,7 @@ namespace Obbera.Modul.Logger
 				dataTable = m_dataSetDH.Tables["ReadDH"];
 				m_dataProtsDH.DataSet = m_dataSetDH;
 			}
-			if (m_tabReadFuelHeating.Active == true)
+			if (m_tabReadFuelHeating.Active == true || dataTable == null)
 			{
 				dataTable = m_dataSet.Tables["Read"];
 				m_dataProts.DataSet = m_dataSet;
