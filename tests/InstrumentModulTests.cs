@@ -433,6 +433,39 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ConfigureDeviceTestsSynchronisesAndWritesHeaderLinesOnThe314()
+        {
+            UsbStandIns("314");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => { c.IsObbera314 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    Assert.That(form.ActivateModul(3240), Is.True);
+                    Call(form.ActiveModul, "OnButtonSynchronizeTimeClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "ReadAddress");
+                    Obbera.UI.Controls.TEntryMask print = Get<Obbera.UI.Controls.TEntryMask>(form.ActiveModul, "m_entryPrint");
+                    FieldList lines = new FieldList();
+                    print.Read(lines);
+                    Assert.That(lines.Count, Is.GreaterThan(1), string.Join(" / ", m_shown));
+                    lines.SetField("1", "Heating Ltd");
+                    print.Fill(lines);
+                    typeof(Obbera.Modul.Instrument.ConfigureDevice).GetField("m_bAddressChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.ActiveModul, true);
+                    Call(form.ActiveModul, "OnButtonApplyClicked", null, EventArgs.Empty);
+                    typeof(Obbera.Modul.Instrument.ConfigureDevice).GetField("m_bAddressRead", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.ActiveModul, false);
+                    Call(form.ActiveModul, "ReadAddress");
+                    lines = new FieldList();
+                    print.Read(lines);
+                    Assert.That(lines.GetField("1"), Is.EqualTo("Heating Ltd"));
+                    Assert.That(m_shown, Is.EqualTo(new[] { Text(17011), Text(17002), Text(17006) }));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        static string Text(int error) => Obbera.UI.Errors.Error.GetText(Resources, error);
+
         static System.Resources.ResourceManager Resources =>
             new System.Resources.ResourceManager("Obbera.Modul.Instrument.ModulInstrument", typeof(MainForm).Assembly);
     }

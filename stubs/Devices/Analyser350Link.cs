@@ -1,6 +1,7 @@
-// Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink): ident and one box (CAN id 1); CAN objects
-// are kept as they are written (serial number, firmware, device name, codepage and clock preset) and read back; its
-// memory enumeration ends at once (no folders, locations or protocols).
+// Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
+// 314 instead of 350: ident and one box (CAN id 1); CAN objects are kept as they are written (serial number, firmware,
+// device name, codepage, clock preset, four printout header lines) and read back; its memory enumeration ends at once
+// (no folders, locations or protocols).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,6 +20,7 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2101, 0)] = new byte[] { 0x40, 0x01 };
             m_objects[Key(1, 0x2404, 0)] = BitConverter.GetBytes(1252);
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
+            m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x260e, 0)] = new byte[] { 0xff, 0xff };
             m_objects[Key(1, 0x2612, 0)] = new byte[] { 0xff, 0xff };
             DateTime now = DateTime.Now;
@@ -30,7 +32,7 @@ namespace SydaTia.Communication
         protected override byte[] Answer(byte[] request)
         {
             if (request[0] == 0x42)
-                return Ok(Encoding.ASCII.GetBytes("Obbera t350/t454 CU"));
+                return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
             if (request[0] == 0x81)
                 return Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)

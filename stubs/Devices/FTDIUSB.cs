@@ -1,6 +1,6 @@
 // Stand-in for FTDI's D2XX driver (FTD2XX.dll) behind SydaTia.Communication.FTDIUSB: no FTDI USB instrument is attached here,
 // so enumeration finds none (null) and opening answers FT_DEVICE_NOT_FOUND, as the real driver does without a device; with the
-// setting OBBERA_STANDIN_INSTRUMENTS naming 175 (logger cable) or 350 (analyser) the in-memory instrument is on the cable.
+// setting OBBERA_STANDIN_INSTRUMENTS naming 175 (logger cable), 350 or 314 (analyser) the in-memory instrument is on the cable.
 using System;
 
 namespace SydaTia.Communication
@@ -21,7 +21,7 @@ namespace SydaTia.Communication
 
         public string[] GetSerialNumbers(int iLength, uint uBaudrate)
         {
-            return InstrumentLink.IsAttached("350") ? new[] { Analyser350Link.SerialNumber } : null;
+            return InstrumentLink.IsAttached("350") || InstrumentLink.IsAttached("314") ? new[] { Analyser350Link.SerialNumber } : null;
         }
 
         public int OpenSingle(int iDevice, int iBaudrate)
@@ -32,7 +32,7 @@ namespace SydaTia.Communication
 
         public int OpenBySerialNumber(string strSerialNumber)
         {
-            m_link = InstrumentLink.IsAttached("350") && strSerialNumber == Analyser350Link.SerialNumber ? Analyser350Link.Instance : null;
+            m_link = (InstrumentLink.IsAttached("350") || InstrumentLink.IsAttached("314")) && strSerialNumber == Analyser350Link.SerialNumber ? Analyser350Link.Instance : null;
             return m_link != null ? FT_OK : FT_DEVICE_NOT_FOUND;
         }
 
