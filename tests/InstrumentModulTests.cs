@@ -122,6 +122,23 @@ namespace Tests
             }
         }
 
+        [TestCase("TabLogger350", "IsObbera350", "m_updownCycle", "UserMeasPgm.350.10000")]
+        [TestCase("TabLogger350_2010", "IsObbera350_2010", "m_updownCycleTime", "UserMeasPgm.350_2010.10000")]
+        public void DefinePgmSavesLoggerProgrammeAndReadsItBack(string tabClass, string instrument, string cycleField, string key)
+        {
+            using (MainForm form = Start(ProgramType.Materialflow, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); UserMeasType(c); }))
+            {
+                object tab = StartDefinePgm(form, tabClass);
+                Get<NumericUpDown>(tab, "m_updownGastime").Value = 2;
+                Get<NumericUpDown>(tab, cycleField).Value = 30;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+                Assert.That(new Config(m_database).getValueLongMachine(key, string.Empty), Is.Not.Empty);
+                Assert.That(form.ActivateModul(1), Is.True);
+                tab = StartDefinePgm(form, tabClass);
+                Assert.That(new[] { Get<NumericUpDown>(tab, "m_updownGastime").Value, Get<NumericUpDown>(tab, cycleField).Value }, Is.EqualTo(new[] { 2m, 30m }));
+            }
+        }
+
         [TestCase(0, 241, "17029")]
         [TestCase(1, 1441, "17030")]
         public void OnlinePhaseLongerThanItsLimitIsRefused(int phase, int minutes, string error)

@@ -500,9 +500,7 @@ namespace Obbera.Modul.Instrument
 		private void FillFromXML(string strUserMeasType, string strProgrammeXML)
 		{
 			LoggerProgramme2010 logProg = new LoggerProgramme2010(strProgrammeXML);
-			for (int i = 0; i < m_MeasTypes.Length; i++)
-				if (m_MeasTypes[i].sbyId == logProg.SubMeasType.sbyId)
-					m_comboSubType.SelectedIndex = i;
+			m_comboSubType.SelectedIndex = Math.Max(0, Array.FindIndex(m_MeasTypes, t => t.sbyId == logProg.SubMeasType.sbyId));
 			m_comboStartCondition.SelectedIndex = logProg.startCondition == StartCondition.TriggerFlank ? logProg.byTriggerStartMode + 1 : (int)logProg.startCondition;
 			m_comboStopCondition.SelectedIndex = logProg.stopCondition == StopCondition.TriggerFlank ? logProg.byTriggerStopMode + 2 : (int)logProg.stopCondition;
 			if (logProg.startTime > DateTimePicker.MinimumDateTime) m_startTimePicker.Value = logProg.startTime;
