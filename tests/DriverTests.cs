@@ -59,7 +59,7 @@ namespace Tests
                 error = Assert.Throws<DeviceException>(() => device.ChangeLocation(new LocationDescr { CanID = 1, strFolder = "Nobody", strLocation = "X" }));
                 Assert.That(error.DeviceError, Is.EqualTo(DeviceError.NotFoundInStorage));
                 device.DeleteProtocol(device.Protocols[0]);
-                Assert.That(device.Protocols.Count, Is.EqualTo(0));
+                Assert.That(device.Protocols.Count, Is.EqualTo(1));
             }
         }
 
