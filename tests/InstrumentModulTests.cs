@@ -19,12 +19,14 @@ namespace Tests
     {
         Database m_database;
         List<string> m_shown = new List<string>();
+        string m_pick;  // the value chosen in a list dialog (none: the dialog is closed)
 
         [SetUp]
         public void SetUp()
         {
             m_database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "InstrumentModulTests-" + Guid.NewGuid().ToString("N")));
             m_shown.Clear();
+            m_pick = null;
             WindowsFormsSynchronizationContext.AutoInstall = false;
             System.Threading.SynchronizationContext.SetSynchronizationContext(s_posts);
             Application.Idle += CloseMessageBoxes;
@@ -40,7 +42,12 @@ namespace Tests
             {
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 m_shown.Add(text != null ? (string)text.GetValue(form) : string.Join(" ", All(form).Select(c => c.Text)));
-                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Yes");
+                ComboBox list = All(form).OfType<ComboBox>().FirstOrDefault();
+                ListView rows = All(form).OfType<ListView>().FirstOrDefault(l => !l.CheckBoxes);
+                if (list != null && m_pick != null) list.SelectedItem = m_pick;
+                if (rows != null && m_pick != null)
+                    rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text == m_pick)).Selected = true;
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? (Control)rows) != null && m_pick != null ? "OK" : "Yes"));
                 if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
@@ -115,6 +122,23 @@ namespace Tests
             }
         }
 
+        [TestCase("TabLogger350", "IsObbera350", "m_updownCycle", "UserMeasPgm.350.10000")]
+        [TestCase("TabLogger350_2010", "IsObbera350_2010", "m_updownCycleTime", "UserMeasPgm.350_2010.10000")]
+        public void DefinePgmSavesLoggerProgrammeAndReadsItBack(string tabClass, string instrument, string cycleField, string key)
+        {
+            using (MainForm form = Start(ProgramType.Materialflow, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); UserMeasType(c); }))
+            {
+                object tab = StartDefinePgm(form, tabClass);
+                Get<NumericUpDown>(tab, "m_updownGastime").Value = 2;
+                Get<NumericUpDown>(tab, cycleField).Value = 30;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+                Assert.That(new Config(m_database).getValueLongMachine(key, string.Empty), Is.Not.Empty);
+                Assert.That(form.ActivateModul(1), Is.True);
+                tab = StartDefinePgm(form, tabClass);
+                Assert.That(new[] { Get<NumericUpDown>(tab, "m_updownGastime").Value, Get<NumericUpDown>(tab, cycleField).Value }, Is.EqualTo(new[] { 2m, 30m }));
+            }
+        }
+
         [TestCase(0, 241, "17029")]
         [TestCase(1, 1441, "17030")]
         public void OnlinePhaseLongerThanItsLimitIsRefused(int phase, int minutes, string error)
@@ -164,7 +188,7 @@ namespace Tests
 
         static void Pump(Func<bool> done)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(10); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
+            for (DateTime end = DateTime.Now.AddSeconds(done() ? 0 : 10); !done() && DateTime.Now < end; System.Threading.Thread.Sleep(20))
             {
                 Application.DoEvents();
                 while (s_posts.Queue.TryDequeue(out Action action)) action();
@@ -173,52 +197,126 @@ namespace Tests
 
         static DataTable Rows(Database db, string sql) => db.FillDataSet(sql).Tables[0];
 
-        [TestCase(3052, "IsObbera312")]
-        [TestCase(4120, "IsObbera560")]
-        public void ReadDeviceReadsTwoProtocolsIntoNewLocations(int index, string instrument)
+        [TestCase(3052, "IsObbera312", ProgramType.ObberaComSoft)]
+        [TestCase(4120, "IsObbera560", ProgramType.ObberaComSoft)]
+        [TestCase(3182, "IsObbera324", ProgramType.Measure)]
+        [TestCase(3304, "IsObbera330", ProgramType.ObberaComSoft)]
+        [TestCase(3161, "IsObbera320", ProgramType.Measure)]
+        [TestCase(3382, "IsObbera330_380", ProgramType.ReadProgram)]
+        public void ReadDeviceReadsTwoProtocolsIntoNewLocations(int index, string instrument, ProgramType programType)
         {
-            using (MainForm form = Start(ProgramType.ObberaComSoft, c => typeof(Config).GetProperty(instrument).SetValue(c, true)))
+            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
             {
-                Assert.That(form.ActivateModul(index), Is.True);
-                ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
-                Pump(() => list.Items.Count == 2 && list.Visible);
+                ListView list = ReadList(form, index);
+                Assert.That(list.Items.Count, Is.EqualTo(2));
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
                 Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
                 Assert.That(m_shown, Has.Some.Contains("not in the database"));
-                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok").Or.StartWith("Read state duplicate"), string.Join(" / ", m_shown));
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok"), string.Join(" / ", m_shown));
                 Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
                 Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
                 form.Close();
             }
         }
 
-        [Test]
-        public void LoadDeviceCutsLongLocationNamesAfterAsking()
+        ListView ReadList(MainForm form, int index)
         {
-            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera560 = true))
+            Assert.That(form.ActivateModul(index), Is.True);
+            ListView list = Get<ListView>(form.ActiveModul, "m_dataListProts");
+            Pump(() => list.Items.Count == 2 && list.Visible);
+            return list;
+        }
+
+        [Test]
+        public void ProtocolsSavedAsAChosenLocationGoUnderIt()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
             {
-                Customer customers = new Customer(m_database);
-                HeatingSystem systems = new HeatingSystem(m_database);
-                foreach (string name in new[] { "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME" })
+                AddSystems("", "HOUSE-7");
+                m_pick = "HOUSE-7";
+                ListView list = ReadList(form, 3052);
+                foreach (ListViewItem item in list.Items) item.Checked = true;
+                Call(form.ActiveModul, "OnButtonSaveAsLocationClicked", form, EventArgs.Empty);
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Assert.That(Rows(m_database, "SELECT DISTINCT SystemID FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()),
+                    Is.EqualTo(new[] { Rows(m_database, "SELECT SystemID FROM System").Rows[0][0].ToString() }), string.Join(" / ", m_shown));
+                Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2), string.Join(" / ", m_shown.Concat(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text))));
+            }
+        }
+
+        [Test]
+        public void ProtocolsDeletedOneAfterTheOtherAreMarkedAndGone()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
+            {
+                ListView list = ReadList(form, 3052);
+                for (int i = 0; i < 2; i++)
                 {
-                    FieldList customer = new FieldList(), system = new FieldList();
-                    customer.AddField("CustomerID", customers.GetNextCustomerID());
-                    customer.AddField("CustomerIDShown", "K" + name);
-                    customers.Insert(ProgramType.ObberaComSoft, customer);
-                    system.AddField("SystemID", systems.GetNextSystemID());
-                    system.AddField("SystemIDShown", name);
-                    system.AddField("CustomerID", customer.GetField("CustomerID"));
-                    systems.Insert(system);
+                    foreach (ListViewItem item in list.Items) item.Checked = item.Index == i;
+                    Call(form.ActiveModul, "OnButtonDeleteClicked", form, EventArgs.Empty);
                 }
-                Assert.That(form.ActivateModul(4110), Is.True);
-                ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
-                Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
-                Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
-                foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
-                Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[6].Text), Has.All.EqualTo("* Deleted *"));
+                Assert.That(Get<ElnoRex.Device>(form.ActiveModul, "m_device").Protocols.Count, Is.EqualTo(0));
+            }
+        }
+
+        [TestCase(4110, "IsObbera560", ProgramType.ObberaComSoft)]
+        [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
+        [TestCase(3381, "IsObbera330_380", ProgramType.Measure)]
+        [TestCase(3160, "IsObbera320", ProgramType.Measure)]
+        public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
+        {
+            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
+            {
+                ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
                 Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
-                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"));
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
+            }
+        }
+
+        [TestCase("Light oil", "Light oil")]
+        [TestCase(null, "Wood")]
+        public void FuelCheckOffersTheInstrumentsFuelsAndKeepsTheChoice(string pick, string fuelAfter)
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera330 = true))
+            {
+                m_pick = pick;
+                ElnoRex.Device device = LoadSystems(form, 3302, "Wood", "WOODSTOVE");
+                Assert.That(m_shown, Has.Some.Contains("Wood"));
+                Assert.That(device.GetAllLocations().Where(l => l.strLocation == "WOODSTOVE").Select(l => l.Fuel), pick == null ? Is.Empty : (NUnit.Framework.Constraints.IResolveConstraint)Has.Member(pick));
+                Assert.That(Rows(m_database, "SELECT FurnaceFuel FROM System").Rows[0][0], Is.EqualTo(fuelAfter));
+            }
+        }
+
+        // one customer and system per name, all checked in the load module and added to its instrument
+        ElnoRex.Device LoadSystems(MainForm form, int index, string fuel, params string[] names)
+        {
+            AddSystems(fuel, names);
+            Assert.That(form.ActivateModul(index), Is.True);
+            ElnoRex.Device device = Get<ElnoRex.Device>(form.ActiveModul, "m_device");
+            Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+            Call(form.ActiveModul, "FillLocations", null, EventArgs.Empty);
+            foreach (ListViewItem item in Get<ListView>(form.ActiveModul, "m_dataListPC").Items) item.Checked = true;
+            Call(form.ActiveModul, "OnAddLocationClick", null, EventArgs.Empty);
+            return device;
+        }
+
+        void AddSystems(string fuel, params string[] names)
+        {
+            Customer customers = new Customer(m_database);
+            HeatingSystem systems = new HeatingSystem(m_database);
+            foreach (string name in names)
+            {
+                FieldList customer = new FieldList(), system = new FieldList();
+                customer.AddField("CustomerID", customers.GetNextCustomerID());
+                customer.AddField("CustomerIDShown", "K" + name);
+                customers.Insert(ProgramType.ObberaComSoft, customer);
+                system.AddField("SystemID", systems.GetNextSystemID());
+                system.AddField("SystemIDShown", name);
+                system.AddField("CustomerID", customer.GetField("CustomerID"));
+                system.AddField("FurnaceFuel", fuel);
+                systems.Insert(system);
             }
         }
 
@@ -280,6 +378,110 @@ namespace Tests
                 form.Close();
             }
         }
+
+        static void UsbStandIns(string instruments)
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", instruments);
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_LOGGER", instruments == null ? null : "1");
+        }
+
+        static void BusAddress(Config config, Obbera350ConnectionType type)
+        {
+            Obbera350Connection connection = config.Connection350;
+            connection.Type = type;
+            connection.Address = 3;
+            config.Connection350 = connection;
+        }
+
+        [Test]
+        public void ReadLoggerAsksForASystemFirstThenListsItsChannels()
+        {
+            using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))
+            {
+                Assert.That(form.ActivateModul(3210), Is.True);
+                Assert.That(m_shown, Has.Some.Contains("Create a system first"));
+                AddSystems("", "HOUSE-1");
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(3210), Is.True);
+                Assert.That(Get<ListView>(form.ActiveModul, "m_dataProts").Items.Count, Is.EqualTo(13));
+            }
+        }
+
+        [Test]
+        public void Logger1752010RestartsWithNewCycleAndChannelNames()
+        {
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera400, c => c.IsLogger = true))
+                {
+                    Assert.That(form.ActivateModul(3225), Is.True);
+                    Get<NumericUpDown>(form.ActiveModul, "_upDownCycle").Value = 120;
+                    Get<ComboBox>(form.ActiveModul, "_comboChannel1").Text = "Flow";
+                    Call(form.ActiveModul, "OnRestart", null, EventArgs.Empty);
+                    Assert.That(m_shown, Has.Some.Contains("was restarted"));
+                    Call(form.ActiveModul, "OnShowDeviceData", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox>(form.ActiveModul, "_comboChannel1").Text, Is.EqualTo("Flow"));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [TestCase(3220, ProgramType.ConfigurationSoftware, "connection to the logger failed")]
+        [TestCase(3230, ProgramType.Logger, "connection to the logger failed")]
+        public void LoggerLinkTestWithoutInstrumentSaysSo(int index, ProgramType programType, string text)
+        {
+            using (MainForm form = Start(programType, c => { c.IsLogger = true; BusAddress(c, Obbera350ConnectionType.RS232); }))
+            {
+                Assert.That(form.ActivateModul(index), Is.True);
+                Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                Assert.That(m_shown, Has.Some.Contains(text));
+            }
+        }
+
+        [TestCase(3220, ProgramType.ConfigurationSoftware, "SerialPortLogger")]
+        [TestCase(3235, ProgramType.ObberaRage, "SerialPortFlexim")]
+        public void LoggerPortChosenIsKept(int index, ProgramType programType, string setting)
+        {
+            using (MainForm form = Start(programType, c => c.IsLogger = true))
+            {
+                Assert.That(form.ActivateModul(index), Is.True);
+                Call(form.ActiveModul, "OnRadioCOMClicked", Get<RadioButton[]>(form.ActiveModul, "m_radioCOM")[2], EventArgs.Empty);
+                Assert.That(typeof(Config).GetProperty(setting).GetValue(new Config(m_database)), Is.EqualTo(3));
+            }
+        }
+
+        [Test]
+        public void ConfigureDeviceTestsSynchronisesAndWritesHeaderLinesOnThe314()
+        {
+            UsbStandIns("314");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => { c.IsObbera314 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    Assert.That(form.ActivateModul(3240), Is.True);
+                    Call(form.ActiveModul, "OnButtonSynchronizeTimeClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "ReadAddress");
+                    Obbera.UI.Controls.TEntryMask print = Get<Obbera.UI.Controls.TEntryMask>(form.ActiveModul, "m_entryPrint");
+                    FieldList lines = new FieldList();
+                    print.Read(lines);
+                    Assert.That(lines.Count, Is.GreaterThan(1), string.Join(" / ", m_shown));
+                    lines.SetField("1", "Heating Ltd");
+                    print.Fill(lines);
+                    typeof(Obbera.Modul.Instrument.ConfigureDevice).GetField("m_bAddressChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.ActiveModul, true);
+                    Call(form.ActiveModul, "OnButtonApplyClicked", null, EventArgs.Empty);
+                    typeof(Obbera.Modul.Instrument.ConfigureDevice).GetField("m_bAddressRead", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.ActiveModul, false);
+                    Call(form.ActiveModul, "ReadAddress");
+                    lines = new FieldList();
+                    print.Read(lines);
+                    Assert.That(lines.GetField("1"), Is.EqualTo("Heating Ltd"));
+                    Assert.That(m_shown, Is.EqualTo(new[] { Text(17011), Text(17002), Text(17006) }));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        static string Text(int error) => Obbera.UI.Errors.Error.GetText(Resources, error);
 
         static System.Resources.ResourceManager Resources =>
             new System.Resources.ResourceManager("Obbera.Modul.Instrument.ModulInstrument", typeof(MainForm).Assembly);

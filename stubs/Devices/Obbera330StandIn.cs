@@ -1,5 +1,5 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
-// texts in an InstrumentMemory and holds one stored protocol.
+// texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas and oil at first).
 using System;
 
 namespace ElnoRex.Obbera330General
@@ -28,12 +28,13 @@ namespace ElnoRex.Obbera330General
         public override string GetPrintText(int iLine) { return m_memory.GetPrintText(iLine); }
         public override void SetPrintText(int iLine, string strText) { m_memory.SetPrintText(iLine, strText); }
         public override Protocols Protocols { get { return m_memory.Protocols(this); } }
-        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this); }
+        public override string ReadProtocol(Protocol protocol) { return m_memory.ReadProtocol(this, protocol); }
         public override void DeleteProtocol(Protocol protocol) { m_memory.DeleteProtocol(protocol); }
         public override LocationDescr[] GetAllLocations() { return m_memory.GetAllLocations(); }
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
         public override int MaxAllowedLocations { get { return 100; } }
+        public override FuelData[] FuelList { get; set; } = { new FuelData { Name = "Natural gas" }, new FuelData { Name = "Light oil" } };
     }
 }
