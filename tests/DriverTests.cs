@@ -147,7 +147,12 @@ namespace Tests
                 analyser.Connect();
                 Assert.That(analyser.SerialNumber, Does.StartWith("35012345"));
                 Assert.That(analyser.DeviceName, Is.EqualTo("obbera 350"));
-                Assert.That(analyser.Protocols.Count, Is.EqualTo(0));
+                Protocol stored = analyser.Protocols[0];
+                Assert.That(stored.Location.strLocation, Is.EqualTo("Boiler room"));
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(analyser.ReadProtocol(stored));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/ChannelInfo2/Name").InnerText, Is.EqualTo("CO"));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("182.6"));
                 CheckClock(analyser);
             }
         }

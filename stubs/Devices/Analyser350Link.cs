@@ -1,6 +1,7 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink): ident and one box (CAN id 1); CAN objects
-// are kept as they are written (serial number, firmware, device name, codepage and clock preset) and read back; its
-// memory enumeration ends at once (no folders, locations or protocols).
+// are kept as they are written (serial number, firmware, device name, codepage and clock preset) and read back; its memory
+// holds one location in the root folder with one stored protocol (two channels, three readings), read through the
+// enumeration, item and content objects as the 350 driver selects them.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -11,7 +12,11 @@ namespace SydaTia.Communication
     {
         public static readonly Analyser350Link Instance = new Analyser350Link();
         public const string SerialNumber = "3500000000001";
+        private const int LocationAddress = 0x100, ProtocolAddress = 0x200;
+        private static readonly byte[] s_noItem = { 0xff, 0xff };
         private readonly Dictionary<long, byte[]> m_objects = new Dictionary<long, byte[]>();
+        private readonly byte[] m_memory = new byte[0x300];
+        private bool m_bEnumerated;
 
         private Analyser350Link()
         {
@@ -19,10 +24,56 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2101, 0)] = new byte[] { 0x40, 0x01 };
             m_objects[Key(1, 0x2404, 0)] = BitConverter.GetBytes(1252);
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
-            m_objects[Key(1, 0x260e, 0)] = new byte[] { 0xff, 0xff };
-            m_objects[Key(1, 0x2612, 0)] = new byte[] { 0xff, 0xff };
-            DateTime now = DateTime.Now;
-            m_objects[Key(1, 0x5000, 0)] = BitConverter.GetBytes(now.Second | now.Minute << 6 | now.Hour << 12 | (now.DayOfYear - 1) << 17 | (now.Year - 1990) << 26);
+            m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
+            m_objects[Key(1, 0x2606, 0)] = BitConverter.GetBytes(LocationAddress);
+            m_memory[LocationAddress + 4] = 3;
+            m_memory[LocationAddress + 5] = 1;
+            BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
+            Encoding.ASCII.GetBytes("Boiler room").CopyTo(m_memory, LocationAddress + 36);
+            DateTime start = new DateTime(2026, 1, 15, 8, 0, 0);
+            Long(start).CopyTo(m_memory, ProtocolAddress + 20);
+            Long(start.AddMinutes(2)).CopyTo(m_memory, ProtocolAddress + 24);
+            BitConverter.GetBytes(60000).CopyTo(m_memory, ProtocolAddress + 28);
+            m_memory[ProtocolAddress + 32] = 2;
+            m_memory[ProtocolAddress + 34] = 3;
+            string[] names = { "TGas", "CO" };
+            byte[] units = { 1, 131 };
+            for (int i = 0; i < 2; i++)
+            {
+                m_memory[ProtocolAddress + 46 + 8 * i] = (byte)(i + 1);
+                m_memory[ProtocolAddress + 47 + 8 * i] = units[i];
+                m_memory[ProtocolAddress + 48 + 8 * i] = (byte)(i == 0 ? 255 : 0);
+                m_objects[Key(1, 0x3235, i + 2)] = Encoding.ASCII.GetBytes(names[i]);
+            }
+            float[] values = { 180.4f, 12, 181.2f, 15, 182.6f, 14 };
+            for (int i = 0; i < values.Length; i++)
+                BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
+        }
+
+        private static byte[] Long(DateTime time)
+        {
+            return BitConverter.GetBytes(time.Second | time.Minute << 6 | time.Hour << 12 | (time.DayOfYear - 1) << 17 | (time.Year - 1990) << 26);
+        }
+
+        /// <summary>Select objects of the memory set their result objects: enumerations (the root folder lists the location), contents.</summary>
+        private void Select(int iCanID, int iCommand, byte[] value)
+        {
+            if (iCommand == 0x260d)
+            {
+                m_objects[Key(iCanID, 0x260e, 0)] = value[0] == 0xff ? new byte[] { 1, 0 } : s_noItem;
+                m_bEnumerated = false;
+            }
+            else if (iCommand == 0x2611)
+            {
+                m_objects[Key(iCanID, 0x2612, 0)] = m_bEnumerated ? s_noItem : new byte[] { 1, 0 };
+                m_bEnumerated = true;
+            }
+            else if (iCommand == 0x260b)
+            {
+                byte[] content = new byte[BitConverter.ToInt32(value, 8)];
+                Array.Copy(m_memory, BitConverter.ToInt32(value, 0), content, 0, content.Length);
+                m_objects[Key(iCanID, 0x260c, 0)] = content;
+            }
         }
 
         private static long Key(int iCanID, int iCommand, int iSubIndex) { return (long)iCanID << 32 | (long)iCommand << 16 | (uint)iSubIndex; }
@@ -42,6 +93,7 @@ namespace SydaTia.Communication
                 byte[] value = new byte[iLength];
                 Array.Copy(request, 11, value, 0, iLength);
                 m_objects[lKey] = value;
+                Select(request[1], request[3] | request[4] << 8, value);
                 return Ok();
             }
             byte[] data = new byte[4 + iLength];
