@@ -158,6 +158,34 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera338_OverBluetoothStandIn_ReadsSerialProtocolAndClock()
+        {
+            string families = Environment.GetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS");
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "338");
+            new Obbera.Bluetooth.PersistentInformation<Obbera.Bluetooth.ConnectInfo>(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EasySoft2.BtManager.Connection.tmp"))
+                .SaveInformation(new Obbera.Bluetooth.ConnectInfo(wcl.StandInstrument.Address, wcl.StandInstrument.SerialPortService, BluetoothInstrument.StandLogger, "Bluetooth stand-in radio"));
+            try
+            {
+                using (ElnoRex.Obbera338.Obbera338 device = new ElnoRex.Obbera338.Obbera338())
+                {
+                    device.Connect();
+                    Assert.That(device.SerialNumber, Is.EqualTo("33812345"));
+                    Protocol protocol = device.Protocols[0];
+                    Assert.That(protocol.Location.strFolder + "/" + protocol.Location.strLocation, Is.EqualTo("Engine_01/Level_01"));
+                    XmlDocument xml = new XmlDocument();
+                    xml.LoadXml(device.ReadProtocol(protocol));
+                    Assert.That(xml.SelectSingleNode("/MeasProtocol/M1/Ch3").InnerText, Is.EqualTo("12.75"));
+                    CheckClock(device);
+                }
+            }
+            finally
+            {
+                Bluetooth.Instance.Close();
+                Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", families);
+            }
+        }
+
+        [Test]
         public void ConvertValueToString_InvalidValuesAndExponents()
         {
             using (Device device = new ElnoRex.Obbera312.Obbera312(1))

@@ -1,6 +1,7 @@
 // Stand-in for the WCL Bluetooth library (wcl.dll): one radio ("Bluetooth stand-in radio", Microsoft stack) that finds one instrument,
 // StandInstrument, offering the serial port service. Connecting to it over that service opens the link; the instrument answers each
-// frame written to it by sending the frame back, in two parts (as a radio delivers data in pieces), on another thread.
+// frame written to it by sending the frame back (or, with OBBERA_STANDIN_INSTRUMENTS naming 338, the in-memory 338's answer), in two
+// parts (as a radio delivers data in pieces), on another thread. ComSoft compiles it (the 338 speaks the program's ObberaProtokoll).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -225,6 +226,8 @@ namespace wcl
                 return wclErrors.WCL_E_NOT_CONNECTED;
             byte[] frame = new byte[size];
             Array.Copy(buffer, frame, size);
+            if (SydaTia.Communication.InstrumentLink.IsAttached("338"))
+                frame = SydaTia.Communication.Obbera338Link.Instance.Transact(frame);
             new Thread(() =>
             {
                 int half = frame.Length / 2;
