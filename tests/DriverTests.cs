@@ -147,8 +147,41 @@ namespace Tests
                 analyser.Connect();
                 Assert.That(analyser.SerialNumber, Does.StartWith("35012345"));
                 Assert.That(analyser.DeviceName, Is.EqualTo("obbera 350"));
-                Assert.That(analyser.Protocols.Count, Is.EqualTo(0));
+                Protocol stored = analyser.Protocols[0];
+                Assert.That(stored.Location.strLocation, Is.EqualTo("Boiler room"));
+                XmlDocument xml = new XmlDocument();
+                xml.LoadXml(analyser.ReadProtocol(stored));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/ChannelInfo2/Name").InnerText, Is.EqualTo("CO"));
+                Assert.That(xml.SelectSingleNode("/MeasProtocol/M3/Ch1").InnerText, Is.EqualTo("182.6"));
                 CheckClock(analyser);
+            }
+        }
+
+        [Test]
+        public void Obbera338_OverBluetoothStandIn_ReadsSerialProtocolAndClock()
+        {
+            string families = Environment.GetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS");
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "338");
+            new Obbera.Bluetooth.PersistentInformation<Obbera.Bluetooth.ConnectInfo>(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EasySoft2.BtManager.Connection.tmp"))
+                .SaveInformation(new Obbera.Bluetooth.ConnectInfo(wcl.StandInstrument.Address, wcl.StandInstrument.SerialPortService, BluetoothInstrument.StandLogger, "Bluetooth stand-in radio"));
+            try
+            {
+                using (ElnoRex.Obbera338.Obbera338 device = new ElnoRex.Obbera338.Obbera338())
+                {
+                    device.Connect();
+                    Assert.That(device.SerialNumber, Is.EqualTo("33812345"));
+                    Protocol protocol = device.Protocols[0];
+                    Assert.That(protocol.Location.strFolder + "/" + protocol.Location.strLocation, Is.EqualTo("Engine_01/Level_01"));
+                    XmlDocument xml = new XmlDocument();
+                    xml.LoadXml(device.ReadProtocol(protocol));
+                    Assert.That(xml.SelectSingleNode("/MeasProtocol/M1/Ch3").InnerText, Is.EqualTo("12.75"));
+                    CheckClock(device);
+                }
+            }
+            finally
+            {
+                Bluetooth.Instance.Close();
+                Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", families);
             }
         }
 
