@@ -268,7 +268,7 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p12 TEMPORARY: Apply stays disabled until TEntryMask raises the UserControl's TextChanged (needs-h-ui.md, h-base)")]
+        [Test, Ignore("the owner button fills the print text through TEntryMask.Fill, which raises no change (open)")]
         public void Configure330OwnerPrintTextGoesToTheDevice()
         {
             Config config = new Config(m_database);

@@ -413,8 +413,9 @@ namespace Obbera.UI.Controls
 
         private void OnControlChanged(object sender, EventArgs e)
         {
-            if (!m_filling && TextChanged != null)
-                TextChanged(this, EventArgs.Empty);
+            if (m_filling) return;
+            TextChanged?.Invoke(this, EventArgs.Empty);
+            OnTextChanged(EventArgs.Empty); // callers that subscribe through the base class
         }
     }
 }
