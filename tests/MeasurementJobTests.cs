@@ -126,7 +126,7 @@ namespace Tests
             Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
         }
 
-        [Test, Ignore("joined build: ViewMeasurement.OnResize on RangesChanged before its controls exist (h-p8)")]
+        [Test]
         public void ViewShowsStatisticsPerRange()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");

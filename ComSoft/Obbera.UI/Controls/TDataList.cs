@@ -360,7 +360,6 @@ namespace Obbera.UI.Controls
         {
             m_ranges = ranges;
             ApplyRanges();
-            if (RangesChanged != null) RangesChanged(this, EventArgs.Empty);
         }
 
         public int[] GetRanges()
