@@ -1419,11 +1419,11 @@ namespace Obbera.Modul.Measurement
 																m_strActualMeasurementID, m_iType,
 																m_strSerialNumber, m_timeStart, m_dataTable );
 					m_tabControlData.Tabs.Add ( oFormBasis );
+					oFormBasis.TimeStart = m_timeStart;
+					oFormBasis.TimeEnd = m_timeEnd;
 					oFormBasis.Init ();
 					oFormBasis.ChartNeeded += OnChartNeeded;
 					oFormBasis.Progress += OnProgress;
-					oFormBasis.TimeStart = m_timeStart;
-					oFormBasis.TimeEnd = m_timeEnd;
 
 					m_arrayTabPages.Add ( oFormBasis );
 
