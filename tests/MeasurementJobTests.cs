@@ -127,6 +127,35 @@ namespace Tests
         }
 
         [Test]
+        public void ConnectMergesTheColumnsOfBothMeasurements()
+        {
+            Assert.IsTrue(m_form.ActivateModul(210));
+            object modul = m_form.ActiveModul;
+            UltraGrid list = Field<UltraGrid>(modul, "m_ultraGridList");
+            list.Rows[0].Selected = list.Rows[1].Selected = true;
+            Click(modul, "OnSelectChangedList", new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>   // the location dialog: pick the system, then OK
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                ListView locations = dialog == null ? null : All(dialog).OfType<ListView>().LastOrDefault(l => l.Items.Count > 0);
+                if (locations == null) return;
+                locations.Items[0].Selected = true;
+                Field<Button>(dialog, "m_buttonOK").PerformClick();
+            };
+            using (timer)
+            {
+                timer.Start();
+                Click(modul, "OnConnectClick");
+            }
+            Assert.AreEqual(3, m_database.GetNumberOfRows("Measurement"));
+            string xml = File.ReadAllText(Directory.GetFiles(m_strFolder, "M00000003.XML").Single());
+            StringAssert.Contains("<Values>6</Values>", xml);   // 4 O2 rows, then 2 CO rows
+            StringAssert.Contains("<Name>O2</Name>", xml);
+            StringAssert.Contains("<Name>CO</Name>", xml);
+        }
+
+        [Test]
         public void ViewShowsStatisticsPerRange()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");
