@@ -156,6 +156,43 @@ namespace Tests
         }
 
         [Test]
+        public void FormulaBuilderReportsAnErrorThenSavesTheFormula()
+        {
+            m_form.Dispose();   // the builder stands in the PDA program with an obbera 350
+            new Config(m_database).IsObbera350 = true;
+            m_form = Quiet.MainForm(m_database, ProgramType.PDA);
+            Obbera.Modul.Interface builder = m_form.Moduls.First(m => m.GetIndex() == 2020);
+            builder.SetActualMeasureType(3);
+            Assert.IsTrue(m_form.ActivateModul(2020));
+            Click(builder, "OnNextTypeClicked");
+            Field<RadioButton>(builder, "m_radioNewColumn").Checked = true;
+            Field<TextBox>(builder, "m_textNewColumn").Text = "Excess air";
+            Click(builder, "OnNextSelectColumnClicked");
+            Field<RadioButton>(builder, "m_radioStandardColumns").Checked = true;
+            Click(builder, "OnNextColumnsClicked");
+            TextBoxBase formula = Field<TextBoxBase>(builder, "m_textFormula");
+            string message = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                message = (string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                dialog.Close();
+            };
+            using (timer)
+            {
+                timer.Start();
+                formula.Text = "21 / (21 - VAR0";
+                Click(builder, "OnTestFormulaClicked");
+                StringAssert.Contains("cannot be compiled", message);
+                formula.Text = "21 / (21 - VAR0)";
+                Click(builder, "OnSaveFormulaClicked");
+            }
+            StringAssert.StartsWith("21 / (21 - VAR0);", new Config(m_database).getValueLong("Formula.3.Excess air", ""));
+        }
+
+        [Test]
         public void ViewShowsStatisticsPerRange()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");
