@@ -20,5 +20,6 @@ namespace ElnoRex
         public const int Obbera330 = 330;
         public const int Obbera350 = 350;
         public const int Obbera560 = 560;
+        public const int Obbera350XL2010 = 3502010;
     }
 }

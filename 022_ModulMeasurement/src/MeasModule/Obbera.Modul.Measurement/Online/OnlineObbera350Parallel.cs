@@ -31,6 +31,7 @@ using DB = DalmeRex;
 namespace Obbera.Modul.Measurement
 {
 	using Obbera350 = ElnoRex.Obbera350.Obbera350;
+	using ElnoRexs = ElnoRex.TypeDevice;
 	using MeasureTypes = DalmeRex.MeasureTypes;
 	using FormulaTranslation = Obbera.Module.Measurement.Formula.FormulaTranslation;
 	/// <summary>
