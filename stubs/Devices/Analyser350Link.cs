@@ -2,7 +2,7 @@
 // 314 instead of 350: ident and one box (CAN id 1); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
 // root folder with one stored protocol (two channels, three readings), read through the enumeration, item and content
-// objects as the 350 driver selects them.
+// objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it; a box ends zeroing at once.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -50,6 +50,12 @@ namespace SydaTia.Communication
             float[] values = { 180.4f, 12, 181.2f, 15, 182.6f, 14 };
             for (int i = 0; i < values.Length; i++)
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
+            for (int iBox = 2; iBox <= 3; iBox++)
+            {
+                m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
+                m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x38, 0, (byte)'O', (byte)'2', 0, 0, 0, 0, 0 };
+                m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 21.0f);
+            }
         }
 
         private static byte[] Long(DateTime time)
@@ -70,6 +76,8 @@ namespace SydaTia.Communication
                 m_objects[Key(iCanID, 0x2612, 0)] = m_bEnumerated ? s_noItem : new byte[] { 1, 0 };
                 m_bEnumerated = true;
             }
+            else if (iCommand == 0x3011 && value[0] == 2)
+                m_objects[Key(iCanID, 0x3011, 0)] = new byte[] { 3, 0, 0, 0 };
             else if (iCommand == 0x260b)
             {
                 byte[] content = new byte[BitConverter.ToInt32(value, 8)];
@@ -85,7 +93,7 @@ namespace SydaTia.Communication
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
             if (request[0] == 0x81)
-                return Ok(1, 0, 1, 0, 0x13, 0x04);
+                return IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x13, 0x04, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
             long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);

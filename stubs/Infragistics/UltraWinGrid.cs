@@ -378,7 +378,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             var s = new SummarySettings { Key = key, Band = band, SummaryType = type, CustomSummaryCalculator = calculator, SourceColumn = sourceColumn, SummaryPosition = position, SummaryPositionColumn = positionColumn };
             list.Add(s);
-            band.Layout.Grid.RefreshSummaries();
+            if (calculator == null) band.Layout.Grid.RefreshSummaries(); // a custom one is set up after Add (Tag), computed with the next rows
             return s;
         }
         public SummarySettings Add(SummaryType type, UltraGridColumn sourceColumn) => Add(null, type, null, sourceColumn, SummaryPosition.UseSummaryPositionColumn, sourceColumn);
@@ -786,7 +786,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows.</summary>
         internal void RefreshSummaries()
         {
-            if (DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
+            if (Disposing || DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
             var sums = DisplayLayout.Bands[0].Summaries.ToList();
             footer.Height = sums.Count == 0 ? 0 : 20;
             footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + "  " + string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat, s.Compute(Rows))));
