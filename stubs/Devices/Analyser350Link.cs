@@ -54,7 +54,7 @@ namespace SydaTia.Communication
             {
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
                 m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x38, 0, (byte)'O', (byte)'2', 0, 0, 0, 0, 0 };
-                m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 21.0f);
+                m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f);
             }
         }
 

@@ -651,7 +651,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel
 			// automatic save
 			if(m_configObbera350Parallel.SaveAsExcel)
 			{
-				string strFilename	= m_configObbera350Parallel.XLSPath + "\\" + "Obbera_" + m_dateStart.Year.ToString().PadLeft(4, '0') + m_dateStart.Month.ToString().PadLeft(2, '0') + m_dateStart.Day.ToString().PadLeft(2, '0') + "_" + m_dateStart.Hour.ToString().PadLeft(2, '0') + m_dateStart.Minute.ToString().PadLeft(2, '0') + ".xls";
+				string strFilename	= Path.Combine(m_configObbera350Parallel.XLSPath, "Obbera_" + m_dateStart.Year.ToString().PadLeft(4, '0') + m_dateStart.Month.ToString().PadLeft(2, '0') + m_dateStart.Day.ToString().PadLeft(2, '0') + "_" + m_dateStart.Hour.ToString().PadLeft(2, '0') + m_dateStart.Minute.ToString().PadLeft(2, '0') + ".xls");
 				SaveDataExcel(strFilename);
 			}
 			if(m_configObbera350Parallel.SaveLocation)
