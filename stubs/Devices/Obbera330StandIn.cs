@@ -1,6 +1,9 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
-// texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas and oil at first).
+// texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas, oil and one user fuel
+// at first); keeps the display views, the clock lock, NO2 addition, O2 reference and sensor cut-offs it is sent, and gives
+// fixed identity data (firmware, accu, service date) and two sensors (O2, CO) with their calibration history.
 using System;
+using System.Linq;
 
 namespace ElnoRex.Obbera330General
 {
@@ -35,6 +38,60 @@ namespace ElnoRex.Obbera330General
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
         public override int MaxAllowedLocations { get { return 100; } }
-        public override FuelData[] FuelList { get; set; } = { new FuelData { Name = "Natural gas" }, new FuelData { Name = "Light oil" } };
+        public override FuelData[] FuelList { get; set; } = { Fuel("Natural gas", false, 11.7f), Fuel("Light oil", false, 15.4f), Fuel("User fuel 1", true, 12.0f) };
+
+        private static FuelData Fuel(string strName, bool bUserFuel, float fCO2max)
+        {
+            return new FuelData { Name = strName, UserFuel = bUserFuel, FuelType = bUserFuel ? 0 : 1, fCO2max = fCO2max, strCO2max = "CO2max", fO2Bezug = 3,
+                strO2Bezug = "O2 reference", strVAG = "VAG", strHu = "Hu", strVLmin = "VLmin", strH2O = "H2O", strQA1 = "A2", strQA2 = "B",
+                strQA3 = "", strQA4 = "", strQA5 = "", strQA6 = "", strQA7 = "", strQA8 = "", strQA9 = "", strQA10 = "", fQA1 = 0.68f, fQA2 = 0.007f };
+        }
+
+        // identity and state
+        public override string OrderNumber { get { return "0632 " + (int)DeviceType; } }
+        public override string FirmwareVersion { get { return "1.10"; } }
+        public override DateTime FirmwareDate { get { return new DateTime(2025, 3, 1); } }
+        public override int GetAccuCapacity() { return 80; }
+        public override int GetAccuCycles() { return 12; }
+        public override DateTime LastServiceDate { get { return new DateTime(2026, 1, 10); } }
+        public override string qAVersion { get { return "2.0"; } }
+        public override DateTime qADate { get { return new DateTime(2025, 3, 1); } }
+        public override float OperatingHours { get { return 125.5f; } }
+        public override bool DateTimeLock { get; set; }
+        public override void DeleteMemory() { foreach (Protocol protocol in Protocols) m_memory.DeleteProtocol(protocol); }
+
+        // display views: O2, CO, flue gas temperature and one empty line
+        private static readonly IdentInfo[] s_idents =
+        {
+            new IdentInfo { viewIdent = ViewIdent.O2, strViewIdent = "O2", units = new[] { Einheit.VolProz } },
+            new IdentInfo { viewIdent = ViewIdent.CO, strViewIdent = "CO", units = new[] { Einheit.ppm, Einheit.mgperm3 } },
+            new IdentInfo { viewIdent = ViewIdent.AT, strViewIdent = "FT", units = new[] { Einheit.GradC, Einheit.GradF } },
+        };
+        public override UserView[] UserView { get; set; } = s_idents.Select(i => new UserView { viewIdent = i.viewIdent, strViewIdent = i.strViewIdent, unit = i.units[0] })
+            .Concat(new[] { new UserView { viewIdent = ViewIdent.VI_NODEF } }).ToArray();
+        public override IdentInfo[] GetIdentInfo() { return s_idents.Select(i => new IdentInfo { viewIdent = i.viewIdent, strViewIdent = i.strViewIdent }).ToArray(); }
+        public override Einheit[] GetViewUnits(ViewIdent viewIdent) { return s_idents.First(i => i.viewIdent == viewIdent).units; }
+        public override uint[] GetRelatedIdents(uint iIdent) { return new uint[0]; }
+        public override string GetUnitName330(int uUnit) { return GetUnitName((Einheit)uUnit); }
+
+        // sensors: O2 and CO with their cut-off (kept) and calibration history
+        private readonly SensorData[] m_sensors =
+        {
+            new SensorData { cellType = CellTypes.O2, iOutIdent = 0, fMin = 0, fActual = 21, fMax = 25 },
+            new SensorData { cellType = CellTypes.COH2, iOutIdent = 1, fMin = 0, fActual = 4000, fMax = 8000 },
+        };
+        public override float NO2Add { get; set; } = 5;
+        public override float O2Reference { get; set; } = 3;
+        public override SensorData[] GetSensorData() { return (SensorData[])m_sensors.Clone(); }
+        public override void SetSensorCutOff(int iCell, CellTypes cellType, int iOutIdent, float fNewValue) { m_sensors[iCell].fActual = fNewValue; }
+        public override SensorCalData[] GetCalibrationData()
+        {
+            return m_sensors.Select((s, i) => new SensorCalData { CellType = s.cellType, SerialNumber = (uint)(1001 + i), OriginalCalibrationDate = new DateTime(2025, 3, 1),
+                fPPMHoursMax = i == 1 ? 200000 : 0, fPPMHoursActual = i == 1 ? 3500 : 0, CountRecal = 2, Calibrations = new[]
+                {
+                    new CalData { Date = new DateTime(2025, 9, 1), Soll = 500, Ist = 490, NachKalfaktor = 98, Count = 1 },
+                    new CalData { Date = new DateTime(2026, 3, 1), Soll = 500, Ist = 480, NachKalfaktor = 96, Count = 2 },
+                } }).ToArray();
+        }
     }
 }
