@@ -268,7 +268,7 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("the owner button fills the print text through TEntryMask.Fill, which raises no change (open)")]
+        [Test]
         public void Configure330OwnerPrintTextGoesToTheDevice()
         {
             Config config = new Config(m_database);
