@@ -290,6 +290,47 @@ namespace Tests
         }
 
         [Test]
+        public void Configure320RefusesACutOffOutOfTheSensorsRange()
+        {
+            new Config(m_database).IsObbera320 = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.tmh))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera320Configure), Is.True);
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                SelectTab(form, "Sensor");
+                TextBox cutOff = All(form.ModulPanel).OfType<TextBox>().Single(t => t.Visible && t.Text == "4000");
+                cutOff.Text = "9000"; // range 0 ... 8000
+                cutOff.Modified = true; // as typing does
+                Named<Button>(form, "Apply").PerformClick();
+
+                var device = (ElnoRex.Obbera330General.Obbera330General)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.GetSensorData()[1].fActual, Is.EqualTo(4000));
+                Assert.That(Named<Button>(form, "Apply").Enabled, Is.True);
+                cutOff.Text = "3000";
+                cutOff.Modified = true;
+                Named<Button>(form, "Apply").PerformClick();
+                Assert.That(device.GetSensorData()[1].fActual, Is.EqualTo(3000));
+            }
+        }
+
+        [Test]
+        public void Configure330380SwitchesParticleMeasurementOn()
+        {
+            Config config = new Config(m_database);
+            config.IsObbera330_380 = true;
+            config.IsObbera330_380_Allowed = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.tmh))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330_380Configure), Is.True);
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                var device = (ElnoRex.Obbera330General.Obbera330StandIn)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.ParticleMeasurement, Is.True);
+            }
+        }
+
+        [Test]
         public void InformationZipsTheLogsAndDeletesThem()
         {
             Config config = new Config(m_database);

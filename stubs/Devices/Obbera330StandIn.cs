@@ -1,6 +1,6 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
 // texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas, oil and one user fuel
-// at first); keeps the display views, the clock lock, NO2 addition, O2 reference and sensor cut-offs it is sent, and gives
+// at first); keeps the display views, the clock lock, particle switch, NO2 addition, O2 reference and sensor cut-offs it is sent, and gives
 // fixed identity data (firmware, accu, service date) and two sensors (O2, CO) with their calibration history.
 using System;
 using System.Linq;
@@ -58,6 +58,8 @@ namespace ElnoRex.Obbera330General
         public override DateTime qADate { get { return new DateTime(2025, 3, 1); } }
         public override float OperatingHours { get { return 125.5f; } }
         public override bool DateTimeLock { get; set; }
+        public bool ParticleMeasurement { get; private set; }
+        public override void SetUseParticleMeasurement(bool bIsParticleUsed) { ParticleMeasurement = bIsParticleUsed; }
         public override void DeleteMemory() { foreach (Protocol protocol in Protocols) m_memory.DeleteProtocol(protocol); }
 
         // display views: O2, CO, flue gas temperature and one empty line
