@@ -786,7 +786,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows.</summary>
         internal void RefreshSummaries()
         {
-            if (Disposing || DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
+            if (DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
             var sums = DisplayLayout.Bands[0].Summaries.ToList();
             footer.Height = sums.Count == 0 ? 0 : 20;
             footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + "  " + string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat, s.Compute(Rows))));
