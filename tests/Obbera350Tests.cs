@@ -84,7 +84,7 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p13 TEMPORARY: the 350-2010 stand-in reads no online channels yet (needs-h-drivers.md)")]
+        [Test]
         public void InstrumentGroup2010SavesTickedChannelsAndReadsThemBack()
         {
             m_config.setValue("InstrumentGroup.1", "Boiler");
@@ -105,7 +105,8 @@ namespace Tests
                 ((TCheckBox)Field(channel, "checkBox")).Checked = false;
                 Call(modul, "ReadConfig");
                 Assert.That(((TCheckBox)Field(channel, "checkBox")).Checked, Is.True);
-                Assert.That(boxes.Cast<object>().Count(b => ((TCheckBox)Field(b, "checkBox")).Checked), Is.EqualTo(1));
+                // one box: its channels carry no CAN suffix, so the "all" box of the channel comes back ticked with it
+                Assert.That(boxes.Cast<object>().Where(b => ((TCheckBox)Field(b, "checkBox")).Checked).Select(b => Field(b, "ID")).Distinct(), Is.EqualTo(new[] { Field(channel, "ID") }));
             }
         }
 

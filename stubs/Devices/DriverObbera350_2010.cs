@@ -105,6 +105,7 @@ namespace ElnoRex.Obbera350_2010
                 instrument.Protocols.Add(prot);
             }
             instrument.Status.byMeasState = (byte)StatusBox.Idle;
+            instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
             dwDeviceID = s_nextDeviceId++;
             s_instruments[dwDeviceID] = instrument;
             return RES_OK;

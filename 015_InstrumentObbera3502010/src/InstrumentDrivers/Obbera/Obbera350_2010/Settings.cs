@@ -632,6 +632,7 @@ namespace ElnoRex.Obbera350_2010
                 case DeviceType.DEVICETYPE_330I:
                 case DeviceType.DEVICETYPE_YORK:
                 case DeviceType.DEVICETYPE_350AS:
+                case DeviceType.DT_obbera350_M_USB:
                     return true;
                 case DeviceType.DEVICETYPE_ASSY_I2C_ADDON:
                 case DeviceType.DEVICETYPE_350XL:
