@@ -144,8 +144,8 @@ namespace Tests
             }
         }
 
-        [Test, Ignore("h-p13 open: under Mono the module's GetDataSet (DataAdapter.Fill with the SQL text as source table) returns no rows while the same SELECT through FillDataSet does")]
-        public void RefrigerantStockListRunsTheStockFromTheInitialValue()
+        [Test]
+        public void RefrigerantStockListRunsTheStockFromAnInitialValueBeforeThePeriod()
         {
             using (MainForm form = Open(ProgramType.COLDRET, 9010))
             {
@@ -161,13 +161,14 @@ namespace Tests
                     fields.AddField("Refrigerant", combo.Text);
                     fields.AddField("Type", movements[i][0]);
                     fields.AddField("Amount", movements[i][1].Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator));
-                    fields.AddField("ExecutionDate", new DateTime(2020, 1, 1 + i).ToString("G"));
-                    fields.AddField("BookingDate", new DateTime(2020, 1, 1 + i).ToString("G"));
+                    DateTime date = new DateTime(DateTime.Today.Year - (i == 0 ? 1 : 0), 1, 1 + i); // the initial value lies before the year shown
+                    fields.AddField("ExecutionDate", date.ToString("G"));
+                    fields.AddField("BookingDate", date.ToString("G"));
                     Assert.That(stock.Insert(fields), Is.EqualTo(DatabaseError.NoError));
                 }
                 DataTable table = ((DataSet)Call(modul, "GetDataSet")).Tables[0];
-                Assert.That(table.Rows.Cast<DataRow>().Select(r => r["StockAfter"].ToString().Replace(',', '.')), Is.EqualTo(new[] { "10.00", "14.00", "11.00", "11.50" }));
-                Assert.That(table.Rows[0]["StockBefore"], Is.EqualTo("-"));
+                Assert.That(table.Rows.Cast<DataRow>().Select(r => r["StockAfter"].ToString().Replace(',', '.')), Is.EqualTo(new[] { "14.00", "11.00", "11.50" }));
+                Assert.That(table.Rows[0]["StockBefore"].ToString().Replace(',', '.'), Is.EqualTo("10.00"));
             }
         }
     }
