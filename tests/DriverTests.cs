@@ -51,12 +51,12 @@ namespace Tests
             using (Obbera350_2010 device = (Obbera350_2010)Create2010("350_2010"))
             {
                 device.Connect();
-                var error = Assert.Throws<DeviceException>(() => device.CanID = 2, "Settings select only a box that is there");
+                var error = Assert.Throws<DeviceException>(() => device.CanID = 3, "Settings select only a box that is there");
                 Assert.That(error.DeviceError, Is.EqualTo(DeviceError.DEVERR_INVALIDPARAM));
                 Assert.That(Array.Exists(device.GetAllLocations(), l => l.strFolder == "Customer" && l.strLocation == "Boiler"), Is.True);
-                error = Assert.Throws<DeviceException>(() => device.LoadLocations(new[] { new LocationDescr { CanID = 1, strFolder = "A", strLocation = "B\u00e4r" } }));
+                error = Assert.Throws<DeviceException>(() => device.LoadLocations(new[] { new LocationDescr { CanID = 2, strFolder = "A", strLocation = "B\u00e4r" } }));
                 Assert.That(error.DeviceError, Is.EqualTo(DeviceError.ContainsIllegalCharacters));
-                error = Assert.Throws<DeviceException>(() => device.ChangeLocation(new LocationDescr { CanID = 1, strFolder = "Nobody", strLocation = "X" }));
+                error = Assert.Throws<DeviceException>(() => device.ChangeLocation(new LocationDescr { CanID = 2, strFolder = "Nobody", strLocation = "X" }));
                 Assert.That(error.DeviceError, Is.EqualTo(DeviceError.NotFoundInStorage));
                 device.DeleteProtocol(device.Protocols[0]);
                 Assert.That(device.Protocols.Count, Is.EqualTo(1));

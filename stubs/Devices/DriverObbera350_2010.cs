@@ -33,12 +33,13 @@ namespace ElnoRex.Obbera350_2010
             public TMEASVALUE NO2Addition = Value(5.0f, 4, 0);
             public TMEASVALUE O2Ref = Value(3.0f, 4, 1);
             public ushort ActiveFuel = 1;
-            public byte SelectedBox = 1;
+            public byte SelectedBox = 2; // the analyser box on CAN id 2 (1 is the control unit, which holds no locations)
             public byte ActiveMeasProg = 0xFF;
             public MEAS_STATUS Status;
             public E_APPLICATION Application = E_APPLICATION.APPLICATION_BURNER;
             public FILEPOSINFO ActivePlace;
             public List<FOLDERINFO> Folders = new List<FOLDERINFO>();
+            public int FolderCursor, PlaceCursor; // FIRST/NEXT reading goes on where the last call stopped
             public List<MEASPLACEINFO> Places = new List<MEASPLACEINFO>();
             public List<TMEMPROT> Protocols = new List<TMEMPROT>();
         }
@@ -470,9 +471,8 @@ namespace ElnoRex.Obbera350_2010
             Instrument instrument = Get(dwDeviceID);
             if (instrument == null)
                 return RES_NOT_CONNECTED;
-            uint dwLast = tFolder.dwFolderNr;
-            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : instrument.Folders.FindIndex(f => f.dwFolderNr == dwLast) + 1;
-            if (iNext <= 0 && eLoad != E_LOADFILE.FIRST || iNext >= instrument.Folders.Count)
+            int iNext = instrument.FolderCursor = eLoad == E_LOADFILE.FIRST ? 0 : instrument.FolderCursor + 1;
+            if (iNext >= instrument.Folders.Count)
             {
                 tFolder.dwFolderNr = uint.MaxValue;
                 return RES_OK;
@@ -513,9 +513,8 @@ namespace ElnoRex.Obbera350_2010
             if (instrument == null)
                 return RES_NOT_CONNECTED;
             List<MEASPLACEINFO> places = instrument.Places.FindAll(p => p.stMeasPlaceHeader.dwFolderNr == dwFolderNr);
-            uint dwLast = tPlace.stMeasPlaceHeader.dwMeasPlaceNr;
-            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : places.FindIndex(p => p.stMeasPlaceHeader.dwMeasPlaceNr == dwLast) + 1;
-            if (iNext <= 0 && eLoad != E_LOADFILE.FIRST || iNext >= places.Count)
+            int iNext = instrument.PlaceCursor = eLoad == E_LOADFILE.FIRST ? 0 : instrument.PlaceCursor + 1;
+            if (iNext >= places.Count)
             {
                 tPlace.stMeasPlaceHeader.dwMeasPlaceNr = uint.MaxValue;
                 return RES_OK;

@@ -23,9 +23,11 @@ namespace ElnoRex.Obbera350_2010
             int iResult = DriverObbera350_2010.OBBERA350SPI_Connect(family, iSerialNumber, ref dwDeviceId);
             Helper2010.HandleError(iResult, "Connect " + m_settings.Connection.Type, m_settings.Device);
             m_settings.DeviceID = dwDeviceId;
+            byte byCanId = 1;
+            DriverObbera350_2010.OBBERA350SPI_GetSelectedBox(dwDeviceId, ref byCanId); // the box the link reaches
             m_settings.Messboxes.Clear();
-            m_settings.Messboxes.Add(1, family == DeviceFamily.obbera324 || m_settings.Device is Obbera324 ? DeviceType.DT_obbera324_MULTI_1000 : DeviceType.DT_obbera350_M_USB, ActualSerialNumber, DeviceName);
-            m_settings.CanID = 1;
+            m_settings.Messboxes.Add(byCanId, family == DeviceFamily.obbera324 || m_settings.Device is Obbera324 ? DeviceType.DT_obbera324_MULTI_1000 : DeviceType.DT_obbera350_M_USB, ActualSerialNumber, DeviceName);
+            m_settings.CanID = byCanId;
         }
 
         public void Disconnect()
