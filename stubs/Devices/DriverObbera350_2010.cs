@@ -105,7 +105,7 @@ namespace ElnoRex.Obbera350_2010
                 prot.fuelID = 1;
                 instrument.Protocols.Add(prot);
             }
-            instrument.Status.byMeasState = (byte)StatusBox.Idle;
+            instrument.Status.byMeasState = (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE;
             instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
             dwDeviceID = s_nextDeviceId++;
             s_instruments[dwDeviceID] = instrument;
@@ -270,7 +270,7 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_SetMeasStatus(uint dwDeviceID, MEAS_STATUS status)
         {
-            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_START ? (byte)StatusBox.Measuring : (byte)StatusBox.Idle);
+            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_START ? (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_RUNNING : (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE);
         }
 
         public static int OBBERA350SPI_SetActMeasState(uint dwDeviceID, E_MEAS_STATES state) { return Ok(dwDeviceID); }
