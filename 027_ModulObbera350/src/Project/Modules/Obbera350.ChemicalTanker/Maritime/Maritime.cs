@@ -33,6 +33,7 @@ namespace Obbera.Modul.Obbera350
     private RibbonGroup m_ribbonGroupStartStop;
     private ButtonTool m_buttonStart, m_buttonStop;
     private bool m_bAutoStart;
+    private string m_strRemotePath; // folder of the remote start.txt / stop.txt and ActualValues.txt (setting Maritime.RemotePath)
 
     private System.Windows.Forms.Timer m_timerRemote;
 
@@ -236,8 +237,8 @@ namespace Obbera.Modul.Obbera350
     private void OnTimerRemote(object sender, EventArgs e)
     {
       //Remote-Steuerung: Start/Stop von Aussen
-      String startFile = "C:\\testomaritime\\start.txt"; // sobald diese Datei existiert, wird gestartet
-      String stopFile = "C:\\testomaritime\\stop.txt";
+      String startFile = System.IO.Path.Combine(m_strRemotePath, "start.txt"); // sobald diese Datei existiert, wird gestartet
+      String stopFile = System.IO.Path.Combine(m_strRemotePath, "stop.txt");
 
       if (System.IO.File.Exists(startFile))
       {
@@ -322,7 +323,7 @@ namespace Obbera.Modul.Obbera350
     private void OnNewActualValues(Object sender, NewActualValueEventArgs e)
     {
       // Datei schreiben --------------------------------------------------
-      try { System.IO.Directory.CreateDirectory("C:\\testomaritime"); }
+      try { System.IO.Directory.CreateDirectory(m_strRemotePath); }
       catch { }
 
       int i = 0;
@@ -330,7 +331,7 @@ namespace Obbera.Modul.Obbera350
       {
         try
         {
-          using (System.IO.TextWriter tw = new System.IO.StreamWriter("C:\\testomaritime\\ActualValues.txt", false, System.Text.Encoding.ASCII))
+          using (System.IO.TextWriter tw = new System.IO.StreamWriter(System.IO.Path.Combine(m_strRemotePath, "ActualValues.txt"), false, System.Text.Encoding.ASCII))
           {
             foreach (ActualValue av in e.ActualValues)
             {
@@ -378,6 +379,7 @@ namespace Obbera.Modul.Obbera350
       m_configObbera350Maritime.ModbusPath = config.getValue("Maritime.ModbusPath", Environment.GetFolderPath(Environment.SpecialFolder.Personal));
       m_configObbera350Maritime.DisplayZoom = Int32.Parse(config.getValue("Maritime.DisplayZoom", "100"));
       m_configObbera350Maritime.AutoStart = (config.getValue("Maritime.AutoStart", "0") == "1");
+      m_strRemotePath = config.getValue("Maritime.RemotePath", "C:\\testomaritime");
 
       // modbus:
       m_configObbera350Maritime.Port = Int32.Parse(config.getValue("Maritime.Modbus.Port", "1"));
