@@ -134,7 +134,7 @@ namespace ElnoRex
         Obbera350XL = 1093,
         Obbera350XLS = 1094,
         Obbera350_2012 = 1095,
-        Obbera350_2PlusLogger = 1096,
+        Obbera350_2PlusLogger = Obbera350_2010,
         Obbera350_MXL = 1097,
         Obbera350_PLUS_2000 = 1098,
         Obbera350_S = 1099,
