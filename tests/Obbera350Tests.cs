@@ -44,14 +44,33 @@ namespace Tests
                 form.Close();
         }
 
+        // a private member of the class or of one of its bases (the 2010 load and online modules keep theirs in 020/022)
         static object Field(object o, string name)
         {
-            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+            Type t = o.GetType();
+            while (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) == null)
+                t = t.BaseType;
+            return t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
         }
 
         static object Call(object o, string name, params object[] args)
         {
-            return o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+            Type t = o.GetType();
+            while (t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) == null)
+                t = t.BaseType;
+            return t.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Invoke(o, args);
+        }
+
+        static void AnswerYes(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                Button yes = form.Controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", string.Empty) == "Yes");
+                if (yes != null)
+                    yes.PerformClick();
+                else
+                    form.Close();
+            }
         }
 
         static bool Wait(Func<bool> condition)
@@ -110,7 +129,6 @@ namespace Tests
             }
         }
 
-        [TestCase(ProgramType.Logger, 3710)]
         [TestCase(ProgramType.PROGRAM_SIMPLE_MEASUREMENT, 3520)]
         [TestCase(ProgramType.Device, 3590)]
         public void ModuleActivatesOnTheStandIn(ProgramType programType, int index)
@@ -119,6 +137,78 @@ namespace Tests
             {
                 Interface modul = Activate(form, index);
                 Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
+
+        [Test]
+        public void LoadDevice2010LoadsTheTickedSystemAsLocationOfTheBox()
+        {
+            FieldList fields = new FieldList();
+            fields.AddField("CustomerIDShown", "K-1");
+            fields.AddField("LastName", "Meier");
+            new Customer(m_database).Insert(ProgramType.ObberaComSoft, fields);
+            fields = new FieldList();
+            fields.AddField("CustomerID", "1");
+            fields.AddField("SystemID", "1");
+            fields.AddField("SystemIDShown", "A-1");
+            new HeatingSystem(m_database).Insert(fields);
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Expert))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.LoadDevice350_2010);
+                ListView pc = (ListView)Field(modul, "m_dataListPC"), device = (ListView)Field(modul, "m_dataListDevice");
+                Assert.That(Wait(() => device.Items.Count > 0), Is.True);
+                pc.Items[0].Checked = true;
+                Call(modul, "OnAddLocationClick", modul, EventArgs.Empty);
+                Assert.That(device.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[4].Text), Has.Member("2 A-1"));
+            }
+        }
+
+        [Test]
+        public void OnlineMeasurement2010TablesTheInstrumentValuesFromStartToStop()
+        {
+            FieldList template = new FieldList();
+            template.AddField("TemplateName", "MeasureData.99");
+            template.AddField("Description", "Online");
+            new Report(m_database).InsertUpdate(template);
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Professional))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.ModulOnlineMeasurement350_2010);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ((CheckBox)Field(modul, "m_checkManual")).Checked = true;
+                Call(modul, "OnStartClick", modul, EventArgs.Empty);
+                ListView table = (ListView)Field(((Array)Field(modul, "m_sessions")).GetValue(0), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 1), Is.True);
+                Call(modul, "OnStopClick", modul, EventArgs.Empty);
+                Assert.That(table.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(v => v.Text.Replace(',', '.')), Is.EqualTo(new[] { "3.2", "12.0", "180.5", "Natural gas" }));
+            }
+        }
+
+        [Test]
+        public void LoadLoggerProgramme2010TransmitsThePCProgrammeToTheInstrument()
+        {
+            m_config.setValueMachine("UserMeasType.NextNumber", "10001");
+            m_config.setValueMachine("UserMeasType.10000", "Burner test");
+            var programme = new ElnoRex.Obbera350_2010.LoggerProgramme2010 { strName = "Burner test", iGastime = 120, iCycle = 6 };
+            m_config.setValueLongMachine("UserMeasPgm.350_2010.10000", programme.ToXMLString());
+            Application.Idle -= CloseMessageBoxes;
+            Application.Idle += AnswerYes;
+            try
+            {
+                using (MainForm form = Quiet.MainForm(m_database, ProgramType.Logger))
+                {
+                    Interface modul = Activate(form, 3710);
+                    ListView pc = (ListView)Field(modul, "m_dataListPC"), device = (ListView)Field(modul, "m_dataListDevice");
+                    Assert.That(Wait(() => device.Items.Count > 0), Is.True);
+                    pc.Items[0].Selected = true;
+                    device.Items[0].Selected = true;
+                    Call(modul, "OnTransmit", modul, EventArgs.Empty);
+                    var instrument = (ElnoRex.Obbera350_2010.Obbera350_2010)Field(modul, "m_device");
+                    Assert.That(((ElnoRex.Obbera350_2010.LoggerProgramme2010)instrument.GetLoggerPgm(0)).strName, Is.EqualTo("Burner test"));
+                }
+            }
+            finally
+            {
+                Application.Idle -= AnswerYes;
             }
         }
 

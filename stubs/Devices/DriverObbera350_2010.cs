@@ -1,6 +1,6 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel,
-// folders and measuring places) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
+// folders, measuring places, measuring programmes) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -42,6 +42,7 @@ namespace ElnoRex.Obbera350_2010
             public int FolderCursor, PlaceCursor; // FIRST/NEXT reading goes on where the last call stopped
             public List<MEASPLACEINFO> Places = new List<MEASPLACEINFO>();
             public List<TMEMPROT> Protocols = new List<TMEMPROT>();
+            public Dictionary<byte, TMEASPROGSETTINGS> Programmes = new Dictionary<byte, TMEASPROGSETTINGS>();
         }
 
         /// <summary>Stored protocol: O2 (%), CO (ppm), flue gas temperature (°C), two readings.</summary>
@@ -428,13 +429,19 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetMeasProgSettings(uint dwDeviceID, byte byId, ref TMEASPROGSETTINGS tSettings)
         {
+            Instrument instrument = Get(dwDeviceID);
+            if (instrument != null && instrument.Programmes.ContainsKey(byId))
+            {
+                tSettings = instrument.Programmes[byId];
+                return RES_OK;
+            }
             tSettings.byProgID = byId;
             tSettings.byProgSubType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
             tSettings.szProgName = "Programme " + byId;
             return Ok(dwDeviceID);
         }
 
-        public static int OBBERA350SPI_SetMeasProgSettings(uint dwDeviceID, TMEASPROGSETTINGS tSettings) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetMeasProgSettings(uint dwDeviceID, TMEASPROGSETTINGS tSettings) { return Do(dwDeviceID, i => i.Programmes[tSettings.byProgID] = tSettings); }
 
         public static int OBBERA350SPI_GetActiveMeasProg(uint dwDeviceID, ref byte byId)
         {
