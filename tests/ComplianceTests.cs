@@ -68,10 +68,11 @@ namespace Tests
             Assert.That(new Config(_database).getValue("ComplianceTestingShowMeasurementGuide", "false"), Is.EqualTo("True").IgnoreCase);
         }
 
-        [Test, Ignore("joined build: Start is enabled without a gas; check against the module (h-p10)")]
+        [Test]
         public void StabilityTestCannotStartWithoutGas()
         {
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Stability), Is.True);
+            Application.DoEvents();
             Button start = Find<Button>(_form.ModulPanel, b => b.Text == "Start");
             Assert.That(start, Is.Not.Null);
             Assert.That(start.Enabled, Is.False);
