@@ -16,22 +16,44 @@ namespace Tests
         private Database _database;
         private MainForm _form;
 
+        private System.Globalization.CultureInfo _culture;
+
         [SetUp]
         public void Open()
         {
+            _culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en-US"); // Download works only with an English UI
             _database = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "ComplianceTests-" + Guid.NewGuid().ToString("N")));
             Config config = new Config(_database);
             config.HasComplianceTest = true;
             config.UseEmulatorComplianceTesting = true;
             _form = Quiet.MainForm(_database, ProgramType.Obbera400);
             _form.Show();
+            Application.Idle += CloseMessageBoxes;
         }
+
+        // closes the message boxes the modules show ("The stability test was saved.", a missing report template)
+        private static void CloseMessageBoxes(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                form.Close();
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+        }
+
+        private string Scalar(string sql) { return Convert.ToString(_database.FillDataSet(sql).Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r[0]).FirstOrDefault()); }
 
         [TearDown]
         public void Close()
         {
+            Application.Idle -= CloseMessageBoxes;
             _form.Dispose();
             _database.disconnect();
+            System.Threading.Thread.CurrentThread.CurrentUICulture = _culture;
         }
 
         private static T Find<T>(Control parent, Func<T, bool> match) where T : Control
@@ -74,8 +96,128 @@ namespace Tests
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Stability), Is.True);
             Application.DoEvents();
             Button start = Find<Button>(_form.ModulPanel, b => b.Text == "Start");
-            Assert.That(start, Is.Not.Null);
-            Assert.That(start.Enabled, Is.False);
+            Assert.That(start.Enabled, Is.False, "no calibration gas chosen");
+            Assert.That(Find<ComboBox>(_form.ModulPanel, c => c.Items.Count > 0).SelectedIndex, Is.EqualTo(0));
+        }
+
+        [Test]
+        public void StabilityRunIsSavedAsMeasurement()
+        {
+            Config config = new Config(_database);
+            CalibrationGasList gases = config.ComplianceTestCalibrationGases;
+            gases.Add(new CalibrationGas("Span 1", "Linde", "C-17", DateTime.Today.AddYears(1), 0f, 200f, 100f, 50f));
+            gases.Add(new CalibrationGas("Zero", "Linde", "C-18", DateTime.Today.AddYears(1), 20.9f, 0f, 0f, 0f));
+            gases.Save(config);
+            _form.ActivateModul((int)Obbera.Modul.ModulIndex.Stability);
+            Application.DoEvents();
+            ComboBox gas = Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Span 1"));
+            gas.SelectedItem = "Span 1";
+            Find<CheckBox>(_form.ModulPanel, c => c.Visible && c.Enabled).Checked = true;
+            Find<Button>(_form.ModulPanel, b => b.Text == "Start").PerformClick();
+            Pump(1500);
+            Find<Button>(_form.ModulPanel, b => b.Text == "Stop").PerformClick();
+            Find<Button>(_form.ModulPanel, b => b.Text == "Accept").PerformClick();
+            Find<Button>(_form.ModulPanel, b => b.Text == "Save").PerformClick();
+            Pump(300);
+            Assert.That(Scalar("SELECT COUNT(*) FROM Measurement WHERE Type = 3047"), Is.EqualTo("1"));
+        }
+
+        private void SelectSystem()
+        {
+            FieldList fields = new FieldList();
+            fields.AddField("CustomerIDShown", "K-1");
+            new Customer(_database).Insert(ProgramType.ObberaComSoft, fields);
+            fields = new FieldList();
+            fields.AddField("CustomerID", "1");
+            fields.AddField("SystemID", "1");
+            fields.AddField("SystemIDShown", "A-1");
+            new HeatingSystem(_database).Insert(fields);
+            _form.Moduls.ForEach(m => { m.SetActualCustomer("1", "K-1"); m.SetActualSystem("1"); });
+        }
+
+        [Test]
+        public void SourceTestIsSavedForTheChosenSystem()
+        {
+            SelectSystem();
+            Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.SourceTest), Is.True);
+            Pump(500);
+            Find<Button>(_form.ModulPanel, b => b.Text == "Start" && b.Visible).PerformClick();
+            Pump(1200);
+            Find<Button>(_form.ModulPanel, b => b.Text == "Stop" && b.Visible).PerformClick();
+            Button save = Find<Button>(_form.ModulPanel, b => b.Text == "Save" && b.Visible);
+            save.PerformClick();
+            Assert.That(Scalar("SELECT MeasurementID || '/' || SystemID FROM Measurement WHERE Type = 3040"), Is.EqualTo("1/1"));
+            Assert.That(new Config(_database).getValue("ComplianceTesting.SourcetestMeasurement", ""), Is.EqualTo("1"));
+        }
+
+        [Test]
+        public void DownloadStoresTheCheckedProtocol()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_350_COMPLIANCE", "1");
+            try
+            {
+                SelectSystem();
+                Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.DownloadMeasureData), Is.True);
+                Pump(500);
+                ListView list = Find<ListView>(_form.ModulPanel, l => true);
+                Assert.That(list.Items.Count, Is.EqualTo(2));
+                list.Items[1].Checked = true;
+                Find<Button>(_form.ModulPanel, b => b.Text == "Download").PerformClick();
+                Assert.That(Scalar("SELECT group_concat(Type || '/' || SystemID || '/' || Remark) FROM Measurement"), Is.EqualTo("3040/1/obbera 350 3501000123"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("OBBERA_STANDIN_350_COMPLIANCE", null);
+            }
+        }
+
+        [Test]
+        public void ManualInputMarksSpanAndZeroOutsideTheirLimits()
+        {
+            Panel panel = new Panel();
+            ExpectedAndActualValue span = new ExpectedAndActualValue("CO", ElnoRex.Einheit.ppm, panel, new FloatAttribute(2f, "SpanCO"));
+            span.Expected = 200f;
+            panel.Controls[1].Text = "205";
+            Assert.That(span.IsValueInRange, Is.False, "span: 2.5 % off, limit 2 %");
+            panel.Controls[1].Text = "204";
+            Assert.That(span.IsValueInRange, Is.True);
+            ExpectedAndActualValue zero = new ExpectedAndActualValue("O2", ElnoRex.Einheit.Prozent, panel, new FloatAttribute(0.5f, "ZeroO2"), true);
+            zero.Expected = 0f;
+            panel.Controls[5].Text = "0.6";
+            Assert.That(zero.IsValueInRange, Is.False, "zero O2: absolute 0.6 against 0.5");
+            panel.Controls[5].Text = "0.4";
+            Assert.That(zero.IsValueInRange, Is.True);
+            ExpectedAndActualValue zeroCO = new ExpectedAndActualValue("CO", ElnoRex.Einheit.ppm, panel, new FloatAttribute(5f, "ZeroCO"));
+            zeroCO.Expected = 0f;
+            panel.Controls[9].Text = "0.1";
+            Assert.That(zeroCO.IsValueInRange, Is.False, "relative against an expected 0: any reading fails");
+        }
+
+        [Test]
+        public void CalculatorCorrectsBiasAndConvertsToPoundsPerMMBtu()
+        {
+            Calculator calculator = new Calculator { C_A_O2 = 3.1f, C_P0_O2 = 0.1f, C_S_O2 = 10f, C_PS_O2 = 10.1f, C_A_CO = 105f, C_P0_CO = 5f, C_S_CO = 200f, C_PS_CO = 205f, F = 10000f, EquipmentType = ElnoRex.EquipmentType.emission350 };
+            calculator.DoCalculations();
+            Assert.That(calculator.C_GAS_O2_String, Is.EqualTo("3.0"));
+            Assert.That(calculator.C_GAS_CO_String, Is.EqualTo("100"));
+            Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("8.5"), "100 ppm x 7.27e-6 x 10000 x 20.9 / (20.9 - 3)");
+            calculator = new Calculator { C_A_O2 = 21f, C_A_CO = 100f, F = 10000f, EquipmentType = ElnoRex.EquipmentType.emission350 };
+            calculator.DoCalculations();
+            Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("-"), "no conversion at 20.9 % O2 or more");
+        }
+
+        [Test]
+        public void CalibrationSettingsSurviveTheXmlRoundTrip()
+        {
+            CalibrationSettings settings = new CalibrationSettings();
+            settings.CurrentCalibrationGasName = "Span 1";
+            settings.CurrentCalibrationGasCO = 200f;
+            settings.RelMaxCoSpanAttribute.Value = 2.5f;
+            settings.IsSingleCycle = true;
+            CalibrationSettings read = CalibrationSettings.DeserializeXml(settings.SerializeXml());
+            Assert.That(read == settings, Is.True);
+            Assert.That(read.RelMaxCoSpanAttribute.Value, Is.EqualTo(2.5f));
+            Assert.That(read.CurrentCalibrationGasName, Is.EqualTo("Span 1"));
         }
 
         [Test]

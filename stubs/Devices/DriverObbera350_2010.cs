@@ -1,6 +1,7 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel,
 // folders and measuring places) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
+// OBBERA_STANDIN_350_COMPLIANCE=1: the two protocols are of sub type 21 (measure type 3021, which compliance's Download lists).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -98,7 +99,7 @@ namespace ElnoRex.Obbera350_2010
                 TMEMPROT prot = new TMEMPROT();
                 prot.StartTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute, 0));
                 prot.EndTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute + 1, 0));
-                prot.bySubProtType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
+                prot.bySubProtType = (byte)(Environment.GetEnvironmentVariable("OBBERA_STANDIN_350_COMPLIANCE") == "1" ? 21 : (int)E_MEAS_TYPE.MEAS_FLUEGAS);
                 prot.byNumChannels = (byte)ProtocolIdents.Length;
                 prot.dwNumVal = (uint)(ProtocolValues.Length / ProtocolIdents.Length);
                 prot.fuelID = 1;
