@@ -23,7 +23,7 @@ namespace Infragistics.Win
 
     public class ValueListItemsCollection : List<ValueListItem>
     {
-        public ValueListItem Add(object dataValue, string displayText) { var i = new ValueListItem(dataValue, displayText); Add(i); return i; }
+        public ValueListItem Add(object dataValue, string displayText) { var i = new ValueListItem(dataValue, displayText); base.Add(i); return i; }
         public ValueListItem Add(object dataValue) => Add(dataValue, Convert.ToString(dataValue));
         public ValueListItem Insert(int index, object dataValue, string displayText) { var i = new ValueListItem(dataValue, displayText); Insert(index, i); return i; }
     }
