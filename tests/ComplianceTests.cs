@@ -32,11 +32,23 @@ namespace Tests
             Application.Idle += CloseMessageBoxes;
         }
 
-        // closes the message boxes the modules show ("The stability test was saved.", a missing report template)
+        private static string s_saveAs;
+
+        // closes the message boxes the modules show ("The stability test was saved.", a missing report template);
+        // the file dialog gets the name s_saveAs
         private static void CloseMessageBoxes(object sender, EventArgs e)
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                form.Close();
+            {
+                ComboBox name = Find<ComboBox>(form, c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null || s_saveAs == null)
+                {
+                    form.Close();
+                    continue;
+                }
+                name.Text = s_saveAs;
+                Find<Button>(form, b => b.Text == "Save").PerformClick();
+            }
         }
 
         private static void Pump(int milliseconds)
@@ -169,6 +181,40 @@ namespace Tests
             {
                 Environment.SetEnvironmentVariable("OBBERA_STANDIN_350_COMPLIANCE", null);
             }
+        }
+
+        [Test]
+        public void ReportOfASourceTestIsSavedAsPdf()
+        {
+            SelectSystem();
+            FieldList template = new FieldList();
+            template.AddField("TemplateName", "MeasureData.3040");
+            template.AddField("Description", "Source test");
+            template.AddField("TemplateXML", "<Report><Page><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom></Page></Report>");
+            new DalmeRex.Report(_database).InsertUpdate(template);
+            MeasureData data = new MeasureData();
+            data.FromXml(string.Empty);
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", "1");
+            fields.AddField("SystemID", "1");
+            fields.AddField("Type", "3040");
+            fields.AddField("MeasureTime", DateTime.Now.ToString("G"));
+            new Measurement(_database).Insert(fields, data.ToXml());
+            Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Report), Is.True);
+            DataGridView list = Find<DataGridView>(_form.ModulPanel, g => g.Visible && g.RowCount == 1);
+            list.Rows[0].Selected = true;
+            TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
+            tabs.SelectedIndex = tabs.TabPages.Count - 1;
+            s_saveAs = Path.Combine(_database.Directory, "report.pdf");
+            try
+            {
+                Find<Button>(_form.ModulPanel, b => b.Text == "Save as PDF").PerformClick();
+            }
+            finally
+            {
+                s_saveAs = null;
+            }
+            Assert.That(File.ReadAllText(Path.Combine(_database.Directory, "report.pdf")), Does.StartWith("%PDF"));
         }
 
         [Test]
