@@ -280,11 +280,12 @@ namespace Tests
                 Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
                 WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
                 SelectTab(form, "Print text");
-                Named<Button>(form, "Owner").PerformClick();
+                Named<Button>(form, "Owner").PerformClick(); // fills the lines; the page counts as changed once the user edits
+                All(form.ModulPanel).OfType<TextBox>().Single(t => t.Visible && t.Text == "Heating Ltd").Text = "Heating Ltd.";
                 Named<Button>(form, "Apply").PerformClick();
 
                 var device = (ElnoRex.Obbera330General.Obbera330General)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
-                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
+                Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd."));
                 Assert.That(Named<Button>(form, "Apply").Enabled, Is.False);
             }
         }

@@ -24,6 +24,7 @@ namespace Obbera.UI.Controls
         private readonly List<Field> m_fields = new List<Field>();
         private readonly List<TLabel> m_labels = new List<TLabel>();
         private int m_top;
+        private bool m_filling;
 
         public new event EventHandler TextChanged;
 
@@ -278,17 +279,21 @@ namespace Obbera.UI.Controls
             return m_fields.Find(f => f.Name == name);
         }
 
-        /// <summary>Shows the values of the fields the list holds; the others keep their value. A changed value raises
-        /// TextChanged like typing does (callers guard their read with a flag or subscribe after their first Fill).</summary>
+        /// <summary>Shows the values of the fields the list holds; the others keep their value.</summary>
         public void Fill(FieldList fields)
         {
-            foreach (Field field in m_fields)
+            m_filling = true;
+            try
             {
-                if (field.Label != null && fields.IsAvailable(field.Label.Name))
-                    field.Label.Text = fields.GetField(field.Label.Name);
-                if (fields.IsAvailable(field.Name))
-                    SetValue(field, fields.GetField(field.Name));
+                foreach (Field field in m_fields)
+                {
+                    if (field.Label != null && fields.IsAvailable(field.Label.Name))
+                        field.Label.Text = fields.GetField(field.Label.Name);
+                    if (fields.IsAvailable(field.Name))
+                        SetValue(field, fields.GetField(field.Name));
+                }
             }
+            finally { m_filling = false; }
         }
 
         /// <summary>Writes the value of every field into the list (adding the fields it lacks).</summary>
@@ -408,6 +413,7 @@ namespace Obbera.UI.Controls
 
         private void OnControlChanged(object sender, EventArgs e)
         {
+            if (m_filling) return;
             TextChanged?.Invoke(this, EventArgs.Empty);
             OnTextChanged(EventArgs.Empty); // callers that subscribe through the base class
         }
