@@ -394,6 +394,26 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera350ReadCombinesProtocolsStartedTogetherUnderOneSystem()
+        {
+            UsbStandIns("350");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ReadDevice, c => { c.IsObbera350 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    ListView list = ReadList(form, 3530);
+                    foreach (ListViewItem item in list.Items) item.Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Assert.That(m_shown, Has.Some.Contains("measured at the same time"));
+                    Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Boiler room" }));
+                    Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(1), string.Join(" / ", m_shown));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [Test]
         public void ReadLoggerAsksForASystemFirstThenListsItsChannels()
         {
             using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))

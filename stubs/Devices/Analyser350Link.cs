@@ -1,8 +1,8 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
-// root folder with one stored protocol (two channels, three readings), read through the enumeration, item and content
-// objects as the 350 driver selects them.
+// root folder with two stored protocols started together (two channels, three readings each), read through the enumeration,
+// item and content objects as the 350 driver selects them.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -13,7 +13,7 @@ namespace SydaTia.Communication
     {
         public static readonly Analyser350Link Instance = new Analyser350Link();
         public const string SerialNumber = "3500000000001";
-        private const int LocationAddress = 0x100, ProtocolAddress = 0x200;
+        private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260;
         private static readonly byte[] s_noItem = { 0xff, 0xff };
         private readonly Dictionary<long, byte[]> m_objects = new Dictionary<long, byte[]>();
         private readonly byte[] m_memory = new byte[0x300];
@@ -47,9 +47,14 @@ namespace SydaTia.Communication
                 m_memory[ProtocolAddress + 48 + 8 * i] = (byte)(i == 0 ? 255 : 0);
                 m_objects[Key(1, 0x3235, i + 2)] = Encoding.ASCII.GetBytes(names[i]);
             }
+            Array.Copy(m_memory, ProtocolAddress, m_memory, SecondProtocolAddress, 62);
+            BitConverter.GetBytes(SecondProtocolAddress).CopyTo(m_memory, ProtocolAddress);
             float[] values = { 180.4f, 12, 181.2f, 15, 182.6f, 14 };
             for (int i = 0; i < values.Length; i++)
+            {
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
+                BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
+            }
         }
 
         private static byte[] Long(DateTime time)

@@ -114,11 +114,12 @@ namespace DalmeRex
 			return GetSystemID(strFolder, strLocation);
 		}
 
-		// the system with this shown number, when only one has it
+		// the system with this shown number, when only one has it; none has it: the name itself (ReadDevice creates the system under it)
 		public string GetSystemIDSingle(string strLocation)
 		{
-			if (Scalar("SELECT COUNT(*) FROM System WHERE SystemIDShown = '" + Text(strLocation) + "'") != "1")
-				return string.Empty;
+			string strCount = Scalar("SELECT COUNT(*) FROM System WHERE SystemIDShown = '" + Text(strLocation) + "'");
+			if (strCount != "1")
+				return strCount == "0" ? strLocation : string.Empty;
 			return Scalar("SELECT SystemID FROM System WHERE SystemIDShown = '" + Text(strLocation) + "'");
 		}
 
