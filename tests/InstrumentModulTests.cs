@@ -414,6 +414,32 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera338ReadOverBluetoothSavesEachPowerLevel()
+        {
+            UsbStandIns("338");
+            new Obbera.Bluetooth.PersistentInformation<Obbera.Bluetooth.ConnectInfo>(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EasySoft2.BtManager.Connection.tmp"))
+                .SaveInformation(new Obbera.Bluetooth.ConnectInfo(wcl.StandInstrument.Address, wcl.StandInstrument.SerialPortService, ElnoRex.BluetoothInstrument.StandLogger, "Bluetooth stand-in radio"));
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera338 = true))
+                {
+                    ListView list = ReadList(form, 3400);
+                    foreach (ListViewItem item in list.Items) item.Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System ORDER BY SystemIDShown").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Level_01", "Level_02" }), string.Join(" / ", m_shown));
+                    Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2));
+                    form.Close();
+                }
+            }
+            finally
+            {
+                SydaTia.Communication.Bluetooth.Instance.Close();
+                UsbStandIns(null);
+            }
+        }
+
+        [Test]
         public void ReadLoggerAsksForASystemFirstThenListsItsChannels()
         {
             using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))

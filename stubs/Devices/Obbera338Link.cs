@@ -1,5 +1,5 @@
 // Stand-in for an obbera 338 at the far end of the Bluetooth radio (see InstrumentLink; the WCL stand-in hands it the frames when
-// OBBERA_STANDIN_INSTRUMENTS names 338): ident, serial number, clock, and one stored measurement (engine 1, power level 1).
+// OBBERA_STANDIN_INSTRUMENTS names 338): ident, serial number, clock, and two stored measurements (engine 1, power levels 1 and 2).
 using System;
 
 namespace SydaTia.Communication
@@ -23,10 +23,16 @@ namespace SydaTia.Communication
                 return Ok((byte)clock.Hour, (byte)clock.Minute, (byte)clock.Second, 0, (byte)clock.Year, (byte)(clock.Year >> 8), (byte)clock.Month, (byte)clock.Day);
             else if (request[7] == 0x4b && request[9] == 1)
             {
-                byte[] data = { 1, 1, 1, 10, 30, 0, 0, 0xea, 0x07, 1, 15, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
-                BitConverter.GetBytes(0.25f).CopyTo(data, 11);
-                BitConverter.GetBytes(1.5f).CopyTo(data, 15);
-                BitConverter.GetBytes(12.75f).CopyTo(data, 19);
+                byte[] data = new byte[2 + 2 * 21];
+                data[0] = 2;
+                data[1] = 1;
+                for (int i = 0; i < 2; i++)
+                {
+                    new byte[] { (byte)(i + 1), 10, (byte)(30 + 15 * i), 0, 0, 0xea, 0x07, 1, 15 }.CopyTo(data, 2 + 21 * i);
+                    BitConverter.GetBytes(0.25f + i).CopyTo(data, 11 + 21 * i);
+                    BitConverter.GetBytes(1.5f + i).CopyTo(data, 15 + 21 * i);
+                    BitConverter.GetBytes(12.75f + i).CopyTo(data, 19 + 21 * i);
+                }
                 return Ok(data);
             }
             else if (request[7] == 0x4b)
