@@ -139,6 +139,24 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void DefinePgmSaves335ProgrammeAndReadsItBack()
+        {
+            using (MainForm form = Start(ProgramType.Materialflow, c => { c.IsObbera330 = true; UserMeasType(c); }))
+            {
+                FieldList fields = new FieldList();
+                fields.AddField("Cycle", "30");
+                fields.AddField("Gastime", "2");
+                Get<Obbera.UI.Controls.TEntryMask>(StartDefinePgm(form, "TabLogger335"), "m_entryMask").Fill(fields);
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+                StringAssert.Contains("<Gastime>2</Gastime>", new Config(m_database).getValueLongMachine("UserMeasPgm.10000", string.Empty));
+                Assert.That(form.ActivateModul(1), Is.True);
+                fields = new FieldList();
+                Get<Obbera.UI.Controls.TEntryMask>(StartDefinePgm(form, "TabLogger335"), "m_entryMask").Read(fields);
+                Assert.That(new[] { fields.GetField("Cycle"), fields.GetField("Gastime") }, Is.EqualTo(new[] { "30", "2" }));
+            }
+        }
+
         [TestCase(0, 241, "17029")]
         [TestCase(1, 1441, "17030")]
         public void OnlinePhaseLongerThanItsLimitIsRefused(int phase, int minutes, string error)
