@@ -47,7 +47,7 @@ namespace Tests
                 if (list != null && m_pick != null) list.SelectedItem = m_pick;
                 if (rows != null && m_pick != null)
                     rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text == m_pick)).Selected = true;
-                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? (Control)rows) != null && m_pick != null ? "OK" : "Yes"));
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? rows ?? (Control)All(form).OfType<ListBox>().FirstOrDefault()) != null && m_pick != null ? "OK" : "Yes"));
                 if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
@@ -229,9 +229,9 @@ namespace Tests
                 Assert.That(list.Items.Count, Is.EqualTo(2));
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
-                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Not read"));
                 Assert.That(m_shown, Has.Some.Contains("not in the database"));
-                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok"), string.Join(" / ", m_shown));
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.EqualTo("Read"), string.Join(" / ", m_shown));
                 Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
                 Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
                 form.Close();
@@ -256,7 +256,7 @@ namespace Tests
                 ListView list = ReadList(form, 3052);
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonSaveAsLocationClicked", form, EventArgs.Empty);
-                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Not read"));
                 Assert.That(Rows(m_database, "SELECT DISTINCT SystemID FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()),
                     Is.EqualTo(new[] { Rows(m_database, "SELECT SystemID FROM System").Rows[0][0].ToString() }), string.Join(" / ", m_shown));
                 Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2), string.Join(" / ", m_shown.Concat(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text))));
@@ -468,6 +468,26 @@ namespace Tests
                 Assert.That(form.ActivateModul(1) && form.ActivateModul(3210), Is.True);
                 Assert.That(Get<ListView>(form.ActiveModul, "m_dataProts").Items.Count, Is.EqualTo(13));
             }
+        }
+
+        [Test]
+        public void ReadLoggerReadsTheChosenBoxProtocolUnderNonameAndDeletesIt()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera, c => { c.IsLogger = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    AddSystems("", "HOUSE-1");
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    m_pick = "first";
+                    Call(form.ActiveModul, "OnReadBox", null, EventArgs.Empty);
+                    Assert.That(Rows(m_database, "SELECT Type, SystemIDShown FROM Measurement, System WHERE Measurement.SystemID = System.SystemID").Rows.Cast<DataRow>()
+                        .Select(r => r[0] + " " + r[1]), Is.EqualTo(new[] { "350 NONAME" }), string.Join(" / ", m_shown));
+                    Assert.That(m_shown, Has.Some.Contains("Delete the protocol on the box"));
+                }
+            }
+            finally { UsbStandIns(null); }
         }
 
         [Test]

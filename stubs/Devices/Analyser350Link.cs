@@ -1,5 +1,5 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
-// 314 instead of 350: ident and one box (CAN id 1); CAN objects are kept as they are written (serial number, firmware,
+// 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
 // root folder with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them.
@@ -90,7 +90,7 @@ namespace SydaTia.Communication
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
             if (request[0] == 0x81)
-                return Ok(1, 0, 1, 0, 0x13, 0x04);
+                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
             long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);
