@@ -510,6 +510,46 @@ namespace Tests
             finally { UsbStandIns(null); }
         }
 
+        [Test]
+        public void ConfigLoggerWritesChannelNamesAndReadsThemBack()
+        {
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ConfigurationSoftware, c => { c.IsLogger = true; c.SerialPortLogger = 64; }))
+                {
+                    Assert.That(form.ActivateModul(3220), Is.True);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text = "FRA2";
+                    Call(form.ActiveModul, "OnButtonSaveChannelsClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text, Is.EqualTo("FRA2"), string.Join(" / ", m_shown));
+                    Assert.That(m_shown, Has.Some.Contains("is working").And.Some.Contains("channel names were written"));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [Test]
+        public void ConfigureEMon350TestsAndSynchronisesTheBox()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Logger, c => c.IsLogger = true))
+                {
+                    Assert.That(form.ActivateModul(3230), Is.True);
+                    Get<RadioButton>(form.ActiveModul, "m_radioUSB").Checked = true;
+                    Call(form.ActiveModul, "OnRadioCOMClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonSynchronizeTimeClicked", null, EventArgs.Empty);
+                    Assert.That(m_shown, Is.EqualTo(new[] { "The connection to the instrument is working.", "The clock of the box was synchronised." }));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
         [TestCase(3220, ProgramType.ConfigurationSoftware, "connection to the logger failed")]
         [TestCase(3230, ProgramType.Logger, "connection to the logger failed")]
         public void LoggerLinkTestWithoutInstrumentSaysSo(int index, ProgramType programType, string text)

@@ -79,6 +79,7 @@ namespace DalmeRex
 		{
 			Obbera350Connection connection = new Obbera350Connection();
 			connection.Type = typeDefault;
+			connection.Address = 3;	// the lowest bus address of a box (ConfigureEMon350 shows 3 to 127)
 			string[] parts = getValueMachine(strKey, string.Empty).Split(';');
 			if (parts.Length == 3)
 			{

@@ -13,7 +13,6 @@ namespace DalmeRex
 		CAN_CALT350,
 		CAN_WIN3000,
 		CAN_AK350,
-		USBAdapter,
 		USBCANcaseXL,
 		PCMCIACANcaseXL,
 		USBVN1610,
@@ -35,6 +34,7 @@ namespace DalmeRex
 		FakeCAN7,
 		FakeSingleCAN,
 		FakeSingleCAN7,
+		USBAdapter = USB,		// the obbera USB adapter cable (FTDI) the 350 driver opens for USB
 		BLUETOOTH = Bluetooth,
 		ct_bluetooth = Bluetooth,
 		IR = IRDA,
