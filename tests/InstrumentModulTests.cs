@@ -232,7 +232,7 @@ namespace Tests
                 Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Not read"));
                 Assert.That(m_shown, Has.Some.Contains("not in the database"));
                 Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.EqualTo("Read"), string.Join(" / ", m_shown));
-                Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
+                Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Boiler" }));
                 Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
                 form.Close();
             }

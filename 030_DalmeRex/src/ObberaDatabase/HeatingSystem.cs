@@ -100,13 +100,16 @@ namespace DalmeRex
 		// folder = the customer's shown number, location = the system's shown number
 		public bool IsSystemIDFolderIDUsed(string strFolder, string strLocation)
 		{
-			return GetSystemID(strFolder, strLocation).Length > 0;
+			return Scalar("SELECT COUNT(*) FROM System, Customer WHERE System.CustomerID = Customer.CustomerID AND Customer.CustomerIDShown = '"
+				+ Text(strFolder) + "' AND System.SystemIDShown = '" + Text(strLocation) + "'") != "0";
 		}
 
+		// no such system: the name itself (ReadDevice creates the system under it)
 		public string GetSystemID(string strFolder, string strLocation)
 		{
-			return Scalar("SELECT System.SystemID FROM System, Customer WHERE System.CustomerID = Customer.CustomerID AND Customer.CustomerIDShown = '"
+			string strSystemID = Scalar("SELECT System.SystemID FROM System, Customer WHERE System.CustomerID = Customer.CustomerID AND Customer.CustomerIDShown = '"
 				+ Text(strFolder) + "' AND System.SystemIDShown = '" + Text(strLocation) + "'");
+			return strSystemID.Length > 0 ? strSystemID : strLocation;
 		}
 
 		public string GetSystemIDFolderLocation(string strFolder, string strLocation)
