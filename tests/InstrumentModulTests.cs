@@ -283,14 +283,20 @@ namespace Tests
         [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
         [TestCase(3381, "IsObbera330_380", ProgramType.Measure)]
         [TestCase(3160, "IsObbera320", ProgramType.Measure)]
+        [TestCase(3510, "IsObbera350", ProgramType.Materialflow)]
         public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
         {
-            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
+            UsbStandIns("350");
+            try
             {
-                ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
-                Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
-                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
+                using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
+                {
+                    ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
+                    Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
+                    Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
+                }
             }
+            finally { UsbStandIns(null); }
         }
 
         [TestCase("Light oil", "Light oil")]

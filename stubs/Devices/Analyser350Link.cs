@@ -1,7 +1,7 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
-// root folder with two stored protocols started together (two channels, three readings each), read through the enumeration,
+// root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them.
 using System;
 using System.Collections.Generic;
@@ -16,8 +16,9 @@ namespace SydaTia.Communication
         private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260;
         private static readonly byte[] s_noItem = { 0xff, 0xff };
         private readonly Dictionary<long, byte[]> m_objects = new Dictionary<long, byte[]>();
-        private readonly byte[] m_memory = new byte[0x300];
-        private bool m_bEnumerated;
+        private readonly byte[] m_memory = new byte[0x800];
+        private readonly List<int> m_locations = new List<int> { LocationAddress };
+        private int m_iEnumerated;
 
         private Analyser350Link()
         {
@@ -27,7 +28,6 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
             m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
-            m_objects[Key(1, 0x2606, 0)] = BitConverter.GetBytes(LocationAddress);
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -62,18 +62,23 @@ namespace SydaTia.Communication
             return BitConverter.GetBytes(time.Second | time.Minute << 6 | time.Hour << 12 | (time.DayOfYear - 1) << 17 | (time.Year - 1990) << 26);
         }
 
-        /// <summary>Select objects of the memory set their result objects: enumerations (the root folder lists the location), contents.</summary>
+        /// <summary>Select objects of the memory set their result objects: enumerations (the root folder lists the locations), items, contents;
+        /// an added location description goes into the memory.</summary>
         private void Select(int iCanID, int iCommand, byte[] value)
         {
             if (iCommand == 0x260d)
             {
                 m_objects[Key(iCanID, 0x260e, 0)] = value[0] == 0xff ? new byte[] { 1, 0 } : s_noItem;
-                m_bEnumerated = false;
+                m_iEnumerated = 0;
             }
             else if (iCommand == 0x2611)
+                m_objects[Key(iCanID, 0x2612, 0)] = m_iEnumerated < m_locations.Count ? new byte[] { (byte)++m_iEnumerated, 0 } : s_noItem;
+            else if (iCommand == 0x2605)
+                m_objects[Key(iCanID, 0x2606, 0)] = BitConverter.GetBytes(m_locations[value[0] - 1]);
+            else if (iCommand == 0x2608 && value.Length >= 183 && m_locations.Count < 8)
             {
-                m_objects[Key(iCanID, 0x2612, 0)] = m_bEnumerated ? s_noItem : new byte[] { 1, 0 };
-                m_bEnumerated = true;
+                Array.Copy(value, 0, m_memory, 0x300 + 0xc0 * (m_locations.Count - 1), 183);
+                m_locations.Add(0x300 + 0xc0 * (m_locations.Count - 1));
             }
             else if (iCommand == 0x260b)
             {

@@ -127,7 +127,7 @@ namespace ElnoRex
         public virtual void LoadLocations(LocationDescr[] locations) { NotImplemented<int>(); }
         public virtual void ChangeLocation(LocationDescr location) { NotImplemented<int>(); }
         public virtual void RemoveLocations(string[] strLocations) { NotImplemented<int>(); }
-        public virtual int MaxAllowedLocations { get { return 0; } }
+        public virtual int MaxAllowedLocations { get { return 400; } }   // LoadDevice's own default where a driver names no limit (the 350/314 driver does not)
         public virtual int AdditionalOnlineDigits { get { return m_iAdditionalOnlineDigits; } set { m_iAdditionalOnlineDigits = value; } }
         public virtual int GetMinOnlineCycle() { return 1; }
         public virtual void StartOnline() { NotImplemented<int>(); }
