@@ -1,8 +1,8 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
-// 314 instead of 350: ident and one box (CAN id 1); CAN objects are kept as they are written (serial number, firmware,
+// 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
-// root folder with one stored protocol (two channels, three readings), read through the enumeration, item and content
-// objects as the 350 driver selects them.
+// root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
+// item and content objects as the 350 driver selects them.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -13,11 +13,12 @@ namespace SydaTia.Communication
     {
         public static readonly Analyser350Link Instance = new Analyser350Link();
         public const string SerialNumber = "3500000000001";
-        private const int LocationAddress = 0x100, ProtocolAddress = 0x200;
+        private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260;
         private static readonly byte[] s_noItem = { 0xff, 0xff };
         private readonly Dictionary<long, byte[]> m_objects = new Dictionary<long, byte[]>();
-        private readonly byte[] m_memory = new byte[0x300];
-        private bool m_bEnumerated;
+        private readonly byte[] m_memory = new byte[0x800];
+        private readonly List<int> m_locations = new List<int> { LocationAddress };
+        private int m_iEnumerated;
 
         private Analyser350Link()
         {
@@ -27,7 +28,6 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
             m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
-            m_objects[Key(1, 0x2606, 0)] = BitConverter.GetBytes(LocationAddress);
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -47,9 +47,14 @@ namespace SydaTia.Communication
                 m_memory[ProtocolAddress + 48 + 8 * i] = (byte)(i == 0 ? 255 : 0);
                 m_objects[Key(1, 0x3235, i + 2)] = Encoding.ASCII.GetBytes(names[i]);
             }
+            Array.Copy(m_memory, ProtocolAddress, m_memory, SecondProtocolAddress, 62);
+            BitConverter.GetBytes(SecondProtocolAddress).CopyTo(m_memory, ProtocolAddress);
             float[] values = { 180.4f, 12, 181.2f, 15, 182.6f, 14 };
             for (int i = 0; i < values.Length; i++)
+            {
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
+                BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
+            }
         }
 
         private static byte[] Long(DateTime time)
@@ -57,18 +62,23 @@ namespace SydaTia.Communication
             return BitConverter.GetBytes(time.Second | time.Minute << 6 | time.Hour << 12 | (time.DayOfYear - 1) << 17 | (time.Year - 1990) << 26);
         }
 
-        /// <summary>Select objects of the memory set their result objects: enumerations (the root folder lists the location), contents.</summary>
+        /// <summary>Select objects of the memory set their result objects: enumerations (the root folder lists the locations), items, contents;
+        /// an added location description goes into the memory.</summary>
         private void Select(int iCanID, int iCommand, byte[] value)
         {
             if (iCommand == 0x260d)
             {
                 m_objects[Key(iCanID, 0x260e, 0)] = value[0] == 0xff ? new byte[] { 1, 0 } : s_noItem;
-                m_bEnumerated = false;
+                m_iEnumerated = 0;
             }
             else if (iCommand == 0x2611)
+                m_objects[Key(iCanID, 0x2612, 0)] = m_iEnumerated < m_locations.Count ? new byte[] { (byte)++m_iEnumerated, 0 } : s_noItem;
+            else if (iCommand == 0x2605)
+                m_objects[Key(iCanID, 0x2606, 0)] = BitConverter.GetBytes(m_locations[value[0] - 1]);
+            else if (iCommand == 0x2608 && value.Length >= 183 && m_locations.Count < 8)
             {
-                m_objects[Key(iCanID, 0x2612, 0)] = m_bEnumerated ? s_noItem : new byte[] { 1, 0 };
-                m_bEnumerated = true;
+                Array.Copy(value, 0, m_memory, 0x300 + 0xc0 * (m_locations.Count - 1), 183);
+                m_locations.Add(0x300 + 0xc0 * (m_locations.Count - 1));
             }
             else if (iCommand == 0x260b)
             {
@@ -85,7 +95,7 @@ namespace SydaTia.Communication
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
             if (request[0] == 0x81)
-                return Ok(1, 0, 1, 0, 0x13, 0x04);
+                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
             long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);
