@@ -47,7 +47,7 @@ namespace Tests
                 if (list != null && m_pick != null) list.SelectedItem = m_pick;
                 if (rows != null && m_pick != null)
                     rows.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(c => c.Text == m_pick)).Selected = true;
-                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? (Control)rows) != null && m_pick != null ? "OK" : "Yes"));
+                Button yes = All(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == ((list ?? rows ?? (Control)All(form).OfType<ListBox>().FirstOrDefault()) != null && m_pick != null ? "OK" : "Yes"));
                 if (yes != null) yes.PerformClick(); else form.Close();
             }
         }
@@ -139,6 +139,24 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void DefinePgmSaves335ProgrammeAndReadsItBack()
+        {
+            using (MainForm form = Start(ProgramType.Materialflow, c => { c.IsObbera330 = true; UserMeasType(c); }))
+            {
+                FieldList fields = new FieldList();
+                fields.AddField("Cycle", "30");
+                fields.AddField("Gastime", "2");
+                Get<Obbera.UI.Controls.TEntryMask>(StartDefinePgm(form, "TabLogger335"), "m_entryMask").Fill(fields);
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+                StringAssert.Contains("<Gastime>2</Gastime>", new Config(m_database).getValueLongMachine("UserMeasPgm.10000", string.Empty));
+                Assert.That(form.ActivateModul(1), Is.True);
+                fields = new FieldList();
+                Get<Obbera.UI.Controls.TEntryMask>(StartDefinePgm(form, "TabLogger335"), "m_entryMask").Read(fields);
+                Assert.That(new[] { fields.GetField("Cycle"), fields.GetField("Gastime") }, Is.EqualTo(new[] { "30", "2" }));
+            }
+        }
+
         [TestCase(0, 241, "17029")]
         [TestCase(1, 1441, "17030")]
         public void OnlinePhaseLongerThanItsLimitIsRefused(int phase, int minutes, string error)
@@ -211,10 +229,10 @@ namespace Tests
                 Assert.That(list.Items.Count, Is.EqualTo(2));
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
-                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Not read"));
                 Assert.That(m_shown, Has.Some.Contains("not in the database"));
-                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.StartWith("Read state ok"), string.Join(" / ", m_shown));
-                Assert.That(Rows(m_database, "SELECT * FROM System").Rows.Count, Is.GreaterThan(0));
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text), Has.All.EqualTo("Read"), string.Join(" / ", m_shown));
+                Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Boiler" }));
                 Assert.That(Directory.GetFiles(m_database.Directory, "M*.XML").Length, Is.EqualTo(Rows(m_database, "SELECT * FROM Measurement").Rows.Count).And.GreaterThan(0));
                 form.Close();
             }
@@ -238,7 +256,7 @@ namespace Tests
                 ListView list = ReadList(form, 3052);
                 foreach (ListViewItem item in list.Items) item.Checked = true;
                 Call(form.ActiveModul, "OnButtonSaveAsLocationClicked", form, EventArgs.Empty);
-                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Read state unknown"));
+                Pump(() => list.Items.Cast<ListViewItem>().All(i => i.SubItems[14].Text != "Not read"));
                 Assert.That(Rows(m_database, "SELECT DISTINCT SystemID FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()),
                     Is.EqualTo(new[] { Rows(m_database, "SELECT SystemID FROM System").Rows[0][0].ToString() }), string.Join(" / ", m_shown));
                 Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2), string.Join(" / ", m_shown.Concat(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[14].Text))));
@@ -265,14 +283,20 @@ namespace Tests
         [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
         [TestCase(3381, "IsObbera330_380", ProgramType.Measure)]
         [TestCase(3160, "IsObbera320", ProgramType.Measure)]
+        [TestCase(3510, "IsObbera350", ProgramType.Materialflow)]
         public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
         {
-            using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
+            UsbStandIns("350");
+            try
             {
-                ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
-                Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
-                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
+                using (MainForm form = Start(programType, c => { typeof(Config).GetProperty(instrument).SetValue(c, true); c.IsObbera330_380_Allowed = true; }))
+                {
+                    ElnoRex.Device device = LoadSystems(form, index, "", "S1", "S2-OF-A-VERY-LONG-LOCATION-NAME");
+                    Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
+                    Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
+                }
             }
+            finally { UsbStandIns(null); }
         }
 
         [TestCase("Light oil", "Light oil")]
@@ -394,6 +418,52 @@ namespace Tests
         }
 
         [Test]
+        public void Obbera350ReadCombinesProtocolsStartedTogetherUnderOneSystem()
+        {
+            UsbStandIns("350");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ReadDevice, c => { c.IsObbera350 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    ListView list = ReadList(form, 3530);
+                    foreach (ListViewItem item in list.Items) item.Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Assert.That(m_shown, Has.Some.Contains("measured at the same time"));
+                    Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Boiler room" }));
+                    Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(1), string.Join(" / ", m_shown));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [Test]
+        public void Obbera338ReadOverBluetoothSavesEachPowerLevel()
+        {
+            UsbStandIns("338");
+            new Obbera.Bluetooth.PersistentInformation<Obbera.Bluetooth.ConnectInfo>(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EasySoft2.BtManager.Connection.tmp"))
+                .SaveInformation(new Obbera.Bluetooth.ConnectInfo(wcl.StandInstrument.Address, wcl.StandInstrument.SerialPortService, ElnoRex.BluetoothInstrument.StandLogger, "Bluetooth stand-in radio"));
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera338 = true))
+                {
+                    ListView list = ReadList(form, 3400);
+                    foreach (ListViewItem item in list.Items) item.Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Assert.That(Rows(m_database, "SELECT SystemIDShown FROM System ORDER BY SystemIDShown").Rows.Cast<DataRow>().Select(r => r[0]), Is.EqualTo(new[] { "Level_01", "Level_02" }), string.Join(" / ", m_shown));
+                    Assert.That(Rows(m_database, "SELECT * FROM Measurement").Rows.Count, Is.EqualTo(2));
+                    form.Close();
+                }
+            }
+            finally
+            {
+                SydaTia.Communication.Bluetooth.Instance.Close();
+                UsbStandIns(null);
+            }
+        }
+
+        [Test]
         public void ReadLoggerAsksForASystemFirstThenListsItsChannels()
         {
             using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))
@@ -404,6 +474,26 @@ namespace Tests
                 Assert.That(form.ActivateModul(1) && form.ActivateModul(3210), Is.True);
                 Assert.That(Get<ListView>(form.ActiveModul, "m_dataProts").Items.Count, Is.EqualTo(13));
             }
+        }
+
+        [Test]
+        public void ReadLoggerReadsTheChosenBoxProtocolUnderNonameAndDeletesIt()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera, c => { c.IsLogger = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    AddSystems("", "HOUSE-1");
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    m_pick = "first";
+                    Call(form.ActiveModul, "OnReadBox", null, EventArgs.Empty);
+                    Assert.That(Rows(m_database, "SELECT Type, SystemIDShown FROM Measurement, System WHERE Measurement.SystemID = System.SystemID").Rows.Cast<DataRow>()
+                        .Select(r => r[0] + " " + r[1]), Is.EqualTo(new[] { "350 NONAME" }), string.Join(" / ", m_shown));
+                    Assert.That(m_shown, Has.Some.Contains("Delete the protocol on the box"));
+                }
+            }
+            finally { UsbStandIns(null); }
         }
 
         [Test]
@@ -421,6 +511,46 @@ namespace Tests
                     Assert.That(m_shown, Has.Some.Contains("was restarted"));
                     Call(form.ActiveModul, "OnShowDeviceData", null, EventArgs.Empty);
                     Assert.That(Get<ComboBox>(form.ActiveModul, "_comboChannel1").Text, Is.EqualTo("Flow"));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [Test]
+        public void ConfigLoggerWritesChannelNamesAndReadsThemBack()
+        {
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ConfigurationSoftware, c => { c.IsLogger = true; c.SerialPortLogger = 64; }))
+                {
+                    Assert.That(form.ActivateModul(3220), Is.True);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text = "FRA2";
+                    Call(form.ActiveModul, "OnButtonSaveChannelsClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text, Is.EqualTo("FRA2"), string.Join(" / ", m_shown));
+                    Assert.That(m_shown, Has.Some.Contains("is working").And.Some.Contains("channel names were written"));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
+        [Test]
+        public void ConfigureEMon350TestsAndSynchronisesTheBox()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Logger, c => c.IsLogger = true))
+                {
+                    Assert.That(form.ActivateModul(3230), Is.True);
+                    Get<RadioButton>(form.ActiveModul, "m_radioUSB").Checked = true;
+                    Call(form.ActiveModul, "OnRadioCOMClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
+                    Call(form.ActiveModul, "OnButtonSynchronizeTimeClicked", null, EventArgs.Empty);
+                    Assert.That(m_shown, Is.EqualTo(new[] { "The connection to the instrument is working.", "The clock of the box was synchronised." }));
                 }
             }
             finally { UsbStandIns(null); }
