@@ -1,6 +1,7 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel,
-// folders and measuring places) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
+// folders, measuring places, measuring programmes) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
+// OBBERA_STANDIN_350_COMPLIANCE=1: the two protocols are of sub type 21 (measure type 3021, which compliance's Download lists).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -33,14 +34,16 @@ namespace ElnoRex.Obbera350_2010
             public TMEASVALUE NO2Addition = Value(5.0f, 4, 0);
             public TMEASVALUE O2Ref = Value(3.0f, 4, 1);
             public ushort ActiveFuel = 1;
-            public byte SelectedBox = 1;
+            public byte SelectedBox = 2; // the analyser box on CAN id 2 (1 is the control unit, which holds no locations)
             public byte ActiveMeasProg = 0xFF;
             public MEAS_STATUS Status;
             public E_APPLICATION Application = E_APPLICATION.APPLICATION_BURNER;
             public FILEPOSINFO ActivePlace;
             public List<FOLDERINFO> Folders = new List<FOLDERINFO>();
+            public int FolderCursor, PlaceCursor; // FIRST/NEXT reading goes on where the last call stopped
             public List<MEASPLACEINFO> Places = new List<MEASPLACEINFO>();
             public List<TMEMPROT> Protocols = new List<TMEMPROT>();
+            public Dictionary<byte, TMEASPROGSETTINGS> Programmes = new Dictionary<byte, TMEASPROGSETTINGS>();
         }
 
         /// <summary>Stored protocol: O2 (%), CO (ppm), flue gas temperature (°C), two readings.</summary>
@@ -98,13 +101,14 @@ namespace ElnoRex.Obbera350_2010
                 TMEMPROT prot = new TMEMPROT();
                 prot.StartTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute, 0));
                 prot.EndTime = Helper2010.FileTimeFromDateTime(new DateTime(2026, 1, 15, 10, iMinute + 1, 0));
-                prot.bySubProtType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
+                prot.bySubProtType = (byte)(Environment.GetEnvironmentVariable("OBBERA_STANDIN_350_COMPLIANCE") == "1" ? 21 : (int)E_MEAS_TYPE.MEAS_FLUEGAS);
                 prot.byNumChannels = (byte)ProtocolIdents.Length;
                 prot.dwNumVal = (uint)(ProtocolValues.Length / ProtocolIdents.Length);
                 prot.fuelID = 1;
                 instrument.Protocols.Add(prot);
             }
-            instrument.Status.byMeasState = (byte)StatusBox.Idle;
+            instrument.Status.byMeasState = (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE;
+            instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
             dwDeviceID = s_nextDeviceId++;
             s_instruments[dwDeviceID] = instrument;
             return RES_OK;
@@ -268,7 +272,7 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_SetMeasStatus(uint dwDeviceID, MEAS_STATUS status)
         {
-            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_START ? (byte)StatusBox.Measuring : (byte)StatusBox.Idle);
+            return Do(dwDeviceID, i => i.Status.byMeasState = status.byMeasState == (byte)E_MEAS_ACTION.MEAS_START ? (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_RUNNING : (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE);
         }
 
         public static int OBBERA350SPI_SetActMeasState(uint dwDeviceID, E_MEAS_STATES state) { return Ok(dwDeviceID); }
@@ -426,13 +430,19 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetMeasProgSettings(uint dwDeviceID, byte byId, ref TMEASPROGSETTINGS tSettings)
         {
+            Instrument instrument = Get(dwDeviceID);
+            if (instrument != null && instrument.Programmes.ContainsKey(byId))
+            {
+                tSettings = instrument.Programmes[byId];
+                return RES_OK;
+            }
             tSettings.byProgID = byId;
             tSettings.byProgSubType = (byte)E_MEAS_TYPE.MEAS_FLUEGAS;
             tSettings.szProgName = "Programme " + byId;
             return Ok(dwDeviceID);
         }
 
-        public static int OBBERA350SPI_SetMeasProgSettings(uint dwDeviceID, TMEASPROGSETTINGS tSettings) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetMeasProgSettings(uint dwDeviceID, TMEASPROGSETTINGS tSettings) { return Do(dwDeviceID, i => i.Programmes[tSettings.byProgID] = tSettings); }
 
         public static int OBBERA350SPI_GetActiveMeasProg(uint dwDeviceID, ref byte byId)
         {
@@ -469,9 +479,8 @@ namespace ElnoRex.Obbera350_2010
             Instrument instrument = Get(dwDeviceID);
             if (instrument == null)
                 return RES_NOT_CONNECTED;
-            uint dwLast = tFolder.dwFolderNr;
-            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : instrument.Folders.FindIndex(f => f.dwFolderNr == dwLast) + 1;
-            if (iNext <= 0 && eLoad != E_LOADFILE.FIRST || iNext >= instrument.Folders.Count)
+            int iNext = instrument.FolderCursor = eLoad == E_LOADFILE.FIRST ? 0 : instrument.FolderCursor + 1;
+            if (iNext >= instrument.Folders.Count)
             {
                 tFolder.dwFolderNr = uint.MaxValue;
                 return RES_OK;
@@ -512,9 +521,8 @@ namespace ElnoRex.Obbera350_2010
             if (instrument == null)
                 return RES_NOT_CONNECTED;
             List<MEASPLACEINFO> places = instrument.Places.FindAll(p => p.stMeasPlaceHeader.dwFolderNr == dwFolderNr);
-            uint dwLast = tPlace.stMeasPlaceHeader.dwMeasPlaceNr;
-            int iNext = eLoad == E_LOADFILE.FIRST ? 0 : places.FindIndex(p => p.stMeasPlaceHeader.dwMeasPlaceNr == dwLast) + 1;
-            if (iNext <= 0 && eLoad != E_LOADFILE.FIRST || iNext >= places.Count)
+            int iNext = instrument.PlaceCursor = eLoad == E_LOADFILE.FIRST ? 0 : instrument.PlaceCursor + 1;
+            if (iNext >= places.Count)
             {
                 tPlace.stMeasPlaceHeader.dwMeasPlaceNr = uint.MaxValue;
                 return RES_OK;
