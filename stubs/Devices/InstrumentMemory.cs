@@ -1,6 +1,6 @@
 // Stand-in for an instrument's own memory, shared by the stand-ins of drivers the tree lacks (312, 330 family, 560):
 // it keeps what it is sent (clock offset, print texts, logger programmes, memory image, locations) and holds two stored
-// protocols until they are deleted.
+// protocols until they are deleted; online it gives O2, CO and flue gas temperature, a little different on each read.
 using System;
 using System.Collections.Generic;
 
@@ -16,6 +16,7 @@ namespace ElnoRex
         private readonly Dictionary<int, LoggerProgramme> m_loggerPgms = new Dictionary<int, LoggerProgramme>();
         private readonly List<int> m_protocolIds = new List<int> { 1, 2 };
         private readonly List<LocationDescr> m_locations = new List<LocationDescr>();
+        private int m_iOnlineReads;
 
         public InstrumentMemory(string strSerialNumber)
         {
@@ -56,6 +57,14 @@ namespace ElnoRex
         public string ReadProtocol(Device device, Protocol protocol)
         {
             return string.Format(StoredProtocolXml, device.Name, SerialNumber, protocol.StartTime);
+        }
+
+        public string[] OnlineConfiguration { get { return new[] { "% O2", "ppm CO", "°C FT" }; } }
+
+        public string[] ReadOnlineValues()
+        {
+            int i = m_iOnlineReads++ % 5;
+            return new[] { (3.2 + 0.1 * i).ToString("F1"), (12 + i).ToString(), (180.5 + 0.5 * i).ToString("F1") };
         }
 
         public void DeleteProtocol(Protocol protocol) { m_protocolIds.Remove((int)protocol.ID); }

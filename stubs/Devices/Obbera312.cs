@@ -1,5 +1,5 @@
 // Stand-in for the obbera 312 driver (ElnoRex.Obbera312), which the tree lacks: an instrument on a serial port that keeps
-// its clock, print texts and logger programme in an InstrumentMemory.
+// its clock, print texts and logger programme in an InstrumentMemory, which also gives its online values.
 using System;
 
 namespace ElnoRex.Obbera312
@@ -39,6 +39,10 @@ namespace ElnoRex.Obbera312
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override void StartOnline() { }
+        public override bool IsOnlineReady() { return true; }
+        public override string[] ReadOnlineConfiguration() { return m_memory.OnlineConfiguration; }
+        public override string[] ReadOnlineValues() { return m_memory.ReadOnlineValues(); }
         public override int MaxAllowedLocations { get { return 100; } }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
 // texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas, oil and one user fuel
 // at first); keeps the display views, the clock lock, particle switch, NO2 addition, O2 reference and sensor cut-offs it is sent, and gives
-// fixed identity data (firmware, accu, service date) and two sensors (O2, CO) with their calibration history.
+// fixed identity data (firmware, accu, service date), two sensors (O2, CO) with their calibration history, and online values.
 using System;
 using System.Linq;
 
@@ -37,6 +37,10 @@ namespace ElnoRex.Obbera330General
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override void StartOnline() { }
+        public override bool IsOnlineReady() { return true; }
+        public override string[] ReadOnlineConfiguration() { return m_memory.OnlineConfiguration; }
+        public override string[] ReadOnlineValues() { return m_memory.ReadOnlineValues(); }
         public override int MaxAllowedLocations { get { return 100; } }
         public override FuelData[] FuelList { get; set; } = { Fuel("Natural gas", false, 11.7f), Fuel("Light oil", false, 15.4f), Fuel("User fuel 1", true, 12.0f) };
 

@@ -1,5 +1,5 @@
 // Stand-in for the obbera 560 driver (ElnoRex.Obbera560, protocol v2.1), which the tree lacks: keeps clock, print texts and
-// the memory image it is sent.
+// the memory image it is sent; gives online values from its InstrumentMemory.
 using System;
 
 namespace ElnoRex.Obbera560
@@ -37,6 +37,10 @@ namespace ElnoRex.Obbera560
         public override void LoadLocations(LocationDescr[] locations) { m_memory.LoadLocations(locations); }
         public override void ChangeLocation(LocationDescr location) { m_memory.ChangeLocation(location); }
         public override void RemoveLocations(string[] strLocations) { m_memory.RemoveLocations(strLocations); }
+        public override void StartOnline() { }
+        public override bool IsOnlineReady() { return true; }
+        public override string[] ReadOnlineConfiguration() { return m_memory.OnlineConfiguration; }
+        public override string[] ReadOnlineValues() { return m_memory.ReadOnlineValues(); }
         public override int MaxAllowedLocations { get { return 100; } }
     }
 }

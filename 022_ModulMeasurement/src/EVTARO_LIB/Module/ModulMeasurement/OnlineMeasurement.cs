@@ -2094,6 +2094,10 @@ namespace Obbera.Modul.Measurement
 						OnlineValuesFreshAir = config350.IsObbera350Rinse
 					};
 
+				case 560:
+					Config config560 = new Config(m_database);
+					return new ElnoRex.Obbera560.Obbera560(Convert.ToInt32(config560.getValue("Obbera560.Connection", "0")), config560.Baudrate560);
+
 				case 313:
 				default:
 					return null;
