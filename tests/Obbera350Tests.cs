@@ -103,14 +103,15 @@ namespace Tests
             }
         }
 
-        [Test]
-        public void InstrumentGroup2010SavesTickedChannelsAndReadsThemBack()
+        [TestCase(ProgramType.Basis, 3790)]
+        [TestCase(ProgramType.Device, 3590)]
+        public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)
         {
             m_config.setValue("InstrumentGroup.1", "Boiler");
             m_config.setValue("InstrumentGroup.NextNumber", "2");
-            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Basis))
+            using (MainForm form = Quiet.MainForm(m_database, programType))
             {
-                Interface modul = Activate(form, 3790);
+                Interface modul = Activate(form, index);
                 ArrayList boxes = (ArrayList)Field(modul, "m_channelBoxes");
                 Assert.That(Wait(() => boxes.Count > 1), Is.True);
                 foreach (object box in boxes)

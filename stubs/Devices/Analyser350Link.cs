@@ -1,6 +1,6 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
-// device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
+// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them.
 using System;
@@ -28,6 +28,7 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
             m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
+            m_objects[Key(1, 0x2202, 0)] = new byte[] { 1 };
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -46,6 +47,11 @@ namespace SydaTia.Communication
                 m_memory[ProtocolAddress + 47 + 8 * i] = units[i];
                 m_memory[ProtocolAddress + 48 + 8 * i] = (byte)(i == 0 ? 255 : 0);
                 m_objects[Key(1, 0x3235, i + 2)] = Encoding.ASCII.GetBytes(names[i]);
+                byte[] channel = new byte[7];
+                Encoding.ASCII.GetBytes(names[i]).CopyTo(channel, 0);
+                channel[5] = (byte)(i + 1);
+                channel[6] = units[i];
+                m_objects[Key(1, 0x2202, i + 1)] = channel;
             }
             Array.Copy(m_memory, ProtocolAddress, m_memory, SecondProtocolAddress, 62);
             BitConverter.GetBytes(SecondProtocolAddress).CopyTo(m_memory, ProtocolAddress);

@@ -483,7 +483,14 @@ namespace Obbera.Modul.Obbera350
 							m_messboxes.Add(messbox.CanID, messbox);
                         }
                     
-						m_strChannels = pObbera350.ReadOnlineConfiguration();
+						ArrayList alChannels = new ArrayList();
+						for (int i = 0; i < m_messboxes.Count; i++)
+						{
+							pObbera350.CanID = ((Messbox)m_messboxes.GetByIndex(i)).CanID;
+							foreach (MessboxChannel channel in pObbera350.ReadOnlineConfigurationMessbox())
+								alChannels.Add((ElnoRex.Unit.GetUnitName(channel.Unit.ToString()) + " " + channel.Name).Trim() + " (" + pObbera350.CanID + ")");
+						}
+						m_strChannels = (string[])alChannels.ToArray(typeof(string));
                     }
                     catch (Exception ex)
                     {
