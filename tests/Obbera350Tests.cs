@@ -205,6 +205,10 @@ namespace Tests
                     Call(modul, "OnTransmit", modul, EventArgs.Empty);
                     var instrument = (ElnoRex.Obbera350_2010.Obbera350_2010)Field(modul, "m_device");
                     Assert.That(((ElnoRex.Obbera350_2010.LoggerProgramme2010)instrument.GetLoggerPgm(0)).strName, Is.EqualTo("Burner test"));
+                    device.Items[0].Selected = true;
+                    Call(modul, "OnActivate", modul, EventArgs.Empty);
+                    // the reload after activating comes back to the list (its worker invokes the list made hidden, without a handle)
+                    Assert.That(Wait(() => device.Items.Count > 0 && device.Items[0].SubItems[2].Text == "*"), Is.True);
                 }
             }
             finally

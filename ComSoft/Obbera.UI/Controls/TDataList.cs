@@ -52,6 +52,15 @@ namespace Obbera.UI.Controls
         public bool HasItalics { get; set; }
         public bool HasRanges { get; set; }
 
+        /// <summary>As on .NET: a list without a handle yet (created hidden) invokes on the thread of the nearest parent that has one;
+        /// Mono would run the method on the calling thread and so create the list's handle there.</summary>
+        public new object Invoke(Delegate method, params object[] args)
+        {
+            Control control = this;
+            while (!control.IsHandleCreated && control.Parent != null) control = control.Parent;
+            return control == this ? base.Invoke(method, args) : control.Invoke(method, args);
+        }
+
         public void AddColumn(ResourceManager rm, string key, int width)
         {
             AddColumn(rm, key, width, key);
