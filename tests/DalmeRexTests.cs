@@ -32,7 +32,7 @@ namespace Tests
 		{
 			Assert.IsTrue(File.Exists(Path.Combine(m_strFolder, Database.FileName)));
 			foreach (string strTable in new[] { "Config", "ConfigLong", "Customer", "System", "Measurement", "Task", "Employee", "Formular", "SystemData", "RefrigerantStock", "Report", "DeletedID" })
-				Assert.AreEqual(0, m_database.GetNumberOfRows(strTable), strTable);
+				Assert.AreEqual(strTable == "Report" ? 1 : 0, m_database.GetNumberOfRows(strTable), strTable); // the online template
 		}
 
 		[Test]
@@ -173,8 +173,8 @@ namespace Tests
 			FieldList names = MeasureTypes.TranslateNames(m_database, programType);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
-			Assert.AreEqual(2, names.Count, "only numeric user type keys");
-			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, programType, false).Count);
+			Assert.AreEqual(3, names.Count, "only numeric user type keys (and the online type of the schema)");
+			Assert.AreEqual(2, MeasureTypes.TranslateNames(m_database, programType, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)

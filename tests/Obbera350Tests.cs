@@ -167,10 +167,7 @@ namespace Tests
         [Test]
         public void OnlineMeasurement2010TablesTheInstrumentValuesFromStartToStop()
         {
-            FieldList template = new FieldList();
-            template.AddField("TemplateName", "MeasureData.99");
-            template.AddField("Description", "Online");
-            new Report(m_database).InsertUpdate(template);
+            // a new data folder: its one measure type is the online template the schema brings
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.Professional))
             {
                 Interface modul = Activate(form, (int)ModulIndex.ModulOnlineMeasurement350_2010);

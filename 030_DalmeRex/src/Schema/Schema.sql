@@ -44,4 +44,6 @@ CREATE TABLE SystemData (SystemDataID TEXT PRIMARY KEY, SystemID TEXT, Datum DAT
 CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amount TEXT, UnitRefrigerant TEXT, ExecutionDate DATETIME,
   BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Recipient TEXT, ShortName TEXT, Type INTEGER, Remark TEXT, LastChange DATETIME);
 CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TEXT, TemplateXML TEXT, LastChange DATETIME, ReplikID TEXT);
+-- the plainest working data: the template of measure type 99, the one the online measurement starts with (its layout is made in Report design)
+INSERT INTO Report (TemplateName, Description) VALUES ('MeasureData.99', 'Online measurement');
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
