@@ -378,7 +378,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             var s = new SummarySettings { Key = key, Band = band, SummaryType = type, CustomSummaryCalculator = calculator, SourceColumn = sourceColumn, SummaryPosition = position, SummaryPositionColumn = positionColumn };
             list.Add(s);
-            band.Layout.Grid.RefreshSummaries();
+            if (calculator == null) band.Layout.Grid.RefreshSummaries(); // a custom one is set up after Add (Tag), computed with the next rows
             return s;
         }
         public SummarySettings Add(SummaryType type, UltraGridColumn sourceColumn) => Add(null, type, null, sourceColumn, SummaryPosition.UseSummaryPositionColumn, sourceColumn);
