@@ -94,8 +94,10 @@ namespace ComSoft
                     return false;
                 m_panel.Controls.Clear();
                 m_header.Text = node.Text;
-                m_activeNode = ((Modul.Interface)node.Tag).Activate(m_panel, m_database) == 0 ? node : null;
-                if (m_activeNode == null)
+                m_activeNode = node;  // active while it activates: a link from its Activate deactivates it and goes on
+                if (((Modul.Interface)node.Tag).Activate(m_panel, m_database) != 0 && m_activeNode == node)
+                    m_activeNode = null;
+                if (m_activeNode != node)
                     return false;
             }
             m_tree.SelectedNode = node;

@@ -267,6 +267,8 @@ namespace Infragistics.Win.UltraWinTabControl
                 SuspendLayout();
                 try
                 {
+                    // Mono's TabControl fails (index out of range) when a page it removes holds the focus: the focus goes to the tab control first
+                    if (GetContainerControl() is ContainerControl container && container.ActiveControl != null && container.ActiveControl != this && Contains(container.ActiveControl)) container.ActiveControl = this;
                     foreach (var p in TabPages.Cast<TabPage>().Where(p => !wanted.Contains(p)).ToList()) TabPages.Remove(p);
                     for (int i = 0; i < wanted.Count; i++)
                     {
