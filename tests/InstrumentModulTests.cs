@@ -468,7 +468,8 @@ namespace Tests
         {
             using (MainForm form = Start(ProgramType.Obbera, c => c.IsLogger = true))
             {
-                Assert.That(form.ActivateModul(3210), Is.True);
+                Assert.That(form.ActivateModul(3210), Is.False);
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(1));  // it links on to the start page
                 Assert.That(m_shown, Has.Some.Contains("Create a system first"));
                 AddSystems("", "HOUSE-1");
                 Assert.That(form.ActivateModul(1) && form.ActivateModul(3210), Is.True);

@@ -188,6 +188,8 @@ namespace Tests
                 Get<Button>(modul, "m_buttonImport").PerformClick();
                 Assert.That(list.Items.Cast<ListViewItem>().Any(i => i.Text == "Flue test copy" && i.SubItems[2].Text == "10001"), Is.True);
                 Assert.That(config.getValueLongMachine("MeasureRanges.10001", ""), Is.EqualTo(config.getValueLongMachine("MeasureRanges.10000", "")));
+                list.Select();
+                Assert.That(form.ActivateModul(1), Is.True);  // its tabs go, with the focus on one of their pages
                 form.Close();
             }
         }
