@@ -2,7 +2,7 @@
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
-// item and content objects as the 350 driver selects them.
+// item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it; a box ends zeroing at once.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -55,6 +55,12 @@ namespace SydaTia.Communication
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
                 BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
             }
+            for (int iBox = 2; iBox <= 3; iBox++)
+            {
+                m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
+                m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x38, 0, (byte)'O', (byte)'2', 0, 0, 0, 0, 0 };
+                m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f);
+            }
         }
 
         private static byte[] Long(DateTime time)
@@ -80,6 +86,8 @@ namespace SydaTia.Communication
                 Array.Copy(value, 0, m_memory, 0x300 + 0xc0 * (m_locations.Count - 1), 183);
                 m_locations.Add(0x300 + 0xc0 * (m_locations.Count - 1));
             }
+            else if (iCommand == 0x3011 && value[0] == 2)
+                m_objects[Key(iCanID, 0x3011, 0)] = new byte[] { 3, 0, 0, 0 };
             else if (iCommand == 0x260b)
             {
                 byte[] content = new byte[BitConverter.ToInt32(value, 8)];
@@ -95,7 +103,7 @@ namespace SydaTia.Communication
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
             if (request[0] == 0x81)
-                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : Ok(1, 0, 1, 0, 0x13, 0x04);
+                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x13, 0x04, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
             long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);
