@@ -74,6 +74,7 @@ namespace Tests
                 Assert.That(Value("FavoriteIndex8"), Is.EqualTo(((int)ModulIndex.EditServiceModulConfigureEM).ToString()));
                 Assert.That(Value("Favorites"), Is.EqualTo("1"));
                 Assert.That(new DalmeRex.Customer(m_database).GetCustomerID("NONAME"), Is.Not.Empty);
+                Assert.That(form.Moduls.Single(m => m.GetIndex() == (int)ModulIndex.HeatingSystemNew).IsEnabled(), Is.True, "systems go under NONAME from the first start");
                 form.Close();
             }
         }

@@ -145,7 +145,7 @@ namespace Obbera.Modul.Service
 					list.AddField("CustomerID", "NONAME");
 					list.AddField("LastName", "NONAME");
 					customer.Insert(m_programType, list);
-
+					strCustomerID = customer.GetCustomerID("NONAME");
 				}
 				// Ordneransicht zeigen
 				OnCustomerChanged(strCustomerID, "NONAME");
