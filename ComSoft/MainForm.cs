@@ -95,8 +95,12 @@ namespace ComSoft
                 m_panel.Controls.Clear();
                 m_header.Text = node.Text;
                 m_activeNode = node;  // active while it activates: a link from its Activate deactivates it and goes on
-                if (((Modul.Interface)node.Tag).Activate(m_panel, m_database) != 0 && m_activeNode == node)
+                int link = ((Modul.Interface)node.Tag).Activate(m_panel, m_database);
+                if (link != 0 && m_activeNode == node)
+                {
                     m_activeNode = null;
+                    ActivateModul(link); // a module that does not open names the one to go to (no customer: the search, ...)
+                }
                 if (m_activeNode != node)
                     return false;
             }

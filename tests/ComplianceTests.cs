@@ -100,6 +100,7 @@ namespace Tests
         {
             _form.ActivateModul((int)Obbera.Modul.ModulIndex.MeasurementGuide);
             Assert.That(new Config(_database).getValue("ComplianceTestingShowMeasurementGuide", "false"), Is.EqualTo("True").IgnoreCase);
+            Assert.That(_form.ActiveModul.GetIndex(), Is.EqualTo((int)Obbera.Modul.ModulIndex.TestingMethod), "the guide goes on to its first step");
         }
 
         [Test]
