@@ -103,14 +103,15 @@ namespace Tests
             }
         }
 
-        [Test]
-        public void InstrumentGroup2010SavesTickedChannelsAndReadsThemBack()
+        [TestCase(ProgramType.Basis, 3790)]
+        [TestCase(ProgramType.Device, 3590)]
+        public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)
         {
             m_config.setValue("InstrumentGroup.1", "Boiler");
             m_config.setValue("InstrumentGroup.NextNumber", "2");
-            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Basis))
+            using (MainForm form = Quiet.MainForm(m_database, programType))
             {
-                Interface modul = Activate(form, 3790);
+                Interface modul = Activate(form, index);
                 ArrayList boxes = (ArrayList)Field(modul, "m_channelBoxes");
                 Assert.That(Wait(() => boxes.Count > 1), Is.True);
                 foreach (object box in boxes)
@@ -166,10 +167,7 @@ namespace Tests
         [Test]
         public void OnlineMeasurement2010TablesTheInstrumentValuesFromStartToStop()
         {
-            FieldList template = new FieldList();
-            template.AddField("TemplateName", "MeasureData.99");
-            template.AddField("Description", "Online");
-            new Report(m_database).InsertUpdate(template);
+            // a new data folder: its one measure type is the online template the schema brings
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.Professional))
             {
                 Interface modul = Activate(form, (int)ModulIndex.ModulOnlineMeasurement350_2010);
@@ -204,6 +202,10 @@ namespace Tests
                     Call(modul, "OnTransmit", modul, EventArgs.Empty);
                     var instrument = (ElnoRex.Obbera350_2010.Obbera350_2010)Field(modul, "m_device");
                     Assert.That(((ElnoRex.Obbera350_2010.LoggerProgramme2010)instrument.GetLoggerPgm(0)).strName, Is.EqualTo("Burner test"));
+                    device.Items[0].Selected = true;
+                    Call(modul, "OnActivate", modul, EventArgs.Empty);
+                    // the reload after activating comes back to the list (its worker invokes the list made hidden, without a handle)
+                    Assert.That(Wait(() => device.Items.Count > 0 && device.Items[0].SubItems[2].Text == "*"), Is.True);
                 }
             }
             finally
