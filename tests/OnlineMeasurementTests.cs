@@ -84,6 +84,7 @@ namespace Tests
         {
             Assert.That(form.ActivateModul(index), Is.True);
             Assert.That(Wait(() => (bool)Field(form.ActiveModul, "m_bConnected")), Is.True);
+            ((ComboBox)Field(form.ActiveModul, "m_comboMeasType")).SelectedItem = "Burner test";
             return form.ActiveModul;
         }
 
