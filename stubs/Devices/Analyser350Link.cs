@@ -2,7 +2,7 @@
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
 // device name, codepage, clock preset, four printout header lines) and read back; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
-// item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it; a box ends zeroing at once.
+// item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -60,6 +60,10 @@ namespace SydaTia.Communication
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
                 m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x38, 0, (byte)'O', (byte)'2', 0, 0, 0, 0, 0 };
                 m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f);
+                m_objects[Key(iBox, 0x2202, 1)] = new byte[] { (byte)'O', (byte)'2', 0, 0, 0, 0, 130 };   // the box's own channel list (Maritime): O2 in %vol
+                m_objects[Key(iBox, 0x2201, 0)] = new byte[7];
+                BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f).CopyTo(m_objects[Key(iBox, 0x2201, 0)], 0);
+                m_objects[Key(iBox, 0x2201, 0)][6] = 0xff;   // one decimal
             }
         }
 

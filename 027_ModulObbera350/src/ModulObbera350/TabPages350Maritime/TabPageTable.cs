@@ -680,9 +680,9 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
     private void SaveData( bool bClearTable )
     {
       // Save to excel format if end time is reached
-      string strFilename = m_configObbera350Maritime.XLSPath + "\\Obbera_" + m_dateStart.Year.ToString().PadLeft(4,'0') +
+      string strFilename = Path.Combine(m_configObbera350Maritime.XLSPath, "Obbera_" + m_dateStart.Year.ToString().PadLeft(4,'0') +
         m_dateStart.Month.ToString().PadLeft(2,'0') + m_dateStart.Day.ToString().PadLeft(2,'0') + "_" +
-        m_dateStart.Hour.ToString().PadLeft(2,'0') + m_dateStart.Minute.ToString().PadLeft(2,'0') + ".xls";
+        m_dateStart.Hour.ToString().PadLeft(2,'0') + m_dateStart.Minute.ToString().PadLeft(2,'0') + ".xls");
 
       SaveDataExcel( strFilename );
 
@@ -803,7 +803,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
           // Data is written into Excel file -> compress it to .zip
           System.IO.FileInfo excelFile = new System.IO.FileInfo(strFilename);
 
-          string strDirectory = excelFile.DirectoryName + "\\compressed";
+          string strDirectory = Path.Combine(excelFile.DirectoryName, "compressed");
           try
           {
             System.IO.Directory.CreateDirectory(strDirectory);
@@ -816,7 +816,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
 
           byte[] buffer = System.IO.File.ReadAllBytes( strFilename );
           Crc32 crc32 = new Crc32();
-          ZipOutputStream s = new ZipOutputStream(System.IO.File.Create(strDirectory + "\\" + strCompressFilename.ToLowerInvariant().Replace(".xls", ".zip")));
+          ZipOutputStream s = new ZipOutputStream(System.IO.File.Create(Path.Combine(strDirectory, strCompressFilename.ToLowerInvariant().Replace(".xls", ".zip"))));
           s.SetLevel( 9 ); // Compress as best
 
           ZipEntry entry = new ZipEntry(strCompressFilename);
