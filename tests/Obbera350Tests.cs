@@ -233,5 +233,34 @@ namespace Tests
             Assert.That(page.CorrectExpectedValueEntered(), Is.True);
             Assert.That(soll.Text, Is.EqualTo("12" + sep + "34"));
         }
+
+        [Test]
+        public void MaritimeStartsAndStopsByTheFilesOfItsFolderAndSavesExcelAndZip()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "Maritime-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "modbus.xml"), "<Modbus><Channels>1</Channels><Channel0>1.5$bar</Channel0></Modbus>");
+            m_config.IsObbera350Maritime = true;
+            foreach (string key in new[] { "Maritime.RemotePath", "Maritime.ModbusPath", "Maritime.XLSPath" })
+                m_config.setValue(key, folder);
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,parallel");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft))
+            {
+                Interface modul = Activate(form, 3565);
+                object device = Field(modul, "m_obbera350"), table = ((IList)Field(modul, "m_tabPages"))[2];
+                Assert.That(Wait(() => (bool)device.GetType().GetProperty("Connected").GetValue(device)), Is.True);
+                File.WriteAllText(Path.Combine(folder, "start.txt"), string.Empty);
+                Call(modul, "OnTimerRemote", modul, EventArgs.Empty);
+                Call(table, "OnTimer", table, EventArgs.Empty);
+                Assert.That(File.ReadAllLines(Path.Combine(folder, "ActualValues.txt")).Take(2), Is.EqualTo(new[] { "18.0,%vol O2,0", "1.5,bar,1001" }));   // box CAN 3
+
+                File.WriteAllText(Path.Combine(folder, "stop.txt"), string.Empty);
+                Call(modul, "OnTimerRemote", modul, EventArgs.Empty);
+                Assert.That(Directory.GetFiles(folder, "*.txt").Select(Path.GetFileName), Is.EqualTo(new[] { "ActualValues.txt" }));
+                string xls = Directory.GetFiles(folder, "Obbera_*.xls").Single();
+                Assert.That(File.Exists(Path.Combine(folder, "compressed", Path.GetFileNameWithoutExtension(xls).ToLowerInvariant() + ".zip")), Is.True);
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
     }
 }
