@@ -126,7 +126,73 @@ namespace Tests
             Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
         }
 
-        [Test, Ignore("joined build: ViewMeasurement.OnResize on RangesChanged before its controls exist (h-p8)")]
+        [Test]
+        public void ConnectMergesTheColumnsOfBothMeasurements()
+        {
+            Assert.IsTrue(m_form.ActivateModul(210));
+            object modul = m_form.ActiveModul;
+            UltraGrid list = Field<UltraGrid>(modul, "m_ultraGridList");
+            list.Rows[0].Selected = list.Rows[1].Selected = true;
+            Click(modul, "OnSelectChangedList", new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>   // the location dialog: pick the system, then OK
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                ListView locations = dialog == null ? null : All(dialog).OfType<ListView>().LastOrDefault(l => l.Items.Count > 0);
+                if (locations == null) return;
+                locations.Items[0].Selected = true;
+                Field<Button>(dialog, "m_buttonOK").PerformClick();
+            };
+            using (timer)
+            {
+                timer.Start();
+                Click(modul, "OnConnectClick");
+            }
+            Assert.AreEqual(3, m_database.GetNumberOfRows("Measurement"));
+            string xml = File.ReadAllText(Directory.GetFiles(m_strFolder, "M00000003.XML").Single());
+            StringAssert.Contains("<Values>6</Values>", xml);   // 4 O2 rows, then 2 CO rows
+            StringAssert.Contains("<Name>O2</Name>", xml);
+            StringAssert.Contains("<Name>CO</Name>", xml);
+        }
+
+        [Test]
+        public void FormulaBuilderReportsAnErrorThenSavesTheFormula()
+        {
+            m_form.Dispose();   // the builder stands in the PDA program with an obbera 350
+            new Config(m_database).IsObbera350 = true;
+            m_form = Quiet.MainForm(m_database, ProgramType.PDA);
+            Obbera.Modul.Interface builder = m_form.Moduls.First(m => m.GetIndex() == 2020);
+            builder.SetActualMeasureType(3);
+            Assert.IsTrue(m_form.ActivateModul(2020));
+            Click(builder, "OnNextTypeClicked");
+            Field<RadioButton>(builder, "m_radioNewColumn").Checked = true;
+            Field<TextBox>(builder, "m_textNewColumn").Text = "Excess air";
+            Click(builder, "OnNextSelectColumnClicked");
+            Field<RadioButton>(builder, "m_radioStandardColumns").Checked = true;
+            Click(builder, "OnNextColumnsClicked");
+            TextBoxBase formula = Field<TextBoxBase>(builder, "m_textFormula");
+            string message = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                message = (string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                dialog.Close();
+            };
+            using (timer)
+            {
+                timer.Start();
+                formula.Text = "21 / (21 - VAR0";
+                Click(builder, "OnTestFormulaClicked");
+                StringAssert.Contains("cannot be compiled", message);
+                formula.Text = "21 / (21 - VAR0)";
+                Click(builder, "OnSaveFormulaClicked");
+            }
+            StringAssert.StartsWith("21 / (21 - VAR0);", new Config(m_database).getValueLong("Formula.3.Excess air", ""));
+        }
+
+        [Test]
         public void ViewShowsStatisticsPerRange()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");
