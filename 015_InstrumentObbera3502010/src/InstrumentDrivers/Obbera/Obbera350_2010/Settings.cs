@@ -633,6 +633,7 @@ namespace ElnoRex.Obbera350_2010
                 case DeviceType.DEVICETYPE_YORK:
                 case DeviceType.DEVICETYPE_350AS:
                 case DeviceType.DT_obbera350_M_USB:
+                case DeviceType.DT_obbera324_MULTI_1000:
                     return true;
                 case DeviceType.DEVICETYPE_ASSY_I2C_ADDON:
                 case DeviceType.DEVICETYPE_350XL:
