@@ -207,5 +207,19 @@ namespace Tests
             // whole measurement 3,4,5,8; range 1 = rows 0-1 (3,4); range 2 = rows 2-3 (5,8)
             Assert.AreEqual(new[] { "3.0", "8.0", "5.0", "1.9", "3.0", "4.0", "3.5", "0.5", "5.0", "8.0", "6.5", "1.5" }, column);
         }
+
+        [Test]
+        public void ViewSavesPdfThroughTheGenericTemplateOfANewFolder()
+        {
+            Obbera.Modul.Interface view = m_form.Moduls.First(m => m.GetIndex() == 230);
+            view.SetActualMeasurement("1");
+            Assert.IsTrue(m_form.ActivateModul(230));
+            string pdf = Path.Combine(m_strFolder, "view.pdf");
+            using (Answer("OK", pdf))
+                Click(view, "OnSavePDF");
+            System.Diagnostics.Process.Start("pdftotext", pdf + " " + pdf + ".txt").WaitForExit();
+            StringAssert.Contains("Meier", File.ReadAllText(pdf + ".txt"));   // a customer field
+            StringAssert.Contains("% O2", File.ReadAllText(pdf + ".txt"));    // the values table
+        }
     }
 }

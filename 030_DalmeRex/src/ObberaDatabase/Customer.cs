@@ -134,7 +134,7 @@ namespace DalmeRex
 		{
 			FieldList details = GetCustomerDetails(strCustomerID, bInvariant);
 			for (int i = 0; i < details.Count; i++)
-				fields.SetField(details.GetFieldName(i), details.GetField(i));
+				fields.SetField("Customer" + details.GetFieldName(i), details.GetField(i));
 		}
 
 		public DatabaseError Insert(ProgramType programType, FieldList fields)

@@ -35,7 +35,7 @@ namespace DalmeRex
 		{
 			FieldList details = GetSystemDetails(strSystemID, bInvariant);
 			for (int i = 0; i < details.Count; i++)
-				fields.SetField(details.GetFieldName(i), details.GetField(i));
+				fields.SetField("System" + details.GetFieldName(i), details.GetField(i));
 		}
 
 		public DatabaseError Insert(FieldList fields)

@@ -45,3 +45,19 @@ CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amoun
   BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Recipient TEXT, ShortName TEXT, Type INTEGER, Remark TEXT, LastChange DATETIME);
 CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TEXT, TemplateXML TEXT, LastChange DATETIME, ReplikID TEXT);
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
+-- The generic measurement template (type 0, written by the report design's engine): the view of a measurement prints through it
+-- when its type has no template of its own.
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.0', 'Measurement', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields />
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Measurement</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>CustomerCustomerIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>260</Y><Width>1000</Width><Height>60</Height><Type>data</Type><Text>CustomerLastName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>System</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>SystemSystemIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>320</Y><Width>1000</Width><Height>60</Height><Type>data</Type><Text>SystemShortName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>MeasurementStartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>1900</Width><Height>2300</Height><Type>table</Type><TableArea>1</TableArea><TableRange>0</TableRange><TableType>0</TableType><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
