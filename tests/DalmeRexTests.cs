@@ -32,7 +32,8 @@ namespace Tests
 		{
 			Assert.IsTrue(File.Exists(Path.Combine(m_strFolder, Database.FileName)));
 			foreach (string strTable in new[] { "Config", "ConfigLong", "Customer", "System", "Measurement", "Task", "Employee", "Formular", "SystemData", "RefrigerantStock", "Report", "DeletedID" })
-				Assert.AreEqual(0, m_database.GetNumberOfRows(strTable), strTable);
+				Assert.AreEqual(strTable == "Report" ? 1 : 0, m_database.GetNumberOfRows(strTable), strTable);
+			Assert.AreEqual("Measurement", new Report(m_database).GetDescription("MeasureData.0"), "the generic measurement template");
 		}
 
 		[Test]
@@ -173,8 +174,8 @@ namespace Tests
 			FieldList names = MeasureTypes.TranslateNames(m_database, programType);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
-			Assert.AreEqual(2, names.Count, "only numeric user type keys");
-			Assert.AreEqual(1, MeasureTypes.TranslateNames(m_database, programType, false).Count);
+			Assert.AreEqual(3, names.Count, "the generic type 0 and only numeric user type keys");
+			Assert.AreEqual(2, MeasureTypes.TranslateNames(m_database, programType, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)
