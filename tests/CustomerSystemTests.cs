@@ -226,7 +226,7 @@ namespace Tests
             try
             {
                 FieldList fields = (FieldList)report.GetType().GetMethod("GetAllFields", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(report, null);
-                Assert.That(fields.GetField("Identifier"), Is.EqualTo("Boiler room"));
+                Assert.That(fields.GetField("SystemIdentifier"), Is.EqualTo("Boiler room"));
                 Assert.That(fields.GetField("Heizungscheck.PunkteWaermeerzeuger"), Is.EqualTo("20"));
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
