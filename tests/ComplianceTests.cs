@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ComSoft;
 using DalmeRex;
@@ -238,6 +239,56 @@ namespace Tests
             zeroCO.Expected = 0f;
             panel.Controls[9].Text = "0.1";
             Assert.That(zeroCO.IsValueInRange, Is.False, "relative against an expected 0: any reading fails");
+        }
+
+        private static object Private(object owner, string name, params object[] args)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo field = owner.GetType().GetField(name, flags);
+            return field != null ? field.GetValue(owner) : owner.GetType().GetMethod(name, flags).Invoke(owner, args);
+        }
+
+        // the timed page checks interference only where the module's stored settings show its column;
+        // PreCalibration, the one module that shows it itself, judges span and zero only (measure type 3041)
+        [Test]
+        public void InterferenceLimitMarksTheRelativeDeviation()
+        {
+            CalibrationSettings settings = new CalibrationSettings();
+            settings.AllInterferenceTestAttributesUsed();
+            settings.RelMaxCoInterferenceAttribute.Value = 5f;
+            new Config(_database).setValueLong("LinearityCalibrationSetting", settings.SerializeXml());
+            _form.ActivateModul((int)Obbera.Modul.ModulIndex.Linearity);
+            object page = Private(_form.ActiveModul, "_tabTest");
+            ((CheckBox)((System.Collections.IDictionary)Private(page, "_configCheckboxs"))["InterferenceCO"]).Checked = true;
+            TextBox result = (TextBox)((System.Collections.IDictionary)Private(page, "_resultTextBoxs"))["CODevRel"];
+            MeasureDataColumnInfo co = ((MeasureDataManager)Private(page, "_measureDataManager")).CO;
+            co.AddValue(true, 98f, 1);
+            co.AddValue(true, 102f, 1);
+            Private(page, "UpdateResultsInToolbar");
+            Assert.That(result.Text + " " + result.BackColor.Name, Is.EqualTo("2.0 " + ComplianceColor.ResultOk.Name));
+            co.AddValue(true, 90f, 1);
+            Private(page, "UpdateResultsInToolbar");
+            Assert.That(result.Text + " " + result.BackColor.Name, Is.EqualTo("6.9 " + ComplianceColor.ResultNotOk.Name), "6.7 from a mean of 96.7 against 5 %");
+        }
+
+        // rows as the page's timer adds them (test rows come after a ramp-up of at least a minute)
+        [Test]
+        public void SourceTestDecidesPerChannelOnTheTestRows()
+        {
+            SelectSystem();
+            _form.ActivateModul((int)Obbera.Modul.ModulIndex.SourceTest);
+            object page = Private(_form.ActiveModul, "_tabMeasurement");
+            MeasureData data = (MeasureData)Private(page, "_measureData");
+            Private(page, "AddRow", "Ramp up", "0:30", "20.90", "0", "0", "0.0", "87.5", "0.95");
+            Private(page, "AddRow", "Test", "1:00", "3.00", "100", "50", "10.0", "87.5", "0.95");
+            Private(page, "AddRow", "Test", "1:10", "3.20", "101", "50", "10.0", "87.5", "0.95");
+            Private(page, "SetColorsGrid");
+            Pump(300);
+            Assert.That(data.DecisionO2 + "/" + data.DecisionCO, Is.EqualTo("Yes/Yes"), "the ramp-up row does not count");
+            Private(page, "AddRow", "Test", "1:20", "4.00", "110", "50", "10.0", "87.5", "0.95");
+            Private(page, "SetColorsGrid");
+            Pump(300);
+            Assert.That(data.DecisionO2 + "/" + data.DecisionCO + "/" + data.DecisionNO, Is.EqualTo("No/No/Yes"), "O2 0.6 (17.6 %), CO 6.3 ppm (6.1 %)");
         }
 
         [Test]
