@@ -181,6 +181,45 @@ namespace Tests
             }
         }
 
+        // the save dialog: the one location the list offers (a new data folder: the noname one), then OK
+        static void SaveToFirstLocation(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                if (form is ElnoRex.SearchLocationDialog)
+                {
+                    ((ListView)Field(form, "m_dataListPC")).Items[0].Selected = true;
+                    ((Button)Field(form, "m_buttonOK")).PerformClick();
+                }
+                else
+                    form.Close();
+            }
+        }
+
+        [Test]
+        public void OnlineMeasurementTablesTheBoxValuesAndSavesThemAsMeasurement()
+        {
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Emission))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.OnlineMeasurementObbera350);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ((CheckBox)Field(modul, "m_checkManual")).Checked = true;
+                Call(modul, "OnStartClick", modul, EventArgs.Empty);
+                ListView table = (ListView)Field(((Array)Field(modul, "m_sessions")).GetValue(0), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 1), Is.True);
+                Call(modul, "OnStopClick", modul, EventArgs.Empty);
+                Assert.That(table.Columns.Cast<ColumnHeader>().Skip(1).Select(c => c.Text), Is.EqualTo(new[] { "°C TGas", "ppm CO", "Fuel" }));
+                Assert.That(table.Items[0].SubItems[3].Text, Is.EqualTo("Natural gas"));
+
+                Application.Idle -= CloseMessageBoxes;
+                Application.Idle += SaveToFirstLocation;
+                Call(modul, "OnSaveClick", modul, EventArgs.Empty);
+                Application.Idle -= SaveToFirstLocation;
+                Application.Idle += CloseMessageBoxes;
+                Assert.That(m_database.FillDataSet("SELECT Type FROM Measurement").Tables[0].Rows.Count, Is.EqualTo(1));
+            }
+        }
+
         [Test]
         public void LoadLoggerProgramme2010TransmitsThePCProgrammeToTheInstrument()
         {

@@ -1,6 +1,6 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
-// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box; its memory holds one location in the
+// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
 using System;
@@ -19,6 +19,7 @@ namespace SydaTia.Communication
         private readonly byte[] m_memory = new byte[0x800];
         private readonly List<int> m_locations = new List<int> { LocationAddress };
         private int m_iEnumerated;
+        private readonly Random m_random = new Random();
 
         private Analyser350Link()
         {
@@ -28,7 +29,9 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
             m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
-            m_objects[Key(1, 0x2202, 0)] = new byte[] { 1 };
+            m_objects[Key(1, 0x2202, 0)] = new byte[] { 2 };
+            m_objects[Key(1, 0x2202, 3)] = Encoding.ASCII.GetBytes("Fuel");   // last channel of the box: its fuel
+            m_objects[Key(1, 0x3015, 1)] = Encoding.ASCII.GetBytes("Natural gas");
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -71,6 +74,16 @@ namespace SydaTia.Communication
                 BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f).CopyTo(m_objects[Key(iBox, 0x2201, 0)], 0);
                 m_objects[Key(iBox, 0x2201, 0)][6] = 0xff;   // one decimal
             }
+        }
+
+        /// <summary>The box's actual values (TGas with one decimal, CO, fuel slot), varying a little per reading.</summary>
+        private byte[] Values()
+        {
+            byte[] values = new byte[21];
+            BitConverter.GetBytes(180.4f + (float)m_random.NextDouble()).CopyTo(values, 0);
+            values[6] = 0xff;
+            BitConverter.GetBytes(12f + m_random.Next(3)).CopyTo(values, 7);
+            return values;
         }
 
         private static byte[] Long(DateTime time)
@@ -126,6 +139,8 @@ namespace SydaTia.Communication
                 Select(request[1], request[3] | request[4] << 8, value);
                 return Ok();
             }
+            if (lKey == Key(1, 0x2201, 0))
+                m_objects[lKey] = Values();
             byte[] data = new byte[4 + iLength];
             byte[] stored;
             if (m_objects.TryGetValue(lKey, out stored))

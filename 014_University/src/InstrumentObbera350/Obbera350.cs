@@ -1602,6 +1602,36 @@ namespace ElnoRex.Obbera350
 		}
 
 		/// <summary>
+		/// Online channels of all directly connected instruments (unit and name, the CAN id when there are several boxes)
+		/// </summary>
+		/// <returns></returns>
+		public override string[] ReadOnlineConfiguration()
+		{
+			if(m_bConnected == false)
+				ThrowError(DeviceError.E_NOCOMMPORT);
+			lock(this)
+			{
+				ArrayList alChannels = new ArrayList();
+				for(int i = 0; i < m_messboxes.Count; i++)
+				{
+					Messbox messbox = (Messbox)m_messboxes.GetByIndex(i);
+					CanID = messbox.CanID;
+					m_deviceType = messbox.DeviceType;
+					if(m_deviceType == DeviceType.INSTOCK_350_VU ||
+						m_deviceType == DeviceType.MESSBOX_311 ||
+						m_deviceType == DeviceType.MESSBOX_350)
+						continue;
+					MessboxChannel[] channels = ReadOnlineConfigurationMessbox();
+					foreach(MessboxChannel channel in channels)
+						alChannels.Add((ElnoRex.Unit.GetUnitName(channel.Unit.ToString()) + " " + channel.Name).Trim() +
+							(m_messboxes.Count > 1 ? " (" + messbox.CanID + ")" : ""));
+					messbox.NumOnlineChannels = channels.Length;
+				}
+				return (string[])alChannels.ToArray(typeof(string));
+			}
+		}
+
+		/// <summary>
 		/// Read actual values of the connected measuring box
 		/// </summary>
 		/// <param name="channels"></param>
@@ -2101,7 +2131,7 @@ namespace ElnoRex.Obbera350
 									" ReadOnlineValues: Error reading ChannelInfo");
 								ThrowError(DeviceError.E_BADOPCODE);
 							}
-							iNumChannels = byBuffer[0];
+							iNumChannels = byBuffer[0] + 1;
 						}
 						astrBoxValues = new string[iNumChannels];
 
