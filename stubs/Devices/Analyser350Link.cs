@@ -3,6 +3,7 @@
 // device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
+// With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -64,6 +65,8 @@ namespace SydaTia.Communication
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
                 BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
             }
+            m_objects[Key(7, 0x3200, 0)] = new byte[] { 1 };   // the CO2-IR box (with "configure"): its IR cell
+            m_objects[Key(7, 0x3200, 1)] = new byte[] { 0x17, 130, (byte)'C', (byte)'O', (byte)'2', 0, 0, 0, 0 };
             for (int iBox = 2; iBox <= 3; iBox++)
             {
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
@@ -84,6 +87,20 @@ namespace SydaTia.Communication
             values[6] = 0xff;
             BitConverter.GetBytes(12f + m_random.Next(3)).CopyTo(values, 7);
             return values;
+        }
+
+        /// <summary>The bus with "configure": the control unit and one box of each kind the configure pages serve (CAN ids 4 on).</summary>
+        private static byte[] Boxes()
+        {
+            int[] types = { 1043, 1059, 1057, 1065, 1049, 1088, 1136, 1102, 1019, 1093, 1089, 1097, 1000 };
+            byte[] boxes = new byte[2 + 4 * types.Length];
+            BitConverter.GetBytes((short)types.Length).CopyTo(boxes, 0);
+            for (int i = 0; i < types.Length; i++)
+            {
+                BitConverter.GetBytes((short)(i == 0 ? 1 : i + 3)).CopyTo(boxes, 2 + 4 * i);
+                BitConverter.GetBytes((short)types[i]).CopyTo(boxes, 4 + 4 * i);
+            }
+            return boxes;
         }
 
         private static byte[] Long(DateTime time)
@@ -125,6 +142,8 @@ namespace SydaTia.Communication
         {
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
+            if (request[0] == 0x81 && IsAttached("configure"))
+                return Ok(Boxes());
             if (request[0] == 0x81)
                 return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x13, 0x04, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
@@ -139,6 +158,11 @@ namespace SydaTia.Communication
                 Select(request[1], request[3] | request[4] << 8, value);
                 return Ok();
             }
+            if ((request[3] | request[4] << 8) == 0x2420 && !m_objects.ContainsKey(lKey))
+                m_objects[lKey] = new[] { request[1] };
+            byte[] phase;
+            if ((request[3] | request[4] << 8) == 0x3244 && m_objects.TryGetValue(lKey, out phase) && phase[0] != 0)
+                phase[0] = (byte)(phase[0] == 1 || phase[0] == 4 ? phase[0] + 1 : 0);   // CO2-IR recalibration: stabilized, then measured
             if (lKey == Key(1, 0x2201, 0))
                 m_objects[lKey] = Values();
             byte[] data = new byte[4 + iLength];

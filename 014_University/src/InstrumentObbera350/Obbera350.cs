@@ -3515,7 +3515,8 @@ namespace ElnoRex.Obbera350
 				if(m_deviceType == DeviceType.INSTOCK_350 ||
 					m_deviceType == DeviceType.BT1000 ||
 					m_deviceType == DeviceType.INSTOCK_350_WINSTEVO ||
-					m_deviceType == DeviceType.INSTOCK_350_RGA 
+					m_deviceType == DeviceType.INSTOCK_350_RGA ||
+					m_deviceType == DeviceType.IrCO2 || m_deviceType == DeviceType.IrCO2HC || m_deviceType == DeviceType.IrCO2HC408M || m_deviceType == DeviceType.IrCO2HCGB350
 					)
 				{
 					byte[] byCount = SimpleCANGet(OPCodeCAN350.OBBERA_CELLTYPES,1);
@@ -4392,6 +4393,7 @@ namespace ElnoRex.Obbera350
 						case DeviceType.BT1000:
 						case DeviceType.INSTOCK_350_WINSTEVO:
 						case DeviceType.INSTOCK_350_RGA:
+						case DeviceType.IrCO2: case DeviceType.IrCO2HC: case DeviceType.IrCO2HC408M: case DeviceType.IrCO2HCGB350:
 							byte[] byPassword = SimpleCANGet(OPCodeCAN350.OBBERA_PWD,9);
 							if(byPassword == null)
 								ThrowError(DeviceError.E_BADOPCODE,"get_Password");
@@ -4449,6 +4451,7 @@ namespace ElnoRex.Obbera350
 					ThrowError(DeviceError.E_NOCOMMPORT);
                 CO2IRRecalibration rccIr = new CO2IRRecalibration(CO2IRRecalPhase.CO2_IR_NO_KAL);
 				if(	m_deviceType != DeviceType.INSTOCK_350 &&
+					m_deviceType != DeviceType.IrCO2 && m_deviceType != DeviceType.IrCO2HC && m_deviceType != DeviceType.IrCO2HC408M && m_deviceType != DeviceType.IrCO2HCGB350 &&
 					m_deviceType != DeviceType.BT1000 &&
 					m_deviceType != DeviceType.INSTOCK_350_WINSTEVO &&
 					m_deviceType != DeviceType.INSTOCK_350_RGA)
@@ -4466,6 +4469,7 @@ namespace ElnoRex.Obbera350
 				if(m_bConnected == false)
 					ThrowError(DeviceError.E_NOCOMMPORT);
 				if(	m_deviceType != DeviceType.INSTOCK_350 &&
+					m_deviceType != DeviceType.IrCO2 && m_deviceType != DeviceType.IrCO2HC && m_deviceType != DeviceType.IrCO2HC408M && m_deviceType != DeviceType.IrCO2HCGB350 &&
 					m_deviceType != DeviceType.BT1000 &&
 					m_deviceType != DeviceType.INSTOCK_350_WINSTEVO &&
 					m_deviceType != DeviceType.INSTOCK_350_RGA)
