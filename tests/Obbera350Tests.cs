@@ -103,6 +103,27 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ConfigureReadyWritesTheChangedDeviceNameAndBusAddressToTheBox()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Interface modul = Activate(form, 3580);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                IList pages = (IList)Field(modul, "m_tabPages");
+                ((ListView)Field(pages[1], "m_dataList")).Items[1].Selected = true;   // box CAN 4
+                object device = pages.Cast<object>().Single(p => p.GetType().Name == "TabPageDevice");
+                ((Control)Field(device, "m_textDeviceName")).Text = "Flue gas 4";
+                ((NumericUpDown)Field(device, "m_upDownBusAddress")).Value = 20;
+                ((Button)Field(modul, "m_buttonSave")).PerformClick();
+                var instrument = (ElnoRex.Obbera350.Obbera350)Field(modul, "m_device");
+                instrument.CanID = 4;
+                Assert.That(new object[] { instrument.DeviceName, instrument.BusAddress }, Is.EqualTo(new object[] { "Flue gas 4", 20 }));
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
+
         [TestCase(ProgramType.Basis, 3790)]
         [TestCase(ProgramType.Device, 3590)]
         public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)
