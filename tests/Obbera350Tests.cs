@@ -103,6 +103,27 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ConfigureReadyWritesTheChangedDeviceNameAndBusAddressToTheBox()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Interface modul = Activate(form, 3580);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                IList pages = (IList)Field(modul, "m_tabPages");
+                ((ListView)Field(pages[1], "m_dataList")).Items[1].Selected = true;   // box CAN 4
+                object device = pages.Cast<object>().Single(p => p.GetType().Name == "TabPageDevice");
+                ((Control)Field(device, "m_textDeviceName")).Text = "Flue gas 4";
+                ((NumericUpDown)Field(device, "m_upDownBusAddress")).Value = 20;
+                ((Button)Field(modul, "m_buttonSave")).PerformClick();
+                var instrument = (ElnoRex.Obbera350.Obbera350)Field(modul, "m_device");
+                instrument.CanID = 4;
+                Assert.That(new object[] { instrument.DeviceName, instrument.BusAddress }, Is.EqualTo(new object[] { "Flue gas 4", 20 }));
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
+
         [TestCase(ProgramType.Basis, 3790)]
         [TestCase(ProgramType.Device, 3590)]
         public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)
@@ -178,6 +199,45 @@ namespace Tests
                 Assert.That(Wait(() => table.Items.Count > 1), Is.True);
                 Call(modul, "OnStopClick", modul, EventArgs.Empty);
                 Assert.That(table.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Select(v => v.Text.Replace(',', '.')), Is.EqualTo(new[] { "3.2", "12.0", "180.5", "Natural gas" }));
+            }
+        }
+
+        // the save dialog: the one location the list offers (a new data folder: the noname one), then OK
+        static void SaveToFirstLocation(object sender, EventArgs e)
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+            {
+                if (form is ElnoRex.SearchLocationDialog)
+                {
+                    ((ListView)Field(form, "m_dataListPC")).Items[0].Selected = true;
+                    ((Button)Field(form, "m_buttonOK")).PerformClick();
+                }
+                else
+                    form.Close();
+            }
+        }
+
+        [Test]
+        public void OnlineMeasurementTablesTheBoxValuesAndSavesThemAsMeasurement()
+        {
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Emission))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.OnlineMeasurementObbera350);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ((CheckBox)Field(modul, "m_checkManual")).Checked = true;
+                Call(modul, "OnStartClick", modul, EventArgs.Empty);
+                ListView table = (ListView)Field(((Array)Field(modul, "m_sessions")).GetValue(0), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 1), Is.True);
+                Call(modul, "OnStopClick", modul, EventArgs.Empty);
+                Assert.That(table.Columns.Cast<ColumnHeader>().Skip(1).Select(c => c.Text), Is.EqualTo(new[] { "°C TGas", "ppm CO", "Fuel" }));
+                Assert.That(table.Items[0].SubItems[3].Text, Is.EqualTo("Natural gas"));
+
+                Application.Idle -= CloseMessageBoxes;
+                Application.Idle += SaveToFirstLocation;
+                Call(modul, "OnSaveClick", modul, EventArgs.Empty);
+                Application.Idle -= SaveToFirstLocation;
+                Application.Idle += CloseMessageBoxes;
+                Assert.That(m_database.FillDataSet("SELECT Type FROM Measurement").Tables[0].Rows.Count, Is.EqualTo(1));
             }
         }
 
