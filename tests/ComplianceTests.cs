@@ -241,6 +241,14 @@ namespace Tests
             Assert.That(zeroCO.IsValueInRange, Is.False, "relative against an expected 0: any reading fails");
         }
 
+        // the page's averaging as its timer runs it each second (work, then completion), here on the test's thread
+        private static void Recalculate(object page)
+        {
+            var work = new System.ComponentModel.DoWorkEventArgs(null);
+            Private(page, "WorkerAverageDoWork", null, work);
+            Private(page, "WorkerAverageRunWorkerCompleted", null, new System.ComponentModel.RunWorkerCompletedEventArgs(work.Result, null, false));
+        }
+
         private static object Private(object owner, string name, params object[] args)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -279,15 +287,15 @@ namespace Tests
             _form.ActivateModul((int)Obbera.Modul.ModulIndex.SourceTest);
             object page = Private(_form.ActiveModul, "_tabMeasurement");
             MeasureData data = (MeasureData)Private(page, "_measureData");
+            var worker = (System.ComponentModel.BackgroundWorker)Private(page, "_workerAverage");
+            for (int i = 0; i < 250 && worker.IsBusy; i++) Pump(20); // the averaging that opening started reads the grid: let it end first
             Private(page, "AddRow", "Ramp up", "0:30", "20.90", "0", "0", "0.0", "87.5", "0.95");
             Private(page, "AddRow", "Test", "1:00", "3.00", "100", "50", "10.0", "87.5", "0.95");
             Private(page, "AddRow", "Test", "1:10", "3.20", "101", "50", "10.0", "87.5", "0.95");
-            Private(page, "SetColorsGrid");
-            Pump(300);
+            Recalculate(page);
             Assert.That(data.DecisionO2 + "/" + data.DecisionCO, Is.EqualTo("Yes/Yes"), "the ramp-up row does not count");
             Private(page, "AddRow", "Test", "1:20", "4.00", "110", "50", "10.0", "87.5", "0.95");
-            Private(page, "SetColorsGrid");
-            Pump(300);
+            Recalculate(page);
             Assert.That(data.DecisionO2 + "/" + data.DecisionCO + "/" + data.DecisionNO, Is.EqualTo("No/No/Yes"), "O2 0.6 (17.6 %), CO 6.3 ppm (6.1 %)");
         }
 
