@@ -1,8 +1,9 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
-// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box; its memory holds one location in the
+// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
-// item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it; a box ends zeroing at once.
+// item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
+// With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,6 +20,7 @@ namespace SydaTia.Communication
         private readonly byte[] m_memory = new byte[0x800];
         private readonly List<int> m_locations = new List<int> { LocationAddress };
         private int m_iEnumerated;
+        private readonly Random m_random = new Random();
 
         private Analyser350Link()
         {
@@ -28,7 +30,9 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x2410, 0)] = Encoding.ASCII.GetBytes("obbera 350");
             m_objects[Key(1, 0x5023, 0)] = new byte[] { 4 };
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
-            m_objects[Key(1, 0x2202, 0)] = new byte[] { 1 };
+            m_objects[Key(1, 0x2202, 0)] = new byte[] { 2 };
+            m_objects[Key(1, 0x2202, 3)] = Encoding.ASCII.GetBytes("Fuel");   // last channel of the box: its fuel
+            m_objects[Key(1, 0x3015, 1)] = Encoding.ASCII.GetBytes("Natural gas");
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -61,12 +65,42 @@ namespace SydaTia.Communication
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
                 BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
             }
+            m_objects[Key(7, 0x3200, 0)] = new byte[] { 1 };   // the CO2-IR box (with "configure"): its IR cell
+            m_objects[Key(7, 0x3200, 1)] = new byte[] { 0x17, 130, (byte)'C', (byte)'O', (byte)'2', 0, 0, 0, 0 };
             for (int iBox = 2; iBox <= 3; iBox++)
             {
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
                 m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x38, 0, (byte)'O', (byte)'2', 0, 0, 0, 0, 0 };
                 m_objects[Key(iBox, 0x3201, 1)] = BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f);
+                m_objects[Key(iBox, 0x2202, 1)] = new byte[] { (byte)'O', (byte)'2', 0, 0, 0, 0, 130 };   // the box's own channel list (Maritime): O2 in %vol
+                m_objects[Key(iBox, 0x2201, 0)] = new byte[7];
+                BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f).CopyTo(m_objects[Key(iBox, 0x2201, 0)], 0);
+                m_objects[Key(iBox, 0x2201, 0)][6] = 0xff;   // one decimal
             }
+        }
+
+        /// <summary>The box's actual values (TGas with one decimal, CO, fuel slot), varying a little per reading.</summary>
+        private byte[] Values()
+        {
+            byte[] values = new byte[21];
+            BitConverter.GetBytes(180.4f + (float)m_random.NextDouble()).CopyTo(values, 0);
+            values[6] = 0xff;
+            BitConverter.GetBytes(12f + m_random.Next(3)).CopyTo(values, 7);
+            return values;
+        }
+
+        /// <summary>The bus with "configure": the control unit and one box of each kind the configure pages serve (CAN ids 4 on).</summary>
+        private static byte[] Boxes()
+        {
+            int[] types = { 1043, 1059, 1057, 1065, 1049, 1088, 1136, 1102, 1019, 1093, 1089, 1097, 1000 };
+            byte[] boxes = new byte[2 + 4 * types.Length];
+            BitConverter.GetBytes((short)types.Length).CopyTo(boxes, 0);
+            for (int i = 0; i < types.Length; i++)
+            {
+                BitConverter.GetBytes((short)(i == 0 ? 1 : i + 3)).CopyTo(boxes, 2 + 4 * i);
+                BitConverter.GetBytes((short)types[i]).CopyTo(boxes, 4 + 4 * i);
+            }
+            return boxes;
         }
 
         private static byte[] Long(DateTime time)
@@ -108,6 +142,8 @@ namespace SydaTia.Communication
         {
             if (request[0] == 0x42)
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
+            if (request[0] == 0x81 && IsAttached("configure"))
+                return Ok(Boxes());
             if (request[0] == 0x81)
                 return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x13, 0x04, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x13, 0x04);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
@@ -122,6 +158,13 @@ namespace SydaTia.Communication
                 Select(request[1], request[3] | request[4] << 8, value);
                 return Ok();
             }
+            if ((request[3] | request[4] << 8) == 0x2420 && !m_objects.ContainsKey(lKey))
+                m_objects[lKey] = new[] { request[1] };
+            byte[] phase;
+            if ((request[3] | request[4] << 8) == 0x3244 && m_objects.TryGetValue(lKey, out phase) && phase[0] != 0)
+                phase[0] = (byte)(phase[0] == 1 || phase[0] == 4 ? phase[0] + 1 : 0);   // CO2-IR recalibration: stabilized, then measured
+            if (lKey == Key(1, 0x2201, 0))
+                m_objects[lKey] = Values();
             byte[] data = new byte[4 + iLength];
             byte[] stored;
             if (m_objects.TryGetValue(lKey, out stored))
