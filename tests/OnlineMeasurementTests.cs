@@ -33,6 +33,7 @@ namespace Tests
         public void TearDown()
         {
             Application.Idle -= AnswerDialogs;
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", null);
         }
 
         // the save asks for a location: the first row (a new NONAME location); message boxes are closed
@@ -107,6 +108,26 @@ namespace Tests
             var row = m_database.FillDataSet("SELECT Type, SystemID FROM Measurement").Tables[0].Rows.Cast<System.Data.DataRow>().Single();
             Assert.That(row.ItemArray.Select(Convert.ToString), Is.EqualTo(new[] { "10000", "NONAME" }));
             StringAssert.Contains("% O2", File.ReadAllText(Directory.GetFiles(m_database.Directory, "M*.XML").Single()));
+        }
+
+        [Test]
+        public void OnlineRunOn314IsSavedAsMeasurement()
+        {
+            m_config.IsObbera314 = true;
+            m_config.IsOnline314 = true;
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "314");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Full))
+            {
+                Interface modul = Connect(form, (int)ModulIndex.OnlineMeasurementObbera314);
+                Call(modul, "OnStartClick");
+                ListView table = (ListView)Field(Session(modul), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 2), Is.True);
+                Call(modul, "OnStopClick");
+                Assert.That(table.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).Distinct().Count(), Is.GreaterThan(1));
+                Assert.That(table.Columns.Cast<ColumnHeader>().Skip(1).Select(c => c.Text), Is.EqualTo(new[] { "mbar p", "°C T" }));
+                Call(modul, "OnSaveClick");
+            }
+            Assert.That(m_database.FillDataSet("SELECT Type FROM Measurement").Tables[0].Rows.Count, Is.EqualTo(1));
         }
 
         [Test]

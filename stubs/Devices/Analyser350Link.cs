@@ -3,6 +3,7 @@
 // device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
+// As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), varying a little per reading.
 // With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address.
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,8 @@ namespace SydaTia.Communication
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
                 BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
             }
+            m_objects[Key(1, 0x4201, 1)] = Encoding.ASCII.GetBytes("p");   // the 314's online channel names
+            m_objects[Key(1, 0x4201, 2)] = Encoding.ASCII.GetBytes("T");
             m_objects[Key(7, 0x3200, 0)] = new byte[] { 1 };   // the CO2-IR box (with "configure"): its IR cell
             m_objects[Key(7, 0x3200, 1)] = new byte[] { 0x17, 130, (byte)'C', (byte)'O', (byte)'2', 0, 0, 0, 0 };
             for (int iBox = 2; iBox <= 3; iBox++)
@@ -87,6 +90,18 @@ namespace SydaTia.Communication
             values[6] = 0xff;
             BitConverter.GetBytes(12f + m_random.Next(3)).CopyTo(values, 7);
             return values;
+        }
+
+        /// <summary>The 314's online measured value (OC object): count, or value, unit (314 ids: mbar, °C) and one decimal.</summary>
+        private byte[] Value314(int iSubIndex)
+        {
+            if (iSubIndex == 0)
+                return BitConverter.GetBytes((short)2);
+            byte[] value = new byte[7];
+            BitConverter.GetBytes((iSubIndex == 1 ? 21.5f : 19.8f) + (float)m_random.NextDouble() / 2).CopyTo(value, 0);
+            value[4] = (byte)(iSubIndex == 1 ? 21 : 1);
+            value[6] = 0xff;
+            return value;
         }
 
         /// <summary>The bus with "configure": the control unit and one box of each kind the configure pages serve (CAN ids 4 on).</summary>
@@ -163,6 +178,8 @@ namespace SydaTia.Communication
             byte[] phase;
             if ((request[3] | request[4] << 8) == 0x3244 && m_objects.TryGetValue(lKey, out phase) && phase[0] != 0)
                 phase[0] = (byte)(phase[0] == 1 || phase[0] == 4 ? phase[0] + 1 : 0);   // CO2-IR recalibration: stabilized, then measured
+            if (IsAttached("314") && (request[3] | request[4] << 8) == 0x2200)
+                m_objects[lKey] = Value314(request[5]);
             if (lKey == Key(1, 0x2201, 0))
                 m_objects[lKey] = Values();
             byte[] data = new byte[4 + iLength];

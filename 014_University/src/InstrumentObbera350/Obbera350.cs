@@ -1621,6 +1621,15 @@ namespace ElnoRex.Obbera350
 						m_deviceType == DeviceType.MESSBOX_311 ||
 						m_deviceType == DeviceType.MESSBOX_350)
 						continue;
+					if(m_deviceType == DeviceType.INSTOCK_314)
+					{
+						// the 314 has no channel info: its channels are the OC measured values (unit, name as the 454's OCEXT)
+						messbox.NumOnlineChannels = System.BitConverter.ToInt16(SimpleCANGet(OPCodeCAN350.OBBERA_OCMEASVAL,2),0);
+						for(int j = 0; j < messbox.NumOnlineChannels; j++)
+							alChannels.Add(Unit.GetText314(SimpleCANGet(OPCodeCAN350.OBBERA_OCMEASVAL,7,j + 1)[4]) + " " +
+								ElnoRex.Codepage.AsciiToString(SimpleCANGet(OPCodeCAN350.OBBERA_OCEXT,5,j + 1),m_iCodepage).Trim());
+						continue;
+					}
 					MessboxChannel[] channels = ReadOnlineConfigurationMessbox();
 					foreach(MessboxChannel channel in channels)
 						alChannels.Add((ElnoRex.Unit.GetUnitName(channel.Unit.ToString()) + " " + channel.Name).Trim() +
