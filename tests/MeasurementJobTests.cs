@@ -221,5 +221,45 @@ namespace Tests
             StringAssert.Contains("Meier", File.ReadAllText(pdf + ".txt"));   // a customer field
             StringAssert.Contains("% O2", File.ReadAllText(pdf + ".txt"));    // the values table
         }
+
+        [Test]
+        public void ShortAnalysisRunsEMonAnalysisAndFillsTheFields()
+        {
+            m_form.Dispose();   // the energy-monitor tabs stand in the flue-gas program for types 910-999
+            DateTime start = new DateTime(2024, 1, 9);
+            XmlProtocol protocol = new XmlProtocol("obbera 175", start, start.AddMinutes(120), null);
+            protocol.AddChannel("Flow", "m3/h", -1);
+            for (int i = 0; i < 120; i++)
+                protocol.AddValues(start.AddMinutes(i), new[] { i % 2 == 0 ? 1f : 2f });
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", "3");
+            fields.AddField("SystemID", "1");
+            fields.AddField("Type", "922");
+            fields.AddField("MeasureTime", start.ToString("G"));
+            fields.AddField("EndTime", start.AddMinutes(120).ToString("G"));
+            new Measurement(m_database).Insert(fields, protocol.FinalizeString());
+            m_form = Quiet.MainForm(m_database, ProgramType.ptFlueGas);
+            Obbera.Modul.Interface view = m_form.Moduls.First(m => m.GetIndex() == 230);
+            view.SetActualMeasurement("3");
+            Timer timer = new Timer { Interval = 100 };   // a new folder lacks the energy-monitor templates: OK, and Yes to make them
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                Button button = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(b => b.Text == "OK" || b.Text == "Yes");
+                button?.PerformClick();
+            };
+            using (timer)
+            {
+                timer.Start();
+                Assert.IsTrue(m_form.ActivateModul(230));
+                object analysis = Field<System.Collections.ArrayList>(view, "m_arrayTabPages").Cast<object>().Single(t => t.GetType().Name == "TabPageBasisAnalysis");
+                Click(analysis, "OnButtonAnalysis");
+            }
+            fields = new FieldList();
+            new Measurement(m_database).GetApplicationData("3", fields);
+            Assert.AreEqual("1", fields.GetField("EMonShortAnalysis"));
+            Assert.AreEqual("120", fields.GetField("AnzahlMesswerte"));
+            StringAssert.StartsWith("1", fields.GetField("MittlererVolumenStrom"));   // 1.50 in the current culture
+        }
     }
 }
