@@ -67,6 +67,14 @@ namespace SydaTia.Communication
             }
             m_objects[Key(7, 0x3200, 0)] = new byte[] { 1 };   // the CO2-IR box (with "configure"): its IR cell
             m_objects[Key(7, 0x3200, 1)] = new byte[] { 0x17, 130, (byte)'C', (byte)'O', (byte)'2', 0, 0, 0, 0 };
+            foreach (int iBox in new[] { 5, 9, 11, 13, 14 })   // the flue gas boxes (with "configure"): a CO cell, cut-off 4000 of 10000 ppm
+            {
+                m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
+                m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x0b, 131, (byte)'C', (byte)'O', 0, 0, 0, 0, 0 };
+                m_objects[Key(iBox, 0x3203, 1)] = new byte[8];
+                BitConverter.GetBytes(4000f).CopyTo(m_objects[Key(iBox, 0x3203, 1)], 0);
+                BitConverter.GetBytes(10000f).CopyTo(m_objects[Key(iBox, 0x3203, 1)], 4);
+            }
             for (int iBox = 2; iBox <= 3; iBox++)
             {
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
@@ -92,7 +100,7 @@ namespace SydaTia.Communication
         /// <summary>The bus with "configure": the control unit and one box of each kind the configure pages serve (CAN ids 4 on).</summary>
         private static byte[] Boxes()
         {
-            int[] types = { 1043, 1059, 1057, 1065, 1049, 1088, 1136, 1102, 1019, 1093, 1089, 1097, 1000 };
+            int[] types = { 1008, 1059, 350, 1065, 1049, 1088, 350, 1102, 350, 1093, 350, 350, 1000 };   // CAN 1 the control unit; 350 the flue gas box (the driver's INSTOCK_350)
             byte[] boxes = new byte[2 + 4 * types.Length];
             BitConverter.GetBytes((short)types.Length).CopyTo(boxes, 0);
             for (int i = 0; i < types.Length; i++)
@@ -145,7 +153,7 @@ namespace SydaTia.Communication
             if (request[0] == 0x81 && IsAttached("configure"))
                 return Ok(Boxes());
             if (request[0] == 0x81)
-                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x13, 0x04, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x13, 0x04);
+                return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x5e, 0x01, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x5e, 0x01);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
             long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);
