@@ -124,6 +124,28 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ConfigureReadyWritesTheChangedCutOffToTheFlueGasBox()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Interface modul = Activate(form, 3580);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                IList pages = (IList)Field(modul, "m_tabPages");
+                ((ListView)Field(pages[1], "m_dataList")).Items[2].Selected = true;   // box CAN 5, the 350 (OBBERA350 of the cut-off page)
+                var cutOff = pages.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().Single(p => p.GetType().Name == "TabPageCutOff");
+                ((Infragistics.Win.UltraWinTabControl.UltraTabControl)Field(modul, "m_tabControl")).SelectedTab = cutOff;
+                Assert.That(Wait(() => ((Control)Field(cutOff, "m_entryMask")).Controls.OfType<NumericUpDown>().Any()), Is.True);
+                ((Control)Field(cutOff, "m_entryMask")).Controls.OfType<NumericUpDown>().Single().Value = 3500;
+                ((Button)Field(modul, "m_buttonSave")).PerformClick();
+                var instrument = (ElnoRex.Obbera350.Obbera350)Field(modul, "m_device");
+                instrument.CanID = 5;
+                Assert.That(instrument.GetSensorData()[0].ActualValue, Is.EqualTo(3500f));
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
+
         [TestCase(ProgramType.Basis, 3790)]
         [TestCase(ProgramType.Device, 3590)]
         public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)
