@@ -292,6 +292,24 @@ namespace Tests
         }
 
         [Test]
+        public void Configure330ClockShowsTheSynchronizedInstrumentTime()
+        {
+            new Config(m_database).IsObbera330 = true;
+            using (MainForm form = new MainForm(m_database, ProgramType.Obbera330))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                SelectTab(form, "Clock");
+                Named<Button>(form, "Synchronize").PerformClick();
+                var info = All(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Single(i => i.Visible);
+                WaitFor(() => info.Text == "Clock ok");
+                Assert.That(info.Image, Is.Not.Null);
+                Assert.That(All(form.ModulPanel).OfType<Label>().Any(l => l.Visible && l.Text == "?"), Is.False);
+            }
+        }
+
+        [Test]
         public void Configure320RefusesACutOffOutOfTheSensorsRange()
         {
             new Config(m_database).IsObbera320 = true;
