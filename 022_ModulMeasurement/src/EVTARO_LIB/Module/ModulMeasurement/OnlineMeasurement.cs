@@ -259,9 +259,9 @@ namespace Obbera.Modul.Measurement
 			Cursor.Current = Cursors.WaitCursor;
 
 			Bitmap bmUp = (Bitmap)m_rm.GetObject("Up16.Bitmap");
-			bmUp?.MakeTransparent(bmUp.GetPixel(0,0));
+			bmUp.MakeTransparent(bmUp.GetPixel(0,0));
 			Bitmap bmDown = (Bitmap)m_rm.GetObject("Down16.Bitmap");
-			bmDown?.MakeTransparent(bmDown.GetPixel(0,0));
+			bmDown.MakeTransparent(bmDown.GetPixel(0,0));
 
 			m_ribbonGroupSessions = new RibbonGroup("RibbonGroupOnlineSessions."+m_iDevice.ToString());
 			m_ribbonGroupSessions.Caption = Localize.GetText(m_rm, "Group.Sessions.Text");
@@ -304,7 +304,7 @@ namespace Obbera.Modul.Measurement
 			for (int i = 0; i < m_buttonSession.Length; i++)
 			{
 				Bitmap bm = (Bitmap)m_rm.GetObject("Session" + (i+1).ToString() + ".Bitmap");
-				bm?.MakeTransparent(bm.GetPixel(0,0));
+				bm.MakeTransparent(bm.GetPixel(0,0));
 
 				m_buttonSession[i] = new StateButtonTool("ButtonOnlineSession." + i.ToString() + "." + (m_iDevice).ToString());
 				m_buttonSession[i].InstanceProps.AppearancesSmall.Appearance.Image = bm; 
@@ -3049,7 +3049,7 @@ namespace Obbera.Modul.Measurement
 
 			if (b != null)
 			{
-				b?.MakeTransparent(b.GetPixel(0,0));
+				b.MakeTransparent(b.GetPixel(0,0));
 				m_pictureBox.Image = b;
 				m_pictureBox.Show();
 			}
