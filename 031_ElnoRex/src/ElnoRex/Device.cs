@@ -1,5 +1,8 @@
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SydaTia.Log;
@@ -43,9 +46,11 @@ namespace ElnoRex
                 LogMessage(this, new LogEventArgs(logType, iNumber, strText));
         }
 
+        /// <summary>Throws the error with its plain text from ElnoRex.resx ("DeviceError." + its first name + ".Text").</summary>
         public void ThrowError(DeviceError deviceError)
         {
-            ThrowError(deviceError, deviceError.ToString());
+            string name = typeof(DeviceError).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => (DeviceError)f.GetValue(null) == deviceError).Name;
+            ThrowError(deviceError, SydaTia.Localize.GetText(new ResourceManager("ElnoRex.ElnoRex", typeof(Device).Assembly), "DeviceError." + name + ".Text"));
         }
 
         public virtual void ThrowError(DeviceError deviceError, string strDescription)
