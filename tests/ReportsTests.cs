@@ -98,7 +98,7 @@ namespace Tests
                 OnNextDialog(f =>
                 {
                     TreeView tree = Find<TreeView>(f);
-                    tree.SelectedNode = tree.Nodes.Find("CustomerLastname", true)[0];
+                    tree.SelectedNode = tree.Nodes.Find("CustomerLastName", true)[0];
                     ((Button)f.AcceptButton).PerformClick();
                 });
                 Call(modul, "OnDataFieldClicked", modul, EventArgs.Empty);
@@ -107,10 +107,10 @@ namespace Tests
                 TReport reopened = new TReport(database);
                 Assert.That(reopened.ReadTemplate("MeasureData.10000", ReportType.PrintReport, ProgramType.ObberaComSoft), Is.True);
                 Assert.That(reopened.ReportFields.Count, Is.EqualTo(before + 2));
-                Assert.That(reopened.ReportFields.Cast<TReportField>().Select(x => x.Text), Does.Contain("Checked by the service").And.Contain("CustomerLastname"));
+                Assert.That(reopened.ReportFields.Cast<TReportField>().Select(x => x.Text), Does.Contain("Checked by the service").And.Contain("CustomerLastName"));
 
                 FieldList data = new FieldList();
-                data.AddField("CustomerLastname", "Miller");
+                data.AddField("CustomerLastName", "Miller");
                 string pdf = Path.Combine(folder, "report.pdf");
                 new PDFWriter(reopened).SavePDF(new[] { data }, null, pdf);
                 Assert.That(File.ReadAllBytes(pdf).Take(5), Is.EqualTo(new[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' }));
