@@ -16,6 +16,7 @@ using Obbera.Modul.HeatingSystem;
 namespace Obbera.Modul.HeatingSystem
 {
     using Customer = DalmeRex.Customer;
+    using UnitConversion = ElnoRex.UnitConversion;
     internal class SystemMask : Panel
     {
         #region Member
@@ -77,13 +78,13 @@ namespace Obbera.Modul.HeatingSystem
         private TButtonX m_buttonApply;
         private TButtonX m_buttonCopyFrom;
 
-        private Units m_unitsTemp;
-        private Units m_unitsLength;
-        private Units m_unitsArea;
-        private Units m_unitsPressure;
-        private Units m_unitsAltitude;
-        private Units m_unitsRefrigerant;
-        private Units m_unitsOilAmount;
+        private UnitConversion.Units m_unitsTemp;
+        private UnitConversion.Units m_unitsLength;
+        private UnitConversion.Units m_unitsArea;
+        private UnitConversion.Units m_unitsPressure;
+        private UnitConversion.Units m_unitsAltitude;
+        private UnitConversion.Units m_unitsRefrigerant;
+        private UnitConversion.Units m_unitsOilAmount;
 
         private float fMinDim;
         private float fMaxDim = (float)99.99;
@@ -142,97 +143,97 @@ namespace Obbera.Modul.HeatingSystem
             String strTemp = config.PreferedTemperature;
             if (strTemp == "1")
             {
-                m_unitsTemp = Units.TemperatureF;
+                m_unitsTemp = UnitConversion.Units.TemperatureF;
             }
             else
             {
-                m_unitsTemp = Units.TemperatureC;
+                m_unitsTemp = UnitConversion.Units.TemperatureC;
             }
 
             String strAltitude = config.PreferedAltitude;
             if (strAltitude == "1")
             {
-                m_unitsAltitude = Units.AltitudeFt;
+                m_unitsAltitude = UnitConversion.Units.AltitudeFt;
             }
             else
             {
-                m_unitsAltitude = Units.AltitudeM;
+                m_unitsAltitude = UnitConversion.Units.AltitudeM;
             }
 
             String strRefrigerant = config.PreferedRefrigerant;
-            m_unitsRefrigerant = Units.KoolRefrigerantPound;
+            m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantPound;
             if (strRefrigerant == "1")
             {
-                m_unitsRefrigerant = Units.KoolRefrigerantKilogram;
+                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantKilogram;
             }
             if (strRefrigerant == "2")
             {
-                m_unitsRefrigerant = Units.KoolRefrigerantOunces;
+                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantOunces;
             }
             if (strRefrigerant == "3")
             {
-                m_unitsRefrigerant = Units.KoolRefrigerantGram;
+                m_unitsRefrigerant = UnitConversion.Units.KoolRefrigerantGram;
             }
 
             String strOilAmount = config.PreferedOilAmount;
             if (strOilAmount == "1")
             {
-                m_unitsOilAmount = Units.KoolOilAmount;
+                m_unitsOilAmount = UnitConversion.Units.KoolOilAmount;
             }
             else
             {
-                m_unitsOilAmount = Units.KoolOilAmountPound;
+                m_unitsOilAmount = UnitConversion.Units.KoolOilAmountPound;
             }
 
             String strLength = config.PreferedLength;
             if (strLength == "1")
             {
-                m_unitsLength = Units.LengthIN;
-                m_unitsArea = Units.AreaYD;
+                m_unitsLength = UnitConversion.Units.LengthIN;
+                m_unitsArea = UnitConversion.Units.AreaYD;
             }
             else if (strLength == "2")
             {
-                m_unitsLength = Units.LengthInch;
-                m_unitsArea = Units.AreaInch;
+                m_unitsLength = UnitConversion.Units.LengthInch;
+                m_unitsArea = UnitConversion.Units.AreaInch;
             }
             else
             {
-                m_unitsLength = Units.LengthMM;
-                m_unitsArea = Units.AreaCM;
+                m_unitsLength = UnitConversion.Units.LengthMM;
+                m_unitsArea = UnitConversion.Units.AreaCM;
             }
 
             String strPressure = config.PreferedPressure;
             if (strPressure == "1")
             {
-                m_unitsPressure = Units.PressureHPa;
+                m_unitsPressure = UnitConversion.Units.PressureHPa;
             }
             else if (strPressure == "2")
             {
-                m_unitsPressure = Units.PressureMBar;
+                m_unitsPressure = UnitConversion.Units.PressureMBar;
             }
             else if (strPressure == "3")
             {
-                m_unitsPressure = Units.PressureOzPerSqIn;
+                m_unitsPressure = UnitConversion.Units.PressureOzPerSqIn;
             }
             else if (strPressure == "4")
             {
-                m_unitsPressure = Units.PressurePsi;
+                m_unitsPressure = UnitConversion.Units.PressurePsi;
             }
             else if (strPressure == "5")
             {
-                m_unitsPressure = Units.PressureHg;
+                m_unitsPressure = UnitConversion.Units.PressureHg;
             }
             else if (strPressure == "6")
             {
-                m_unitsPressure = Units.PressureHgInch;
+                m_unitsPressure = UnitConversion.Units.PressureHgInch;
             }
             else if (strPressure == "7")
             {
-                m_unitsPressure = Units.PressureAtm;
+                m_unitsPressure = UnitConversion.Units.PressureAtm;
             }
             else
             {
-                m_unitsPressure = Units.PressureKPa;
+                m_unitsPressure = UnitConversion.Units.PressureKPa;
             }
 
             CreateTabControl();

@@ -116,7 +116,7 @@ namespace DalmeRex
 		public bool IsOnline314 { get { return GetBool("IsOnline314", false); } set { SetBool("IsOnline314", value); } }
 		public bool IsLogger { get { return GetBool("IsLogger", false); } set { SetBool("IsLogger", value); } }
 		public bool IsPDA { get { return GetBool("IsPDA", false); } set { SetBool("IsPDA", value); } }
-		public bool IsDemo { get { return GetBool("IsDemo", false); } set { SetBool("IsDemo", value); } }
+		public bool IsDemo { get { return GetBool("IsDemo", true); } set { SetBool("IsDemo", value); } }
 		public bool IsDemoMobile { get { return GetBool("IsDemoMobile", true); } set { SetBool("IsDemoMobile", value); } }
 		public bool IsAdmin { get { return GetBool("IsAdmin", true); } set { SetBool("IsAdmin", value); } }
 		public bool IsCustomerManagement { get { return GetBool("IsCustomerManagement", true); } set { SetBool("IsCustomerManagement", value); } }

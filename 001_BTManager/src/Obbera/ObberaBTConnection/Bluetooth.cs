@@ -7,6 +7,7 @@ using System.Windows.Forms;
 namespace Obbera.Bluetooth
 {
     using Instrument = ElnoRex;
+    using Base = SydaTia;
     public class BTManager : System.Windows.Forms.Form
     {
         private const short CYCLES_TO_WAIT_FOR_CONNECTION   = 10;
@@ -222,7 +223,7 @@ namespace Obbera.Bluetooth
             }
             string filename = args [3];
             ConnectionDataFile = filename.Trim (new Char [] { '"' });
-            TextLogger.LogInfo("reading saved connection file: " + ConnectionDataFile);
+            Base.Log.TextLogger.LogInfo("reading saved connection file: " + ConnectionDataFile);
             
             PersistentInformation <ConnectInfo> bluetoothConnectInfo = new PersistentInformation<ConnectInfo> (ConnectionDataFile);
             ConnectInfo ci = bluetoothConnectInfo.GetInformation ();
@@ -250,11 +251,11 @@ namespace Obbera.Bluetooth
                 {
                     if (this.m_bluetoothInstrument == ci.BTInstrument)
                     {
-                        TextLogger.LogInfo("Trying to connect to the saved bluetooth device:");
-                        TextLogger.LogInfo("    Address   : " + ci.BTAddress);
-                        TextLogger.LogInfo("    Instrument: " + Convert.ToString (ci.BTInstrument));
-                        TextLogger.LogInfo("    Radio     : " + ci.RadioName);
-                        TextLogger.LogInfo("    Service   : " + Convert.ToString (ci.Service));
+                        Base.Log.TextLogger.LogInfo("Trying to connect to the saved bluetooth device:");
+                        Base.Log.TextLogger.LogInfo("    Address   : " + ci.BTAddress);
+                        Base.Log.TextLogger.LogInfo("    Instrument: " + Convert.ToString (ci.BTInstrument));
+                        Base.Log.TextLogger.LogInfo("    Radio     : " + ci.RadioName);
+                        Base.Log.TextLogger.LogInfo("    Service   : " + Convert.ToString (ci.Service));
 
                         // Get the Radio, if the radio is wrong the connect will fail! 
                         wcl.wclBluetoothRadios radios = new wcl.wclBluetoothRadios ();
@@ -268,7 +269,7 @@ namespace Obbera.Bluetooth
                             radio.GetName (ref radioname);
                             if (radioname == ci.RadioName)
                             {
-                                TextLogger.LogInfo("radio found");
+                                Base.Log.TextLogger.LogInfo("radio found");
                                 m_client.BluetoothParams.Radio = radio;
                                 break;
                             }
@@ -286,12 +287,12 @@ namespace Obbera.Bluetooth
                             device.Address = ci.BTAddress;
                             wcl.wclBluetoothServices services = new wcl.wclBluetoothServices ();
                             string stack = GetBtStackName(m_client);
-                            TextLogger.LogInfo("====== BT-Stack: " + stack);
+                            Base.Log.TextLogger.LogInfo("====== BT-Stack: " + stack);
                             int res = device.EnumServices (m_client.BluetoothParams.Radio, services, null);
-                            TextLogger.LogInfo(String.Format("Device.EnumServices found {0} services.", services.Count));
+                            Base.Log.TextLogger.LogInfo(String.Format("Device.EnumServices found {0} services.", services.Count));
                             if ((res == wcl.wclErrors.WCL_E_SUCCESS) && (services.Count > 0))
                             {
-                                TextLogger.LogInfo("Trying to connect");
+                                Base.Log.TextLogger.LogInfo("Trying to connect");
 
                                 m_client.BluetoothParams.Address = ci.BTAddress;
                                 m_client.BluetoothParams.Service = ci.Service;
@@ -300,12 +301,12 @@ namespace Obbera.Bluetooth
                                 res = m_client.Connect ();
                                 if (res == wcl.wclErrors.WCL_E_SUCCESS)
                                 {
-                                    TextLogger.LogInfo("connection successful");
+                                    Base.Log.TextLogger.LogInfo("connection successful");
                                     connectSuccess = true;
                                 }
                                 else
                                 {
-                                    TextLogger.LogError("connection failed with retval " + Convert.ToString (res));
+                                    Base.Log.TextLogger.LogError("connection failed with retval " + Convert.ToString (res));
                                     connectSuccess = false;
                                 }
                             }
@@ -321,22 +322,22 @@ namespace Obbera.Bluetooth
             }
             catch (Exception e)
             {
-                TextLogger.LogError("Automatic connection failed: " + e.Message);
-                TextLogger.LogInfo("-------------------------------------------------------------------------");
-                TextLogger.LogInfo(e.StackTrace);
-                TextLogger.LogInfo("-------------------------------------------------------------------------");
+                Base.Log.TextLogger.LogError("Automatic connection failed: " + e.Message);
+                Base.Log.TextLogger.LogInfo("-------------------------------------------------------------------------");
+                Base.Log.TextLogger.LogInfo(e.StackTrace);
+                Base.Log.TextLogger.LogInfo("-------------------------------------------------------------------------");
                 connectSuccess = false;
             }
             if (restartDevice)
             {
-                TextLogger.LogInfo("Device is restarting, throw an error.");
+                Base.Log.TextLogger.LogInfo("Device is restarting, throw an error.");
                 throw new BluetoothException(BluetoothError.None, "Restarting");
             }
             if (!connectSuccess)
             {
                 if (dialog.ShowDialog () != DialogResult.OK)
                 {
-                    TextLogger.LogInfo("BTWizard Dialog canceled.");
+                    Base.Log.TextLogger.LogInfo("BTWizard Dialog canceled.");
                     FreeResources ();
                     throw new BluetoothException (BluetoothError.DialogClosed, "ShowDialog failed");
                 }
@@ -345,13 +346,13 @@ namespace Obbera.Bluetooth
 
             if (!connectSuccess)
             {
-                TextLogger.LogInfo("No Automatic Connect.");
+                Base.Log.TextLogger.LogInfo("No Automatic Connect.");
                 m_uiAddress     = dialog.Address;
                 m_client        = dialog.BluetoothClient;
             }
 
             //open namedpipes with the desktop application
-            TextLogger.LogInfo("Trying to open the named pipe");
+            Base.Log.TextLogger.LogInfo("Trying to open the named pipe");
             string  pipename = "\\\\.\\pipe\\TESTOBLUETOOTH";
 
             uint iLength = 4096;
@@ -361,7 +362,7 @@ namespace Obbera.Bluetooth
             {
                 int i2 = GetLastError ();
                 FreeResources ();
-                TextLogger.LogError("CreateNamedPipe failed with LastError " + Convert.ToString (i2));
+                Base.Log.TextLogger.LogError("CreateNamedPipe failed with LastError " + Convert.ToString (i2));
                 throw new BluetoothException (BluetoothError.CreateNamedPipeFailed, "CreateNamedPipe failed with error code " + Convert.ToString (i2));
             }else
             {
@@ -369,7 +370,7 @@ namespace Obbera.Bluetooth
                 if (ConnectNamedPipe (m_hFile, System.IntPtr.Zero)  == 0)
                 {
                     int i2 = GetLastError ();
-                    TextLogger.LogError("ConnectNamedPipe failed with LastError " + Convert.ToString (i2));
+                    Base.Log.TextLogger.LogError("ConnectNamedPipe failed with LastError " + Convert.ToString (i2));
                     if (i2 != 535)
                     {
                         // ERROR_PIPE_CONNECTED, the pipe is already connected, but we do not care about that
@@ -383,7 +384,7 @@ namespace Obbera.Bluetooth
             m_client.OnData         += new wcl.wclDataEventHandler (OnDataReceived);
             m_client.OnDisconnect   += new EventHandler (OnDisconnect);
            
-            TextLogger.LogInfo("Start read thread.");
+            Base.Log.TextLogger.LogInfo("Start read thread.");
             m_bWaitForData = false;
             m_timeLastContactToBluetoothDevice = DateTime.Now;
             m_rxThread = new System.Threading.Thread (new System.Threading.ThreadStart (this.ReceiveThread));
@@ -423,10 +424,10 @@ namespace Obbera.Bluetooth
                     System.Threading.Thread.Sleep(10);
                     if (m_timeLastContactToBluetoothDevice.AddMilliseconds(m_iTimeoutInMilliSec) < DateTime.Now)
                     {
-                        TextLogger.LogInfo("BT Timeout. Bytes received " + m_data.Count.ToString() + " Timeout " + m_iTimeoutInMilliSec.ToString());
+                        Base.Log.TextLogger.LogInfo("BT Timeout. Bytes received " + m_data.Count.ToString() + " Timeout " + m_iTimeoutInMilliSec.ToString());
                         if (m_data.Count == 0 && m_bRetryingTransmissionToDevice == false)
                         {
-                            TextLogger.LogInfo("***** Resend data *****");
+                            Base.Log.TextLogger.LogInfo("***** Resend data *****");
                             m_data.Clear();
                             m_bRetryingTransmissionToDevice = true;
                             // send a command to resend the last command                        
@@ -436,7 +437,7 @@ namespace Obbera.Bluetooth
                         else
                         {
                             //now we give up, tell our dll that this transmissions failed
-                            TextLogger.LogInfo("***** stopping BTManager due to timeout *****");
+                            Base.Log.TextLogger.LogInfo("***** stopping BTManager due to timeout *****");
                             m_data.Clear();
                             m_data.Add(0xFF);
                             WriteDataIntoPipe();
@@ -472,7 +473,7 @@ namespace Obbera.Bluetooth
 
                                 if (log != null)
                                     closingmsg = "called from Bluetooth.cs method Close()";
-                                TextLogger.LogInfo("Bluetooth.cs method Close() called from EE");
+                                Base.Log.TextLogger.LogInfo("Bluetooth.cs method Close() called from EE");
                                 this.Close ();
                                 threadloop = false;                  
                                 break;
@@ -480,7 +481,7 @@ namespace Obbera.Bluetooth
                             case 2: // 2 bytes, this is not send to the device 
                                     //          it is the internal BTManager command and will be repsponded immediatly
                                     //          the command is to get the CAN-ID from BTManager
-                                TextLogger.LogInfo("  received 2 bytes, this is an internal BtManager command to get the CAN ID. returning CAN ID " + m_uiAddress.ToString());
+                                Base.Log.TextLogger.LogInfo("  received 2 bytes, this is an internal BtManager command to get the CAN ID. returning CAN ID " + m_uiAddress.ToString());
                                 m_data.Clear ();
                                 m_data.Add((byte) m_uiAddress);
                                 m_data.Add(0);
@@ -492,7 +493,7 @@ namespace Obbera.Bluetooth
                             default:    // data that go to the instrument                               
                                 SetTimeOut (uBytesRead);
                                 m_data.Clear ();                            
-                                TextLogger.LogInfo("BluetoothInstrument: " + m_bluetoothInstrument.ToString());
+                                Base.Log.TextLogger.LogInfo("BluetoothInstrument: " + m_bluetoothInstrument.ToString());
                                 m_bWaitForData = true;
                                 // write data into bluetooth                            
                                 m_bObbera350_2001_MB = false;
@@ -502,11 +503,11 @@ namespace Obbera.Bluetooth
                                 iError = m_client.Write (m_lpBuffer, uBytesRead);
                                 if (iError == 0)
                                 {
-                                    TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device without problems");
+                                    Base.Log.TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device without problems");
                                 }
                                 else
                                 {
-                                    TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device returned " + wcl.wclErrors.wclGetErrorMessage (iError));
+                                    Base.Log.TextLogger.LogInfo("writing " + uBytesRead + " bytes to bluetooth device returned " + wcl.wclErrors.wclGetErrorMessage (iError));
                                 } 
                                 break;
                         }
@@ -518,12 +519,12 @@ namespace Obbera.Bluetooth
                         {
                             //Client is still connecting, wait a little                         
                             iCount++;
-                            TextLogger.LogInfo("BT Device still connecting, wait. Count: " + iCount);
+                            Base.Log.TextLogger.LogInfo("BT Device still connecting, wait. Count: " + iCount);
                             System.Threading.Thread.Sleep (100);
                         }
                         else
                         {
-                            TextLogger.LogError(string.Format("BT Device not connected ({0}), closing!", m_client.State));
+                            Base.Log.TextLogger.LogError(string.Format("BT Device not connected ({0}), closing!", m_client.State));
                             m_data.Add(0xFF);
                             WriteDataIntoPipe();
                             DeleteConnectionCache();
@@ -543,7 +544,7 @@ namespace Obbera.Bluetooth
             {
                 logInfo += String.Format("{0:X02} ", m_lpBuffer[i]);
             }
-            TextLogger.LogInfo(logInfo);
+            Base.Log.TextLogger.LogInfo(logInfo);
             return logInfo;
         }
 
@@ -574,7 +575,7 @@ namespace Obbera.Bluetooth
                         if (((m_bluetoothInstrument & ElnoRex.BluetoothInstrument.Obbera350_2010_CU) != 0) ||
                             ((m_bluetoothInstrument & ElnoRex.BluetoothInstrument.Obbera350_2010_MB) != 0))
                         {
-                            TextLogger.LogInfo("Command with short w: 350_2010_SetCanID");
+                            Base.Log.TextLogger.LogInfo("Command with short w: 350_2010_SetCanID");
                             Timeout = 5000;
                         }
                         break;
@@ -585,7 +586,7 @@ namespace Obbera.Bluetooth
                     case 0x290B:
                     case 0x290D:
                         int commandTimeoutSec = 120;
-                        TextLogger.LogInfo("Command with long timeout of " + commandTimeoutSec.ToString() + " sec");
+                        Base.Log.TextLogger.LogInfo("Command with long timeout of " + commandTimeoutSec.ToString() + " sec");
                         Timeout = commandTimeoutSec * 1000;
                         break;
 
@@ -612,7 +613,7 @@ namespace Obbera.Bluetooth
         #region Resources
         private void FreeResources ()
         {
-            TextLogger.LogInfo("FreeResources called");
+            Base.Log.TextLogger.LogInfo("FreeResources called");
                 if (m_bUnload) return;
                 m_bUnload = true;
 
@@ -624,7 +625,7 @@ namespace Obbera.Bluetooth
                 }
                 if ((m_hFile > 0) && (m_bIsDisconnected==false))
                 {
-                    TextLogger.LogInfo("Close named pipe");
+                    Base.Log.TextLogger.LogInfo("Close named pipe");
                     CloseHandle(m_hFile);
                 }
 
@@ -634,13 +635,13 @@ namespace Obbera.Bluetooth
                 {
                     try
                     {
-                        TextLogger.LogInfo("Disconnecting client");
+                        Base.Log.TextLogger.LogInfo("Disconnecting client");
                         m_client.Disconnect();
-                        TextLogger.LogInfo("Disconnected client");
+                        Base.Log.TextLogger.LogInfo("Disconnected client");
                     }
                     catch(Exception ex)
                     {
-                        TextLogger.LogError(SydaTia.Format.Exception(ex));
+                        Base.Log.TextLogger.LogError(Base.Format.Exception(ex));
                     }
                 }
                 
@@ -648,17 +649,17 @@ namespace Obbera.Bluetooth
                 {
                     try
                     {
-                        TextLogger.LogInfo("Unloading WCL API");
+                        Base.Log.TextLogger.LogInfo("Unloading WCL API");
                         m_wclAPI.Unload ();
-                        TextLogger.LogInfo("Unloaded WCL API");
+                        Base.Log.TextLogger.LogInfo("Unloaded WCL API");
                     }
                     catch(Exception ex)
                     {
-                        TextLogger.LogError(SydaTia.Format.Exception(ex));
+                        Base.Log.TextLogger.LogError(Base.Format.Exception(ex));
                         MessageBox.Show(ex.Message);
                     }
                 }
-                TextLogger.LogInfo("FreeResources complete");
+                Base.Log.TextLogger.LogInfo("FreeResources complete");
         }
 
         protected override void OnClosing (System.ComponentModel.CancelEventArgs e)
@@ -673,7 +674,7 @@ namespace Obbera.Bluetooth
         private void OnDataReceived (object sender, wcl.wclDataEventArgs e)
         {
             //this method is called after the write call of wclclient from ReceiveThread
-            TextLogger.LogInfo("OnDataReceived");
+            Base.Log.TextLogger.LogInfo("OnDataReceived");
                 //received data is put into pipe for INSPECT
                 m_bWaitForData = true;
                 m_timeLastContactToBluetoothDevice = DateTime.Now;
@@ -682,7 +683,7 @@ namespace Obbera.Bluetooth
 
                 if ((m_data.Count == 3) && (m_data[1] == 0x80))
                 {
-                    TextLogger.LogInfo("Block acknowledge");
+                    Base.Log.TextLogger.LogInfo("Block acknowledge");
                     //block acknowledge
                     WriteDataIntoPipe();
                     return;
@@ -690,7 +691,7 @@ namespace Obbera.Bluetooth
                 //check if this is a 350 with legacy interface (1st message should be ffbbcc rather than ff21)
                 if ((m_data.Count >= 2) && (m_data[0] == 0x7f) && (m_data [1] == 0x21))
                 {
-                    TextLogger.LogInfo("set m_bObbera350_2001_MB = true");
+                    Base.Log.TextLogger.LogInfo("set m_bObbera350_2001_MB = true");
                     m_bObbera350_2001_MB = true;
                 }
 
@@ -723,10 +724,10 @@ namespace Obbera.Bluetooth
                 {
                     log += String.Format("{0:X02} ", m_data[i]);
                 }
-                TextLogger.LogInfo(log);
+                Base.Log.TextLogger.LogInfo(log);
 
                 TimeSpan a = DateTime.Now - m_timeSentToDevice;
-                TextLogger.LogInfo("Sending and receiving took " + a.TotalMilliseconds.ToString ("F0") + " msec");
+                Base.Log.TextLogger.LogInfo("Sending and receiving took " + a.TotalMilliseconds.ToString ("F0") + " msec");
 
                 WriteFile(m_hFile, m_data.ToArray(), (uint) m_data.Count, out iBytesWritten, IntPtr.Zero);
             }
@@ -783,7 +784,7 @@ namespace Obbera.Bluetooth
                 string btstack = GetBtStackName(client);
                 string txt_savinginfo = "Saving Connection info: \n  Address: {0}\n  Geraet: {1}\n  Radio:  {2}\n  Service:  {3}\n  Treiber:  {4}";
 
-                TextLogger.LogInfo(String.Format (txt_savinginfo, client.BluetoothParams.Address, instrumentname, name, client.BluetoothParams.Service, btstack));
+                Base.Log.TextLogger.LogInfo(String.Format (txt_savinginfo, client.BluetoothParams.Address, instrumentname, name, client.BluetoothParams.Service, btstack));
                 
                 ConnectInfo ci = new ConnectInfo (client.BluetoothParams.Address, client.BluetoothParams.Service, m_bluetoothInstrument, name);                
                 ci.BTInstrument = m_bluetoothInstrument;
@@ -816,7 +817,7 @@ namespace Obbera.Bluetooth
         private void OnDisconnect (object sender, EventArgs e)
         {
             m_bIsDisconnected = true;
-            TextLogger.LogInfo("OnDisconnect from Bluetooth device called");
+            Base.Log.TextLogger.LogInfo("OnDisconnect from Bluetooth device called");
             if (m_bUnload == false)
             {
                 this.Close();
