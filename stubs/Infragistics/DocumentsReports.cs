@@ -121,7 +121,6 @@ namespace Infragistics.Documents.Reports.Utils
     public static class Converter
     {
         public static float PointsToPixels(float points) => points * 96f / 72f;
-        public static float PixelsToPoints(float pixels) => pixels * 72f / 96f;
     }
 }
 

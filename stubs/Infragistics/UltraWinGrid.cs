@@ -83,15 +83,12 @@ namespace Infragistics.Win.UltraWinGrid
     {
         public AppearanceBase HeaderAppearance { get; set; } = new Appearance();
         public AppearanceBase CellAppearance { get; set; } = new Appearance();
-        public Appearance RowAppearance { get; set; } = new Appearance();
         public Appearance RowSelectorAppearance { get; set; } = new Appearance();
         public Appearance RowSelectorHeaderAppearance { get; set; } = new Appearance();
         public Appearance FilterClearButtonAppearance { get; set; } = new Appearance();
         public Appearance SummaryValueAppearance { get; set; } = new Appearance();
         public Appearance SummaryFooterAppearance { get; set; } = new Appearance();
         public Appearance SummaryFooterCaptionAppearance { get; set; } = new Appearance();
-        public Appearance ActiveRowAppearance { get; set; } = new Appearance();
-        public Appearance SelectedRowAppearance { get; set; } = new Appearance();
         public HeaderClickAction HeaderClickAction { get; set; }
         public CellClickAction CellClickAction { get; set; }
         public int CellPadding { get; set; }
@@ -115,8 +112,6 @@ namespace Infragistics.Win.UltraWinGrid
         public DefaultableBoolean SummaryFooterCaptionVisible { get; set; }
         public SummaryDisplayAreas SummaryDisplayArea { get; set; }
         public SelectType SelectTypeRow { get; set; }
-        public SelectType SelectTypeCell { get; set; }
-        public SelectType SelectTypeCol { get; set; }
         public FixedHeaderIndicator FixedHeaderIndicator { get; set; }
         public DefaultableBoolean AllowUpdate { get; set; }
         public DefaultableBoolean AllowDelete { get; set; }
@@ -242,7 +237,6 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Hidden { get; set; }
         public string SummaryFooterCaption { get => summaryCaption; set { summaryCaption = value; Layout.Grid.RefreshSummaries(); } }
         string summaryCaption;
-        public UltraGridBand ParentBand => Index == 0 ? null : Layout.Bands[0];
     }
 
     public class ColumnsCollection : IEnumerable<UltraGridColumn>
@@ -301,7 +295,6 @@ namespace Infragistics.Win.UltraWinGrid
             get { var g = View?.DataGridView; return g == null || g.SortedColumn != View ? SortIndicator.None : g.SortOrder == SortOrder.Descending ? SortIndicator.Descending : SortIndicator.Ascending; }
             set { var g = View?.DataGridView; if (g != null && (value == SortIndicator.Ascending || value == SortIndicator.Descending)) g.Sort(View, value == SortIndicator.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending); }
         }
-        public void PerformAutoResize() => View?.DataGridView?.AutoResizeColumn(View.Index);
 
         /// <summary>The DataGridView column showing this column (band 0 only).</summary>
         internal DataGridViewColumn View
@@ -442,10 +435,6 @@ namespace Infragistics.Win.UltraWinGrid
         public CellsCollection Cells { get; }
         public Appearance Appearance { get; } = new Appearance();
         public int Index => View?.Index ?? -1;
-        public int ListIndex => Index;
-        public object ListObject => View?.DataBoundItem ?? dataRow;
-        public bool IsFilterRow => false;
-        public bool IsDataRow => true;
         public bool Expanded { get; set; }
         public bool Hidden { get => View != null && !View.Visible; set { if (View != null) View.Visible = !value; } }
         public bool Selected { get => View?.Selected ?? false; set { if (View != null) View.Selected = value; } }
@@ -501,7 +490,6 @@ namespace Infragistics.Win.UltraWinGrid
         public int Count => Rows.Count;
         public UltraGridRow this[int index] => Rows[index];
         public void ExpandAll(bool recursive) { foreach (var r in Rows) r.Expanded = true; }
-        public void CollapseAll(bool recursive) { foreach (var r in Rows) r.Expanded = false; }
         public IEnumerator<UltraGridRow> GetEnumerator() => Rows.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -673,7 +661,6 @@ namespace Infragistics.Win.UltraWinGrid
             View.SelectionChanged += (s, e) => { if (!disposing) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow))); };
             View.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DoubleClickRow?.Invoke(this, new DoubleClickRowEventArgs(RowOf(View.Rows[e.RowIndex]))); };
             View.CellValidating += OnCellValidating;
-            View.CellEndEdit += (s, e) => AfterCellUpdate?.Invoke(this, EventArgs.Empty);
             View.SortCompare += OnSortCompare;
             View.KeyDown += OnViewKeyDown;
             View.CellMouseClick += (s, e) => { if (e.RowIndex == -1 && e.ColumnIndex == -1 && DisplayLayout.Override.RowSelectorHeaderStyle == RowSelectorHeaderStyle.ColumnChooserButton) ShowColumnChooser(); };
@@ -696,12 +683,10 @@ namespace Infragistics.Win.UltraWinGrid
         public Selected Selected { get; }
         public RowScrollRegion ActiveRowScrollRegion { get; }
         public string DataMember { get; set; }
-        public bool UpdateMode { get; set; }
 
         public event InitializeLayoutEventHandler InitializeLayout;
         public event AfterSelectChangeEventHandler AfterSelectChange;
         public event BeforeCellUpdateEventHandler BeforeCellUpdate;
-        public event EventHandler AfterCellUpdate;
         public event DoubleClickRowEventHandler DoubleClickRow;
         public event BeforeRowsDeletedEventHandler BeforeRowsDeleted;
         public event BeforeRowFilterDropDownEventHandler BeforeRowFilterDropDown;
@@ -737,7 +722,6 @@ namespace Infragistics.Win.UltraWinGrid
             get => View.CurrentRow == null ? null : RowOf(View.CurrentRow);
             set { if (value == null) View.CurrentCell = null; else value.Activated = true; }
         }
-        public UltraGridCell ActiveCell => View.CurrentCell == null ? null : RowOf(View.CurrentRow).Cells[View.CurrentCell.ColumnIndex];
 
         internal List<UltraGridRow> ShownRows() => View.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(RowOf).ToList();
         readonly Dictionary<DataGridViewRow, UltraGridRow> rows = new Dictionary<DataGridViewRow, UltraGridRow>();
@@ -836,16 +820,6 @@ namespace Infragistics.Win.UltraWinGrid
             if (args.Cancel) { dlg.Dispose(); return; }
             dlg.FormClosed += (s, e) => { if (dlg.DisposeOnClose != DefaultableBoolean.False) dlg.Dispose(); };
             dlg.Show(FindForm());
-        }
-
-        /// <summary>Offers the values of a column for filtering: raises BeforeRowFilterDropDown with the column's distinct values.</summary>
-        public ValueList GetFilterValues(UltraGridColumn column)
-        {
-            var list = new ValueList();
-            foreach (var v in Rows.Select(r => r.GetCellValue(column)).Distinct()) list.ValueListItems.Add(v, Convert.ToString(v));
-            var args = new BeforeRowFilterDropDownEventArgs(column, list);
-            BeforeRowFilterDropDown?.Invoke(this, args);
-            return args.Cancel ? null : list;
         }
 
         public bool PerformAction(UltraGridAction action)

@@ -72,14 +72,11 @@ namespace Infragistics.Win.UltraWinTabControl
         public bool Visible { get => visible; set { visible = value; TabControl?.Sync(); } }
         public bool Enabled { get => enabled; set { enabled = value; if (page != null) page.Enabled = value; } }
         public int Index => TabControl == null ? -1 : TabControl.Tabs.IndexOf(this);
-        public int VisibleIndex => TabControl == null || !visible ? -1 : TabControl.Tabs.Where(t => t.Visible).ToList().IndexOf(this);
         public bool Selected { get => TabControl != null && TabControl.SelectedTab == this; set { if (value && TabControl != null) TabControl.SelectedTab = this; } }
         public bool Active { get => Selected; set => Selected = value; }
         /// <summary>The tab's page is the one shown.</summary>
         public bool IsInView => visible && Selected;
         public Appearance Appearance { get; set; } = new Appearance();
-        public Appearance ActiveAppearance { get; set; } = new Appearance();
-        public Appearance SelectedAppearance { get; set; } = new Appearance();
 
         protected override void OnDispose()
         {
@@ -190,11 +187,6 @@ namespace Infragistics.Win.UltraWinTabControl
         public int InterTabSpacing { get; set; }
         public Size TabPageSize { get => DisplayRectangle.Size; set => Size = value + (Size - DisplayRectangle.Size); }
         public Appearance Appearance { get; set; } = new Appearance();
-        public Appearance ActiveTabAppearance { get; set; } = new Appearance();
-        public Appearance SelectedTabAppearance { get; set; } = new Appearance();
-        public Appearance ClientAreaAppearance { get; set; } = new Appearance();
-        public Appearance TabHeaderAreaAppearance { get; set; } = new Appearance();
-        public Appearance HotTrackAppearance { get; set; } = new Appearance();
 
         public event SelectedTabChangedEventHandler SelectedTabChanged;
         public event SelectedTabChangingEventHandler SelectedTabChanging;

@@ -75,7 +75,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public SharedProps SharedProps { get; }
         public InstanceProps InstanceProps { get; } = new InstanceProps();
         public int WidthResolved => Item.Width;
-        public bool EnabledResolved => Item.Enabled;
         public event ToolClickEventHandler ToolClick;
 
         /// <summary>Takes the image and size the caller chose for the ribbon.</summary>

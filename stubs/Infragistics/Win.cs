@@ -58,9 +58,7 @@ namespace Infragistics.Win
         public GradientStyle BackGradientStyle { get; set; }
         public GradientAlignment BackGradientAlignment { get; set; }
         public Alpha ThemedElementAlpha { get; set; }
-        public Alpha BackColorAlpha { get; set; }
         public HAlign TextHAlign { get; set; }
-        public VAlign TextVAlign { get; set; }
         public TextTrimming TextTrimming { get; set; }
         public object Image { get; set; }
         public FontData FontData { get; } = new FontData();
@@ -117,7 +115,6 @@ namespace Infragistics.Win
         public ToolTip(Control owner) { this.owner = owner; }
         public string ToolTipText { get; set; }
         public ToolTipDisplayStyle DisplayStyle { get => tip.IsBalloon ? ToolTipDisplayStyle.BalloonTip : ToolTipDisplayStyle.Standard; set => tip.IsBalloon = value == ToolTipDisplayStyle.BalloonTip; }
-        public string ToolTipTitle { get => tip.ToolTipTitle; set => tip.ToolTipTitle = value; }
         public int AutoPopDelay { get => tip.AutoPopDelay; set => tip.AutoPopDelay = value; }
         public int InitialDelay { get => tip.InitialDelay; set => tip.InitialDelay = value; }
         public Appearance Appearance { get; } = new Appearance();
