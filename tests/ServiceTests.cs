@@ -365,6 +365,18 @@ namespace Tests
         }
 
         [Test]
+        public void InformationOnANewFolderShowsNoLicenceKey()
+        {
+            using (MainForm form = new MainForm(m_database, ProgramType.easyFlow))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.SystemInformation), Is.True);
+                Label key = All(form.ModulPanel).OfType<Label>().Single(l => l.Text == "License key obbera 335/338/340/350:");
+                Assert.That(key.Parent.Controls[key.Parent.Controls.GetChildIndex(key) + 1].Text, Is.EqualTo("no"));
+            }
+        }
+
+        [Test]
         public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
