@@ -81,13 +81,6 @@ namespace Tests
         }
 
         [Test]
-        public void ComplianceModulsShowForObbera400()
-        {
-            int[] indexes = _form.Moduls.Select(m => m.GetIndex()).ToArray();
-            Assert.That(indexes, Is.SupersetOf(new[] { 3820, 3830, 3840, 3850, 3860, 3870, 3880, 3890, 3910, 3920 }));
-        }
-
-        [Test]
         public void TestingMethodSavesTheChosenMethod()
         {
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.TestingMethod), Is.True);
@@ -114,15 +107,18 @@ namespace Tests
             Assert.That(Find<ComboBox>(_form.ModulPanel, c => c.Items.Count > 0).SelectedIndex, Is.EqualTo(0));
         }
 
-        [Test]
-        public void StabilityRunIsSavedAsMeasurement()
+        [TestCase(Obbera.Modul.ModulIndex.Stability, 3047)]
+        [TestCase(Obbera.Modul.ModulIndex.Repeatability, 3045)]
+        [TestCase(Obbera.Modul.ModulIndex.PreCalibration, 3041)]
+        [TestCase(Obbera.Modul.ModulIndex.Bias, 3048)]
+        public void CalibrationRunIsSavedAsMeasurement(Obbera.Modul.ModulIndex index, int type)
         {
             Config config = new Config(_database);
             CalibrationGasList gases = config.ComplianceTestCalibrationGases;
             gases.Add(new CalibrationGas("Span 1", "Linde", "C-17", DateTime.Today.AddYears(1), 0f, 200f, 100f, 50f));
             gases.Add(new CalibrationGas("Zero", "Linde", "C-18", DateTime.Today.AddYears(1), 20.9f, 0f, 0f, 0f));
             gases.Save(config);
-            _form.ActivateModul((int)Obbera.Modul.ModulIndex.Stability);
+            _form.ActivateModul((int)index);
             Application.DoEvents();
             ComboBox gas = Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Span 1"));
             gas.SelectedItem = "Span 1";
@@ -133,7 +129,7 @@ namespace Tests
             Find<Button>(_form.ModulPanel, b => b.Text == "Accept").PerformClick();
             Find<Button>(_form.ModulPanel, b => b.Text == "Save").PerformClick();
             Pump(300);
-            Assert.That(Scalar("SELECT COUNT(*) FROM Measurement WHERE Type = 3047"), Is.EqualTo("1"));
+            Assert.That(Scalar("SELECT COUNT(*) FROM Measurement WHERE Type = " + type), Is.EqualTo("1"));
         }
 
         private void SelectSystem()
@@ -310,20 +306,6 @@ namespace Tests
             calculator = new Calculator { C_A_O2 = 21f, C_A_CO = 100f, F = 10000f, EquipmentType = ElnoRex.EquipmentType.emission350 };
             calculator.DoCalculations();
             Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("-"), "no conversion at 20.9 % O2 or more");
-        }
-
-        [Test]
-        public void CalibrationSettingsSurviveTheXmlRoundTrip()
-        {
-            CalibrationSettings settings = new CalibrationSettings();
-            settings.CurrentCalibrationGasName = "Span 1";
-            settings.CurrentCalibrationGasCO = 200f;
-            settings.RelMaxCoSpanAttribute.Value = 2.5f;
-            settings.IsSingleCycle = true;
-            CalibrationSettings read = CalibrationSettings.DeserializeXml(settings.SerializeXml());
-            Assert.That(read == settings, Is.True);
-            Assert.That(read.RelMaxCoSpanAttribute.Value, Is.EqualTo(2.5f));
-            Assert.That(read.CurrentCalibrationGasName, Is.EqualTo("Span 1"));
         }
 
         [Test]

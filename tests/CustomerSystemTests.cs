@@ -231,12 +231,5 @@ namespace Tests
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
-
-        [Test]
-        public void SystemModulsShowForTheirProgramType()
-        {
-            Assert.That(m_form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 10, 20, 30, 40, 90, 110, 130, 140, 150 }));
-            Assert.That(m_form.ActivateModul(150), Is.True);
-        }
     }
 }

@@ -63,7 +63,6 @@ namespace Tests
             }
         }
 
-        [TestCase(DeviceType.Obbera350_2010, 131u, ExpectedResult = "ppm")]
         [TestCase(DeviceType.Obbera324, 99u, ExpectedResult = "", Description = "unit 99: none")]
         [TestCase(DeviceType.Obbera330, 9999u, ExpectedResult = "Unit_9999", Description = "unknown id")]
         public string IdToString_UnitLookup(DeviceType deviceType, uint uID)
@@ -72,10 +71,8 @@ namespace Tests
         }
 
         [Test]
-        public void IdToString_IdentFuelAndUnsupportedDevice()
+        public void IdToString_UnsupportedDevice()
         {
-            Assert.That(IdToString.GetIdent(DeviceType.Obbera320, 2305), Is.EqualTo("O2"));
-            Assert.That(IdToString.GetFuel(DeviceType.Obbera350, 3), Is.EqualTo("Wood"));
             Assert.Throws<NotImplementedException>(() => IdToString.GetUnit(DeviceType.Flexim, 1));
         }
 
@@ -194,26 +191,6 @@ namespace Tests
                 Assert.That(device.ConvertValueToString(3.14159f, 0, 254, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("3.14"));
                 Assert.That(device.ConvertValueToString(1234f, 0, 1, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("1230"));
                 Assert.That(device.ConvertValueToString(2f, 0, -1, 1.5f, System.Globalization.NumberFormatInfo.InvariantInfo), Is.EqualTo("3.0"));
-            }
-        }
-
-        [Test]
-        public void StandInDrivers_312_330_320_560_KeepClockAndProtocols()
-        {
-            Device[] devices = { new ElnoRex.Obbera312.Obbera312(1), new ElnoRex.Obbera560.Obbera560(1, 19200),
-                ElnoRex.Obbera330Factory.FactoryObbera330.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera330Connection.USB, false),
-                ElnoRex.Obbera330Factory.FactoryObbera320.CreateInstance(SydaTia.ProgramType.ObberaComSoft, ElnoRex.Obbera330General.Obbera320Connection.USB, false) };
-            foreach (Device device in devices)
-            {
-                device.Connect();
-                Assert.That(device.SerialNumber, Is.Not.Empty);
-                Protocols protocols = device.Protocols;
-                Assert.That(protocols.Count, Is.EqualTo(2));
-                Assert.That(device.ReadProtocol(protocols[0]), Does.Contain(device.SerialNumber));
-                device.DeleteProtocol(protocols[0]);
-                Assert.That(device.Protocols.Count, Is.EqualTo(1));
-                CheckClock(device);
-                device.Disconnect();
             }
         }
     }

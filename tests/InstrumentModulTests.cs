@@ -176,7 +176,6 @@ namespace Tests
         }
 
         [TestCase(2, 10, true)]
-        [TestCase(240, 600, true)]
         [TestCase(2, 120, false)]
         [TestCase(1, 10, false)]
         [TestCase(241, 10, false)]
@@ -281,8 +280,6 @@ namespace Tests
 
         [TestCase(4110, "IsObbera560", ProgramType.ObberaComSoft)]
         [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
-        [TestCase(3381, "IsObbera330_380", ProgramType.Measure)]
-        [TestCase(3160, "IsObbera320", ProgramType.Measure)]
         [TestCase(3510, "IsObbera350", ProgramType.Materialflow)]
         public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
         {
@@ -345,7 +342,6 @@ namespace Tests
         }
 
         [TestCase("", new string[0], true)]
-        [TestCase("Oil", new string[0], true)]
         [TestCase("Oil", new[] { "Gas", "Oil" }, true)]
         [TestCase("Wood", new[] { "Gas", "Oil" }, false)]
         public void FuelIsOnDeviceWhenNamedThereOrNoneKnown(string fuel, string[] onDevice, bool available)

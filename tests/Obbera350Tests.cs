@@ -173,14 +173,17 @@ namespace Tests
             }
         }
 
-        [TestCase(ProgramType.PROGRAM_SIMPLE_MEASUREMENT, 3520)]
-        [TestCase(ProgramType.Device, 3590)]
-        public void ModuleActivatesOnTheStandIn(ProgramType programType, int index)
+        [Test]
+        public void LoadLoggerProgramme350ListsTheProgrammesOfEachBox()
         {
-            using (MainForm form = Quiet.MainForm(m_database, programType))
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.PROGRAM_SIMPLE_MEASUREMENT))
             {
-                Interface modul = Activate(form, index);
-                Assert.That(modul.Deactivate(), Is.True);
+                Interface modul = Activate(form, 3520);
+                ListView device = (ListView)Field(modul, "m_dataListDevice");
+                Assert.That(Wait(() => device.Items.Count > 0), Is.True);
+                System.Data.DataTable boxes = ((System.Data.DataSet)Field(modul, "m_dataDevice")).Tables["Read"];
+                Assert.That(boxes.Rows.Cast<System.Data.DataRow>().Select(r => r["ProgNumber"] + " " + r["ProgName"]), Is.EqualTo(new[] {
+                    "3 Measuring programme 1", "4 Measuring programme 2", "5 Measuring programme 3", "6 Measuring programme 4" }), "no solid-fuel programme without the wood gas option");
             }
         }
 

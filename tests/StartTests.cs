@@ -24,12 +24,10 @@ namespace Tests
             using (MainForm form = new MainForm(database, ProgramType.ObberaComSoft))
             {
                 form.Show();
-                Assert.That(form.ActiveModul?.GetIndex(), Is.EqualTo(form.Moduls.Any(m => m.GetIndex() == 1) ? 1 : (int?)null));
-                foreach (Obbera.Modul.Interface modul in form.Moduls.Where(m => m.GetIndex() != 1 && m.IsEnabled()).Take(1))
-                {
-                    Assert.That(form.ActivateModul(modul.GetIndex()), Is.True);
-                    Assert.That(form.ActiveModul, Is.SameAs(modul));
-                }
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(1), "the start page (InitialPage) comes first");
+                Obbera.Modul.Interface modul = form.Moduls.First(m => m.GetIndex() != 1 && m.IsEnabled());
+                Assert.That(form.ActivateModul(modul.GetIndex()), Is.True);
+                Assert.That(form.ActiveModul, Is.SameAs(modul));
                 Assert.That(form.ActivateModul(-1), Is.False);
                 form.Close();
             }
