@@ -111,6 +111,23 @@ namespace Tests
         }
 
         [Test]
+        public void GraphSettingsOfTheMeasureTypeApplyToItsCurves()
+        {
+            m_config.IsObbera330 = true;
+            m_config.setValueLong("TGraphSettings.Online.10000." + Localize.Location.Name,
+                "<TGraphSettings><Channel><Number>2</Number><AutoScale>0</AutoScale><Curve>0</Curve><Legend>CO</Legend><Min>0</Min><Max>500</Max></Channel></TGraphSettings>");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Expert))
+            {
+                Interface modul = Connect(form, (int)ModulIndex.OnlineMeasurementObbera330);
+                Call(modul, "OnStartClick");
+                Obbera.UI.Graph.TGraph graph = (Obbera.UI.Graph.TGraph)Field(Session(modul), "Graph");
+                Assert.That(Wait(() => graph.Items.Count > 1), Is.True);
+                Call(modul, "OnStopClick");
+                Assert.That(new object[] { graph.Items[0].Curve, graph.Items[1].Curve, graph.Items[1].Legend, graph.Items[1].MaxValue }, Is.EqualTo(new object[] { 1, 0, "CO", 500.0 }));
+            }
+        }
+
+        [Test]
         public void OnlineRunOn314IsSavedAsMeasurement()
         {
             m_config.IsObbera314 = true;
