@@ -132,6 +132,19 @@ namespace Tests
         }
 
         [Test]
+        public void CustomerDetailsExportsItsSystemsToExcel()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            NewSystem("Cellar");
+            Assert.That(m_form.ActivateModul(20), Is.True);
+            m_saveAs = Path.Combine(m_db.Directory, "systems.xlsx");
+            Click("Export systems");
+            var sheet = Infragistics.Documents.Excel.Workbook.Load(m_saveAs).Worksheets[0];
+            Assert.That(Enumerable.Range(0, 4).Select(r => Convert.ToString(sheet.Rows[r].Cells[2].Value)), Is.EqualTo(new[] { "Identifier", "Boiler room", "Cellar", "" }));
+        }
+
+        [Test]
         public void ImportCustomerInsertsNewAndUpdatesExistingRows()
         {
             NewCustomer("1", "Miller", "Berlin");
