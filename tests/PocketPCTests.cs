@@ -16,6 +16,7 @@ namespace Tests
     {
         private string m_device;
         private readonly List<string> m_dialogs = new List<string>();
+        private readonly List<string> m_buttonsHidden = new List<string>(); // dialogs whose OK button is cut off or covered
 
         [SetUp]
         public void SetUp()
@@ -31,6 +32,7 @@ namespace Tests
             DeviceValue(@"Program Files\easyheat.mobile\obbera.sdf", "");
             DeviceValue(@"Windows\TProcessMobile.exe", "");
             m_dialogs.Clear();
+            m_buttonsHidden.Clear();
         }
 
         private void DeviceValue(string path, string text)
@@ -52,6 +54,9 @@ namespace Tests
                     m_dialogs.Add(form.GetType().Name + ": " + (message != null ? message.GetValue(form) : string.Join(" ", Controls(form).Select(c => c.Text))));
                     var button = form.AcceptButton as Button ?? Controls(form).OfType<Button>()
                         .FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.DialogResult == DialogResult.Yes);
+                    if (button != null && (!button.Parent.ClientRectangle.Contains(button.Bounds) || button.Parent.Controls.Cast<Control>()
+                        .Any(c => c != button && c.Visible && c.Bounds.IntersectsWith(button.Bounds))))
+                        m_buttonsHidden.Add(form.GetType().Name);
                     if (button != null) button.PerformClick(); else form.DialogResult = DialogResult.OK;
                 }
             };
@@ -129,6 +134,7 @@ namespace Tests
             Assert.That(value("SELECT Street FROM System WHERE SystemID = 'S1'"), Is.EqualTo("Local Street 1"), "PC newer: PC wins");
             Assert.That(value("SELECT COUNT(*) FROM Customer WHERE LastName = 'Device Three'"), Is.EqualTo(1));
             string sent = File.ReadAllText(Path.Combine(m_device, "Program Files", "easyheat.mobile", "send.xml"));
+            Assert.That(m_buttonsHidden, Is.Empty, "the new customer's and system's dialogs show their buttons");
             Assert.That(sent, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller"));
         }
     

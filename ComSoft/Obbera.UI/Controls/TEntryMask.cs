@@ -71,6 +71,8 @@ namespace Obbera.UI.Controls
         private void NextLine(Control control)
         {
             m_top = control.Bottom + Gap;
+            // grown at once: callers place their controls below the mask (Bottom) while their own layout is suspended
+            Size = new Size(Math.Max(Width, PreferredSize.Width), Math.Max(Height, PreferredSize.Height));
         }
 
         private TTextBox NewTextBox(int maxLength, TEntryMaskFilter filter)
