@@ -141,46 +141,27 @@ namespace Tests
         [Test]
         public void InstallRunsTheInstallerForEachMissingComponent()
         {
-            string app = TestContext.CurrentContext.TestDirectory, setup = Path.Combine(app, "easyheat.mobile"), today = DateTime.Today.ToString("yyyy-MM-dd");
-            Directory.CreateDirectory(setup);
-            File.WriteAllText(Path.Combine(setup, "config.xml"), "<Install><Obbera330><Version>" + today + "</Version></Obbera330><EasyheatMobile><Version>" + today + "</Version></EasyheatMobile></Install>");
-            var components = new Dictionary<string, string> { { "EasyheatMobile", @"Program Files\easyheat.mobile\easyheat.exe" },
-                { "netcf2", @"Windows\MSCOREE2_0.dll" }, { "sqlce30", @"Windows\sqlceme30.dll" }, { "obbera330", @"Windows\T330Communicator.dll" } };
-            foreach (var component in components)
+            // the setup that ships beside the program (stand-in easyheat.mobile) and ActiveSync's application manager
+            string[] components = { @"Program Files\easyheat.mobile\easyheat.exe",
+                @"Windows\MSCOREE2_0.dll", @"Windows\sqlceme30.dll", @"Windows\T330Communicator.dll" };
+            using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
+            using (AnswerDialogs())
             {
-                File.WriteAllText(Path.Combine(setup, component.Key + ".ini"), "[CEAppManager]\r\nVersion = 1.0\r\nComponent = " + component.Key +
-                    "\r\n[" + component.Key + "]\r\nCabFiles = " + component.Key + "\r\n");
-                string file = Path.Combine(setup, component.Key, component.Value.Replace('\\', Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, "");
+                form.Show();
+                Assert.That(form.ActivateModul(11010), Is.True);
+                Button install = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Install");
+                install.PerformClick();
+                Assert.That(m_dialogs, Has.Some.Contains("Restart the Pocket PC"), "after .NET CF");
+                Assert.That(File.Exists(Path.Combine(m_device, "Windows", "sqlceme30.dll")), Is.False);
+                Directory.Move(m_device, m_device + ".off"); // the Pocket PC restarts
+                Pump(1500);
+                Directory.Move(m_device + ".off", m_device);
+                Pump(1500);
+                install.PerformClick();
+                Assert.That(Controls(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Select(i => i.Text), Has.Some.EqualTo("All components are installed."));
             }
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\CEAppMgr.exe")
-                .SetValue(string.Empty, Path.Combine(app, "CEAppMgr.sh"));
-            try
-            {
-                using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
-                using (AnswerDialogs())
-                {
-                    form.Show();
-                    Assert.That(form.ActivateModul(11010), Is.True);
-                    Button install = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Install");
-                    install.PerformClick();
-                    Assert.That(m_dialogs, Has.Some.Contains("Restart the Pocket PC"), "after .NET CF");
-                    Assert.That(File.Exists(Path.Combine(m_device, "Windows", "sqlceme30.dll")), Is.False);
-                    Directory.Move(m_device, m_device + ".off"); // the Pocket PC restarts
-                    Pump(1500);
-                    Directory.Move(m_device + ".off", m_device);
-                    Pump(1500);
-                    install.PerformClick();
-                    Assert.That(Controls(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Select(i => i.Text), Has.Some.EqualTo("All components are installed."));
-                }
-                foreach (string file in components.Values)
-                    Assert.That(File.Exists(Path.Combine(m_device, file.Replace('\\', Path.DirectorySeparatorChar))), Is.True, file);
-            }
-            finally
-            {
-                Directory.Delete(setup, true);
-            }
+            foreach (string file in components)
+                Assert.That(File.Exists(Path.Combine(m_device, file.Replace('\\', Path.DirectorySeparatorChar))), Is.True, file);
         }
 }
 }

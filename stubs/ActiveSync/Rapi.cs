@@ -33,6 +33,13 @@ namespace Obbera.Mobile
             public ushort wProcessorRevision;
         }
 
+        static RAPI()
+        {
+            // ActiveSync's setup registers its application manager CEAppMgr.exe (stand-in: CEAppMgr.sh beside this library)
+            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\CEAppMgr.exe")
+                .SetValue(string.Empty, Path.Combine(Path.GetDirectoryName(typeof(RAPI).Assembly.Location), "CEAppMgr.sh"));
+        }
+
         public static string DeviceFolder
         {
             get
