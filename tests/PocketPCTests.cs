@@ -16,6 +16,7 @@ namespace Tests
     {
         private string m_device;
         private readonly List<string> m_dialogs = new List<string>();
+        private readonly List<string> m_buttonsHidden = new List<string>(); // dialogs whose OK button is cut off or covered
 
         [SetUp]
         public void SetUp()
@@ -31,6 +32,7 @@ namespace Tests
             DeviceValue(@"Program Files\easyheat.mobile\obbera.sdf", "");
             DeviceValue(@"Windows\TProcessMobile.exe", "");
             m_dialogs.Clear();
+            m_buttonsHidden.Clear();
         }
 
         private void DeviceValue(string path, string text)
@@ -52,6 +54,9 @@ namespace Tests
                     m_dialogs.Add(form.GetType().Name + ": " + (message != null ? message.GetValue(form) : string.Join(" ", Controls(form).Select(c => c.Text))));
                     var button = form.AcceptButton as Button ?? Controls(form).OfType<Button>()
                         .FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.DialogResult == DialogResult.Yes);
+                    if (button != null && (!button.Parent.ClientRectangle.Contains(button.Bounds) || button.Parent.Controls.Cast<Control>()
+                        .Any(c => c != button && c.Visible && c.Bounds.IntersectsWith(button.Bounds))))
+                        m_buttonsHidden.Add(form.GetType().Name);
                     if (button != null) button.PerformClick(); else form.DialogResult = DialogResult.OK;
                 }
             };
@@ -129,52 +134,34 @@ namespace Tests
             Assert.That(value("SELECT Street FROM System WHERE SystemID = 'S1'"), Is.EqualTo("Local Street 1"), "PC newer: PC wins");
             Assert.That(value("SELECT COUNT(*) FROM Customer WHERE LastName = 'Device Three'"), Is.EqualTo(1));
             string sent = File.ReadAllText(Path.Combine(m_device, "Program Files", "easyheat.mobile", "send.xml"));
+            Assert.That(m_buttonsHidden, Is.Empty, "the new customer's and system's dialogs show their buttons");
             Assert.That(sent, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller"));
         }
     
         [Test]
         public void InstallRunsTheInstallerForEachMissingComponent()
         {
-            string app = TestContext.CurrentContext.TestDirectory, setup = Path.Combine(app, "easyheat.mobile"), today = DateTime.Today.ToString("yyyy-MM-dd");
-            Directory.CreateDirectory(setup);
-            File.WriteAllText(Path.Combine(setup, "config.xml"), "<Install><Obbera330><Version>" + today + "</Version></Obbera330><EasyheatMobile><Version>" + today + "</Version></EasyheatMobile></Install>");
-            var components = new Dictionary<string, string> { { "EasyheatMobile", @"Program Files\easyheat.mobile\easyheat.exe" },
-                { "netcf2", @"Windows\MSCOREE2_0.dll" }, { "sqlce30", @"Windows\sqlceme30.dll" }, { "obbera330", @"Windows\T330Communicator.dll" } };
-            foreach (var component in components)
+            // the setup that ships beside the program (stand-in easyheat.mobile) and ActiveSync's application manager
+            string[] components = { @"Program Files\easyheat.mobile\easyheat.exe",
+                @"Windows\MSCOREE2_0.dll", @"Windows\sqlceme30.dll", @"Windows\T330Communicator.dll" };
+            using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
+            using (AnswerDialogs())
             {
-                File.WriteAllText(Path.Combine(setup, component.Key + ".ini"), "[CEAppManager]\r\nVersion = 1.0\r\nComponent = " + component.Key +
-                    "\r\n[" + component.Key + "]\r\nCabFiles = " + component.Key + "\r\n");
-                string file = Path.Combine(setup, component.Key, component.Value.Replace('\\', Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, "");
+                form.Show();
+                Assert.That(form.ActivateModul(11010), Is.True);
+                Button install = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Install");
+                install.PerformClick();
+                Assert.That(m_dialogs, Has.Some.Contains("Restart the Pocket PC"), "after .NET CF");
+                Assert.That(File.Exists(Path.Combine(m_device, "Windows", "sqlceme30.dll")), Is.False);
+                Directory.Move(m_device, m_device + ".off"); // the Pocket PC restarts
+                Pump(1500);
+                Directory.Move(m_device + ".off", m_device);
+                Pump(1500);
+                install.PerformClick();
+                Assert.That(Controls(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Select(i => i.Text), Has.Some.EqualTo("All components are installed."));
             }
-            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\CEAppMgr.exe")
-                .SetValue(string.Empty, Path.Combine(app, "CEAppMgr.sh"));
-            try
-            {
-                using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
-                using (AnswerDialogs())
-                {
-                    form.Show();
-                    Assert.That(form.ActivateModul(11010), Is.True);
-                    Button install = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Install");
-                    install.PerformClick();
-                    Assert.That(m_dialogs, Has.Some.Contains("Restart the Pocket PC"), "after .NET CF");
-                    Assert.That(File.Exists(Path.Combine(m_device, "Windows", "sqlceme30.dll")), Is.False);
-                    Directory.Move(m_device, m_device + ".off"); // the Pocket PC restarts
-                    Pump(1500);
-                    Directory.Move(m_device + ".off", m_device);
-                    Pump(1500);
-                    install.PerformClick();
-                    Assert.That(Controls(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Select(i => i.Text), Has.Some.EqualTo("All components are installed."));
-                }
-                foreach (string file in components.Values)
-                    Assert.That(File.Exists(Path.Combine(m_device, file.Replace('\\', Path.DirectorySeparatorChar))), Is.True, file);
-            }
-            finally
-            {
-                Directory.Delete(setup, true);
-            }
+            foreach (string file in components)
+                Assert.That(File.Exists(Path.Combine(m_device, file.Replace('\\', Path.DirectorySeparatorChar))), Is.True, file);
         }
 }
 }
