@@ -207,6 +207,92 @@ namespace Tests
             }
         }
 
+        // leaving a module for the start page and choosing it again, as the user does in the tree
+        private Interface ReEnter(MainForm form, int index)
+        {
+            Activate(form, 1);
+            return Activate(form, index);
+        }
+
+        [Test]
+        public void LoadDevice2010LocationsStayOnTheInstrumentAfterReEntering()
+        {
+            FieldList fields = new FieldList();
+            fields.AddField("CustomerIDShown", "K-2");
+            fields.AddField("LastName", "Brandt");
+            new Customer(m_database).Insert(ProgramType.ObberaComSoft, fields);
+            foreach (string system in new[] { "KESSEL-1", "KESSEL-2" })
+            {
+                fields = new FieldList();
+                fields.AddField("CustomerID", "1");
+                fields.AddField("SystemIDShown", system);
+                new HeatingSystem(m_database).Insert(fields);
+            }
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Expert))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.LoadDevice350_2010);
+                ListView pc = (ListView)Field(modul, "m_dataListPC");
+                Assert.That(Wait(() => ((ListView)Field(modul, "m_dataListDevice")).Items.Count > 0), Is.True);
+                foreach (ListViewItem item in pc.Items)
+                    item.Checked = true;
+                Call(modul, "OnAddLocationClick", modul, EventArgs.Empty);
+
+                modul = ReEnter(form, (int)ModulIndex.LoadDevice350_2010);
+                ListView device = (ListView)Field(modul, "m_dataListDevice");
+                Assert.That(Wait(() => device.Items.Count > 2), Is.True);
+                Assert.That(device.Items.Cast<ListViewItem>().Select(i => i.SubItems[4].Text), Is.SupersetOf(new[] { "KESSEL-1", "KESSEL-2" }));
+            }
+        }
+
+        // a page of Configure 350-2010 (3780), chosen once the module is connected (the page fills itself for the box the bus page chose)
+        private object ConfigurePage2010(MainForm form, string page)
+        {
+            Interface modul = form.ActiveModul;
+            Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+            var tab = ((IEnumerable)Field(modul, "m_tabPages")).Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().Single(p => p.GetType().Name == page);
+            tab.Selected = true;
+            return tab;
+        }
+
+        [Test]
+        public void Configure2010FastBusVelocityIsReadBackAfterReEntering()
+        {
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.CONFIGURE))
+            {
+                Activate(form, 3780);
+                object page = ConfigurePage2010(form, "TabPageDevice2010");
+                Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioSlow")).Checked), Is.True);
+                ((RadioButton)Field(page, "m_radioFast")).Checked = true;
+                Assert.That(Call(page, "DoApply"), Is.True);
+
+                ReEnter(form, 3780);
+                page = ConfigurePage2010(form, "TabPageDevice2010");
+                Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioFast")).Checked), Is.True);
+            }
+        }
+
+        [Test]
+        public void Configure2010DeletedDisplayLineIsGoneAfterReEntering()
+        {
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.CONFIGURE))
+            {
+                Activate(form, 3780);
+                object page = ConfigurePage2010(form, "TabPageDisplay2010");
+                ListView list = (ListView)Field(page, "m_listDisplay");
+                Assert.That(Wait(() => list.Items.Count > 0), Is.True);
+                string[] before = list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                list.Items[0].Selected = true;
+                Call(page, "OnDeleteLineClicked", page, EventArgs.Empty);
+                Assert.That(Call(page, "DoApply"), Is.True);
+
+                ReEnter(form, 3780);
+                page = ConfigurePage2010(form, "TabPageDisplay2010");
+                list = (ListView)Field(page, "m_listDisplay");
+                Assert.That(Wait(() => list.Items.Count > 0), Is.True);
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text), Is.EqualTo(before.Skip(1).Concat(new[] { "" })));
+            }
+        }
+
         [Test]
         public void OnlineMeasurement2010TablesTheInstrumentValuesFromStartToStop()
         {

@@ -1,6 +1,8 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
-// no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel,
-// folders, measuring places, measuring programmes) and gives back two stored protocols (10:00 and 10:05) and a set of online values. Results: 0 = OK.
+// no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel, bus velocity,
+// display views, folders, measuring places, measuring programmes) and gives back two stored protocols (10:00 and 10:05) and a set of
+// online values (one per display view). Each instrument (by serial number) stays for the life of the process, as a real one keeps its
+// memory between connections. Results: 0 = OK.
 // OBBERA_STANDIN_350_COMPLIANCE=1: the two protocols are of sub type 21 (measure type 3021, which compliance's Download lists).
 using System;
 using System.Collections.Generic;
@@ -36,6 +38,8 @@ namespace ElnoRex.Obbera350_2010
             public ushort ActiveFuel = 1;
             public byte SelectedBox = 2; // the analyser box on CAN id 2 (1 is the control unit, which holds no locations)
             public byte ActiveMeasProg = 0xFF;
+            public byte FastBusVelocity; // 0: slow (19200 baud), 1: fast (115200)
+            public List<TVIEWVALUE> Views = new List<TVIEWVALUE>(); // the display's lines: ident and unit
             public MEAS_STATUS Status;
             public E_APPLICATION Application = E_APPLICATION.APPLICATION_BURNER;
             public FILEPOSINFO ActivePlace;
@@ -53,6 +57,7 @@ namespace ElnoRex.Obbera350_2010
         public static readonly string[] FuelNames = { "Natural gas", "Light oil", "Wood" };
 
         private static readonly Dictionary<uint, Instrument> s_instruments = new Dictionary<uint, Instrument>();
+        private static readonly Dictionary<int, Instrument> s_attached = new Dictionary<int, Instrument>(); // by the serial number connected to
         private static uint s_nextDeviceId = 1;
 
         internal static TMEASVALUE Value(float fValue, ushort wUnit, sbyte byExp)
@@ -85,6 +90,16 @@ namespace ElnoRex.Obbera350_2010
         // connection (called by Connection)
         public static int OBBERA350SPI_Connect(DeviceFamily family, int iSerialNumber, ref uint dwDeviceID)
         {
+            Instrument instrument;
+            if (!s_attached.TryGetValue(iSerialNumber, out instrument))
+                s_attached[iSerialNumber] = instrument = New(family, iSerialNumber);
+            dwDeviceID = s_nextDeviceId++;
+            s_instruments[dwDeviceID] = instrument;
+            return RES_OK;
+        }
+
+        private static Instrument New(DeviceFamily family, int iSerialNumber)
+        {
             Instrument instrument = new Instrument();
             if (iSerialNumber != 0)
                 instrument.SerialNumber = iSerialNumber.ToString("D10");
@@ -107,11 +122,16 @@ namespace ElnoRex.Obbera350_2010
                 prot.fuelID = 1;
                 instrument.Protocols.Add(prot);
             }
+            for (int k = 0; k < ProtocolIdents.Length; k++)
+            {
+                TVIEWVALUE view = new TVIEWVALUE();
+                view.tChannelInfo.dwIdent = ProtocolIdents[k];
+                view.tMeasValue.wUnit = ProtocolUnits[k];
+                instrument.Views.Add(view);
+            }
             instrument.Status.byMeasState = (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE;
             instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
-            dwDeviceID = s_nextDeviceId++;
-            s_instruments[dwDeviceID] = instrument;
-            return RES_OK;
+            return instrument;
         }
 
         public static int OBBERA350SPI_Disconnect(uint dwDeviceID)
@@ -227,6 +247,19 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetDeviceOptions(uint dwDeviceID, ref uint dwOptions) { dwOptions = 0; return Ok(dwDeviceID); }
 
+        public static int OBBERA350SPI_GetFastBusVelocity(uint dwDeviceID, ref byte byFast)
+        {
+            byte b = 0;
+            int iRet = Do(dwDeviceID, i => b = i.FastBusVelocity);
+            byFast = b;
+            return iRet;
+        }
+
+        public static int OBBERA350SPI_SetFastBusVelocity(uint dwDeviceID, byte byFast)
+        {
+            return Do(dwDeviceID, i => i.FastBusVelocity = byFast);
+        }
+
         public static int OBBERA350SPI_GetBluetoothActive(uint dwDeviceID, ref byte byActive) { byActive = 0; return Ok(dwDeviceID); }
 
         public static int OBBERA350SPI_SetBluetoothActive(uint dwDeviceID, byte byActive) { return Ok(dwDeviceID); }
@@ -283,24 +316,41 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetNumberOfCurrentViewValues(uint dwDeviceID, E_FILTER eFilter, ref ushort wNumber)
         {
-            wNumber = (ushort)ProtocolIdents.Length;
-            return Ok(dwDeviceID);
+            ushort w = 0;
+            int iRet = Do(dwDeviceID, i => w = (ushort)i.Views.Count);
+            wNumber = w;
+            return iRet;
         }
 
+        /// <summary>One value per display view: the view's ident and unit, the value of that ident (0 for a blank line or an ident without a value).</summary>
         public static int OBBERA350SPI_GetCurrentViewValues(uint dwDeviceID, E_FILTER eFilter, ref TVIEWVALUELIST viewInfo, IntPtr pValues, ushort wNumber)
         {
-            if (Get(dwDeviceID) == null)
+            Instrument instrument = Get(dwDeviceID);
+            if (instrument == null)
                 return RES_NOT_CONNECTED;
             int iSize = Marshal.SizeOf(typeof(TVIEWVALUE));
-            for (int k = 0; k < wNumber && k < ProtocolIdents.Length; k++)
+            int iCount = Math.Min(wNumber, instrument.Views.Count);
+            for (int k = 0; k < iCount; k++)
             {
-                TVIEWVALUE v = new TVIEWVALUE();
-                v.tChannelInfo.dwIdent = ProtocolIdents[k];
-                v.tMeasValue = Value(ProtocolValues[k], ProtocolUnits[k], -1);
+                TVIEWVALUE v = instrument.Views[k];
+                int iValue = Array.IndexOf(ProtocolIdents, v.tChannelInfo.dwIdent);
+                v.tMeasValue = Value(iValue < 0 ? 0f : ProtocolValues[iValue], v.tMeasValue.wUnit, -1);
                 Marshal.StructureToPtr(v, new IntPtr(pValues.ToInt64() + k * iSize), false);
             }
-            viewInfo.wNumValues = (ushort)Math.Min(wNumber, ProtocolIdents.Length);
+            viewInfo.wNumValues = (ushort)iCount;
             return RES_OK;
+        }
+
+        /// <summary>The display's lines, as the Display page sends them (ident and unit per line).</summary>
+        public static int OBBERA350SPI_SetUserViews(uint dwDeviceID, IntPtr pViews, ushort wNumber)
+        {
+            int iSize = Marshal.SizeOf(typeof(TVIEWVALUE));
+            return Do(dwDeviceID, i =>
+            {
+                i.Views.Clear();
+                for (int k = 0; k < wNumber; k++)
+                    i.Views.Add((TVIEWVALUE)Marshal.PtrToStructure(new IntPtr(pViews.ToInt64() + k * iSize), typeof(TVIEWVALUE)));
+            });
         }
 
         public static int OBBERA350SPI_GetMeasCacheCounter(uint dwDeviceID, ref byte byCount) { byCount = 0; return Ok(dwDeviceID); }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace ElnoRex.Obbera350_2010
@@ -114,7 +115,20 @@ namespace ElnoRex.Obbera350_2010
                 }
                 return views.ToArray();
             }
-            set { m_settings.Device.ThrowError(DeviceError.NotSupportedByDevice, "UserView"); }
+            set
+            {
+                int iSize = Marshal.SizeOf(typeof(TVIEWVALUE));
+                IntPtr pViews = Marshal.AllocHGlobal(value.Length * iSize);
+                for (int i = 0; i < value.Length; i++)
+                {
+                    TVIEWVALUE tView = new TVIEWVALUE();
+                    tView.tChannelInfo.dwIdent = value[i].dwIdent;
+                    tView.tMeasValue.wUnit = (ushort)value[i].unit;
+                    Marshal.StructureToPtr(tView, new IntPtr(pViews.ToInt64() + i * iSize), false);
+                }
+                Helper2010.HandleError(DriverObbera350_2010.OBBERA350SPI_SetUserViews(m_settings.DeviceID, pViews, (ushort)value.Length), "SetUserViews", m_settings.Device, pViews);
+                Marshal.FreeHGlobal(pViews);
+            }
         }
 
         public IdentInfo350_2010[] GetIdentInfo()

@@ -13,7 +13,19 @@ namespace ElnoRex.Obbera350_2010
             m_settings = settings;
         }
 
-        public bool FastBusVelocity { get; set; }
+        public bool FastBusVelocity
+        {
+            get
+            {
+                byte byFast = 0;
+                Helper2010.HandleError(DriverObbera350_2010.OBBERA350SPI_GetFastBusVelocity(m_settings.DeviceID, ref byFast), "GetFastBusVelocity", m_settings.Device);
+                return byFast != 0;
+            }
+            set
+            {
+                Helper2010.HandleError(DriverObbera350_2010.OBBERA350SPI_SetFastBusVelocity(m_settings.DeviceID, (byte)(value ? 1 : 0)), "SetFastBusVelocity", m_settings.Device);
+            }
+        }
 
         public void Connect(DeviceFamily family, int iSerialNumber, int iReserved)
         {
