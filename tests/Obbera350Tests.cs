@@ -290,6 +290,7 @@ namespace Tests
                 list = (ListView)Field(page, "m_listDisplay");
                 Assert.That(Wait(() => list.Items.Count > 0), Is.True);
                 Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text), Is.EqualTo(before.Skip(1).Concat(new[] { "" })));
+                Assert.That(((ComboBox)Field(page, "m_comboChannel")).Items.Cast<object>().Count(), Is.EqualTo(before.Length), "the blank line is no channel to choose");
             }
         }
 

@@ -136,6 +136,8 @@ namespace ElnoRex.Obbera350_2010
             List<IdentInfo350_2010> infos = new List<IdentInfo350_2010>();
             foreach (UserView350 view in UserView)
             {
+                if (view.dwIdent == Constants350.IDENT_OF_BLANK_LINE)
+                    continue; // a blank display line shows no channel
                 IdentInfo350_2010 info = new IdentInfo350_2010();
                 info.dwIdent = view.dwIdent;
                 info.strViewIdent = view.strViewIdent;
