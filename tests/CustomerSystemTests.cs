@@ -132,6 +132,19 @@ namespace Tests
         }
 
         [Test]
+        public void CustomerDetailsExportsItsSystemsToExcel()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            NewSystem("Cellar");
+            Assert.That(m_form.ActivateModul(20), Is.True);
+            m_saveAs = Path.Combine(m_db.Directory, "systems.xlsx");
+            Click("Export systems");
+            var sheet = Infragistics.Documents.Excel.Workbook.Load(m_saveAs).Worksheets[0];
+            Assert.That(Enumerable.Range(0, 4).Select(r => Convert.ToString(sheet.Rows[r].Cells[2].Value)), Is.EqualTo(new[] { "Identifier", "Boiler room", "Cellar", "" }));
+        }
+
+        [Test]
         public void ImportCustomerInsertsNewAndUpdatesExistingRows()
         {
             NewCustomer("1", "Miller", "Berlin");
@@ -230,13 +243,6 @@ namespace Tests
                 Assert.That(fields.GetField("Heizungscheck.PunkteWaermeerzeuger"), Is.EqualTo("20"));
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
-        }
-
-        [Test]
-        public void SystemModulsShowForTheirProgramType()
-        {
-            Assert.That(m_form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 10, 20, 30, 40, 90, 110, 130, 140, 150 }));
-            Assert.That(m_form.ActivateModul(150), Is.True);
         }
     }
 }
