@@ -45,6 +45,8 @@ namespace Tests
             object device = Field(m_modul, "m_obbera350");
             Assert.That(Wait(() => (bool)device.GetType().GetProperty("Connected").GetValue(device)), Is.True);
             m_table = ((IList)Field(m_modul, "m_tabPages"))[8];
+            m_table.GetType().GetProperty("Selected").SetValue(m_table, true);   // the user looks at the table before Start: its grid is shown
+            Application.DoEvents();
             Call(m_modul, "OnStartClicked", m_modul, EventArgs.Empty);
         }
 

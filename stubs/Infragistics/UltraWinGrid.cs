@@ -230,7 +230,9 @@ namespace Infragistics.Win.UltraWinGrid
             Columns = new ColumnsCollection(this);
             Summaries = new SummarySettingsCollection(this);
             ColumnFilters = new ColumnFiltersCollection(this);
-            if (table != null) foreach (DataColumn c in table.Columns) Columns.Add(c.ColumnName).DataType = c.DataType;
+            if (table == null) return;
+            Columns.Follow(table);
+            table.Columns.CollectionChanged += (s, e) => Columns.Follow(table); // as Infragistics: columns added or removed later show too
         }
         public UltraGridLayout Layout { get; }
         public int Index { get; }
@@ -256,6 +258,11 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Exists(string key) => list.Any(c => c.Key == key);
         public UltraGridColumn Add(string key) { var c = new UltraGridColumn(band, key, list.Count); list.Add(c); return c; }
         public UltraGridColumn Add(string key, string caption) { var c = Add(key); c.Header.Caption = caption; return c; }
+        internal void Follow(DataTable table)
+        {
+            list.RemoveAll(c => !table.Columns.Contains(c.Key));
+            foreach (DataColumn c in table.Columns) if (!Exists(c.ColumnName)) Add(c.ColumnName).DataType = c.DataType;
+        }
         public IEnumerator<UltraGridColumn> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
@@ -783,13 +790,16 @@ namespace Infragistics.Win.UltraWinGrid
             RefreshSummaries();
         }
 
-        /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows.</summary>
+        /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows, as Infragistics
+        /// stacks a column's summaries: one line per summary of a column, the columns side by side.</summary>
         internal void RefreshSummaries()
         {
             if (DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
-            var sums = DisplayLayout.Bands[0].Summaries.ToList();
-            footer.Height = sums.Count == 0 ? 0 : 20;
-            footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + "  " + string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat, s.Compute(Rows))));
+            var columns = DisplayLayout.Bands[0].Summaries.GroupBy(s => s.SummaryPositionColumn ?? s.SourceColumn).Select(g => g.ToList()).ToList();
+            int lines = columns.Count == 0 ? 0 : columns.Max(c => c.Count);
+            footer.Height = lines == 0 ? 0 : 20 * (lines + 1);
+            footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + string.Concat(Enumerable.Range(0, lines).Select(i => Environment.NewLine
+                + string.Join("   ", columns.Where(c => c.Count > i).Select(c => string.Format(c[i].DisplayFormat, c[i].Compute(Rows))))));
         }
 
         void OnCellValidating(object sender, DataGridViewCellValidatingEventArgs e)
