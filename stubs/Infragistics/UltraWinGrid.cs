@@ -233,6 +233,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (table == null) return;
             Columns.Follow(table);
             table.Columns.CollectionChanged += (s, e) => Columns.Follow(table); // as Infragistics: columns added or removed later show too
+            table.RowChanged += (s, e) => { if (Index == 0) Layout.Grid.RefreshSummaries(); };     // Mono's DataGridView raises no RowsAdded for bound rows
         }
         public UltraGridLayout Layout { get; }
         public int Index { get; }
