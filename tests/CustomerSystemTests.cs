@@ -117,6 +117,20 @@ namespace Tests
         }
 
         [Test]
+        public void SearchCustomerFiltersByTheTextTypedAboveAColumn()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("2", "Schmidt", "Munich");
+            NewCustomer("3", "Mueller", "Bonn");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            var grid = (Infragistics.Win.UltraWinGrid.UltraGrid)Private("m_ultraGridList");
+            var shown = grid.DisplayLayout.Bands[0].Columns.Where(c => !c.Hidden).OrderBy(c => c.Header.VisiblePosition).Select(c => c.Key).ToList();
+            var boxes = All(grid).OfType<TextBox>().OrderBy(t => t.Left).ToList();   // the filter boxes, left to right
+            boxes[shown.IndexOf("Last name")].Text = "Mi";
+            Assert.That(grid.Rows.Select(r => r.Cells["Last name"].Value).ToList(), Is.EqualTo(new[] { "Miller" }));
+        }
+
+        [Test]
         public void SearchCustomerExportsTheChosenRowsToExcel()
         {
             NewCustomer("1", "Miller", "Berlin");

@@ -127,6 +127,17 @@ namespace Tests
         }
 
         [Test]
+        public void ClickOnTheFirstRowEnablesView()
+        {
+            m_form.Show();
+            Assert.IsTrue(m_form.ActivateModul(210));
+            object modul = m_form.ActiveModul;
+            Application.DoEvents();
+            Field<UltraGrid>(modul, "m_ultraGridList").Rows[0].Selected = true;   // the user clicks the first row
+            Assert.IsTrue(Field<Control>(modul, "m_buttonView").Enabled);
+        }
+
+        [Test]
         public void ConnectMergesTheColumnsOfBothMeasurements()
         {
             Assert.IsTrue(m_form.ActivateModul(210));

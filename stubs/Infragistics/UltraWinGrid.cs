@@ -293,7 +293,7 @@ namespace Infragistics.Win.UltraWinGrid
         public int Index { get; }
         public ColumnHeader Header { get; }
         public Type DataType { get; set; }
-        public bool Hidden { get => hidden; set { hidden = value; Apply(); } }
+        public bool Hidden { get => hidden; set { hidden = value; Apply(); Band.Layout.Grid.BuildFilterRow(); } }   // its filter box goes or comes
         public int Width { get => View?.Width ?? width; set { width = value; Apply(); } }
         public string Format { get => format; set { format = value; Apply(); } }
         public Activation CellActivation { get => activation; set { activation = value; Apply(); } }
@@ -628,7 +628,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal IEnumerable<string> FilterRowExpressions() => filterRow.Controls.Cast<TextBox>().Where(t => t.Text.Length > 0)
             .Select(t => "CONVERT([" + t.Name.Replace("]", "\\]") + "], 'System.String') LIKE '" + System.Text.RegularExpressions.Regex.Replace(t.Text.Replace("'", "''"), @"[\*%\[\]]", "[$0]") + "*'");
 
-        void BuildFilterRow()
+        internal void BuildFilterRow()
         {
             bool show = DisplayLayout.Override.FilterUIType == FilterUIType.FilterRow;
             var keys = show ? View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => string.IsNullOrEmpty(c.DataPropertyName) ? c.Name : c.DataPropertyName).ToList() : new List<string>();
@@ -732,6 +732,9 @@ namespace Infragistics.Win.UltraWinGrid
                 if (!View.IsHandleCreated) ApplyLayout();
                 InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
                 ApplyLayout();
+                // as Infragistics: binding, sorting or filtering selects no row (Mono's DataGridView selects the row at the list's position)
+                View.ClearSelection();
+                if (ShownView != null) ShownView.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.Reset) View.ClearSelection(); };
             }
         }
 
