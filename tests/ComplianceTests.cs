@@ -220,6 +220,15 @@ namespace Tests
         }
 
         [Test]
+        public void ReportShowsItsSelectPageInsideItsTabs()
+        {
+            Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Report), Is.True);
+            Application.DoEvents();
+            TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
+            Assert.That(tabs.RectangleToScreen(tabs.ClientRectangle).Contains(tabs.TabPages[0].PointToScreen(System.Drawing.Point.Empty)), Is.True);
+        }
+
+        [Test]
         public void ManualInputMarksSpanAndZeroOutsideTheirLimits()
         {
             Panel panel = new Panel();

@@ -41,6 +41,14 @@ namespace Infragistics.Win.UltraWinTabControl
     public class UltraTabPageControl : TabPage
     {
         public UltraTab Tab { get; internal set; }
+
+        /// <summary>As on Windows, the tab control's window comes first: Mono would park a page whose handle is asked for
+        /// before its parent's (e.g. by CreateGraphics) under a hidden window, where it stays blank.</summary>
+        protected override void CreateHandle()
+        {
+            if (Parent != null && !Parent.IsHandleCreated) { IntPtr parent = Parent.Handle; }
+            if (!IsHandleCreated) base.CreateHandle();
+        }
     }
 
     /// <summary>Holder of controls shown on every tab (moved onto the selected page).</summary>
