@@ -175,7 +175,7 @@ namespace Tests
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageMeasureRanges").Tab.Selected = true;
                 Get<RadioButton>(modul, "m_radioDefaultRanges").Checked = true;
                 Get<NumericUpDown>(modul, "m_numericStart1").Value = 3;
-                Get<NumericUpDown>(modul, "m_numericCount1").Value = 4;
+                Get<NumericUpDown>(modul, "m_numericCount1").Text = "4";   // typed
                 Get<Button>(modul, "m_buttonSaveRanges").PerformClick();
                 Assert.That(config.getValueLongMachine("MeasureRanges.10000", ""), Does.StartWith("2$4$"));
 

@@ -9,5 +9,13 @@ namespace Obbera.UI.Controls
         {
             Font = UIDefaults.DialogFont;
         }
+
+        /// <summary>Mono's UpDownBase leaves ChangingText set when the refreshed text equals the old one; the next typed
+        /// text would then be taken for its own change and never reach Value.</summary>
+        protected override void UpdateEditText()
+        {
+            base.UpdateEditText();
+            ChangingText = false;
+        }
     }
 }
