@@ -16,6 +16,8 @@ namespace ComSoft
         {
             string folder = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Obbera", "ComSoft");
             ProgramType programType = args.Length > 1 ? (ProgramType)Enum.Parse(typeof(ProgramType), args[1], true) : ProgramType.ObberaComSoft;
+            // Windows finds a started program (explorer.exe's stand-in) in the program's folder first; Mono searches only PATH
+            Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Application.EnableVisualStyles();
             Application.Run(new MainForm(OpenDatabase(folder), programType));
         }

@@ -365,6 +365,26 @@ namespace Tests
         }
 
         [Test]
+        public void InformationShowsTheDataFolder()
+        {
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + path);   // as ComSoft's Main does
+            try
+            {
+                using (MainForm form = new MainForm(m_database, ProgramType.Obbera560))
+                {
+                    form.Show();
+                    Assert.That(form.ActivateModul((int)ModulIndex.SystemInformation), Is.True);
+                    Assert.DoesNotThrow(() => Named<Button>(form, "DataFolder").PerformClick());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Test]
         public void InformationRendersPdfAndMailsItself()
         {
             new Config(m_database).BackupDirectory = m_database.Directory;
