@@ -225,7 +225,10 @@ namespace Infragistics.Win.UltraWinGrid
             Columns = new ColumnsCollection(this);
             Summaries = new SummarySettingsCollection(this);
             ColumnFilters = new ColumnFiltersCollection(this);
-            if (table != null) foreach (DataColumn c in table.Columns) Columns.Add(c.ColumnName).DataType = c.DataType;
+            if (table == null) return;
+            Columns.Follow(table);
+            table.Columns.CollectionChanged += (s, e) => Columns.Follow(table); // as Infragistics: columns added or removed later show too
+            table.RowChanged += (s, e) => { if (Index == 0) Layout.Grid.RefreshSummaries(); };     // Mono's DataGridView raises no RowsAdded for bound rows
         }
         public UltraGridLayout Layout { get; }
         public int Index { get; }
@@ -250,6 +253,11 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Exists(string key) => list.Any(c => c.Key == key);
         public UltraGridColumn Add(string key) { var c = new UltraGridColumn(band, key, list.Count); list.Add(c); return c; }
         public UltraGridColumn Add(string key, string caption) { var c = Add(key); c.Header.Caption = caption; return c; }
+        internal void Follow(DataTable table)
+        {
+            list.RemoveAll(c => !table.Columns.Contains(c.Key));
+            foreach (DataColumn c in table.Columns) if (!Exists(c.ColumnName)) Add(c.ColumnName).DataType = c.DataType;
+        }
         public IEnumerator<UltraGridColumn> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
@@ -279,7 +287,7 @@ namespace Infragistics.Win.UltraWinGrid
         public int Index { get; }
         public ColumnHeader Header { get; }
         public Type DataType { get; set; }
-        public bool Hidden { get => hidden; set { hidden = value; Apply(); } }
+        public bool Hidden { get => hidden; set { hidden = value; Apply(); Band.Layout.Grid.BuildFilterRow(); } }   // its filter box goes or comes
         public int Width { get => View?.Width ?? width; set { width = value; Apply(); } }
         public string Format { get => format; set { format = value; Apply(); } }
         public Activation CellActivation { get => activation; set { activation = value; Apply(); } }
@@ -608,7 +616,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal IEnumerable<string> FilterRowExpressions() => filterRow.Controls.Cast<TextBox>().Where(t => t.Text.Length > 0)
             .Select(t => "CONVERT([" + t.Name.Replace("]", "\\]") + "], 'System.String') LIKE '" + System.Text.RegularExpressions.Regex.Replace(t.Text.Replace("'", "''"), @"[\*%\[\]]", "[$0]") + "*'");
 
-        void BuildFilterRow()
+        internal void BuildFilterRow()
         {
             bool show = DisplayLayout.Override.FilterUIType == FilterUIType.FilterRow;
             var keys = show ? View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => string.IsNullOrEmpty(c.DataPropertyName) ? c.Name : c.DataPropertyName).ToList() : new List<string>();
@@ -709,6 +717,9 @@ namespace Infragistics.Win.UltraWinGrid
                 if (!View.IsHandleCreated) ApplyLayout();
                 InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
                 ApplyLayout();
+                // as Infragistics: binding, sorting or filtering selects no row (Mono's DataGridView selects the row at the list's position)
+                View.ClearSelection();
+                if (ShownView != null) ShownView.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.Reset) View.ClearSelection(); };
             }
         }
 
@@ -767,13 +778,16 @@ namespace Infragistics.Win.UltraWinGrid
             RefreshSummaries();
         }
 
-        /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows.</summary>
+        /// <summary>Shows the band's summaries (formatted by DisplayFormat) in the footer below the rows, as Infragistics
+        /// stacks a column's summaries: one line per summary of a column, the columns side by side.</summary>
         internal void RefreshSummaries()
         {
             if (DisplayLayout == null || DisplayLayout.Bands.Count == 0) return;
-            var sums = DisplayLayout.Bands[0].Summaries.ToList();
-            footer.Height = sums.Count == 0 ? 0 : 20;
-            footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + "  " + string.Join("   ", sums.Select(s => (s.Key == null ? "" : s.Key + ": ") + string.Format(s.DisplayFormat, s.Compute(Rows))));
+            var columns = DisplayLayout.Bands[0].Summaries.GroupBy(s => s.SummaryPositionColumn ?? s.SourceColumn).Select(g => g.ToList()).ToList();
+            int lines = columns.Count == 0 ? 0 : columns.Max(c => c.Count);
+            footer.Height = lines == 0 ? 0 : 20 * (lines + 1);
+            footer.Text = DisplayLayout.Bands[0].SummaryFooterCaption + string.Concat(Enumerable.Range(0, lines).Select(i => Environment.NewLine
+                + string.Join("   ", columns.Where(c => c.Count > i).Select(c => string.Format(c[i].DisplayFormat, c[i].Compute(Rows))))));
         }
 
         void OnCellValidating(object sender, DataGridViewCellValidatingEventArgs e)
