@@ -34,17 +34,17 @@ namespace SydaTia
 
         public int IndexOf(string name)
         {
-            return m_names.IndexOf(name);
+            return m_names.FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
         }
 
         public bool IsAvailable(string name)
         {
-            return m_names.IndexOf(name) >= 0;
+            return IndexOf(name) >= 0;
         }
 
         public string GetField(string name)
         {
-            int index = m_names.IndexOf(name);
+            int index = IndexOf(name);
             return index < 0 ? string.Empty : m_values[index];
         }
 
@@ -73,7 +73,7 @@ namespace SydaTia
         /// <summary>Sets the value of a field, adding the field when it is not in the list.</summary>
         public void SetField(string name, object value)
         {
-            int index = m_names.IndexOf(name);
+            int index = IndexOf(name);
             if (index < 0)
                 AddField(name, value);
             else
@@ -82,7 +82,7 @@ namespace SydaTia
 
         public void RemoveField(string name)
         {
-            int index = m_names.IndexOf(name);
+            int index = IndexOf(name);
             if (index >= 0)
             {
                 m_names.RemoveAt(index);

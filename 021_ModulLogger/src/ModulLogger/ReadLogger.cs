@@ -233,6 +233,7 @@ namespace Obbera.Modul.Logger
 			switch (connection350.Type)
 			{
 				case Obbera350ConnectionType.Bluetooth:
+				case Obbera350ConnectionType.USBAdapter:
 					m_labelBoxPort.Text = Localize.GetText(m_rm, "Radio.USBAdapter.Text");
 					break;
 				default:

@@ -227,7 +227,7 @@ namespace Obbera.Modul
         ViewProtocol = MeasurementView, Details_Measurement_View = MeasurementView, DispSingleProt = MeasurementView, MeasureViewConnect = MeasurementView,
         TaskView = TaskDetails, Details_Task_View = TaskDetails, Details_Task_Create = TaskNew,
         MeasureType = MeasureTypesUser, ModulIndex_UserMeasType = MeasureTypesUser, ModulIndex_UserLoggerConfig = DefineLoggerProgramme,
-        ModulIndex_UserFormulaConfig = FormulaBuilder, ModulIndex_ReportDesigner = ReportDesign, ModulIndex_ReportDesignerLog = ReportDesignLogger,
+        ModulIndex_UserFormulaConfig = FormulaBuilder, ModulIndex_ReportDesigner = ReportDesign, ModulIndex_ReportDesignerLog = ReportDesign,
         EditServiceModulManageForms = DataSheetDesign,
         EditLoggerModulReadLogger = EnergyMonitorRead, EditServiceModulConfigureEM = SystemConfiguration,
         EditLoggerModulReadObbera312 = Obbera312Read, OnlineMeasurementObbera312 = Obbera312Online,
