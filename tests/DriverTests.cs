@@ -131,7 +131,7 @@ namespace Tests
             {
                 logger.Connect();
                 Assert.That(logger.SerialNumber, Is.EqualTo("00012345"));
-                Assert.That(logger.DeviceType, Is.EqualTo(DeviceType.Instr175T1), "logger header 1");
+                Assert.That(logger.DeviceType, Is.EqualTo(DeviceType.Instr175H2), "logger header 1");
                 Assert.That(logger.BatteryCapacity, Is.EqualTo(80), "logger header 2");
                 Protocol protocol = logger.Protocols[0];
                 DateTime start = new DateTime(2026, 1, 15, 8, 0, 0, DateTimeKind.Utc).ToLocalTime();

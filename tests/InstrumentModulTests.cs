@@ -122,6 +122,29 @@ namespace Tests
             }
         }
 
+        // Manage measure types (2000) sends the chosen type and links on to its logger programme (2010); back there its tab shows the programme
+        [Test]
+        public void ManageMeasureTypesLinksToTheLoggerProgrammeOfTheChosenType()
+        {
+            using (MainForm form = Start(ProgramType.ProgramLoggerEvaluation, c => { c.IsObbera350 = true; UserMeasType(c); }))
+            {
+                Assert.That(form.ActivateModul(2000), Is.True);
+                Obbera.Modul.Interface types = form.ActiveModul;
+                Get<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Button>(types, "m_buttonEditLoggerProgramm").PerformClick();
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(2010));
+                object tab = Get<ArrayList>(form.ActiveModul, "m_tabPages").Cast<object>().Single(t => t.GetType().Name == "TabLogger350");
+                ((Infragistics.Win.UltraWinTabControl.UltraTab)tab).TabControl.SelectedTab = (Infragistics.Win.UltraWinTabControl.UltraTab)tab;
+                Get<NumericUpDown>(tab, "m_updownCycle").Value = 30;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+
+                Assert.That(form.ActivateModul(2000), Is.True);
+                Get<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageLoggerProgramm").Tab.Selected = true;
+                Assert.That(Get<Obbera.UI.Controls.TDisplayList>(types, "m_displayLoggerProgramm").FieldList.GetField("Cycle"), Is.EqualTo("30"));
+            }
+        }
+
         [TestCase("TabLogger350", "IsObbera350", "m_updownCycle", "UserMeasPgm.350.10000")]
         [TestCase("TabLogger350_2010", "IsObbera350_2010", "m_updownCycleTime", "UserMeasPgm.350_2010.10000")]
         public void DefinePgmSavesLoggerProgrammeAndReadsItBack(string tabClass, string instrument, string cycleField, string key)

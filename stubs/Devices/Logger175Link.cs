@@ -1,4 +1,4 @@
-// Stand-in for an obbera 175-T1 logger on the USB cable (see InstrumentLink): logger headers, one stored protocol of two
+// Stand-in for an obbera 175-H2 logger (temperature and humidity) on the USB cable (see InstrumentLink): logger headers, one stored protocol of two
 // channels and three readings, the clock it is sent, headers it is sent.
 using System;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace SydaTia.Communication
         private Logger175Link()
         {
             m_header1[1] = 1;
-            m_header1[2] = 1;
+            m_header1[2] = 5;
             BitConverter.GetBytes(12345).CopyTo(m_header1, 4);
             BitConverter.GetBytes(0x8000).CopyTo(m_header1, 20);
             BitConverter.GetBytes(StartAddress).CopyTo(m_header1, 24);
