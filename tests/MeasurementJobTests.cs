@@ -193,6 +193,50 @@ namespace Tests
         }
 
         [Test]
+        public void FormulaBuilderFromManageMeasureTypesTestsAndSavesTheFormula()
+        {
+            m_form.Dispose();   // Manage measure types sends the chosen user type and links on to the builder
+            Config config = new Config(m_database);
+            config.IsObbera350 = true;
+            config.setValueMachine("UserMeasType.NextNumber", "10001");
+            config.setValueMachine("UserMeasType.10000", "Dust");
+            m_form = Quiet.MainForm(m_database, ProgramType.PDA);
+            m_form.Show();
+            Assert.IsTrue(m_form.ActivateModul(2000));
+            Obbera.Modul.Interface types = m_form.ActiveModul;
+            Field<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+            Field<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageFormulaBuilder").Tab.Selected = true;
+            Field<Button>(types, "m_buttonEditFormulaBuilder").PerformClick();
+            Obbera.Modul.Interface builder = m_form.ActiveModul;
+            Assert.AreEqual(2020, builder.GetIndex());
+            Click(builder, "OnNextTypeClicked");
+            Field<RadioButton>(builder, "m_radioNewColumn").Checked = true;
+            Field<TextBox>(builder, "m_textNewColumn").Text = "Excess air";
+            Click(builder, "OnNextSelectColumnClicked");
+            Field<RadioButton>(builder, "m_radioStandardColumns").Checked = true;
+            Click(builder, "OnNextColumnsClicked");
+            Field<TextBoxBase>(builder, "m_textFormula").Text = "21 / (21 - VAR0)";
+            string message = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dialog == null) return;
+                message = (string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                dialog.Close();
+            };
+            using (timer)
+            {
+                timer.Start();
+                Click(builder, "OnTestFormulaClicked");
+            }
+            Assert.AreEqual("The formula is correct.", message);
+            Click(builder, "OnSaveFormulaClicked");
+            Assert.AreEqual(2000, m_form.ActiveModul.GetIndex());
+            StringAssert.StartsWith("21 / (21 - VAR0);", new Config(m_database).getValueLong("Formula.10000.Excess air", ""));
+        }
+
+        [Test]
         public void ViewShowsStatisticsPerRange()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 230), "ViewMeasurement (230) is built once its ElnoRex members exist");

@@ -194,6 +194,27 @@ namespace Tests
             }
         }
     
+        [Test]
+        public void ManageMeasureTypesOpensTheReportDesigner()
+        {
+            Database database = Program.OpenDatabase(NewFolder());
+            Config config = new Config(database);
+            config.IsObbera350 = true;
+            config.setValueMachine("UserMeasType.NextNumber", "10001");
+            config.setValueMachine("UserMeasType.10000", "Dust");
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ProgramLoggerEvaluation))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(2000), Is.True);
+                object modul = form.ActiveModul;
+                Get<ListView>(modul, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageReportDesigner").Tab.Selected = true;
+                Get<Button>(modul, "m_buttonEditReportDesigner").PerformClick();
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(12000));
+                form.Close();
+            }
+        }
+
         /// <summary>An entry form "Inspection" with a required field Flue (0..100) and a field Note, saved through TReport.</summary>
         static void CreateEntryTemplate(Database database)
         {
