@@ -173,6 +173,34 @@ namespace Tests
             }
         }
 
+        // a group made in the instrument group (350: 3590, 350-2010: 3790) is chosen in the online measurement of the same program type
+        [TestCase(3590, (int)ModulIndex.OnlineMeasurementObbera350)]
+        [TestCase(3790, (int)ModulIndex.ModulOnlineMeasurement350_2010)]
+        public void InstrumentGroupIsChosenInTheOnlineMeasurement(int groupIndex, int onlineIndex)
+        {
+            m_config.setValue("InstrumentGroup.1", "Boiler");
+            m_config.setValue("InstrumentGroup.NextNumber", "2");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Emission))
+            {
+                Interface modul = Activate(form, groupIndex);
+                ArrayList boxes = (ArrayList)Field(modul, "m_channelBoxes");
+                Assert.That(Wait(() => boxes.Count > 1), Is.True);
+                foreach (object box in boxes)
+                    ((TCheckBox)Field(box, "checkBox")).Checked = false;
+                object channel = boxes.Cast<object>().First(b => !(bool)Field(b, "bAll"));
+                ((TCheckBox)Field(channel, "checkBox")).Checked = true;
+                Call(modul, "OnSaveClicked", modul, EventArgs.Empty);
+
+                modul = Activate(form, onlineIndex);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ComboBox groups = (ComboBox)Field(modul, "m_comboInstrumentGroup");
+                Assert.That(groups.Visible, Is.True);
+                groups.SelectedItem = "Boiler";
+                ListBox available = (ListBox)Field(Field(((Array)Field(modul, "m_sessions")).GetValue(0), "DisplayOrderPanel"), "m_listAvailable");
+                Assert.That(available.Items.Cast<string>(), Is.Not.Empty.And.All.Contains((string)Field(channel, "ID")));
+            }
+        }
+
         [TestCase(ProgramType.PROGRAM_SIMPLE_MEASUREMENT, 3520)]
         [TestCase(ProgramType.Device, 3590)]
         public void ModuleActivatesOnTheStandIn(ProgramType programType, int index)
