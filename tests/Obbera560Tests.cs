@@ -112,6 +112,28 @@ namespace Tests
         }
 
         [Test]
+        public void RefrigerantConsumptionSaveShowsTheBookedStock()
+        {
+            // the refrigerants known from the instrument (one 129-byte block: its two names of 10 bytes first)
+            byte[] block = new byte[129];
+            System.Text.Encoding.ASCII.GetBytes("R134a").CopyTo(block, 0);
+            System.Text.Encoding.ASCII.GetBytes("R134a").CopyTo(block, 10);
+            new Config(m_database).setValueLongMachine("Refrigerants.Ref1", string.Join(" ", block.Select(b => b.ToString("X2"))));
+            using (MainForm form = Open(ProgramType.CO2toRefrigerant, (int)ModulIndex.Obbera560_RefrigerantConsumption))
+            {
+                Interface modul = form.ActiveModul;
+                Field<TComboBox>(modul, "m_comboRefrigerant").Text = "R134a";
+                Book(modul, "m_radioInitial", "10", "AB");
+                Call(modul, "OnSave", null, EventArgs.Empty);
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(9010));
+                Assert.That(Field<TComboBox>(form.ActiveModul, "m_comboRefrigerant").Text, Is.EqualTo("R134a"));
+                DataTable table = ((DataSet)Call(form.ActiveModul, "GetDataSet")).Tables[0];
+                Assert.That(table.Rows.Cast<DataRow>().Select(r => r["StockAfter"].ToString().Replace(',', '.')), Is.EqualTo(new[] { "10.00" }));
+                form.Close();
+            }
+        }
+
+        [Test]
         public void ExportVDKFWritesQuotedSemicolonLines()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
