@@ -106,6 +106,22 @@ namespace Tests
         }
 
         [Test]
+        public void ChangeCustomerShowsAndKeepsTheEMail()
+        {
+            Assert.That(m_form.ActivateModul(40), Is.True);
+            Set("CustomerIDShown", "7");
+            Set("LastName", "Miller");
+            Set("EMail", "miller@example.com");
+            Click("Ready");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            Assert.That(m_form.ActivateModul(30), Is.True);
+            Assert.That(All(m_form).First(c => c.Name == "EMail" && c.Visible).Text, Is.EqualTo("miller@example.com"));
+            Set("City", "Hamburg");
+            Click("Ready");
+            Assert.That(Scalar("SELECT City || '/' || Email FROM Customer"), Is.EqualTo("Hamburg/miller@example.com"));
+        }
+
+        [Test]
         public void SearchCustomerListsAllCustomers()
         {
             NewCustomer("1", "Miller", "Berlin");
