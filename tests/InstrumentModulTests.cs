@@ -520,6 +520,31 @@ namespace Tests
             finally { UsbStandIns(null); }
         }
 
+        // the USB adapter that Configure box (program type Logger) saves: Read loggers reads the box through it
+        [Test]
+        public void ReadLoggerReadsTheBoxOnTheUSBAdapterThatConfigureBoxSaved()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm box = Start(ProgramType.Logger, c => c.IsLogger = true))
+                using (MainForm form = Start(ProgramType.Obbera, c => AddSystems("", "HOUSE-1")))
+                {
+                    Assert.That(box.ActivateModul(3230), Is.True);
+                    Get<RadioButton>(box.ActiveModul, "m_radioUSB").Checked = true;
+                    Call(box.ActiveModul, "OnRadioCOMClicked", null, EventArgs.Empty);
+
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    Button readBox = Get<Button>(form.ActiveModul, "m_buttonReadBox");
+                    Assert.That(readBox.Enabled, Is.True, Get<Label>(form.ActiveModul, "m_labelBoxPort").Text);
+                    m_pick = "first";
+                    readBox.PerformClick();
+                    Assert.That(Rows(m_database, "SELECT Type FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()), Is.EqualTo(new[] { "350" }), string.Join(" / ", m_shown));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
         [Test]
         public void Logger1752010RestartsWithNewCycleAndChannelNames()
         {
