@@ -520,6 +520,48 @@ namespace Tests
             finally { UsbStandIns(null); }
         }
 
+        // Start logger (3210) on the 175 stand-in, an H2: named by its type, read, its channels named indoor in the dialog that its type fills, written back and restarted
+        [Test]
+        public void ReadLoggerStartsThe175AndNamesItsChannelsByItsType()
+        {
+            List<string> offered = new List<string>();
+            EventHandler channelsDialog = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "CorrectChannelsDialog");
+                if (dialog == null) return;
+                offered.AddRange(All(dialog).OfType<RadioButton>().Where(r => r.Enabled).Select(r => r.Text + (r.Checked ? "*" : "")));
+                All(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            };
+            Application.Idle -= CloseMessageBoxes;
+            Application.Idle += channelsDialog;
+            Application.Idle += CloseMessageBoxes;
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera, c => { c.IsLogger = true; c.SerialPortLogger = 64; AddSystems("", "HOUSE-1"); }))
+                {
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    Call(form.ActiveModul, "OnReadLogger", null, EventArgs.Empty);
+                    Pump(() => Get<string>(form.ActiveModul, "m_strInfo").Contains("restarted") || Get<string>(form.ActiveModul, "m_strInfo").Contains("not supported"));
+                    string info = Get<string>(form.ActiveModul, "m_strInfo");
+                    Call(form.ActiveModul, "OnReadLogger", null, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_IsThreadAlive"));
+                    StringAssert.StartsWith("obbera 175 H2", info);
+                    Assert.That(offered, Is.EqualTo(new[] { "Indoor*", "Special" }));
+                    using (ElnoRex.Obbera175.Obbera175 logger = new ElnoRex.Obbera175.Obbera175(64))
+                    {
+                        logger.Connect();
+                        Assert.That(logger.Channels, Is.EqualTo(new[] { "Channel 7", "Channel 8" }));
+                    }
+                }
+            }
+            finally
+            {
+                Application.Idle -= channelsDialog;
+                UsbStandIns(null);
+            }
+        }
+
         // the USB adapter that Configure box (program type Logger) saves: Read loggers reads the box through it
         [Test]
         public void ReadLoggerReadsTheBoxOnTheUSBAdapterThatConfigureBoxSaved()
@@ -576,6 +618,7 @@ namespace Tests
                     Assert.That(form.ActivateModul(3220), Is.True);
                     Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
                     Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox[]>(form.ActiveModul, "m_comboChannels").Select(c => c.Items.Count > 0 ? c.Items[1] : null), Is.EqualTo(new[] { "FRA1", "TRA1" }));  // the H2's lists
                     Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text = "FRA2";
                     Call(form.ActiveModul, "OnButtonSaveChannelsClicked", null, EventArgs.Empty);
                     Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
