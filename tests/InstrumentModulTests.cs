@@ -122,6 +122,29 @@ namespace Tests
             }
         }
 
+        // Manage measure types (2000) sends the chosen type and links on to its logger programme (2010); back there its tab shows the programme
+        [Test]
+        public void ManageMeasureTypesLinksToTheLoggerProgrammeOfTheChosenType()
+        {
+            using (MainForm form = Start(ProgramType.ProgramLoggerEvaluation, c => { c.IsObbera350 = true; UserMeasType(c); }))
+            {
+                Assert.That(form.ActivateModul(2000), Is.True);
+                Obbera.Modul.Interface types = form.ActiveModul;
+                Get<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Button>(types, "m_buttonEditLoggerProgramm").PerformClick();
+                Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(2010));
+                object tab = Get<ArrayList>(form.ActiveModul, "m_tabPages").Cast<object>().Single(t => t.GetType().Name == "TabLogger350");
+                ((Infragistics.Win.UltraWinTabControl.UltraTab)tab).TabControl.SelectedTab = (Infragistics.Win.UltraWinTabControl.UltraTab)tab;
+                Get<NumericUpDown>(tab, "m_updownCycle").Value = 30;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+
+                Assert.That(form.ActivateModul(2000), Is.True);
+                Get<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageLoggerProgramm").Tab.Selected = true;
+                Assert.That(Get<Obbera.UI.Controls.TDisplayList>(types, "m_displayLoggerProgramm").FieldList.GetField("Cycle"), Is.EqualTo("30"));
+            }
+        }
+
         [TestCase("TabLogger350", "IsObbera350", "m_updownCycle", "UserMeasPgm.350.10000")]
         [TestCase("TabLogger350_2010", "IsObbera350_2010", "m_updownCycleTime", "UserMeasPgm.350_2010.10000")]
         public void DefinePgmSavesLoggerProgrammeAndReadsItBack(string tabClass, string instrument, string cycleField, string key)
@@ -493,6 +516,73 @@ namespace Tests
             finally { UsbStandIns(null); }
         }
 
+        // Start logger (3210) on the 175 stand-in, an H2: named by its type, read, its channels named indoor in the dialog that its type fills, written back and restarted
+        [Test]
+        public void ReadLoggerStartsThe175AndNamesItsChannelsByItsType()
+        {
+            List<string> offered = new List<string>();
+            EventHandler channelsDialog = (sender, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "CorrectChannelsDialog");
+                if (dialog == null) return;
+                offered.AddRange(All(dialog).OfType<RadioButton>().Where(r => r.Enabled).Select(r => r.Text + (r.Checked ? "*" : "")));
+                All(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            };
+            Application.Idle -= CloseMessageBoxes;
+            Application.Idle += channelsDialog;
+            Application.Idle += CloseMessageBoxes;
+            UsbStandIns("175");
+            try
+            {
+                using (MainForm form = Start(ProgramType.Obbera, c => { c.IsLogger = true; c.SerialPortLogger = 64; AddSystems("", "HOUSE-1"); }))
+                {
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    Call(form.ActiveModul, "OnReadLogger", null, EventArgs.Empty);
+                    Pump(() => Get<string>(form.ActiveModul, "m_strInfo").Contains("restarted") || Get<string>(form.ActiveModul, "m_strInfo").Contains("not supported"));
+                    string info = Get<string>(form.ActiveModul, "m_strInfo");
+                    Call(form.ActiveModul, "OnReadLogger", null, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_IsThreadAlive"));
+                    StringAssert.StartsWith("obbera 175 H2", info);
+                    Assert.That(offered, Is.EqualTo(new[] { "Indoor*", "Special" }));
+                    using (ElnoRex.Obbera175.Obbera175 logger = new ElnoRex.Obbera175.Obbera175(64))
+                    {
+                        logger.Connect();
+                        Assert.That(logger.Channels, Is.EqualTo(new[] { "Channel 7", "Channel 8" }));
+                    }
+                }
+            }
+            finally
+            {
+                Application.Idle -= channelsDialog;
+                UsbStandIns(null);
+            }
+        }
+
+        // the USB adapter that Configure box (program type Logger) saves: Read loggers reads the box through it
+        [Test]
+        public void ReadLoggerReadsTheBoxOnTheUSBAdapterThatConfigureBoxSaved()
+        {
+            UsbStandIns("350,351");
+            try
+            {
+                using (MainForm box = Start(ProgramType.Logger, c => c.IsLogger = true))
+                using (MainForm form = Start(ProgramType.Obbera, c => AddSystems("", "HOUSE-1")))
+                {
+                    Assert.That(box.ActivateModul(3230), Is.True);
+                    Get<RadioButton>(box.ActiveModul, "m_radioUSB").Checked = true;
+                    Call(box.ActiveModul, "OnRadioCOMClicked", null, EventArgs.Empty);
+
+                    Assert.That(form.ActivateModul(3210), Is.True);
+                    Button readBox = Get<Button>(form.ActiveModul, "m_buttonReadBox");
+                    Assert.That(readBox.Enabled, Is.True, Get<Label>(form.ActiveModul, "m_labelBoxPort").Text);
+                    m_pick = "first";
+                    readBox.PerformClick();
+                    Assert.That(Rows(m_database, "SELECT Type FROM Measurement").Rows.Cast<DataRow>().Select(r => r[0].ToString()), Is.EqualTo(new[] { "350" }), string.Join(" / ", m_shown));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
         [Test]
         public void Logger1752010RestartsWithNewCycleAndChannelNames()
         {
@@ -524,6 +614,7 @@ namespace Tests
                     Assert.That(form.ActivateModul(3220), Is.True);
                     Call(form.ActiveModul, "OnButtonTestClicked", null, EventArgs.Empty);
                     Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
+                    Assert.That(Get<ComboBox[]>(form.ActiveModul, "m_comboChannels").Select(c => c.Items.Count > 0 ? c.Items[1] : null), Is.EqualTo(new[] { "FRA1", "TRA1" }));  // the H2's lists
                     Get<ComboBox[]>(form.ActiveModul, "m_comboChannels")[0].Text = "FRA2";
                     Call(form.ActiveModul, "OnButtonSaveChannelsClicked", null, EventArgs.Empty);
                     Call(form.ActiveModul, "OnButtonReadChannelsClicked", null, EventArgs.Empty);
