@@ -134,9 +134,9 @@ namespace Tests
         [Test]
         public void ImportCustomerInsertsNewAndUpdatesExistingRows()
         {
-            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("100", "Miller", "Berlin"); // its internal CustomerID is another number
             string file = Path.Combine(m_db.Directory, "import.csv");
-            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n1;Miller;Hamburg\r\n");
+            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n100;Miller;Hamburg\r\n");
             Assert.That(m_form.ActivateModul(90), Is.True);
             ((Control)Private("m_textBoxFile")).Text = file;
             Click("Next");
@@ -148,7 +148,7 @@ namespace Tests
             firstLine.Checked = true;
             m_answer = DialogResult.Yes; // import although one row has no name
             Click("Apply");
-            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("1/Miller/Hamburg 10/Meyer; Karl/Bonn"));
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("100/Miller/Hamburg 10/Meyer; Karl/Bonn"));
         }
 
         [Test]
