@@ -27,7 +27,7 @@ namespace Tests
         {
             m_db = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "H7-" + Guid.NewGuid().ToString("N")));
             Config config = new Config(m_db) { HasFolder = true, HasHeizungscheck = true, IsObbera330 = true };
-            m_form = Quiet.MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
+            m_form = Quiet.MainForm(m_db, ProgramType.ObberaComSoft);
             m_form.Show();
             m_dialogs.Clear();
             m_answer = DialogResult.No;
@@ -181,9 +181,23 @@ namespace Tests
         {
             NewCustomer("1", "Miller", "Berlin");
             NewSystem("Boiler room");
-            Assert.That(Scalar("SELECT Identifier FROM System"), Is.EqualTo("Boiler room"));
+            NewSystem("Roof");
+            Assert.That(Scalar("SELECT group_concat(SystemIDShown || '/' || Identifier || '/' || City, ' ') FROM System"), Is.EqualTo("1/Boiler room/Berlin 2/Roof/Berlin")); // the proposed number, the owner's address
             Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(110));
             Assert.That(m_form.ActivateModul(20), Is.True);
+        }
+
+        [Test]
+        public void ChangeSystemFromDetailsUpdatesTheSystem()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Click("Change");
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(120));
+            Set("Identifier", "Cellar");
+            Click("Ready");
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(110));
+            Assert.That(Scalar("SELECT COUNT(*) || '/' || SystemIDShown || '/' || Identifier FROM System"), Is.EqualTo("1/1/Cellar"));
         }
 
         [Test]

@@ -1192,6 +1192,11 @@ namespace Obbera.Modul.HeatingSystem
                     m_entryMaskLocation.Read(fields);
                     m_entryMaskCoolingDevice.Read(fields);
                     break;
+
+                default:
+                    m_entryMaskLocation.Read(fields);
+                    m_entryMaskInstallation.Read(fields);
+                    break;
             }
             return fields;
         }
