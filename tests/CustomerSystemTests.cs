@@ -201,6 +201,15 @@ namespace Tests
         }
 
         [Test]
+        public void FurnaceFuelListShowsNames()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            ComboBox fuels = All(m_form).OfType<ComboBox>().First(c => c.Name == "FurnaceFuel");
+            Assert.That(fuels.Items.Cast<object>().Select(Convert.ToString), Has.Member("Heating oil 1").And.None.StartsWith("Fuel."));
+        }
+
+        [Test]
         public void SystemMaskRefusesAbsolutePressureOutOfRange()
         {
             NewCustomer("1", "Miller", "Berlin");
