@@ -452,7 +452,15 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Activated
         {
             get => View != null && grid.View.CurrentRow == View;
-            set { if (value && View != null && View.Cells.Count > 0) { var c = View.Cells.Cast<DataGridViewCell>().FirstOrDefault(x => x.Visible); if (c != null) grid.View.CurrentCell = c; } }
+            set
+            {
+                if (value && View != null && View.Cells.Count > 0)
+                {
+                    var c = View.Cells.Cast<DataGridViewCell>().FirstOrDefault(x => x.Visible);
+                    if (c != null && grid.View.IsHandleCreated) grid.View.CurrentCell = c;
+                    else if (c != null) grid.View.HandleCreated += (sender, e) => grid.View.BeginInvoke((Action)(() => grid.View.CurrentCell = c)); // Mono's grid shows no rows when a current cell is set before it has a handle
+                }
+            }
         }
         public void Activate() => Activated = true;
         public object GetCellValue(UltraGridColumn column) => Cells[column].Value;
