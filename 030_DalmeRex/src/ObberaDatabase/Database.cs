@@ -51,9 +51,17 @@ namespace DalmeRex
 				m_connection.Open();
 				m_type = DatabaseType.JET;
 				if (bNew)
+				{
 					using (Stream stream = typeof(Database).Assembly.GetManifestResourceStream("DalmeRex.Schema.sql"))
 					using (DbCommand command = CreateDbCommand(new StreamReader(stream).ReadToEnd()))
 						command.ExecuteNonQuery();
+					// the data-entry forms (D<LCID><id>.xml) beside the database, as the schema's templates in it
+					foreach (string strName in typeof(Database).Assembly.GetManifestResourceNames())
+						if (strName.StartsWith("DalmeRex.Forms."))
+							using (Stream stream = typeof(Database).Assembly.GetManifestResourceStream(strName))
+							using (FileStream file = File.Create(Path.Combine(m_strDirectory, strName.Substring("DalmeRex.Forms.".Length))))
+								stream.CopyTo(file);
+				}
 			}
 			catch (Exception e)
 			{
