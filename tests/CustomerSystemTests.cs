@@ -256,6 +256,24 @@ namespace Tests
         }
 
         [Test]
+        public void HeatingCheckFormTakesTheFlueGasLossAndRemarksGetThePluginsAdvice()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Assert.That(m_form.ActivateModul(150), Is.True);
+            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
+            tabs.Tabs[1].Selected = true; // the system's first heating check: a new history entry, on to the building
+            tabs.Tabs[3].Selected = true; // the heat generator's form: its first field (flue gas loss) takes the typing
+            Func<int, Control> typing = i => All(tabs.Tabs[i].TabPage).OfType<Obbera.UI.Controls.TTextBox>().First(t => t.Visible);
+            typing(3).Text = "14";
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // the plugin scores in German
+            try { tabs.Tabs[6].Selected = true; }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.That(typing(6).Text, Does.StartWith("Die Abgasverluste der Anlage sind hoch"));
+        }
+
+        [Test]
         public void SystemModulsShowForTheirProgramType()
         {
             Assert.That(m_form.Moduls.Select(m => m.GetIndex()), Is.SupersetOf(new[] { 10, 20, 30, 40, 90, 110, 130, 140, 150 }));

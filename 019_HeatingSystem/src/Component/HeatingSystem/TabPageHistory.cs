@@ -219,6 +219,7 @@ namespace Obbera.Modul.HeatingSystem
 				}
 			}
 
+			m_strSystemDataID = string.Empty; // the list selects the new entry and so hands it to the pages
 			OnFillList(this, EventArgs.Empty);
 		}
 
