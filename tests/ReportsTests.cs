@@ -413,6 +413,7 @@ namespace Tests
         {
             Database database = Program.OpenDatabase(NewFolder());
             new Config(database).IsDataSheet = true;
+            foreach (string form in Directory.GetFiles(database.Directory, "D000000*.xml")) File.Delete(form); // the heating check's forms: the designer opens the only sheet
             string sheet = Path.Combine(database.Directory, "D" + Localize.Location.LCID.ToString().PadLeft(6, '0') + "1000.xml");
             TReport template = new TReport(database);
             Assert.That(template.ReadTemplate(sheet, ReportType.DataSheet, ProgramType.WinObberaCC), Is.True);
