@@ -27,7 +27,7 @@ namespace Tests
         {
             m_db = Program.OpenDatabase(Path.Combine(Path.GetTempPath(), "H7-" + Guid.NewGuid().ToString("N")));
             Config config = new Config(m_db) { HasFolder = true, HasHeizungscheck = true, IsObbera330 = true };
-            m_form = Quiet.MainForm(m_db, ProgramType.PRHEATINGSYSTEM);
+            m_form = Quiet.MainForm(m_db, ProgramType.ObberaComSoft);
             m_form.Show();
             m_dialogs.Clear();
             m_answer = DialogResult.No;
@@ -177,9 +177,9 @@ namespace Tests
         [Test]
         public void ImportCustomerInsertsNewAndUpdatesExistingRows()
         {
-            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("100", "Miller", "Berlin"); // its internal CustomerID is another number
             string file = Path.Combine(m_db.Directory, "import.csv");
-            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n1;Miller;Hamburg\r\n");
+            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n100;Miller;Hamburg\r\n");
             Assert.That(m_form.ActivateModul(90), Is.True);
             ((Control)Private("m_textBoxFile")).Text = file;
             Click("Next");
@@ -191,7 +191,7 @@ namespace Tests
             firstLine.Checked = true;
             m_answer = DialogResult.Yes; // import although one row has no name
             Click("Apply");
-            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("1/Miller/Hamburg 10/Meyer; Karl/Bonn"));
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("100/Miller/Hamburg 10/Meyer; Karl/Bonn"));
         }
 
         [Test]
@@ -224,9 +224,32 @@ namespace Tests
         {
             NewCustomer("1", "Miller", "Berlin");
             NewSystem("Boiler room");
-            Assert.That(Scalar("SELECT Identifier FROM System"), Is.EqualTo("Boiler room"));
+            NewSystem("Roof");
+            Assert.That(Scalar("SELECT group_concat(SystemIDShown || '/' || Identifier || '/' || City, ' ') FROM System"), Is.EqualTo("1/Boiler room/Berlin 2/Roof/Berlin")); // the proposed number, the owner's address
             Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(110));
             Assert.That(m_form.ActivateModul(20), Is.True);
+        }
+
+        [Test]
+        public void ChangeSystemFromDetailsUpdatesTheSystem()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Click("Change");
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(120));
+            Set("Identifier", "Cellar");
+            Click("Ready");
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(110));
+            Assert.That(Scalar("SELECT COUNT(*) || '/' || SystemIDShown || '/' || Identifier FROM System"), Is.EqualTo("1/1/Cellar"));
+        }
+
+        [Test]
+        public void FurnaceFuelListShowsNames()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            ComboBox fuels = All(m_form).OfType<ComboBox>().First(c => c.Name == "FurnaceFuel");
+            Assert.That(fuels.Items.Cast<object>().Select(Convert.ToString), Has.Member("Heating oil 1").And.None.StartsWith("Fuel."));
         }
 
         [Test]
@@ -274,5 +297,24 @@ namespace Tests
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
+
+        [Test]
+        public void HeatingCheckFormTakesTheFlueGasLossAndRemarksGetThePluginsAdvice()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Assert.That(m_form.ActivateModul(150), Is.True);
+            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
+            tabs.Tabs[1].Selected = true; // the system's first heating check: a new history entry, on to the building
+            tabs.Tabs[3].Selected = true; // the heat generator's form: its first field (flue gas loss) takes the typing
+            Func<int, Control> typing = i => All(tabs.Tabs[i].TabPage).OfType<Obbera.UI.Controls.TTextBox>().First(t => t.Visible);
+            typing(3).Text = "14";
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // the plugin scores in German
+            try { tabs.Tabs[6].Selected = true; }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.That(typing(6).Text, Does.StartWith("Die Abgasverluste der Anlage sind hoch"));
+        }
+
     }
 }

@@ -1193,6 +1193,11 @@ namespace Obbera.Modul.HeatingSystem
                     m_entryMaskLocation.Read(fields);
                     m_entryMaskCoolingDevice.Read(fields);
                     break;
+
+                default:
+                    m_entryMaskLocation.Read(fields);
+                    m_entryMaskInstallation.Read(fields);
+                    break;
             }
             return fields;
         }
