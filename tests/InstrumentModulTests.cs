@@ -299,6 +299,18 @@ namespace Tests
             finally { UsbStandIns(null); }
         }
 
+        [Test]
+        public void LoadDeviceShowsTheLoadedLocationAfterReEntering()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera330 = true))
+            {
+                LoadSystems(form, 3302, "", "HOUSE-9");
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(3302), Is.True);
+                Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+                Assert.That(Get<DataSet>(form.ActiveModul, "m_dataSetDevice").Tables["Read"].Rows.Cast<DataRow>().Select(r => r["SystemID"]), Has.Member("HOUSE-9"));
+            }
+        }
+
         [TestCase("Light oil", "Light oil")]
         [TestCase(null, "Wood")]
         public void FuelCheckOffersTheInstrumentsFuelsAndKeepsTheChoice(string pick, string fuelAfter)

@@ -316,6 +316,35 @@ namespace Tests
             }
         }
 
+        [TestCase(3056, "IsObbera312", ProgramType.ObberaComSoft)]
+        [TestCase(3163, "IsObbera320", ProgramType.tmh)]
+        [TestCase(3308, "IsObbera330", ProgramType.TDA)]
+        [TestCase(3384, "IsObbera330_380", ProgramType.tmh)]
+        [TestCase(4150, "IsObbera560", ProgramType.ObberaComSoft)]
+        public void ConfigurePrintTextIsReadBackAfterReEntering(int index, string instrument, ProgramType programType)
+        {
+            Config config = new Config(m_database);
+            typeof(Config).GetProperty(instrument).SetValue(config, true);
+            config.IsObbera330_380_Allowed = true;
+            using (MainForm form = Quiet.MainForm(m_database, programType))
+            {
+                form.Show();
+                Func<TextBox> firstLine = () =>
+                {
+                    Assert.That(form.ActivateModul(index), Is.True);
+                    WaitFor(() => Named<Button>(form, "DisconnectDevice") == null || Named<Button>(form, "DisconnectDevice").Visible);
+                    SelectTab(form, "Print text");
+                    return All(All(form.ModulPanel).OfType<TabControl>().First().SelectedTab).OfType<TextBox>().First(t => t.Visible);
+                };
+                TextBox line = firstLine();
+                line.Text = "Heating Ltd";
+                line.Modified = true; // as typing does
+                (Named<Button>(form, "Apply") ?? Named<Button>(form, "Ready")).PerformClick();
+                Assert.That(form.ActivateModul((int)ModulIndex.InitialPage), Is.True);
+                Assert.That(firstLine().Text, Is.EqualTo("Heating Ltd"));
+            }
+        }
+
         [Test]
         public void Configure330380SwitchesParticleMeasurementOn()
         {

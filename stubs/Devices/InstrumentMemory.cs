@@ -1,6 +1,6 @@
-// Stand-in for an instrument's own memory, shared by the stand-ins of drivers the tree lacks (312, 330 family, 560):
-// it keeps what it is sent (clock offset, print texts, logger programmes, memory image, locations) and holds two stored
-// protocols until they are deleted; online it gives O2, CO and flue gas temperature, a little different on each read.
+// Stand-in for an instrument's own memory, shared by the stand-ins of drivers the tree lacks (312, 330 family, 560): one
+// instrument per serial number for the life of the process (each connection reaches the same one); it keeps what it is sent (clock offset, print texts, logger programmes, memory image, locations) and holds two stored
+// protocols (MeasProtocol: O2 and CO, one reading) until they are deleted; online it gives O2, CO and flue gas temperature, a little different on each read.
 using System;
 using System.Collections.Generic;
 
@@ -8,9 +8,7 @@ namespace ElnoRex
 {
     public class InstrumentMemory
     {
-        public const string StoredProtocolXml = "<?xml version=\"1.0\"?><Protocol><Instrument>{0}</Instrument><SerialNumber>{1}</SerialNumber><Start>{2:s}</Start>"
-            + "<Value Name=\"O2\" Unit=\"%\">3.2</Value><Value Name=\"CO\" Unit=\"ppm\">12</Value></Protocol>";
-
+        private static readonly Dictionary<string, InstrumentMemory> s_instruments = new Dictionary<string, InstrumentMemory>();
         private TimeSpan m_clockOffset = TimeSpan.Zero;
         private readonly string[] m_astrPrintTexts = new string[4];
         private readonly Dictionary<int, LoggerProgramme> m_loggerPgms = new Dictionary<int, LoggerProgramme>();
@@ -27,6 +25,21 @@ namespace ElnoRex
             foreach (string strLocation in new[] { "Boiler", "Stand-in" })
                 m_locations.Add(new LocationDescr { strFolder = "Customer", strLocation = strLocation });
         }
+
+        /// <summary>The instrument with this serial number, created (as T) at its first connection.</summary>
+        public static T Of<T>(string strSerialNumber) where T : InstrumentMemory
+        {
+            lock (s_instruments)
+            {
+                InstrumentMemory memory;
+                if (!s_instruments.TryGetValue(strSerialNumber, out memory))
+                    s_instruments[strSerialNumber] = memory = (T)Activator.CreateInstance(typeof(T), strSerialNumber);
+                return (T)memory;
+            }
+        }
+
+        /// <summary>Every instrument exchanged for one as delivered (a test's fresh start).</summary>
+        public static void ReplaceAll() { lock (s_instruments) s_instruments.Clear(); }
 
         public string SerialNumber { get; private set; }
         public byte[] Image { get; set; }
@@ -56,7 +69,11 @@ namespace ElnoRex
 
         public string ReadProtocol(Device device, Protocol protocol)
         {
-            return string.Format(StoredProtocolXml, device.Name, SerialNumber, protocol.StartTime);
+            XmlProtocol xml = new XmlProtocol(device.Name, protocol.StartTime, protocol.EndTime, new Dictionary<string, string> { { "SerialNumber", SerialNumber } });
+            xml.AddChannel("O2", "%", -1);
+            xml.AddChannel("CO", "ppm", 0);
+            xml.AddValues(protocol.EndTime, new[] { 3.2f, 12f });
+            return xml.FinalizeString();
         }
 
         public string[] OnlineConfiguration { get { return new[] { "% O2", "ppm CO", "°C FT" }; } }

@@ -6,7 +6,7 @@ namespace ElnoRex.Obbera312
 {
     public class Obbera312 : Device
     {
-        private readonly InstrumentMemory m_memory = new InstrumentMemory("31200001");
+        private readonly InstrumentMemory m_memory = InstrumentMemory.Of<InstrumentMemory>("31200001");
         private bool m_bConnected;
 
         public Obbera312(int iPort)

@@ -1,5 +1,5 @@
-// Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: keeps clock and print
-// texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas, oil and one user fuel
+// Stand-in for the obbera 330/335/340 and 320 drivers that the factories create and the tree lacks: one instrument per type
+// for the life of the process (each connection reaches the same one); keeps clock and print texts in an InstrumentMemory, holds its two stored protocols and keeps the fuel list it is sent (gas, oil and one user fuel
 // at first); keeps the display views, the clock lock, particle switch, NO2 addition, O2 reference and sensor cut-offs it is sent, and gives
 // fixed identity data (firmware, accu, service date), two sensors (O2, CO) with their calibration history, and online values.
 using System;
@@ -9,7 +9,7 @@ namespace ElnoRex.Obbera330General
 {
     public class Obbera330StandIn : Obbera330General
     {
-        private readonly InstrumentMemory m_memory;
+        private readonly Memory330 m_memory;
         private readonly string m_strConnection;
         private bool m_bConnected;
 
@@ -17,7 +17,23 @@ namespace ElnoRex.Obbera330General
         {
             DeviceType = deviceType;
             m_strConnection = strConnection;
-            m_memory = new InstrumentMemory(((int)deviceType).ToString() + "00001");
+            m_memory = InstrumentMemory.Of<Memory330>(((int)deviceType).ToString() + "00001");
+        }
+
+        /// <summary>What the instrument keeps beside its InstrumentMemory.</summary>
+        private class Memory330 : InstrumentMemory
+        {
+            public Memory330(string strSerialNumber) : base(strSerialNumber) { }
+            public FuelData[] FuelList = { Fuel("Natural gas", false, 11.7f), Fuel("Light oil", false, 15.4f), Fuel("User fuel 1", true, 12.0f) };
+            public UserView[] UserView = s_idents.Select(i => new UserView { viewIdent = i.viewIdent, strViewIdent = i.strViewIdent, unit = i.units[0] })
+                .Concat(new[] { new UserView { viewIdent = ViewIdent.VI_NODEF } }).ToArray();
+            public bool DateTimeLock, ParticleMeasurement;
+            public float NO2Add = 5, O2Reference = 3;
+            public readonly SensorData[] Sensors =
+            {
+                new SensorData { cellType = CellTypes.O2, iOutIdent = 0, fMin = 0, fActual = 21, fMax = 25 },
+                new SensorData { cellType = CellTypes.COH2, iOutIdent = 1, fMin = 0, fActual = 4000, fMax = 8000 },
+            };
         }
 
         public override bool Connected { get { return m_bConnected; } }
@@ -42,7 +58,7 @@ namespace ElnoRex.Obbera330General
         public override string[] ReadOnlineConfiguration() { return m_memory.OnlineConfiguration; }
         public override string[] ReadOnlineValues() { return m_memory.ReadOnlineValues(); }
         public override int MaxAllowedLocations { get { return 100; } }
-        public override FuelData[] FuelList { get; set; } = { Fuel("Natural gas", false, 11.7f), Fuel("Light oil", false, 15.4f), Fuel("User fuel 1", true, 12.0f) };
+        public override FuelData[] FuelList { get { return m_memory.FuelList; } set { m_memory.FuelList = value; } }
 
         private static FuelData Fuel(string strName, bool bUserFuel, float fCO2max)
         {
@@ -61,9 +77,9 @@ namespace ElnoRex.Obbera330General
         public override string qAVersion { get { return "2.0"; } }
         public override DateTime qADate { get { return new DateTime(2025, 3, 1); } }
         public override float OperatingHours { get { return 125.5f; } }
-        public override bool DateTimeLock { get; set; }
-        public bool ParticleMeasurement { get; private set; }
-        public override void SetUseParticleMeasurement(bool bIsParticleUsed) { ParticleMeasurement = bIsParticleUsed; }
+        public override bool DateTimeLock { get { return m_memory.DateTimeLock; } set { m_memory.DateTimeLock = value; } }
+        public bool ParticleMeasurement { get { return m_memory.ParticleMeasurement; } }
+        public override void SetUseParticleMeasurement(bool bIsParticleUsed) { m_memory.ParticleMeasurement = bIsParticleUsed; }
         public override void DeleteMemory() { foreach (Protocol protocol in Protocols) m_memory.DeleteProtocol(protocol); }
 
         // display views: O2, CO, flue gas temperature and one empty line
@@ -73,26 +89,20 @@ namespace ElnoRex.Obbera330General
             new IdentInfo { viewIdent = ViewIdent.CO, strViewIdent = "CO", units = new[] { Einheit.ppm, Einheit.mgperm3 } },
             new IdentInfo { viewIdent = ViewIdent.AT, strViewIdent = "FT", units = new[] { Einheit.GradC, Einheit.GradF } },
         };
-        public override UserView[] UserView { get; set; } = s_idents.Select(i => new UserView { viewIdent = i.viewIdent, strViewIdent = i.strViewIdent, unit = i.units[0] })
-            .Concat(new[] { new UserView { viewIdent = ViewIdent.VI_NODEF } }).ToArray();
+        public override UserView[] UserView { get { return m_memory.UserView; } set { m_memory.UserView = value; } }
         public override IdentInfo[] GetIdentInfo() { return s_idents.Select(i => new IdentInfo { viewIdent = i.viewIdent, strViewIdent = i.strViewIdent }).ToArray(); }
         public override Einheit[] GetViewUnits(ViewIdent viewIdent) { return s_idents.First(i => i.viewIdent == viewIdent).units; }
         public override uint[] GetRelatedIdents(uint iIdent) { return new uint[0]; }
         public override string GetUnitName330(int uUnit) { return GetUnitName((Einheit)uUnit); }
 
         // sensors: O2 and CO with their cut-off (kept) and calibration history
-        private readonly SensorData[] m_sensors =
-        {
-            new SensorData { cellType = CellTypes.O2, iOutIdent = 0, fMin = 0, fActual = 21, fMax = 25 },
-            new SensorData { cellType = CellTypes.COH2, iOutIdent = 1, fMin = 0, fActual = 4000, fMax = 8000 },
-        };
-        public override float NO2Add { get; set; } = 5;
-        public override float O2Reference { get; set; } = 3;
-        public override SensorData[] GetSensorData() { return (SensorData[])m_sensors.Clone(); }
-        public override void SetSensorCutOff(int iCell, CellTypes cellType, int iOutIdent, float fNewValue) { m_sensors[iCell].fActual = fNewValue; }
+        public override float NO2Add { get { return m_memory.NO2Add; } set { m_memory.NO2Add = value; } }
+        public override float O2Reference { get { return m_memory.O2Reference; } set { m_memory.O2Reference = value; } }
+        public override SensorData[] GetSensorData() { return (SensorData[])m_memory.Sensors.Clone(); }
+        public override void SetSensorCutOff(int iCell, CellTypes cellType, int iOutIdent, float fNewValue) { m_memory.Sensors[iCell].fActual = fNewValue; }
         public override SensorCalData[] GetCalibrationData()
         {
-            return m_sensors.Select((s, i) => new SensorCalData { CellType = s.cellType, SerialNumber = (uint)(1001 + i), OriginalCalibrationDate = new DateTime(2025, 3, 1),
+            return m_memory.Sensors.Select((s, i) => new SensorCalData { CellType = s.cellType, SerialNumber = (uint)(1001 + i), OriginalCalibrationDate = new DateTime(2025, 3, 1),
                 fPPMHoursMax = i == 1 ? 200000 : 0, fPPMHoursActual = i == 1 ? 3500 : 0, CountRecal = 2, Calibrations = new[]
                 {
                     new CalData { Date = new DateTime(2025, 9, 1), Soll = 500, Ist = 490, NachKalfaktor = 98, Count = 1 },

@@ -6,7 +6,7 @@ namespace ElnoRex.Obbera560
 {
     public class Obbera560 : Device
     {
-        private readonly InstrumentMemory m_memory = new InstrumentMemory("56000001");
+        private readonly InstrumentMemory m_memory = InstrumentMemory.Of<InstrumentMemory>("56000001");
         private bool m_bConnected;
 
         public Obbera560(int iComPort, uint iBaudrate)
