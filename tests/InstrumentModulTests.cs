@@ -238,6 +238,23 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ReadProtocolIsViewedWithItsStartAndValues()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
+            {
+                ListView list = ReadList(form, 3052);
+                list.Items[0].Checked = true;
+                Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                Pump(() => list.Items[0].SubItems[14].Text != "Not read");
+                Obbera.Modul.Interface view = form.Moduls.First(m => m.GetIndex() == 230);
+                view.SetActualMeasurement(Rows(m_database, "SELECT MeasurementID FROM Measurement").Rows[0][0].ToString());
+                Assert.That(form.ActivateModul(230), Is.True);
+                Assert.That(Get<DateTime>(view, "m_timeStart").Year, Is.EqualTo(2026));
+                Assert.That(Get<DataTable>(view, "m_dataTable").Rows.Cast<DataRow>().Select(r => r[1] + " " + r[2]), Is.EqualTo(new[] { 3.2.ToString("N1") + " 12" }));
+            }
+        }
+
         ListView ReadList(MainForm form, int index)
         {
             Assert.That(form.ActivateModul(index), Is.True);
