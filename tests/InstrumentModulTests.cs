@@ -255,6 +255,28 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void Obbera314ReadProtocolKeepsCheckPressureAndValues()
+        {
+            UsbStandIns("314");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => { c.IsObbera314 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    ListView list = ReadList(form, 3130);
+                    list.Items[0].Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Obbera.Modul.Interface view = form.Moduls.First(m => m.GetIndex() == 230);
+                    view.SetActualMeasurement(Rows(m_database, "SELECT MeasurementID FROM Measurement").Rows[0][0].ToString());
+                    Assert.That(form.ActivateModul(230), Is.True, string.Join(" / ", m_shown));
+                    Assert.That(Get<float>(view, "m_fCheckPressure"), Is.EqualTo(150f));
+                    Assert.That(Get<DataTable>(view, "m_dataTable").Rows[0][1], Is.EqualTo(150.2.ToString("N1")));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
         ListView ReadList(MainForm form, int index)
         {
             Assert.That(form.ActivateModul(index), Is.True);

@@ -3,7 +3,8 @@
 // device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
-// As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), varying a little per reading.
+// As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), varying a little per reading, and its location
+// holds two tightness tests in the 314's protocol layout (59-byte header with the check pressure; p in mbar and T in °C, three readings each).
 // With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address.
 using System;
 using System.Collections.Generic;
@@ -15,10 +16,10 @@ namespace SydaTia.Communication
     {
         public static readonly Analyser350Link Instance = new Analyser350Link();
         public const string SerialNumber = "3500000000001";
-        private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260;
+        private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260, Protocol314Address = 0x900, Header314Length = 59;
         private static readonly byte[] s_noItem = { 0xff, 0xff };
         private readonly Dictionary<long, byte[]> m_objects = new Dictionary<long, byte[]>();
-        private readonly byte[] m_memory = new byte[0x800];
+        private readonly byte[] m_memory = new byte[0xa00];
         private readonly List<int> m_locations = new List<int> { LocationAddress };
         private int m_iEnumerated;
         private readonly Random m_random = new Random();
@@ -65,6 +66,26 @@ namespace SydaTia.Communication
             {
                 BitConverter.GetBytes(values[i]).CopyTo(m_memory, ProtocolAddress + 62 + 4 * i);
                 BitConverter.GetBytes(values[i] + 1).CopyTo(m_memory, SecondProtocolAddress + 62 + 4 * i);
+            }
+            for (int iAddress = Protocol314Address, p = 0; p < 2; iAddress += 0x80, p++)
+            {
+                if (p == 0)
+                    BitConverter.GetBytes(iAddress + 0x80).CopyTo(m_memory, iAddress);
+                Long(start.AddDays(1).AddMinutes(10 * p)).CopyTo(m_memory, iAddress + 20);
+                Long(start.AddDays(1).AddMinutes(10 * p + 2)).CopyTo(m_memory, iAddress + 24);
+                BitConverter.GetBytes(60000).CopyTo(m_memory, iAddress + 28);
+                m_memory[iAddress + 32] = 2;
+                m_memory[iAddress + 34] = 3;
+                BitConverter.GetBytes(150f).CopyTo(m_memory, iAddress + 46);   // check pressure; byte 11 = 0: tightness test
+                for (int i = 0; i < 2; i++)
+                {
+                    m_memory[iAddress + Header314Length + 8 * i] = (byte)(i + 1);
+                    m_memory[iAddress + Header314Length + 1 + 8 * i] = (byte)(i == 0 ? 21 : 1);
+                    m_memory[iAddress + Header314Length + 2 + 8 * i] = 255;
+                }
+                float[] values314 = { 150.2f, 21.5f, 150.1f, 21.6f, 150.0f, 21.6f };
+                for (int i = 0; i < values314.Length; i++)
+                    BitConverter.GetBytes(values314[i] - p).CopyTo(m_memory, iAddress + Header314Length + 16 + 4 * i);
             }
             m_objects[Key(1, 0x4201, 1)] = Encoding.ASCII.GetBytes("p");   // the 314's online channel names
             m_objects[Key(1, 0x4201, 2)] = Encoding.ASCII.GetBytes("T");
@@ -164,7 +185,10 @@ namespace SydaTia.Communication
         protected override byte[] Answer(byte[] request)
         {
             if (request[0] == 0x42)
+            {
+                BitConverter.GetBytes(IsAttached("314") ? Protocol314Address : ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);   // the location's first protocol
                 return Ok(Encoding.ASCII.GetBytes(IsAttached("314") ? "obbera 314" : "Obbera t350/t454 CU"));
+            }
             if (request[0] == 0x81 && IsAttached("configure"))
                 return Ok(Boxes());
             if (request[0] == 0x81)
