@@ -125,6 +125,25 @@ namespace Tests
         }
 
         [Test]
+        public void ConfigureListsTheBoxAtItsNewBusAddressAfterReEntering()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Interface modul = Activate(form, 3580);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ((ListView)Field(((IList)Field(modul, "m_tabPages"))[1], "m_dataList")).Items[1].Selected = true;   // box CAN 4
+                object device = ((IList)Field(modul, "m_tabPages")).Cast<object>().Single(p => p.GetType().Name == "TabPageDevice");
+                ((NumericUpDown)Field(device, "m_upDownBusAddress")).Value = 20;
+                ((Button)Field(modul, "m_buttonSave")).PerformClick();
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(3580), Is.True);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected") && ((IList)Field(modul, "m_tabPages")).Count > 1), Is.True);
+                ListView boxes = (ListView)Field(((IList)Field(modul, "m_tabPages"))[1], "m_dataList");
+                Assert.That(boxes.Items.Cast<ListViewItem>().Select(i => i.Text), Has.Member("20").And.No.Member("4"));
+            }
+        }
+
+        [Test]
         public void ConfigureReadyWritesTheChangedCutOffToTheFlueGasBox()
         {
             Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
@@ -260,6 +279,24 @@ namespace Tests
                 Application.Idle -= SaveToFirstLocation;
                 Application.Idle += CloseMessageBoxes;
                 Assert.That(m_database.FillDataSet("SELECT Type FROM Measurement").Tables[0].Rows.Count, Is.EqualTo(1));
+            }
+        }
+
+        [Test]
+        public void OnlineMeasurementOnAFullBusTablesTheFlueGasBoxesValues()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Emission))
+            {
+                Interface modul = Activate(form, (int)ModulIndex.OnlineMeasurementObbera350);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                ((CheckBox)Field(modul, "m_checkManual")).Checked = true;
+                Call(modul, "OnStartClick", modul, EventArgs.Empty);
+                ListView table = (ListView)Field(((Array)Field(modul, "m_sessions")).GetValue(0), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 0), Is.True);
+                Call(modul, "OnStopClick", modul, EventArgs.Empty);
+                Assert.That(table.Columns.Cast<ColumnHeader>().Select(c => c.Text), Has.Member("°C TGas (5)").And.Member("ppm CO (14)"));
+                Assert.That(table.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(c => c.Text), Has.Member("Natural gas"));
             }
         }
 

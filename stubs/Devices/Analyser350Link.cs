@@ -5,7 +5,8 @@
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
 // As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), varying a little per reading, and its location
 // holds two tightness tests in the 314's protocol layout (59-byte header with the check pressure; p in mbar and T in °C, three readings each).
-// With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address.
+// With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address
+// until another is written, then it answers (and the bus list names it) at the new one; the flue gas boxes (type 350) give the channel list, values and fuel of the 350's box.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -14,7 +15,9 @@ namespace SydaTia.Communication
 {
     internal class Analyser350Link : InstrumentLink
     {
-        public static readonly Analyser350Link Instance = new Analyser350Link();
+        private static readonly int[] s_flueGasBoxes = { 5, 9, 11, 13, 14 };
+        public static Analyser350Link Instance { get; private set; } = new Analyser350Link();
+        public static void Replace() { Instance = new Analyser350Link(); }
         public const string SerialNumber = "3500000000001";
         private const int LocationAddress = 0x100, ProtocolAddress = 0x200, SecondProtocolAddress = 0x260, Protocol314Address = 0x900, Header314Length = 59;
         private static readonly byte[] s_noItem = { 0xff, 0xff };
@@ -91,7 +94,7 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x4201, 2)] = Encoding.ASCII.GetBytes("T");
             m_objects[Key(7, 0x3200, 0)] = new byte[] { 1 };   // the CO2-IR box (with "configure"): its IR cell
             m_objects[Key(7, 0x3200, 1)] = new byte[] { 0x17, 130, (byte)'C', (byte)'O', (byte)'2', 0, 0, 0, 0 };
-            foreach (int iBox in new[] { 5, 9, 11, 13, 14 })   // the flue gas boxes (with "configure"): a CO cell, cut-off 4000 of 10000 ppm
+            foreach (int iBox in s_flueGasBoxes)   // the flue gas boxes (with "configure"): a CO cell, cut-off 4000 of 10000 ppm
             {
                 m_objects[Key(iBox, 0x3200, 0)] = new byte[] { 1 };
                 m_objects[Key(iBox, 0x3200, 1)] = new byte[] { 0x0b, 131, (byte)'C', (byte)'O', 0, 0, 0, 0, 0 };
@@ -134,14 +137,15 @@ namespace SydaTia.Communication
         }
 
         /// <summary>The bus with "configure": the control unit and one box of each kind the configure pages serve (CAN ids 4 on).</summary>
-        private static byte[] Boxes()
+        private byte[] Boxes()
         {
             int[] types = { 1008, 1059, 350, 1065, 1049, 1088, 350, 1102, 350, 1093, 350, 350, 1000 };   // CAN 1 the control unit; 350 the flue gas box (the driver's INSTOCK_350)
             byte[] boxes = new byte[2 + 4 * types.Length];
             BitConverter.GetBytes((short)types.Length).CopyTo(boxes, 0);
             for (int i = 0; i < types.Length; i++)
             {
-                BitConverter.GetBytes((short)(i == 0 ? 1 : i + 3)).CopyTo(boxes, 2 + 4 * i);
+                byte[] address;
+                BitConverter.GetBytes((short)(m_objects.TryGetValue(Key(i == 0 ? 1 : i + 3, 0x2420, 0), out address) ? address[0] : i == 0 ? 1 : i + 3)).CopyTo(boxes, 2 + 4 * i);
                 BitConverter.GetBytes((short)types[i]).CopyTo(boxes, 4 + 4 * i);
             }
             return boxes;
@@ -182,6 +186,16 @@ namespace SydaTia.Communication
 
         private static long Key(int iCanID, int iCommand, int iSubIndex) { return (long)iCanID << 32 | (long)iCommand << 16 | (uint)iSubIndex; }
 
+        /// <summary>The box that answers at a CAN id: the one whose bus address was changed to it, else the box of that id; with "configure" a
+        /// flue gas box's channel list, values and fuel are those of the 350's box (CAN 1).</summary>
+        private int BoxAt(int iCanID, int iCommand)
+        {
+            foreach (KeyValuePair<long, byte[]> entry in m_objects)
+                if ((entry.Key >> 16 & 0xffff) == 0x2420 && entry.Value[0] == iCanID && entry.Value.Length == 1)
+                    iCanID = (int)(entry.Key >> 32);
+            return IsAttached("configure") && Array.IndexOf(s_flueGasBoxes, iCanID) >= 0 && Array.IndexOf(new[] { 0x2201, 0x2202, 0x3005, 0x3015 }, iCommand) >= 0 ? 1 : iCanID;
+        }
+
         protected override byte[] Answer(byte[] request)
         {
             if (request[0] == 0x42)
@@ -195,18 +209,19 @@ namespace SydaTia.Communication
                 return IsAttached("351") ? Ok(1, 0, 1, 0, 0x5f, 0x01) : IsAttached("parallel") ? Ok(3, 0, 1, 0, 0x5e, 0x01, 2, 0, 0x14, 0x04, 3, 0, 0x14, 0x04) : Ok(1, 0, 1, 0, 0x5e, 0x01);
             if (request.Length < 11 || (request[0] & 0x7F) != 2)
                 return Ok();
-            long lKey = Key(request[1], request[3] | request[4] << 8, request[5] | request[6] << 8);
+            int iCanID = BoxAt(request[1], request[3] | request[4] << 8);
+            long lKey = Key(iCanID, request[3] | request[4] << 8, request[5] | request[6] << 8);
             int iLength = BitConverter.ToInt32(request, 7);
             if (request[0] == 2)
             {
                 byte[] value = new byte[iLength];
                 Array.Copy(request, 11, value, 0, iLength);
                 m_objects[lKey] = value;
-                Select(request[1], request[3] | request[4] << 8, value);
+                Select(iCanID, request[3] | request[4] << 8, value);
                 return Ok();
             }
             if ((request[3] | request[4] << 8) == 0x2420 && !m_objects.ContainsKey(lKey))
-                m_objects[lKey] = new[] { request[1] };
+                m_objects[lKey] = new[] { (byte)iCanID };
             byte[] phase;
             if ((request[3] | request[4] << 8) == 0x3244 && m_objects.TryGetValue(lKey, out phase) && phase[0] != 0)
                 phase[0] = (byte)(phase[0] == 1 || phase[0] == 4 ? phase[0] + 1 : 0);   // CO2-IR recalibration: stabilized, then measured

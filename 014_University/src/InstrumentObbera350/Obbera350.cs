@@ -1621,9 +1621,11 @@ namespace ElnoRex.Obbera350
 						m_deviceType == DeviceType.MESSBOX_311 ||
 						m_deviceType == DeviceType.MESSBOX_350)
 						continue;
-					if(m_deviceType == DeviceType.INSTOCK_314)
+					if(m_deviceType != DeviceType.INSTOCK_350 && m_deviceType != DeviceType.BT1000 && m_deviceType != DeviceType.MESSBOX_300 &&
+						m_deviceType != DeviceType.INSTOCK_350_WINSTEVO && m_deviceType != DeviceType.INSTOCK_350_RGA)
 					{
-						// the 314 has no channel info: its channels are the OC measured values (unit, name as the 454's OCEXT)
+						// other than the measuring boxes (the 314, control units, ...) there is no channel info: the channels are the OC measured values
+						// as ReadOnlineValues reads them (unit, name as the 454's OCEXT)
 						messbox.NumOnlineChannels = System.BitConverter.ToInt16(SimpleCANGet(OPCodeCAN350.OBBERA_OCMEASVAL,2),0);
 						for(int j = 0; j < messbox.NumOnlineChannels; j++)
 							alChannels.Add(Unit.GetText314(SimpleCANGet(OPCodeCAN350.OBBERA_OCMEASVAL,7,j + 1)[4]) + " " +
