@@ -350,6 +350,16 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void Obbera324LoadsTheTickedSystemAsLocation()
+        {
+            using (MainForm form = Start(ProgramType.Production, c => c.IsObbera324 = true))
+            {
+                ElnoRex.Device device = LoadSystems(form, 3181, "", "HOUSE-4");
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("HOUSE-4"), string.Join(" / ", m_shown));
+            }
+        }
+
         [TestCase("Light oil", "Light oil")]
         [TestCase(null, "Wood")]
         public void FuelCheckOffersTheInstrumentsFuelsAndKeepsTheChoice(string pick, string fuelAfter)

@@ -89,7 +89,10 @@ namespace ElnoRex.Obbera350_2010
             if (iSerialNumber != 0)
                 instrument.SerialNumber = iSerialNumber.ToString("D10");
             if (family == DeviceFamily.obbera324)
+            {
                 instrument.DeviceName = "obbera 324";
+                instrument.SelectedBox = 1; // the 324 is its own box, on CAN id 1
+            }
             instrument.Folders.Add(new FOLDERINFO { dwFolderNr = 0, ecFolderName = "Customer", ecContactName = "", ecStreet = "", ecZIPCode = "", ecCity = "" });
             MEASPLACEINFO place = new MEASPLACEINFO();
             place.stMeasPlaceHeader.ecName = "Boiler";

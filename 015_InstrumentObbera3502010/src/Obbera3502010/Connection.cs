@@ -20,7 +20,7 @@ namespace ElnoRex.Obbera350_2010
             if (IsConnected())
                 return;
             uint dwDeviceId = Constants350.INVALID_DEVICEID;
-            int iResult = DriverObbera350_2010.OBBERA350SPI_Connect(family, iSerialNumber, ref dwDeviceId);
+            int iResult = DriverObbera350_2010.OBBERA350SPI_Connect(m_settings.Device is Obbera324 ? DeviceFamily.obbera324 : family, iSerialNumber, ref dwDeviceId);
             Helper2010.HandleError(iResult, "Connect " + m_settings.Connection.Type, m_settings.Device);
             m_settings.DeviceID = dwDeviceId;
             byte byCanId = 1;
