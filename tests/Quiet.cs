@@ -6,11 +6,11 @@ namespace Tests
     static class Quiet
     {
         /// <summary>The main window on a data folder that is not new to this machine: the start page asks no welcome
-        /// question (its timer would show it during a later test). The stand-in instruments are as delivered.</summary>
+        /// question (its timer would show it during a later test).</summary>
         internal static ComSoft.MainForm MainForm(Database database, ProgramType programType)
         {
-            ElnoRex.InstrumentMemory.ReplaceAll();
             new Config(database).setValueMachine("UsageCount", "1");
+            ElnoRex.InstrumentMemory.ReplaceAll();   // the in-memory instruments as delivered
             return new ComSoft.MainForm(database, programType);
         }
     }
