@@ -260,6 +260,45 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void ReadProtocolIsViewedWithItsStartAndValues()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera312 = true))
+            {
+                ListView list = ReadList(form, 3052);
+                list.Items[0].Checked = true;
+                Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                Pump(() => list.Items[0].SubItems[14].Text != "Not read");
+                Obbera.Modul.Interface view = form.Moduls.First(m => m.GetIndex() == 230);
+                view.SetActualMeasurement(Rows(m_database, "SELECT MeasurementID FROM Measurement").Rows[0][0].ToString());
+                Assert.That(form.ActivateModul(230), Is.True);
+                Assert.That(Get<DateTime>(view, "m_timeStart").Year, Is.EqualTo(2026));
+                Assert.That(Get<DataTable>(view, "m_dataTable").Rows.Cast<DataRow>().Select(r => r[1] + " " + r[2]), Is.EqualTo(new[] { 3.2.ToString("N1") + " 12" }));
+            }
+        }
+
+        [Test]
+        public void Obbera314ReadProtocolKeepsCheckPressureAndValues()
+        {
+            UsbStandIns("314");
+            try
+            {
+                using (MainForm form = Start(ProgramType.ObberaComSoft, c => { c.IsObbera314 = true; BusAddress(c, Obbera350ConnectionType.USB); }))
+                {
+                    ListView list = ReadList(form, 3130);
+                    list.Items[0].Checked = true;
+                    Call(form.ActiveModul, "OnButtonReadSelectedClicked", form, EventArgs.Empty);
+                    Pump(() => !Get<bool>(form.ActiveModul, "m_bInTimer"));
+                    Obbera.Modul.Interface view = form.Moduls.First(m => m.GetIndex() == 230);
+                    view.SetActualMeasurement(Rows(m_database, "SELECT MeasurementID FROM Measurement").Rows[0][0].ToString());
+                    Assert.That(form.ActivateModul(230), Is.True, string.Join(" / ", m_shown));
+                    Assert.That(Get<float>(view, "m_fCheckPressure"), Is.EqualTo(150f));
+                    Assert.That(Get<DataTable>(view, "m_dataTable").Rows[0][1], Is.EqualTo(150.2.ToString("N1")));
+                }
+            }
+            finally { UsbStandIns(null); }
+        }
+
         ListView ReadList(MainForm form, int index)
         {
             Assert.That(form.ActivateModul(index), Is.True);
@@ -317,6 +356,28 @@ namespace Tests
                 }
             }
             finally { UsbStandIns(null); }
+        }
+
+        [Test]
+        public void LoadDeviceShowsTheLoadedLocationAfterReEntering()
+        {
+            using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera330 = true))
+            {
+                LoadSystems(form, 3302, "", "HOUSE-9");
+                Assert.That(form.ActivateModul(1) && form.ActivateModul(3302), Is.True);
+                Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
+                Assert.That(Get<DataSet>(form.ActiveModul, "m_dataSetDevice").Tables["Read"].Rows.Cast<DataRow>().Select(r => r["SystemID"]), Has.Member("HOUSE-9"));
+            }
+        }
+
+        [Test]
+        public void Obbera324LoadsTheTickedSystemAsLocation()
+        {
+            using (MainForm form = Start(ProgramType.Production, c => c.IsObbera324 = true))
+            {
+                ElnoRex.Device device = LoadSystems(form, 3181, "", "HOUSE-4");
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("HOUSE-4"), string.Join(" / ", m_shown));
+            }
         }
 
         [TestCase("Light oil", "Light oil")]

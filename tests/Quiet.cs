@@ -12,6 +12,7 @@ namespace Tests
         {
             ElnoRex.Obbera350_2010.DriverObbera350_2010.Attached.Clear();
             new Config(database).setValueMachine("UsageCount", "1");
+            ElnoRex.InstrumentMemory.ReplaceAll();   // the in-memory instruments as delivered
             return new ComSoft.MainForm(database, programType);
         }
     }
