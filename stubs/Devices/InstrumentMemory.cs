@@ -38,12 +38,13 @@ namespace ElnoRex
             }
         }
 
-        /// <summary>Every in-memory instrument (also the 350/314 on the USB cable) exchanged for one as delivered (a test's fresh start).</summary>
+        /// <summary>Every in-memory instrument (also the 350/314 and the 175 on the USB cable) exchanged for one as delivered (a test's fresh start).</summary>
         public static void ReplaceAll()
         {
             lock (s_instruments)
                 s_instruments.Clear();
             SydaTia.Communication.Analyser350Link.Replace();
+            SydaTia.Communication.Logger175Link.Replace();
         }
 
         public string SerialNumber { get; private set; }

@@ -10,7 +10,8 @@ namespace SydaTia.Communication
     {
         private const int StartAddress = 0x1000;
         private static readonly DateTime s_reference = new DateTime(1980, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        public static readonly Logger175Link Instance = new Logger175Link();
+        public static Logger175Link Instance { get; private set; } = new Logger175Link();
+        public static void Replace() { Instance = new Logger175Link(); }
         private readonly byte[] m_header1 = new byte[28], m_header2 = new byte[24], m_protocolHeader = new byte[40];
         private readonly List<byte[]> m_channels = new List<byte[]>();
         private readonly short[] m_values = { 215, 450, 218, 452, 221, 449 };
