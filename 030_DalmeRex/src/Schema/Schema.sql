@@ -63,4 +63,35 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 -- the plainest working data: the template of measure type 99, the one the online measurement starts with (its layout is made in Report design;
 -- until then the generic one's)
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.99', 'Online measurement', Culture, TemplateXML FROM Report WHERE TemplateName = 'MeasureData.0';
+-- the heating check's report (type 3010, its Report tab): the entered values, the 009 HeatingCheck plugin's points with the scales the tab draws
+-- by parameter (3010, 30101-30103), its advice and the remarks
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3010', 'Heating check', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields />
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Heating check</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>CustomerCustomerIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>260</Y><Width>1000</Width><Height>60</Height><Type>data</Type><Text>CustomerLastName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>System</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>SystemSystemIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>320</Y><Width>1000</Width><Height>60</Height><Type>data</Type><Text>SystemIdentifier</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Year of construction</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>Baujahr</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Heated floor area</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>Nutzflaeche</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Flue gas loss</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>Abgasverlust</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>700</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteWaermeerzeugerText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>700</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>30101</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>900</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteWaermeverteilungText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>900</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>30102</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteWaermeuebergabeText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>1100</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>30103</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1300</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteSummeText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1000</X><Y>1300</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>3010</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1500</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Recommendations</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1560</Y><Width>1900</Width><Height>800</Height><Type>data</Type><Text>Heizungscheck.Empfehlung</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2400</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2460</Y><Width>1900</Width><Height>400</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
