@@ -298,6 +298,49 @@ namespace Tests
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
+        // a click on the form's first check box, at its place on the screen (page coordinates as the form maps the mouse)
+        private static void ClickFirstBox(BrateVan.FormEditControl form)
+        {
+            Func<string, int> at = name => (int)typeof(BrateVan.FormEditControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            System.Drawing.Rectangle box = form.Report.ReportFields.Cast<BrateVan.TReportField>().Where(f => f.Type == BrateVan.TReportFieldType.checkBoxField).OrderBy(f => f.Rectangle.Y).ThenBy(f => f.Rectangle.X).First().Rectangle;
+            int x = (box.X + box.Width / 2 - at("m_iOffsetX")) * 3 * form.Report.Zoom / 1000 + at("m_iBorderLeft"), y = (box.Y + box.Height / 2 - at("m_iOffsetY")) * 3 * form.Report.Zoom / 1000 + at("m_iBorderTop");
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        [Test]
+        public void HeatingCheckReportPrintsTheEnteredCheck()
+        {
+            if (System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count == 0)
+                System.Diagnostics.Process.Start("sh", Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../stubs/Printer/pdf-printer.sh")).WaitForExit();
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Boiler room");
+            Assert.That(m_form.ActivateModul(150), Is.True);
+            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
+            tabs.Tabs[1].Selected = true; // a new history entry, on to the building
+            foreach (var entry in new[] { Tuple.Create(2, "1985"), Tuple.Create(3, "14"), Tuple.Create(4, "box"), Tuple.Create(5, "box"), Tuple.Create(6, "Checked in May") })
+            {
+                tabs.Tabs[entry.Item1].Selected = true; // year of construction, flue gas loss, the first box ticked, remarks
+                if (entry.Item2 == "box")
+                    ClickFirstBox(All(tabs.Tabs[entry.Item1].TabPage).OfType<BrateVan.FormEditControl>().First());
+                else
+                    All(tabs.Tabs[entry.Item1].TabPage).OfType<Obbera.UI.Controls.TTextBox>().First(t => t.Visible).Text = entry.Item2;
+            }
+            string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            m_answer = DialogResult.OK; // the print dialog
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // the plugin scores in German
+            try { tabs.Tabs[7].Selected = true; Click("Print"); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Func<string> printed = () => Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start) : null;
+            for (int i = 0; i < 50 && printed() == null; i++)
+                System.Threading.Thread.Sleep(200);
+            Assert.That(printed(), Is.Not.Null, "no report PDF in " + pdfs);
+            System.Threading.Thread.Sleep(500);
+            System.Diagnostics.Process.Start("pdftotext", printed() + " " + Path.Combine(Path.GetTempPath(), "heatingcheck.txt")).WaitForExit();
+            Assert.That(File.ReadAllText(Path.Combine(Path.GetTempPath(), "heatingcheck.txt")), Does.Contain("Miller").And.Contain("1985").And.Contain("14").And.Contain("Wärmeerzeuger: 15 Punkte").And.Contain("Checked in May"));
+        }
+
         [Test]
         public void HeatingCheckFormTakesTheFlueGasLossAndRemarksGetThePluginsAdvice()
         {
