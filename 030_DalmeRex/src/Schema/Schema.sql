@@ -90,8 +90,8 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
   <Field><X>100</X><Y>1300</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteSummeText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>1000</X><Y>1300</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>3010</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>100</X><Y>1500</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Recommendations</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1560</Y><Width>1900</Width><Height>800</Height><Type>data</Type><Text>Heizungscheck.Empfehlung</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2400</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2460</Y><Width>1900</Width><Height>400</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1560</Y><Width>1900</Width><Height>500</Height><Type>data</Type><Text>Heizungscheck.Empfehlung</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2100</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2160</Y><Width>1900</Width><Height>700</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
 </Report>');
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
