@@ -54,8 +54,8 @@ namespace Tests
 			FieldList names = MeasureTypes.TranslateNames(m_database, programType);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
-			Assert.AreEqual(4, names.Count, "only numeric user type keys (and the online and generic types of the schema)");
-			Assert.AreEqual(3, MeasureTypes.TranslateNames(m_database, programType, false).Count);
+			Assert.AreEqual(5, names.Count, "only numeric user type keys (and the online, generic and heating-check types of the schema)");
+			Assert.AreEqual(4, MeasureTypes.TranslateNames(m_database, programType, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)
