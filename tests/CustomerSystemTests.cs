@@ -276,7 +276,7 @@ namespace Tests
         {
             NewCustomer("1", "Miller", "Berlin");
             NewSystem("Boiler room");
-            Assert.That(m_form.ActivateModul(150), Is.True); // the missing report template is not created (No)
+            Assert.That(m_form.ActivateModul(150), Is.True);
             var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
             tabs.Tabs[1].Selected = true;
             Click("Next"); // leaving the history with "new" ticked creates the entry
