@@ -290,6 +290,7 @@ namespace Tests
         {
             SelectSystem();
             _form.ActivateModul((int)Obbera.Modul.ModulIndex.SourceTest);
+            Pump(300); // the module connects to the analyser on its first timer tick (its timer would tick in a later test)
             object page = Private(_form.ActiveModul, "_tabMeasurement");
             MeasureData data = (MeasureData)Private(page, "_measureData");
             var worker = (System.ComponentModel.BackgroundWorker)Private(page, "_workerAverage");

@@ -57,8 +57,8 @@ namespace ElnoRex.Obbera350_2010
         public static readonly string[] FuelNames = { "Natural gas", "Light oil", "Wood" };
 
         private static readonly Dictionary<uint, Instrument> s_instruments = new Dictionary<uint, Instrument>();
-        /// <summary>The instruments attached, by the serial number connected to (a test unplugs them for fresh ones).</summary>
-        internal static readonly Dictionary<int, Instrument> Attached = new Dictionary<int, Instrument>();
+        /// <summary>The instruments attached, by the family and serial number connected to (a 324 is not a 350-2010; a test unplugs them for fresh ones).</summary>
+        internal static readonly Dictionary<string, Instrument> Attached = new Dictionary<string, Instrument>();
         private static uint s_nextDeviceId = 1;
 
         internal static TMEASVALUE Value(float fValue, ushort wUnit, sbyte byExp)
@@ -92,8 +92,8 @@ namespace ElnoRex.Obbera350_2010
         public static int OBBERA350SPI_Connect(DeviceFamily family, int iSerialNumber, ref uint dwDeviceID)
         {
             Instrument instrument;
-            if (!Attached.TryGetValue(iSerialNumber, out instrument))
-                Attached[iSerialNumber] = instrument = New(family, iSerialNumber);
+            if (!Attached.TryGetValue(family + "/" + iSerialNumber, out instrument))
+                Attached[family + "/" + iSerialNumber] = instrument = New(family, iSerialNumber);
             dwDeviceID = s_nextDeviceId++;
             s_instruments[dwDeviceID] = instrument;
             return RES_OK;
