@@ -107,7 +107,7 @@ namespace Tests
                 TReport reopened = new TReport(database);
                 Assert.That(reopened.ReadTemplate("MeasureData.10000", ReportType.PrintReport, ProgramType.ObberaComSoft), Is.True);
                 Assert.That(reopened.ReportFields.Count, Is.EqualTo(before + 2));
-                Assert.That(reopened.ReportFields.Cast<TReportField>().Select(x => x.Text), Does.Contain("Checked by the service").And.Contain("CustomerLastname"));
+                Assert.That(reopened.ReportFields.Cast<TReportField>().Select(x => x.Text), Does.Contain("Checked by the service").And.Contain("CustomerLastName"));  // field names match regardless of case: the data field CustomerLastname is CustomerLastName
 
                 FieldList data = new FieldList();
                 data.AddField("CustomerLastname", "Miller");
