@@ -593,9 +593,6 @@ namespace Tests
             Application.Idle += channelsDialog;
             Application.Idle += CloseMessageBoxes;
             UsbStandIns("175");
-            // a fresh stand-in logger holding its stored protocol (an earlier restart in this run leaves it empty)
-            Type link = Type.GetType("SydaTia.Communication.Logger175Link, ComSoft", true);
-            link.GetField("Instance").SetValue(null, Activator.CreateInstance(link, true));
             try
             {
                 using (MainForm form = Start(ProgramType.Obbera, c => { c.IsLogger = true; c.SerialPortLogger = 64; AddSystems("", "HOUSE-1"); }))
