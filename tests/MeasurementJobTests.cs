@@ -245,6 +245,11 @@ namespace Tests
             Click(builder, "OnSaveFormulaClicked");
             Assert.AreEqual(2000, m_form.ActiveModul.GetIndex());
             StringAssert.StartsWith("21 / (21 - VAR0);", new Config(m_database).getValueLong("Formula.10000.Excess air", ""));
+            types = m_form.ActiveModul;   // Manage measure types lists it back for the type
+            Field<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+            Field<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageFormulaBuilder").Tab.Selected = true;
+            System.Data.DataSet listed = Field<Obbera.UI.Controls.TDataList>(types, "m_dataListFormula").DataSet;
+            Assert.That(listed.Tables["Read"].Rows.Cast<System.Data.DataRow>().Select(r => r["Column"] + " = " + r["Formula"]), Is.EqualTo(new[] { "Excess air = 21 / (21 - VAR0)" }));
         }
 
         [Test]

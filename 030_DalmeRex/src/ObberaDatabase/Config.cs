@@ -63,7 +63,7 @@ namespace DalmeRex
 		public int setValueLong(string strKey, string strValue) { return Write("ConfigLong", strKey, strValue); }
 		public string getValueMachine(string strKey, string strDefault) { return getValue(MachinePrefix + strKey, strDefault); }
 		public int setValueMachine(string strKey, string strValue) { return setValue(MachinePrefix + strKey, strValue); }
-		public string getValueLongMachine(string strKey, string strDefault) { return getValueLong(MachinePrefix + strKey, strDefault); }
+		public string getValueLongMachine(string strKey, string strDefault) { return getValueLong(MachinePrefix + strKey, getValueLong(strKey, strDefault)); }   // this machine's value, else the one for all (FormulaBuilder saves with setValueLong)
 		public int setValueLongMachine(string strKey, string strValue) { return setValueLong(MachinePrefix + strKey, strValue); }
 
 		private bool GetBool(string strKey, bool bDefault) { return getValue(strKey, bDefault ? "1" : "0") == "1"; }
@@ -238,13 +238,14 @@ namespace DalmeRex
 		// names of the formula columns added to a measure type (keys "Formula.<type>.<column>")
 		public string[] GetAdditionalColumns(int iMeasureType)
 		{
-			string strPrefix = MachinePrefix + "Formula." + iMeasureType + ".";
 			List<string> columns = new List<string>();
 			try
 			{
-				using (DbDataReader reader = m_database.CreateDbCommand("SELECT ConfigKey FROM ConfigLong WHERE ConfigKey LIKE '" + strPrefix.Replace("'", "''") + "%' ORDER BY ConfigKey").ExecuteReader())
-					while (reader.Read())
-						columns.Add(reader.GetString(0).Substring(strPrefix.Length));
+				foreach (string strPrefix in new[] { MachinePrefix + "Formula." + iMeasureType + ".", "Formula." + iMeasureType + "." })
+					using (DbDataReader reader = m_database.CreateDbCommand("SELECT ConfigKey FROM ConfigLong WHERE ConfigKey LIKE '" + strPrefix.Replace("'", "''") + "%' ORDER BY ConfigKey").ExecuteReader())
+						while (reader.Read())
+							if (!columns.Contains(reader.GetString(0).Substring(strPrefix.Length)))
+								columns.Add(reader.GetString(0).Substring(strPrefix.Length));
 			}
 			catch (DbException e)
 			{
