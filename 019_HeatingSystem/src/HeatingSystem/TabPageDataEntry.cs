@@ -64,7 +64,7 @@ namespace Obbera.Modul.HeatingSystem
             Tag = "DataEntryHeatingcheck";
 
             Bitmap image = (Bitmap)m_rm.GetObject("Question.Bitmap16");
-            image?.MakeTransparent(image.GetPixel(0, 0));
+            image.MakeTransparent(image.GetPixel(0, 0));
             Appearance.Image = image;
 
             m_state = HeatingcheckState.Empty;
@@ -331,7 +331,7 @@ namespace Obbera.Modul.HeatingSystem
             if (m_formEditControl.CheckEmpty())
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("Pencil.Bitmap16");
-                image?.MakeTransparent(image.GetPixel(0, 0));
+                image.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
                 
                 m_infoBoxState.Text = Localize.GetText(m_rm , "Info.FormEmpty.Text");
@@ -358,7 +358,7 @@ namespace Obbera.Modul.HeatingSystem
             if (bOK)
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("OK.Bitmap16");
-                image?.MakeTransparent(image.GetPixel(0, 0));
+                image.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
 
                 m_infoBoxState.Text = Localize.GetText(m_rm , "Info.FormularOK.Text");
@@ -369,7 +369,7 @@ namespace Obbera.Modul.HeatingSystem
             else
             {
                 Bitmap image = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-                image?.MakeTransparent(image.GetPixel(0, 0));
+                image.MakeTransparent(image.GetPixel(0, 0));
                 Appearance.Image = image;
 
                 m_infoBoxState.Icon = (Icon)m_rm.GetObject("Error.Icon");

@@ -55,7 +55,7 @@ namespace Obbera.Modul.HeatingSystem
       m_fieldsData = new FieldList();
 
       Bitmap bitmap = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-      bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+      bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
       Appearance.Image = bitmap;
     }
 
@@ -195,7 +195,7 @@ namespace Obbera.Modul.HeatingSystem
       if (state == HeatingcheckState.OK)
       {
         Bitmap bitmap = (Bitmap)m_rm.GetObject("OK.Bitmap16");
-        bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+        bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
         Appearance.Image = bitmap;
         m_formEditControl.Show();
         m_infoNoReport.Hide();
@@ -210,7 +210,7 @@ namespace Obbera.Modul.HeatingSystem
       else
       {
         Bitmap bitmap = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-        bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+        bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
         Appearance.Image = bitmap;
         m_formEditControl.Hide();
         m_infoNoReport.Show();

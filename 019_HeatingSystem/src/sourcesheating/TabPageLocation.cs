@@ -56,7 +56,7 @@ namespace Obbera.Modul.HeatingSystem
 
 			// Set appearance
 			Bitmap bm = (Bitmap)m_rm.GetObject( "Question.Bitmap16" );
-			bm?.MakeTransparent( bm.GetPixel( 0, 0 ) );
+			bm.MakeTransparent( bm.GetPixel( 0, 0 ) );
 			this.Appearance.Image = bm;			
 		}
 
@@ -421,7 +421,7 @@ namespace Obbera.Modul.HeatingSystem
 
 				// Set new picture
 				Bitmap ok = (Bitmap)m_rm.GetObject( "OK.Bitmap16" );
-				ok?.MakeTransparent( ok.GetPixel( 0, 0 ) );
+				ok.MakeTransparent( ok.GetPixel( 0, 0 ) );
 				this.Appearance.Image = ok;						
 
 				// Update state
@@ -432,7 +432,7 @@ namespace Obbera.Modul.HeatingSystem
 			{
 				// Set new picture
 				Bitmap qm = (Bitmap)m_rm.GetObject( "Question.Bitmap16" );
-				qm?.MakeTransparent( qm.GetPixel( 0, 0 ) );
+				qm.MakeTransparent( qm.GetPixel( 0, 0 ) );
 				this.Appearance.Image = qm;						
 
 				// Update state

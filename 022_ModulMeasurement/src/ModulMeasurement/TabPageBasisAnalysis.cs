@@ -96,7 +96,7 @@ namespace Obbera.Modul.Measurement
 
             Bitmap bitmap = (Bitmap)m_rm.GetObject("Tab.ShortAnalysis.Image");
 
-            bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+            bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
             Appearance appearance = new Appearance();
             appearance.Image = bitmap;
             this.Appearance = appearance;

@@ -83,7 +83,7 @@ namespace Obbera.Modul.Measurement
 
 			Text = Localize.GetText(m_rm, "Tab.Table.Text");
 			Bitmap bmp = (Bitmap)m_rm.GetObject("Tab.Table.Image");
-			bmp?.MakeTransparent(bmp.GetPixel(0, 0));
+			bmp.MakeTransparent(bmp.GetPixel(0, 0));
 			Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
 			appearance.Image = bmp;
 			Appearance = appearance;

@@ -43,7 +43,7 @@ namespace Obbera.Modul.Measurement
             this.Text = Localize.GetText(m_rm, "Tab.DataSheet.Text");
 
             Bitmap bmp = (Bitmap)rm.GetObject("DataSheet.Bitmap16");
-            bmp?.MakeTransparent(bmp.GetPixel(0, 0));
+            bmp.MakeTransparent(bmp.GetPixel(0, 0));
             Appearance app = new Appearance();
             app.Image = bmp;
             this.Appearance = app;

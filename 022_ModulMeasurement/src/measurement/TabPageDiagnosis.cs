@@ -40,7 +40,7 @@ namespace Obbera.Modul.Measurement
             this.Text = Localize.GetText(m_rm, "Tab.Diagnosis.Text");
 
             Bitmap bmp = (Bitmap)m_rm.GetObject("Tab.EnergyMonitor.Image");
-            bmp?.MakeTransparent(bmp.GetPixel(0, 0));
+            bmp.MakeTransparent(bmp.GetPixel(0, 0));
             Appearance app = new Appearance();
             app.Image = bmp;
             this.Appearance = app;

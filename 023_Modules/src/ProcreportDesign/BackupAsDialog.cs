@@ -67,7 +67,7 @@ namespace Obbera.Modul.ReportDesign
  
 			//--- the list with all Templates
 			ImageList il= new ImageList();
-			Bitmap image = ( Bitmap )( m_rm.GetObject( "SmallReport.Bitmap" ) ) ?? new Bitmap( 16, 16 );
+			Bitmap image = ( Bitmap )( m_rm.GetObject( "SmallReport.Bitmap" ) );
 			image.MakeTransparent( image.GetPixel( 0, 0 ) );
 			il.Images.Add( image );
 

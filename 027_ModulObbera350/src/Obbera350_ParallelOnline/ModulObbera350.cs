@@ -160,7 +160,7 @@ namespace Obbera.Modul.Obbera350
             m_buttonStart.InstanceProps.PreferredSizeOnRibbon = RibbonToolSize.Large;       // Bilder links neben dem Text sind nicht weiter zu vergroessern
             m_buttonStart.SharedProps.Caption = Localize.GetText(m_rm, "Button.Start.Text");    // Text: Button bzw. Label steht alleine, nicht ins Menue-tool packen
             Bitmap bmp = (Bitmap)m_rm.GetObject("StartMeasurement.Bitmap");
-            if (bmp != null) bmp.MakeTransparent(bmp.GetPixel(0, 0));    // linke obere Ecke die Testfarbe fuer durchsichtig
+            bmp.MakeTransparent(bmp.GetPixel(0, 0));    // linke obere Ecke die Testfarbe fuer durchsichtig
             m_buttonStart.InstanceProps.AppearancesLarge.Appearance.Image = bmp;            // Icon als eigenes Bitmep einhaengen
             m_ribbonGroupStartStop.Tools.Add(m_buttonStart);                                // in die Buttons-Gruppe einfuegen
 
@@ -168,7 +168,7 @@ namespace Obbera.Modul.Obbera350
             m_buttonStop.InstanceProps.PreferredSizeOnRibbon = RibbonToolSize.Large;        // Bilder links neben dem Text sind nicht weiter zu vergroessern
             m_buttonStop.SharedProps.Caption = Localize.GetText(m_rm, "Button.Stop.Text");  // Text: Button bzw. Label steht alleine, nicht ins Menue-tool packen
             bmp = (Bitmap)m_rm.GetObject("StopMeasurement.Bitmap");
-            if (bmp != null) bmp.MakeTransparent(bmp.GetPixel(0, 0));    // linke obere Ecke die Testfarbe fuer durchsichtig
+            bmp.MakeTransparent(bmp.GetPixel(0, 0));    // linke obere Ecke die Testfarbe fuer durchsichtig
             m_buttonStop.InstanceProps.AppearancesLarge.Appearance.Image = bmp;             // Icon als eigenes Bitmep einhaengen
             m_ribbonGroupStartStop.Tools.Add(m_buttonStop);                                 // in die Buttons-Gruppe einfuegen
 

@@ -629,7 +629,7 @@ namespace Obbera.Modul.Obbera350_2010
                 {
                     bitMap = (Bitmap) m_rm.GetObject("Locked16.Bitmap");
                 }
-                if (bitMap != null) bitMap.MakeTransparent(bitMap.GetPixel(0, 0));
+                bitMap.MakeTransparent(bitMap.GetPixel(0, 0));
             }
 
             // mark all tab pages with a lock next to the name on the tab page

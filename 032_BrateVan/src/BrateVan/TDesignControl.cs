@@ -522,7 +522,7 @@ namespace BrateVan
 															}
 															else
 															{
-																Bitmap bitmap = (Bitmap)m_rm.GetObject("ChartBitmap") ?? new Bitmap(32, 32);
+																Bitmap bitmap = (Bitmap)m_rm.GetObject("ChartBitmap");
 																bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 																g.DrawImageUnscaled(bitmap, rectScreenRectangle);
 															}
@@ -531,7 +531,7 @@ namespace BrateVan
 														{
 															if (reportField.Type == TReportFieldType.tableField)
 															{
-																Bitmap bitmap = (Bitmap)m_rm.GetObject("TableBitmap") ?? new Bitmap(32, 32);
+																Bitmap bitmap = (Bitmap)m_rm.GetObject("TableBitmap");
 																bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 																g.DrawImageUnscaled(bitmap, rectScreenRectangle);
 															}

@@ -47,7 +47,7 @@ namespace Obbera.Modul.HeatingSystem
 			Tag				= "HistoryHeatingcheck";
 
 			Bitmap bitmap = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-			bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+			bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 			Appearance.Image = bitmap;
 		}
 
@@ -145,14 +145,14 @@ namespace Obbera.Modul.HeatingSystem
 				if (m_strSystemID.Length > 0)
 				{
 					Bitmap bitmap = (Bitmap)m_rm.GetObject("OK.Bitmap16");
-					bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+					bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 					Appearance.Image = bitmap;
 					OnFillList(this, EventArgs.Empty);
 				}
 				else
 				{
 					Bitmap bitmap = (Bitmap)m_rm.GetObject("Error.Bitmap16");
-					bitmap?.MakeTransparent(bitmap.GetPixel(0, 0));
+					bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 					Appearance.Image = bitmap;
 				}
 			}

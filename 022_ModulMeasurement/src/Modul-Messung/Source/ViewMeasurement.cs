@@ -124,7 +124,7 @@ namespace Obbera.Modul.Measurement
 			oTab.Text = strRegister;
 			oTab.Key = "info";
 			Bitmap oBitmap = (Bitmap)m_rm.GetObject ( "Tab.Info.Image" );
-			oBitmap?.MakeTransparent ( oBitmap.GetPixel ( 0, 0 ) );
+			oBitmap.MakeTransparent ( oBitmap.GetPixel ( 0, 0 ) );
 			Appearance oAppearance = new Appearance ();
 			oAppearance.Image = oBitmap;
 			oTab.Appearance = oAppearance;
@@ -219,7 +219,7 @@ namespace Obbera.Modul.Measurement
 			if ( ( m_dataTable.Rows.Count > 1 ) && ( m_strCycle != "0" ) )
 			{
 				Bitmap oBitmap2 = (Bitmap)m_rm.GetObject ( "Tab.Measurement.Image" );
-				oBitmap2?.MakeTransparent ( oBitmap2.GetPixel ( 0, 0 ) );
+				oBitmap2.MakeTransparent ( oBitmap2.GetPixel ( 0, 0 ) );
 				Appearance oAppearance2 = new Appearance ();
 				oAppearance2.Image = oBitmap2;
 				oTabGraph.Appearance = oAppearance2;
@@ -361,7 +361,7 @@ namespace Obbera.Modul.Measurement
 			oTabTable.Key = "Table";
 			oTabTable.Text = Localize.GetText ( m_rm, "Tab.Table.Text" );
 			Bitmap oBitmap3 = (Bitmap)m_rm.GetObject ( "Tab.Table.Image" );
-			oBitmap3?.MakeTransparent ( oBitmap3.GetPixel ( 0, 0 ) );
+			oBitmap3.MakeTransparent ( oBitmap3.GetPixel ( 0, 0 ) );
 			Appearance oAppearance3 = new Appearance ();
 			oAppearance3.Image = oBitmap3;
 			oTabTable.Appearance = oAppearance3;

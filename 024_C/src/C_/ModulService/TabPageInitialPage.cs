@@ -69,7 +69,7 @@ namespace Obbera.Modul.Service
 			m_listAvailable.SmallImageList			= imageListSmall;
 			foreach (ModulInfo modulinfo in m_arrayModuls)
 			{
-				imageListSmall.Images.Add(modulinfo.Bitmap ?? new System.Drawing.Bitmap(32, 32));
+				imageListSmall.Images.Add(modulinfo.Bitmap);
 				ListViewItem item = new ListViewItem();
 				item.Text = modulinfo.Name;
 				item.Tag = modulinfo.Index;

@@ -46,7 +46,7 @@ namespace Obbera.Modul.HeatingSystem
 
             Text = Localize.GetText(m_rm, "Tab.DataSheet.Text");
             Bitmap bmp = ((System.Drawing.Bitmap)(rm.GetObject("DataSheet.Bitmap16")));
-            bmp?.MakeTransparent(bmp.GetPixel(0, 0));
+            bmp.MakeTransparent(bmp.GetPixel(0, 0));
             Infragistics.Win.Appearance appearance = new Infragistics.Win.Appearance();
             appearance.Image = bmp;
             Appearance = appearance;

@@ -40,7 +40,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
             m_database = database;
 
             Bitmap	image = (Bitmap)m_rm.GetObject("Tab.Connection.Image");
-            if (image != null) image.MakeTransparent(image.GetPixel(0, 0));
+            image.MakeTransparent(image.GetPixel(0, 0));
 
             Text = Localize.GetText(m_rm, "Tab.Connection.Text");
         }

@@ -48,7 +48,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
             m_database = database;
 
             Bitmap	image = (Bitmap)m_rm.GetObject("Flag.World");
-            if (image != null) image.MakeTransparent(image.GetPixel(0, 0));
+            image.MakeTransparent(image.GetPixel(0, 0));
 
             Text = Localize.GetText(m_rm, "Tab.Country.Text");
 			bIsFilling = false;
@@ -257,7 +257,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
 				Bitmap	flag = (Bitmap)m_rm.GetObject("Flag." + countries[j].strCountryNameFromEnum);
 				if (flag == null)
                     flag = (Bitmap)m_rm.GetObject("Flag.World");
-                if (flag != null) flag.MakeTransparent(flag.GetPixel(0, 0));
+                flag.MakeTransparent(flag.GetPixel(0, 0));
 				item.Appearance.Image = flag;
 
 				// only show countries that are NOT neutral countries, switzerland or maritim country

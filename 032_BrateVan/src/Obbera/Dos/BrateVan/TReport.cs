@@ -1005,7 +1005,7 @@ namespace BrateVan
 								{
 									System.Drawing.Rectangle newRec = new System.Drawing.Rectangle((int)rec.X, (int)rec.Y, (int)rec.Width, (int)rec.Height);
 									graphics.FillRectangle(Brushes.LightGray, newRec);
-									Bitmap bitmapChart = (Bitmap)m_rm.GetObject("ChartBitmap") ?? new Bitmap(32, 32);
+									Bitmap bitmapChart = (Bitmap)m_rm.GetObject("ChartBitmap");
 									bitmapChart.MakeTransparent(bitmapChart.GetPixel(0, 0));
 									graphics.DrawImageUnscaled(bitmapChart, (int)rec.X, (int)rec.Y);
 								}

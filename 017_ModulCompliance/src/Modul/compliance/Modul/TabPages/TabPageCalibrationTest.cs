@@ -674,7 +674,7 @@ namespace Obbera.Modul.Compliance.TabPages
 
             PictureBox pictureBox = new PictureBox();
             Bitmap img = (Bitmap)(_rm.GetObject("Bitmap.OK"));
-            img?.MakeTransparent(img.GetPixel(0, 0));
+            img.MakeTransparent(img.GetPixel(0, 0));
             pictureBox.Image = img;
 
             _isTestedSymbols.Add(dicKey, pictureBox);

@@ -1005,10 +1005,10 @@ namespace Obbera.Modul.ReportDesign
             Controls.Add(m_panel);
 
             ImageList imageList = new ImageList();
-            ControlDrawing.Bitmap bmFolder = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Folder16") ?? new ControlDrawing.Bitmap(16, 16);
+            ControlDrawing.Bitmap bmFolder = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Folder16");
 			bmFolder.MakeTransparent(bmFolder.GetPixel(0, 0));
             imageList.Images.Add(bmFolder);
-            ControlDrawing.Bitmap bmText = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Text16") ?? new ControlDrawing.Bitmap(16, 16);
+            ControlDrawing.Bitmap bmText = (ControlDrawing.Bitmap)m_rm.GetObject("Bitmap.Text16");
 			bmText.MakeTransparent(bmText.GetPixel(0, 0));
             imageList.Images.Add(bmText);
 

@@ -94,7 +94,7 @@ namespace Obbera.Modul.Obbera350
       m_buttonStart.InstanceProps.PreferredSizeOnRibbon = RibbonToolSize.Large;
       m_buttonStart.SharedProps.Caption = SydaTia.Localize.GetText(m_rm, "Button.Start.Text");
       Bitmap bitmapStart = (Bitmap)m_rm.GetObject("StartMeasurement.Bitmap");
-      if (bitmapStart != null) bitmapStart.MakeTransparent(bitmapStart.GetPixel(0, 0));
+      bitmapStart.MakeTransparent(bitmapStart.GetPixel(0, 0));
       m_buttonStart.InstanceProps.AppearancesLarge.Appearance.Image = bitmapStart;
       m_ribbonGroupStartStop.Tools.Add(m_buttonStart);
 
@@ -103,7 +103,7 @@ namespace Obbera.Modul.Obbera350
       m_buttonStop.InstanceProps.PreferredSizeOnRibbon = RibbonToolSize.Large;
       m_buttonStop.SharedProps.Caption = SydaTia.Localize.GetText(m_rm, "Button.Stop.Text");
       Bitmap bitmapStop = (Bitmap)m_rm.GetObject("StopMeasurement.Bitmap");
-      if (bitmapStop != null) bitmapStop.MakeTransparent(bitmapStop.GetPixel(0, 0));
+      bitmapStop.MakeTransparent(bitmapStop.GetPixel(0, 0));
       m_buttonStop.InstanceProps.AppearancesLarge.Appearance.Image = bitmapStop;
       m_ribbonGroupStartStop.Tools.Add(m_buttonStop);
 
