@@ -11,7 +11,7 @@ using SydaTia;
 
 namespace Tests
 {
-    // Jobs of issue 7 run through the main window as the program creates the modules (018 customers, 019 heating systems).
+    // Jobs run through the main window as the program creates the modules (018 customers, 019 heating systems).
     [TestFixture, Apartment(System.Threading.ApartmentState.STA)]
     public class CustomerSystemTests
     {
@@ -186,7 +186,7 @@ namespace Tests
             string[] fields = { "Customer no.", "Last name", "City" };
             List<ComboBox> combos = All((Control)Private("m_entryColumns")).OfType<ComboBox>().ToList();
             for (int i = 0; i < combos.Count; i++) combos[i].SelectedItem = fields[i];
-            CheckBox firstLine = (CheckBox)Private("m_checkFirstLine"); // ticked off and on: the preview follows (Mono's combos raise no TextChanged, needs-h-ui.md)
+            CheckBox firstLine = (CheckBox)Private("m_checkFirstLine"); // ticked off and on: the preview follows (Mono's combos raise no TextChanged)
             firstLine.Checked = false;
             firstLine.Checked = true;
             m_answer = DialogResult.Yes; // import although one row has no name

@@ -75,7 +75,6 @@ namespace Infragistics.Win.UltraWinGrid
     public enum Activation { AllowEdit, ActivateOnly, NoEdit, Disabled }
     public enum UltraGridAction { Copy, Cut, Paste, Undo, DeleteRows, ExitEditMode, EnterEditMode }
     public enum PropertyCategories { All = -1, AppearanceCollection = 1, Bands = 2, ColScrollRegions = 4, General = 8, Groups = 16, RowScrollRegions = 32, SortedColumns = 64, Summaries = 128, ValueLists = 256, ColumnFilters = 512 }
-    public enum BandOrigin { Default }
 
     public class ScrollBarLook { public ScrollBarViewStyle ViewStyle { get; set; } }
 
@@ -280,7 +279,6 @@ namespace Infragistics.Win.UltraWinGrid
         bool hidden;
         int width = 100;
         string format;
-        Activation activation;
 
         internal UltraGridColumn(UltraGridBand band, string key, int index) { Band = band; Key = key; Index = index; Header = new ColumnHeader(this); }
         public UltraGridBand Band { get; }
@@ -290,7 +288,6 @@ namespace Infragistics.Win.UltraWinGrid
         public bool Hidden { get => hidden; set { hidden = value; Apply(); Band.Layout.Grid.BuildFilterRow(); } }   // its filter box goes or comes
         public int Width { get => View?.Width ?? width; set { width = value; Apply(); } }
         public string Format { get => format; set { format = value; Apply(); } }
-        public Activation CellActivation { get => activation; set { activation = value; Apply(); } }
         public ColumnStyle Style { get; set; }
         public Appearance CellAppearance { get; set; } = new Appearance();
         public ValueList ValueList { get; set; }
@@ -323,9 +320,7 @@ namespace Infragistics.Win.UltraWinGrid
             v.Width = width;
             v.HeaderText = Header.Caption;
             if (format != null) v.DefaultCellStyle.Format = format;
-            v.ReadOnly = activation == Activation.NoEdit || activation == Activation.Disabled;
         }
-        internal void TakeFrom(DataGridViewColumn v) { width = v.Width; }
     }
 
     public interface ICustomSummaryCalculator

@@ -170,7 +170,6 @@ namespace Infragistics.Win.UltraWinTabControl
 
         public UltraTabsCollection Tabs { get; }
         public SharedControlsCollection SharedControls { get; }
-        public UltraTabSharedControlsPage SharedControlsPage { get; set; }
         public ViewStyle ViewStyle { get; set; }
         public UltraTabControlStyle Style { get; set; }
         public TabLayoutStyle TabLayoutStyle

@@ -30,7 +30,6 @@ namespace Infragistics.Win
 {
     public enum DefaultableBoolean { Default, True, False }
     public enum HAlign { Default, Left, Center, Right }
-    public enum VAlign { Default, Top, Middle, Bottom }
     public enum Alpha { Default, Opaque, Transparent, UseAlphaLevel }
     public enum GradientAlignment { Default, Element, Client, Container, Form }
     public enum GradientStyle { Default, None, Vertical, Horizontal, BackwardDiagonal, ForwardDiagonal, Elliptical, Rectangular, Circular, VerticalBump, HorizontalBump, GlassTop37, GlassTop50, GlassTop20, GlassBottom, GlassReflection, GlassTop30Percent, HorizontalLeftDarkMiddleLightRight, HorizontalWithGlassLeft50, VerticalWithGlassTop50 }

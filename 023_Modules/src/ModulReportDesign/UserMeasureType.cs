@@ -12,6 +12,7 @@ using Obbera.UI.Errors;
 using Obbera.UI.Vista;
 using DalmeRex;
 using BrateVan;
+using NumericUpDown = Obbera.UI.Controls.TNumericUpDown;
 
 namespace Obbera.Modul.ReportDesign 
 {
@@ -351,7 +352,7 @@ namespace Obbera.Modul.ReportDesign
 
 			int iLeft1 = m_labelRange1.Right + 15;
 			m_labelFirstLine.Left = iLeft1;
-			m_numericStart1 = new TNumericUpDown();
+			m_numericStart1 = new NumericUpDown();
 			m_numericStart1.Left = iLeft1;
 			m_numericStart1.Top = m_labelRange1.Top - 2;
 			m_numericStart1.Width = 100;
@@ -360,7 +361,7 @@ namespace Obbera.Modul.ReportDesign
 			m_numericStart1.ValueChanged += new EventHandler(OnMeasureRangeChanged);
 			m_tabPageMeasureRanges.Controls.Add(m_numericStart1);
 
-			m_numericStart2 = new TNumericUpDown();
+			m_numericStart2 = new NumericUpDown();
 			m_numericStart2.Left = iLeft1;
 			m_numericStart2.Top = m_labelRange2.Top - 2;
 			m_numericStart2.Width = 100;
@@ -369,7 +370,7 @@ namespace Obbera.Modul.ReportDesign
 			m_numericStart2.ValueChanged += new EventHandler(OnMeasureRangeChanged);
 			m_tabPageMeasureRanges.Controls.Add(m_numericStart2);
 
-			m_numericStart3 = new TNumericUpDown();
+			m_numericStart3 = new NumericUpDown();
 			m_numericStart3.Left = iLeft1;
 			m_numericStart3.Top = m_labelRange3.Top - 2;
 			m_numericStart3.Width = 100;
@@ -380,7 +381,7 @@ namespace Obbera.Modul.ReportDesign
 
 			int iLeft2 = m_numericStart1.Right + 15;
 			m_labelCount.Left = iLeft2;
-			m_numericCount1 = new TNumericUpDown();
+			m_numericCount1 = new NumericUpDown();
 			m_numericCount1.Left = iLeft2;
 			m_numericCount1.Top = m_labelRange1.Top - 2;
 			m_numericCount1.Width = 100;
@@ -389,7 +390,7 @@ namespace Obbera.Modul.ReportDesign
 			m_numericCount1.ValueChanged += new EventHandler(OnMeasureRangeChanged);
 			m_tabPageMeasureRanges.Controls.Add(m_numericCount1);
 
-			m_numericCount2 = new TNumericUpDown();
+			m_numericCount2 = new NumericUpDown();
 			m_numericCount2.Left = iLeft2;
 			m_numericCount2.Top = m_labelRange2.Top - 2;
 			m_numericCount2.Width = 100;
@@ -398,7 +399,7 @@ namespace Obbera.Modul.ReportDesign
 			m_numericCount2.ValueChanged += new EventHandler(OnMeasureRangeChanged);
 			m_tabPageMeasureRanges.Controls.Add(m_numericCount2);
 
-			m_numericCount3 = new TNumericUpDown();
+			m_numericCount3 = new NumericUpDown();
 			m_numericCount3.Left = iLeft2;
 			m_numericCount3.Top = m_labelRange3.Top - 2;
 			m_numericCount3.Width = 100;
