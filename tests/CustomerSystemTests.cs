@@ -95,25 +95,14 @@ namespace Tests
         }
 
         [Test]
-        public void ChangeCustomerUpdatesTheRow()
-        {
-            NewCustomer("7", "Miller", "Berlin");
-            Assert.That(m_form.ActivateModul(10), Is.True); // leaving the search keeps the chosen customer
-            Assert.That(m_form.ActivateModul(30), Is.True);
-            Set("City", "Hamburg");
-            Click("Ready");
-            Assert.That(Scalar("SELECT City FROM Customer"), Is.EqualTo("Hamburg"));
-        }
-
-        [Test]
-        public void ChangeCustomerShowsAndKeepsTheEMail()
+        public void ChangeCustomerShowsTheEMailAndUpdatesTheRow()
         {
             Assert.That(m_form.ActivateModul(40), Is.True);
             Set("CustomerIDShown", "7");
             Set("LastName", "Miller");
             Set("EMail", "miller@example.com");
             Click("Ready");
-            Assert.That(m_form.ActivateModul(10), Is.True);
+            Assert.That(m_form.ActivateModul(10), Is.True); // leaving the search keeps the chosen customer
             Assert.That(m_form.ActivateModul(30), Is.True);
             Assert.That(All(m_form).First(c => c.Name == "EMail" && c.Visible).Text, Is.EqualTo("miller@example.com"));
             Set("City", "Hamburg");

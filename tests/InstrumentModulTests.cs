@@ -341,7 +341,6 @@ namespace Tests
         }
 
         [TestCase(4110, "IsObbera560", ProgramType.ObberaComSoft)]
-        [TestCase(3302, "IsObbera330", ProgramType.ObberaComSoft)]
         [TestCase(3510, "IsObbera350", ProgramType.Materialflow)]
         public void LoadDeviceCutsLongLocationNamesAfterAsking(int index, string instrument, ProgramType programType)
         {
@@ -359,11 +358,13 @@ namespace Tests
         }
 
         [Test]
-        public void LoadDeviceShowsTheLoadedLocationAfterReEntering()
+        public void LoadDevice330CutsLongLocationNamesAfterAskingAndShowsTheLoadedLocationsAfterReEntering()
         {
             using (MainForm form = Start(ProgramType.ObberaComSoft, c => c.IsObbera330 = true))
             {
-                LoadSystems(form, 3302, "", "HOUSE-9");
+                ElnoRex.Device device = LoadSystems(form, 3302, "", "HOUSE-9", "S2-OF-A-VERY-LONG-LOCATION-NAME");
+                Assert.That(m_shown, Has.Some.Contains("longer than the instrument allows"));
+                Assert.That(device.GetAllLocations().Select(l => l.strLocation), Has.Member("S2-OF-A-VERY-LONG-LO"), string.Join(" / ", m_shown));
                 Assert.That(form.ActivateModul(1) && form.ActivateModul(3302), Is.True);
                 Pump(() => Get<bool>(form.ActiveModul, "m_bLocationsRead"));
                 Assert.That(Get<DataSet>(form.ActiveModul, "m_dataSetDevice").Tables["Read"].Rows.Cast<DataRow>().Select(r => r["SystemID"]), Has.Member("HOUSE-9"));

@@ -167,14 +167,22 @@ namespace Tests
         }
 
         [Test]
-        public void FormulaBuilderReportsAnErrorThenSavesTheFormula()
+        public void FormulaBuilderFromManageMeasureTypesReportsAnErrorThenTestsAndSavesTheFormula()
         {
-            m_form.Dispose();   // the builder stands in the PDA program with an obbera 350
-            new Config(m_database).IsObbera350 = true;
+            m_form.Dispose();   // Manage measure types sends the chosen user type and links on to the builder
+            Config config = new Config(m_database);
+            config.IsObbera350 = true;
+            config.setValueMachine("UserMeasType.NextNumber", "10001");
+            config.setValueMachine("UserMeasType.10000", "Dust");
             m_form = Quiet.MainForm(m_database, ProgramType.PDA);
-            Obbera.Modul.Interface builder = m_form.Moduls.First(m => m.GetIndex() == 2020);
-            builder.SetActualMeasureType(3);
-            Assert.IsTrue(m_form.ActivateModul(2020));
+            m_form.Show();
+            Assert.IsTrue(m_form.ActivateModul(2000));
+            Obbera.Modul.Interface types = m_form.ActiveModul;
+            Field<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+            Field<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageFormulaBuilder").Tab.Selected = true;
+            Field<Button>(types, "m_buttonEditFormulaBuilder").PerformClick();
+            Obbera.Modul.Interface builder = m_form.ActiveModul;
+            Assert.AreEqual(2020, builder.GetIndex());
             Click(builder, "OnNextTypeClicked");
             Field<RadioButton>(builder, "m_radioNewColumn").Checked = true;
             Field<TextBox>(builder, "m_textNewColumn").Text = "Excess air";
@@ -198,47 +206,6 @@ namespace Tests
                 Click(builder, "OnTestFormulaClicked");
                 StringAssert.Contains("cannot be compiled", message);
                 formula.Text = "21 / (21 - VAR0)";
-                Click(builder, "OnSaveFormulaClicked");
-            }
-            StringAssert.StartsWith("21 / (21 - VAR0);", new Config(m_database).getValueLong("Formula.3.Excess air", ""));
-        }
-
-        [Test]
-        public void FormulaBuilderFromManageMeasureTypesTestsAndSavesTheFormula()
-        {
-            m_form.Dispose();   // Manage measure types sends the chosen user type and links on to the builder
-            Config config = new Config(m_database);
-            config.IsObbera350 = true;
-            config.setValueMachine("UserMeasType.NextNumber", "10001");
-            config.setValueMachine("UserMeasType.10000", "Dust");
-            m_form = Quiet.MainForm(m_database, ProgramType.PDA);
-            m_form.Show();
-            Assert.IsTrue(m_form.ActivateModul(2000));
-            Obbera.Modul.Interface types = m_form.ActiveModul;
-            Field<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
-            Field<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageFormulaBuilder").Tab.Selected = true;
-            Field<Button>(types, "m_buttonEditFormulaBuilder").PerformClick();
-            Obbera.Modul.Interface builder = m_form.ActiveModul;
-            Assert.AreEqual(2020, builder.GetIndex());
-            Click(builder, "OnNextTypeClicked");
-            Field<RadioButton>(builder, "m_radioNewColumn").Checked = true;
-            Field<TextBox>(builder, "m_textNewColumn").Text = "Excess air";
-            Click(builder, "OnNextSelectColumnClicked");
-            Field<RadioButton>(builder, "m_radioStandardColumns").Checked = true;
-            Click(builder, "OnNextColumnsClicked");
-            Field<TextBoxBase>(builder, "m_textFormula").Text = "21 / (21 - VAR0)";
-            string message = null;
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
-                if (dialog == null) return;
-                message = (string)dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
-                dialog.Close();
-            };
-            using (timer)
-            {
-                timer.Start();
                 Click(builder, "OnTestFormulaClicked");
             }
             Assert.AreEqual("The formula is correct.", message);

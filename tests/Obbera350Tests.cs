@@ -104,7 +104,7 @@ namespace Tests
         }
 
         [Test]
-        public void ConfigureReadyWritesTheChangedDeviceNameAndBusAddressToTheBox()
+        public void ConfigureReadyWritesTheChangedDeviceNameAndBusAddressToTheBoxAndListsItThereAfterReEntering()
         {
             Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
@@ -120,22 +120,6 @@ namespace Tests
                 var instrument = (ElnoRex.Obbera350.Obbera350)Field(modul, "m_device");
                 instrument.CanID = 4;
                 Assert.That(new object[] { instrument.DeviceName, instrument.BusAddress }, Is.EqualTo(new object[] { "Flue gas 4", 20 }));
-                Assert.That(modul.Deactivate(), Is.True);
-            }
-        }
-
-        [Test]
-        public void ConfigureListsTheBoxAtItsNewBusAddressAfterReEntering()
-        {
-            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
-            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
-            {
-                Interface modul = Activate(form, 3580);
-                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
-                ((ListView)Field(((IList)Field(modul, "m_tabPages"))[1], "m_dataList")).Items[1].Selected = true;   // box CAN 4
-                object device = ((IList)Field(modul, "m_tabPages")).Cast<object>().Single(p => p.GetType().Name == "TabPageDevice");
-                ((NumericUpDown)Field(device, "m_upDownBusAddress")).Value = 20;
-                ((Button)Field(modul, "m_buttonSave")).PerformClick();
                 Assert.That(form.ActivateModul(1) && form.ActivateModul(3580), Is.True);
                 Assert.That(Wait(() => (bool)Field(modul, "m_bConnected") && ((IList)Field(modul, "m_tabPages")).Count > 1), Is.True);
                 ListView boxes = (ListView)Field(((IList)Field(modul, "m_tabPages"))[1], "m_dataList");
@@ -234,29 +218,6 @@ namespace Tests
             }
         }
 
-        [Test]
-        public void LoadDevice2010LoadsTheTickedSystemAsLocationOfTheBox()
-        {
-            FieldList fields = new FieldList();
-            fields.AddField("CustomerIDShown", "K-1");
-            fields.AddField("LastName", "Meier");
-            new Customer(m_database).Insert(ProgramType.ObberaComSoft, fields);
-            fields = new FieldList();
-            fields.AddField("CustomerID", "1");
-            fields.AddField("SystemID", "1");
-            fields.AddField("SystemIDShown", "A-1");
-            new HeatingSystem(m_database).Insert(fields);
-            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Expert))
-            {
-                Interface modul = Activate(form, (int)ModulIndex.LoadDevice350_2010);
-                ListView pc = (ListView)Field(modul, "m_dataListPC"), device = (ListView)Field(modul, "m_dataListDevice");
-                Assert.That(Wait(() => device.Items.Count > 0), Is.True);
-                pc.Items[0].Checked = true;
-                Call(modul, "OnAddLocationClick", modul, EventArgs.Empty);
-                Assert.That(device.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[4].Text), Has.Member("2 A-1"));
-            }
-        }
-
         // leaving a module for the start page and choosing it again, as the user does in the tree
         private Interface ReEnter(MainForm form, int index)
         {
@@ -265,7 +226,7 @@ namespace Tests
         }
 
         [Test]
-        public void LoadDevice2010LocationsStayOnTheInstrumentAfterReEntering()
+        public void LoadDevice2010LoadsTheTickedSystemsAsLocationsThatStayOnTheInstrumentAfterReEntering()
         {
             FieldList fields = new FieldList();
             fields.AddField("CustomerIDShown", "K-2");
@@ -281,14 +242,15 @@ namespace Tests
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.Expert))
             {
                 Interface modul = Activate(form, (int)ModulIndex.LoadDevice350_2010);
-                ListView pc = (ListView)Field(modul, "m_dataListPC");
-                Assert.That(Wait(() => ((ListView)Field(modul, "m_dataListDevice")).Items.Count > 0), Is.True);
+                ListView pc = (ListView)Field(modul, "m_dataListPC"), device = (ListView)Field(modul, "m_dataListDevice");
+                Assert.That(Wait(() => device.Items.Count > 0), Is.True);
                 foreach (ListViewItem item in pc.Items)
                     item.Checked = true;
                 Call(modul, "OnAddLocationClick", modul, EventArgs.Empty);
+                Assert.That(device.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + " " + i.SubItems[4].Text), Is.SupersetOf(new[] { "2 KESSEL-1", "2 KESSEL-2" }));
 
                 modul = ReEnter(form, (int)ModulIndex.LoadDevice350_2010);
-                ListView device = (ListView)Field(modul, "m_dataListDevice");
+                device = (ListView)Field(modul, "m_dataListDevice");
                 Assert.That(Wait(() => device.Items.Count > 2), Is.True);
                 Assert.That(device.Items.Cast<ListViewItem>().Select(i => i.SubItems[4].Text), Is.SupersetOf(new[] { "KESSEL-1", "KESSEL-2" }));
             }

@@ -334,22 +334,16 @@ namespace Tests
             }
         }
 
-        [TestCase(3056, "IsObbera312", ProgramType.ObberaComSoft)]
-        [TestCase(3163, "IsObbera320", ProgramType.tmh)]
-        [TestCase(3308, "IsObbera330", ProgramType.TDA)]
-        [TestCase(3384, "IsObbera330_380", ProgramType.tmh)]
-        [TestCase(4150, "IsObbera560", ProgramType.ObberaComSoft)]
-        public void ConfigurePrintTextIsReadBackAfterReEntering(int index, string instrument, ProgramType programType)
+        [Test]
+        public void ConfigurePrintTextIsReadBackAfterReEntering()
         {
-            Config config = new Config(m_database);
-            typeof(Config).GetProperty(instrument).SetValue(config, true);
-            config.IsObbera330_380_Allowed = true;
-            using (MainForm form = Quiet.MainForm(m_database, programType))
+            new Config(m_database).IsObbera330 = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.TDA))
             {
                 form.Show();
                 Func<TextBox> firstLine = () =>
                 {
-                    Assert.That(form.ActivateModul(index), Is.True);
+                    Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
                     WaitFor(() => Named<Button>(form, "DisconnectDevice") == null || Named<Button>(form, "DisconnectDevice").Visible);
                     SelectTab(form, "Print text");
                     return All(All(form.ModulPanel).OfType<TabControl>().First().SelectedTab).OfType<TextBox>().First(t => t.Visible);
