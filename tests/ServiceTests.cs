@@ -344,14 +344,14 @@ namespace Tests
                 Func<TextBox> firstLine = () =>
                 {
                     Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
-                    WaitFor(() => Named<Button>(form, "DisconnectDevice") == null || Named<Button>(form, "DisconnectDevice").Visible);
+                    WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
                     SelectTab(form, "Print text");
                     return All(All(form.ModulPanel).OfType<TabControl>().First().SelectedTab).OfType<TextBox>().First(t => t.Visible);
                 };
                 TextBox line = firstLine();
                 line.Text = "Heating Ltd";
                 line.Modified = true; // as typing does
-                (Named<Button>(form, "Apply") ?? Named<Button>(form, "Ready")).PerformClick();
+                Named<Button>(form, "Apply").PerformClick();
                 Assert.That(form.ActivateModul((int)ModulIndex.InitialPage), Is.True);
                 Assert.That(firstLine().Text, Is.EqualTo("Heating Ltd"));
             }
