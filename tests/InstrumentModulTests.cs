@@ -154,11 +154,14 @@ namespace Tests
                 object tab = StartDefinePgm(form, tabClass);
                 Get<NumericUpDown>(tab, "m_updownGastime").Value = 2;
                 Get<NumericUpDown>(tab, cycleField).Value = 30;
+                Get<ComboBox>(tab, "m_comboStartCondition").SelectedIndex = 1; // by hand
+                Get<ComboBox>(tab, "m_comboStopCondition").SelectedIndex = 1; // counts (350), number of cycles (2010)
                 Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
                 Assert.That(new Config(m_database).getValueLongMachine(key, string.Empty), Is.Not.Empty);
                 Assert.That(form.ActivateModul(1), Is.True);
                 tab = StartDefinePgm(form, tabClass);
                 Assert.That(new[] { Get<NumericUpDown>(tab, "m_updownGastime").Value, Get<NumericUpDown>(tab, cycleField).Value }, Is.EqualTo(new[] { 2m, 30m }));
+                Assert.That(new[] { Get<ComboBox>(tab, "m_comboStartCondition").SelectedIndex, Get<ComboBox>(tab, "m_comboStopCondition").SelectedIndex }, Is.EqualTo(new[] { 1, 1 }));
             }
         }
 

@@ -322,7 +322,7 @@ namespace Tests
         }
 
         [Test]
-        public void Configure2010DeletedDisplayLineIsGoneAfterReEntering()
+        public void Configure2010DeletedDisplayLineIsGoneAfterReEnteringAndIsChosenAgain()
         {
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.CONFIGURE))
             {
@@ -340,7 +340,18 @@ namespace Tests
                 list = (ListView)Field(page, "m_listDisplay");
                 Assert.That(Wait(() => list.Items.Count > 0), Is.True);
                 Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text), Is.EqualTo(before.Skip(1).Concat(new[] { "" })));
-                Assert.That(((ComboBox)Field(page, "m_comboChannel")).Items.Cast<object>().Count(), Is.EqualTo(before.Length), "the blank line is no channel to choose");
+
+                // the deleted channel is the box's still: chosen again on the blank line and written
+                ComboBox channels = (ComboBox)Field(page, "m_comboChannel");
+                Assert.That(channels.Items.Cast<string>(), Is.EqualTo(new[] { "" }.Concat(before)), "the box's channels, the blank line none");
+                list.Items[before.Length - 1].Selected = true;
+                channels.SelectedItem = before[0];
+                Call(page, "OnSelectionChangeCommitted", page, EventArgs.Empty);
+                Assert.That(Call(page, "DoApply"), Is.True);
+                ReEnter(form, 3780);
+                list = (ListView)Field(ConfigurePage2010(form, "TabPageDisplay2010"), "m_listDisplay");
+                Assert.That(Wait(() => list.Items.Count > 0), Is.True);
+                Assert.That(list.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text), Is.EqualTo(before.Skip(1).Concat(before.Take(1))));
             }
         }
 
@@ -423,7 +434,9 @@ namespace Tests
         {
             m_config.setValueMachine("UserMeasType.NextNumber", "10001");
             m_config.setValueMachine("UserMeasType.10000", "Burner test");
-            var programme = new ElnoRex.Obbera350_2010.LoggerProgramme2010 { strName = "Burner test", iGastime = 120, iCycle = 6 };
+            // start "Rising edge" and stop "Number of cycles" (3) as DefinePgm's 2010 tab sets them
+            var programme = new ElnoRex.Obbera350_2010.LoggerProgramme2010 { strName = "Burner test", iGastime = 120, iCycle = 6,
+                startCondition = ElnoRex.StartCondition.TriggerFlank, byTriggerStartMode = 2, stopCondition = ElnoRex.StopCondition.FullDecision, byCycles = 3 };
             m_config.setValueLongMachine("UserMeasPgm.350_2010.10000", programme.ToXMLString());
             Application.Idle -= CloseMessageBoxes;
             Application.Idle += AnswerYes;
@@ -434,11 +447,14 @@ namespace Tests
                     Interface modul = Activate(form, 3710);
                     ListView pc = (ListView)Field(modul, "m_dataListPC"), device = (ListView)Field(modul, "m_dataListDevice");
                     Assert.That(Wait(() => device.Items.Count > 0), Is.True);
+                    Assert.That(pc.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text), Has.Member("Trigger rising").And.Member("Number of cycles"));
                     pc.Items[0].Selected = true;
                     device.Items[0].Selected = true;
                     Call(modul, "OnTransmit", modul, EventArgs.Empty);
                     var instrument = (ElnoRex.Obbera350_2010.Obbera350_2010)Field(modul, "m_device");
-                    Assert.That(((ElnoRex.Obbera350_2010.LoggerProgramme2010)instrument.GetLoggerPgm(0)).strName, Is.EqualTo("Burner test"));
+                    var read = (ElnoRex.Obbera350_2010.LoggerProgramme2010)instrument.GetLoggerPgm(0);
+                    Assert.That(new object[] { read.strName, read.startCondition, read.byTriggerStartMode, read.stopCondition, read.byCycles },
+                        Is.EqualTo(new object[] { "Burner test", programme.startCondition, (byte)2, programme.stopCondition, (byte)3 }));
                     device.Items[0].Selected = true;
                     Call(modul, "OnActivate", modul, EventArgs.Empty);
                     // the reload after activating comes back to the list (its worker invokes the list made hidden, without a handle)

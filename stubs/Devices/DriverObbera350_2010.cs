@@ -1,6 +1,7 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel, bus velocity,
-// display views, folders, measuring places, measuring programmes) and gives back two stored protocols (10:00 and 10:05) and a set of
+// Bluetooth, fresh-air valve, negative sensor values, sensor cut-off, display views, folders, measuring places, measuring programmes)
+// and gives back two stored protocols (10:00 and 10:05), the box's channels (O2, CO, flue gas temperature), one CO cell and a set of
 // online values (one per display view). Each instrument (by serial number) stays for the life of the process, as a real one keeps its
 // memory between connections. Results: 0 = OK.
 // OBBERA_STANDIN_350_COMPLIANCE=1: the two protocols are of sub type 21 (measure type 3021, which compliance's Download lists).
@@ -39,6 +40,8 @@ namespace ElnoRex.Obbera350_2010
             public byte SelectedBox = 2; // the analyser box on CAN id 2 (1 is the control unit, which holds no locations)
             public byte ActiveMeasProg = 0xFF;
             public byte FastBusVelocity; // 0: slow (19200 baud), 1: fast (115200)
+            public byte BluetoothActive, ValveFreshAir, SensorNegativeValues; // 1: on / to gas / negative values measured
+            public Dictionary<uint, float> CutOffs = new Dictionary<uint, float> { { (uint)CellTypes.CO, 4000f } }; // cut-off level (ppm) by cell type
             public List<TVIEWVALUE> Views = new List<TVIEWVALUE>(); // the display's lines: ident and unit
             public MEAS_STATUS Status;
             public E_APPLICATION Application = E_APPLICATION.APPLICATION_BURNER;
@@ -126,16 +129,24 @@ namespace ElnoRex.Obbera350_2010
                 prot.fuelID = 1;
                 instrument.Protocols.Add(prot);
             }
+            instrument.Views = Channels();
+            instrument.Status.byMeasState = (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE;
+            instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
+            return instrument;
+        }
+
+        /// <summary>The box's channels (FILTER_MEAS): one per protocol ident, in its unit; the display shows them at first.</summary>
+        private static List<TVIEWVALUE> Channels()
+        {
+            List<TVIEWVALUE> channels = new List<TVIEWVALUE>();
             for (int k = 0; k < ProtocolIdents.Length; k++)
             {
                 TVIEWVALUE view = new TVIEWVALUE();
                 view.tChannelInfo.dwIdent = ProtocolIdents[k];
                 view.tMeasValue.wUnit = ProtocolUnits[k];
-                instrument.Views.Add(view);
+                channels.Add(view);
             }
-            instrument.Status.byMeasState = (byte)MEAS_VIEW_STATES.E_MEAS_VIEW_STATE_IDLE;
-            instrument.ActivePlace.dwProtNr = uint.MaxValue; // the place "Boiler" is active, no protocol is being written
-            return instrument;
+            return channels;
         }
 
         public static int OBBERA350SPI_Disconnect(uint dwDeviceID)
@@ -264,13 +275,25 @@ namespace ElnoRex.Obbera350_2010
             return Do(dwDeviceID, i => i.FastBusVelocity = byFast);
         }
 
-        public static int OBBERA350SPI_GetBluetoothActive(uint dwDeviceID, ref byte byActive) { byActive = 0; return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetBluetoothActive(uint dwDeviceID, ref byte byActive)
+        {
+            byte b = 0;
+            int iRet = Do(dwDeviceID, i => b = i.BluetoothActive);
+            byActive = b;
+            return iRet;
+        }
 
-        public static int OBBERA350SPI_SetBluetoothActive(uint dwDeviceID, byte byActive) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetBluetoothActive(uint dwDeviceID, byte byActive) { return Do(dwDeviceID, i => i.BluetoothActive = byActive); }
 
-        public static int OBBERA350SPI_GetValveFreshAir(uint dwDeviceID, ref byte byState) { byState = 0; return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetValveFreshAir(uint dwDeviceID, ref byte byState)
+        {
+            byte b = 0;
+            int iRet = Do(dwDeviceID, i => b = i.ValveFreshAir);
+            byState = b;
+            return iRet;
+        }
 
-        public static int OBBERA350SPI_SetValveFreshAir(uint dwDeviceID, byte byState) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetValveFreshAir(uint dwDeviceID, byte byState) { return Do(dwDeviceID, i => i.ValveFreshAir = byState); }
 
         public static int OBBERA350SPI_GetCtrlApp(uint dwDeviceID, ref byte byApp) { byApp = 0; return Ok(dwDeviceID); }
 
@@ -321,22 +344,23 @@ namespace ElnoRex.Obbera350_2010
         public static int OBBERA350SPI_GetNumberOfCurrentViewValues(uint dwDeviceID, E_FILTER eFilter, ref ushort wNumber)
         {
             ushort w = 0;
-            int iRet = Do(dwDeviceID, i => w = (ushort)i.Views.Count);
+            int iRet = Do(dwDeviceID, i => w = (ushort)(eFilter == E_FILTER.FILTER_MEAS ? Channels() : i.Views).Count);
             wNumber = w;
             return iRet;
         }
 
-        /// <summary>One value per display view: the view's ident and unit, the value of that ident (0 for a blank line or an ident without a value).</summary>
+        /// <summary>One value per display view (FILTER_MEAS: per channel of the box): its ident and unit, the value of that ident (0 for a blank line or an ident without a value).</summary>
         public static int OBBERA350SPI_GetCurrentViewValues(uint dwDeviceID, E_FILTER eFilter, ref TVIEWVALUELIST viewInfo, IntPtr pValues, ushort wNumber)
         {
             Instrument instrument = Get(dwDeviceID);
             if (instrument == null)
                 return RES_NOT_CONNECTED;
             int iSize = Marshal.SizeOf(typeof(TVIEWVALUE));
-            int iCount = Math.Min(wNumber, instrument.Views.Count);
+            List<TVIEWVALUE> views = eFilter == E_FILTER.FILTER_MEAS ? Channels() : instrument.Views;
+            int iCount = Math.Min(wNumber, views.Count);
             for (int k = 0; k < iCount; k++)
             {
-                TVIEWVALUE v = instrument.Views[k];
+                TVIEWVALUE v = views[k];
                 int iValue = Array.IndexOf(ProtocolIdents, v.tChannelInfo.dwIdent);
                 v.tMeasValue = Value(iValue < 0 ? 0f : ProtocolValues[iValue], v.tMeasValue.wUnit, -1);
                 Marshal.StructureToPtr(v, new IntPtr(pValues.ToInt64() + k * iSize), false);
@@ -444,13 +468,24 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetDirtyBits(uint dwDeviceID, out uint dwDirtyBits) { dwDirtyBits = 0; return Ok(dwDeviceID); }
 
-        public static int OBBERA350SPI_GetNumConnectedCells(uint dwDeviceID, out byte byCount) { byCount = 0; return Ok(dwDeviceID); }
+        /// <summary>One cell: CO in slot 0, ppm, its cut-off between 0 and 10000 ppm.</summary>
+        public static int OBBERA350SPI_GetNumConnectedCells(uint dwDeviceID, out byte byCount) { byCount = 1; return Ok(dwDeviceID); }
 
-        public static int OBBERA350SPI_GetSensorDatabyIndex(uint dwDeviceID, byte byIndex, out TCELLDATA tCell) { tCell = new TCELLDATA(); return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetSensorDatabyIndex(uint dwDeviceID, byte byIndex, out TCELLDATA tCell)
+        {
+            tCell = new TCELLDATA { dwCellType = (uint)CellTypes.CO, dwSerialNr = 1001, bySlotNr = 0, wUnit = ProtocolUnits[1] };
+            return Ok(dwDeviceID);
+        }
 
-        public static int OBBERA350SPI_GetSensorCutoffLevel(uint dwDeviceID, uint dwCellType, out TCUTOFFLEVELDATA tData) { tData = new TCUTOFFLEVELDATA(); return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetSensorCutoffLevel(uint dwDeviceID, uint dwCellType, out TCUTOFFLEVELDATA tData)
+        {
+            TCUTOFFLEVELDATA d = new TCUTOFFLEVELDATA { fMax = 10000f };
+            int iRet = Do(dwDeviceID, i => i.CutOffs.TryGetValue(dwCellType, out d.fAct));
+            tData = d;
+            return iRet;
+        }
 
-        public static int OBBERA350SPI_SetSensorCutoffLevel(uint dwDeviceID, uint dwCellType, float fValue) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetSensorCutoffLevel(uint dwDeviceID, uint dwCellType, float fValue) { return Do(dwDeviceID, i => i.CutOffs[dwCellType] = fValue); }
 
         public static int OBBERA350SPI_GetSensorFilterInfo(uint dwDeviceID, uint dwCellType, out float fLifeTime, out float fRemaining, out byte byResetAllowed)
         {
@@ -460,9 +495,15 @@ namespace ElnoRex.Obbera350_2010
             return Ok(dwDeviceID);
         }
 
-        public static int OBBERA350SPI_GetSensorNegativeValues(uint dwDeviceID, out byte byStatus) { byStatus = 0; return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetSensorNegativeValues(uint dwDeviceID, out byte byStatus)
+        {
+            byte b = 0;
+            int iRet = Do(dwDeviceID, i => b = i.SensorNegativeValues);
+            byStatus = b;
+            return iRet;
+        }
 
-        public static int OBBERA350SPI_SetSensorNegativeValues(uint dwDeviceID, byte byStatus) { return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_SetSensorNegativeValues(uint dwDeviceID, byte byStatus) { return Do(dwDeviceID, i => i.SensorNegativeValues = byStatus); }
 
         public static int OBBERA350SPI_GetSensorRecalDatalist(uint dwDeviceID, uint dwCellType, out ushort wCount, IntPtr pData, uint dwMax) { wCount = 0; return Ok(dwDeviceID); }
 

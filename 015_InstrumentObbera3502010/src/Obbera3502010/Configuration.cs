@@ -131,19 +131,26 @@ namespace ElnoRex.Obbera350_2010
             }
         }
 
+        /// <summary>The channels of the box to choose for a display line (the driver's FILTER_MEAS values), whatever the display shows now.</summary>
         public IdentInfo350_2010[] GetIdentInfo()
         {
+            ushort wNumber = 0;
+            Check(DriverObbera350_2010.OBBERA350SPI_GetNumberOfCurrentViewValues(m_settings.DeviceID, E_FILTER.FILTER_MEAS, ref wNumber), "GetNumberOfCurrentViewValues");
+            int iSize = Marshal.SizeOf(typeof(TVIEWVALUE));
+            IntPtr pValues = Marshal.AllocHGlobal(Math.Max(1, (int)wNumber) * iSize);
+            TVIEWVALUELIST viewInfo = new TVIEWVALUELIST();
+            Helper2010.HandleError(DriverObbera350_2010.OBBERA350SPI_GetCurrentViewValues(m_settings.DeviceID, E_FILTER.FILTER_MEAS, ref viewInfo, pValues, wNumber), "GetCurrentViewValues", m_settings.Device, pValues);
             List<IdentInfo350_2010> infos = new List<IdentInfo350_2010>();
-            foreach (UserView350 view in UserView)
+            for (int i = 0; i < viewInfo.wNumValues; i++)
             {
-                if (view.dwIdent == Constants350.IDENT_OF_BLANK_LINE)
-                    continue; // a blank display line shows no channel
+                TVIEWVALUE tValue = (TVIEWVALUE)Marshal.PtrToStructure(new IntPtr(pValues.ToInt64() + i * iSize), typeof(TVIEWVALUE));
                 IdentInfo350_2010 info = new IdentInfo350_2010();
-                info.dwIdent = view.dwIdent;
-                info.strViewIdent = view.strViewIdent;
-                info.units = new Einheit[] { view.unit };
+                info.dwIdent = tValue.tChannelInfo.dwIdent;
+                info.strViewIdent = IdToString.GetIdent(m_settings.DeviceType, tValue.tChannelInfo.dwIdent);
+                info.units = new Einheit[] { (Einheit)tValue.tMeasValue.wUnit };
                 infos.Add(info);
             }
+            Marshal.FreeHGlobal(pValues);
             return infos.ToArray();
         }
 

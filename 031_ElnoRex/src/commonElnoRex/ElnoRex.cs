@@ -693,8 +693,8 @@ namespace ElnoRex
         Manual,
         /// <summary> storage starts at trigger condition </summary>
         Trigger
-        , Immediately, TriggerFlank, DateTime = Time, START_TIME = Time, IMMEDIATLY = Immediately, STARTIMMIDIATE = Immediately,
-        START_DIRECTLY = Immediately, START_IMMEDIATELY = Immediately, STARTMANUAL = Manual, START_TRIGGER = Trigger, TRIGGER = Trigger
+        , Immediately, TriggerFlank = Trigger, DateTime = Time, START_TIME = Time, IMMEDIATLY = Immediately, STARTIMMIDIATE = Immediately,
+        START_DIRECTLY = Manual, START_IMMEDIATELY = Manual, STARTMANUAL = Manual, START_TRIGGER = Trigger, TRIGGER = Trigger
     }
 
     /// <summary>
@@ -712,9 +712,9 @@ namespace ElnoRex
         Trigger,
         /// <summary> storage stops when given count of cycles is reicheed </summary>
         Cycles
-        , Manual, TriggerFlank, CyclesRecord, SameRunTime, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
-        STOPMANUAL = Manual, STOP_MANUAL = Manual, INFINITE = MemoryFull, FullDecision = MemoryFull, STOPCOUNT = Counts,
-        CyclesDecision = Counts, STOP_CYCLES = Cycles, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
+        , CyclesRecord, SameRunTime, Manual = MemoryFull, TriggerFlank = Trigger, DateTime = Time, STOP_TIME = Time, STOPDATETIME = Time,
+        STOPMANUAL = Manual, STOP_MANUAL = Manual, INFINITE = MemoryFull, FullDecision = CyclesRecord, STOPCOUNT = Counts,
+        CyclesDecision = Counts, STOP_CYCLES = CyclesRecord, STOP_TRIGGER = Trigger, TRIGGER = Trigger, STOP_SAME_RUN_TIME = SameRunTime
     }
 
     /// <summary>

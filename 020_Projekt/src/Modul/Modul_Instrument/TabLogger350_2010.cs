@@ -502,7 +502,7 @@ namespace Obbera.Modul.Instrument
 			LoggerProgramme2010 logProg = new LoggerProgramme2010(strProgrammeXML);
 			m_comboSubType.SelectedIndex = Math.Max(0, Array.FindIndex(m_MeasTypes, t => t.sbyId == logProg.SubMeasType.sbyId));
 			m_comboStartCondition.SelectedIndex = logProg.startCondition == StartCondition.TriggerFlank ? logProg.byTriggerStartMode + 1 : (int)logProg.startCondition;
-			m_comboStopCondition.SelectedIndex = logProg.stopCondition == StopCondition.TriggerFlank ? logProg.byTriggerStopMode + 2 : (int)logProg.stopCondition;
+			m_comboStopCondition.SelectedIndex = logProg.stopCondition == StopCondition.TriggerFlank ? logProg.byTriggerStopMode + 2 : logProg.stopCondition == StopCondition.FullDecision ? 1 : (int)logProg.stopCondition;
 			if (logProg.startTime > DateTimePicker.MinimumDateTime) m_startTimePicker.Value = logProg.startTime;
 			if (logProg.stopTime > DateTimePicker.MinimumDateTime) m_stopTimePicker.Value = logProg.stopTime;
 			m_updownCycles.Value = logProg.byCycles;
