@@ -305,7 +305,7 @@ namespace Tests
         }
 
         [Test]
-        public void Configure2010FastBusVelocityIsReadBackAfterReEntering()
+        public void Configure2010FastBusAndBluetoothAreReadBackAfterReEntering()
         {
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.CONFIGURE))
             {
@@ -313,11 +313,12 @@ namespace Tests
                 object page = ConfigurePage2010(form, "TabPageDevice2010");
                 Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioSlow")).Checked), Is.True);
                 ((RadioButton)Field(page, "m_radioFast")).Checked = true;
+                ((RadioButton)Field(page, "m_radioBluetoothEnabled")).Checked = true;
                 Assert.That(Call(page, "DoApply"), Is.True);
 
                 ReEnter(form, 3780);
                 page = ConfigurePage2010(form, "TabPageDevice2010");
-                Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioFast")).Checked), Is.True);
+                Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioFast")).Checked && ((RadioButton)Field(page, "m_radioBluetoothEnabled")).Checked), Is.True);
             }
         }
 

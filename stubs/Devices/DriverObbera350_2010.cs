@@ -1,7 +1,7 @@
 // Stand-in for the vendor's OBBERA350SPI driver DLL (the managed entry points of the 350 2010 / 324 / 320 instruments):
 // no instrument is attached here, so it keeps what it is sent (clock, print texts, country, language, password, fuel, bus velocity,
 // Bluetooth, fresh-air valve, negative sensor values, sensor cut-off, display views, folders, measuring places, measuring programmes)
-// and gives back two stored protocols (10:00 and 10:05), the box's channels (O2, CO, flue gas temperature), one CO cell and a set of
+// and gives back two stored protocols (10:00 and 10:05), the box's channels (O2, CO, flue gas temperature; options: Bluetooth) and a set of
 // online values (one per display view). Each instrument (by serial number) stays for the life of the process, as a real one keeps its
 // memory between connections. Results: 0 = OK.
 // OBBERA_STANDIN_350_COMPLIANCE=1: the two protocols are of sub type 21 (measure type 3021, which compliance's Download lists).
@@ -41,7 +41,7 @@ namespace ElnoRex.Obbera350_2010
             public byte ActiveMeasProg = 0xFF;
             public byte FastBusVelocity; // 0: slow (19200 baud), 1: fast (115200)
             public byte BluetoothActive, ValveFreshAir, SensorNegativeValues; // 1: on / to gas / negative values measured
-            public Dictionary<uint, float> CutOffs = new Dictionary<uint, float> { { (uint)CellTypes.CO, 4000f } }; // cut-off level (ppm) by cell type
+            public Dictionary<uint, float> CutOffs = new Dictionary<uint, float>(); // sensor cut-off level by cell type
             public List<TVIEWVALUE> Views = new List<TVIEWVALUE>(); // the display's lines: ident and unit
             public MEAS_STATUS Status;
             public E_APPLICATION Application = E_APPLICATION.APPLICATION_BURNER;
@@ -260,7 +260,7 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_SetShutdown(uint dwDeviceID, byte byRestart) { return Ok(dwDeviceID); }
 
-        public static int OBBERA350SPI_GetDeviceOptions(uint dwDeviceID, ref uint dwOptions) { dwOptions = 0; return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetDeviceOptions(uint dwDeviceID, ref uint dwOptions) { dwOptions = (uint)Option.BLUETOOTH; return Ok(dwDeviceID); }
 
         public static int OBBERA350SPI_GetFastBusVelocity(uint dwDeviceID, ref byte byFast)
         {
@@ -468,18 +468,13 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetDirtyBits(uint dwDeviceID, out uint dwDirtyBits) { dwDirtyBits = 0; return Ok(dwDeviceID); }
 
-        /// <summary>One cell: CO in slot 0, ppm, its cut-off between 0 and 10000 ppm.</summary>
-        public static int OBBERA350SPI_GetNumConnectedCells(uint dwDeviceID, out byte byCount) { byCount = 1; return Ok(dwDeviceID); }
+        public static int OBBERA350SPI_GetNumConnectedCells(uint dwDeviceID, out byte byCount) { byCount = 0; return Ok(dwDeviceID); }
 
-        public static int OBBERA350SPI_GetSensorDatabyIndex(uint dwDeviceID, byte byIndex, out TCELLDATA tCell)
-        {
-            tCell = new TCELLDATA { dwCellType = (uint)CellTypes.CO, dwSerialNr = 1001, bySlotNr = 0, wUnit = ProtocolUnits[1] };
-            return Ok(dwDeviceID);
-        }
+        public static int OBBERA350SPI_GetSensorDatabyIndex(uint dwDeviceID, byte byIndex, out TCELLDATA tCell) { tCell = new TCELLDATA(); return Ok(dwDeviceID); }
 
         public static int OBBERA350SPI_GetSensorCutoffLevel(uint dwDeviceID, uint dwCellType, out TCUTOFFLEVELDATA tData)
         {
-            TCUTOFFLEVELDATA d = new TCUTOFFLEVELDATA { fMax = 10000f };
+            TCUTOFFLEVELDATA d = new TCUTOFFLEVELDATA();
             int iRet = Do(dwDeviceID, i => i.CutOffs.TryGetValue(dwCellType, out d.fAct));
             tData = d;
             return iRet;
