@@ -211,6 +211,16 @@ namespace Tests
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageReportDesigner").Tab.Selected = true;
                 Get<Button>(modul, "m_buttonEditReportDesigner").PerformClick();
                 Assert.That(form.ActiveModul.GetIndex(), Is.EqualTo(12000));
+                // the designer opens the type's template, made the first time and found the second
+                Assert.That(Get<string>(form.ActiveModul, "m_strTemplate"), Is.EqualTo("MeasureData.10000"));
+                int fields = Get<TReport>(form.ActiveModul, "m_report").ReportFields.Count;
+                Call(form.ActiveModul, "OnFieldAdded", form.ActiveModul, new TFieldAddedEventArgs(new Rectangle(100, 2500, 800, 60)));
+                Get<Button>(form.ActiveModul, "m_buttonSave").PerformClick();
+                Assert.That(form.ActivateModul(2000), Is.True);
+                Get<ListView>(modul, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
+                Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageReportDesigner").Tab.Selected = true;
+                Get<Button>(modul, "m_buttonEditReportDesigner").PerformClick();
+                Assert.That(Get<TReport>(form.ActiveModul, "m_report").ReportFields.Count, Is.EqualTo(fields + 1));
                 form.Close();
             }
         }

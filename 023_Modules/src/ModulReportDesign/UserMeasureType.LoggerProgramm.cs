@@ -26,29 +26,17 @@ namespace Obbera.Modul.ReportDesign
 
 			DalmeRex.Config config = new DalmeRex.Config(m_database);
 			string strID = m_iMeasureType.ToString();
-			FieldList list = null;
 			if (config.IsObbera330)
 			{
-				list = FillFromXML330(config.getValueLongMachine("UserMeasPgm." + strID, string.Empty));
+				AddLoggerProgramm("CategoryObbera335", FillFromXML330(config.getValueLongMachine("UserMeasPgm." + strID, string.Empty)));
 			}
-			else if (config.IsObbera350_2010)
+			if (config.IsObbera350)
 			{
-				list = FillFromXML350(config.getValueLongMachine("UserMeasPgm.350_2010." + strID, string.Empty));
+				AddLoggerProgramm("CategoryObbera350", FillFromXML350(config.getValueLongMachine("UserMeasPgm.350." + strID, string.Empty)));
 			}
-			else if (config.IsObbera350)
+			if (config.IsObbera350_2010)
 			{
-				list = FillFromXML350(config.getValueLongMachine("UserMeasPgm.350." + strID, string.Empty));
-			}
-			if (list != null)
-			{
-				for (int i = 0; i < list.Count; i++)
-				{
-					string strName = list.GetFieldName(i);
-					if (strName != "Start" && strName != "Stop" && list.GetField(i).Length > 0)
-					{
-						m_displayLoggerProgramm.AddLine(Localize.GetText(m_rm, "Label." + strName + ".Text"), list.GetField(i));
-					}
-				}
+				AddLoggerProgramm("CategoryObbera350_2010", FillFromXML350(config.getValueLongMachine("UserMeasPgm.350_2010." + strID, string.Empty)));
 			}
 
 			// Online-Phasen (Obbera 350)
@@ -59,6 +47,22 @@ namespace Obbera.Modul.ReportDesign
 				{
 					m_displayLoggerProgramm.AddLine((i + 1).ToString() + ". " + phases[i].Description,
 						phases[i].Duration.ToString(), Localize.GetText(m_rm, "Unit.Seconds.Text"));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Shows the programme of one instrument (a tab of DefinePgm each) under the instrument's name.
+		/// </summary>
+		private void AddLoggerProgramm(string instrument, FieldList list)
+		{
+			m_displayLoggerProgramm.AddLine(Localize.GetText(m_rm, instrument), string.Empty);
+			for (int i = 0; i < list.Count; i++)
+			{
+				string strName = list.GetFieldName(i);
+				if (strName != "Start" && strName != "Stop" && list.GetField(i).Length > 0)
+				{
+					m_displayLoggerProgramm.AddLine(Localize.GetText(m_rm, "Label." + strName + ".Text"), list.GetField(i));
 				}
 			}
 		}
