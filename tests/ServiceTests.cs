@@ -303,7 +303,7 @@ namespace Tests
                 SelectTab(form, "Clock");
                 Named<Button>(form, "Synchronize").PerformClick();
                 var info = All(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Single(i => i.Visible);
-                WaitFor(() => info.Text == "Clock ok");
+                WaitFor(() => info.Text == "The instrument's clock agrees with the PC's.");
                 Assert.That(info.Image, Is.Not.Null);
                 Assert.That(All(form.ModulPanel).OfType<Label>().Any(l => l.Visible && l.Text == "?"), Is.False);
             }
