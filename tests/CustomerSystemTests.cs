@@ -271,42 +271,17 @@ namespace Tests
             Assert.That(boilerYear.Invoke(mask, year), Is.False);
         }
 
-        [Test]
-        public void HeatingCheckReportScoresTheNewHistoryEntry()
-        {
-            NewCustomer("1", "Miller", "Berlin");
-            NewSystem("Boiler room");
-            Assert.That(m_form.ActivateModul(150), Is.True);
-            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
-            tabs.Tabs[1].Selected = true;
-            Click("Next"); // leaving the history with "new" ticked creates the entry
-            string id = Scalar("SELECT SystemDataID FROM SystemData");
-            FieldList entered = new FieldList();
-            entered.AddField("Abgasverlust", "14");
-            entered.AddField("BrennwertNein", "1");
-            new SystemData(m_db).SetSystemData(id, entered);
-            object report = tabs.Tabs[7];
-            report.GetType().GetProperty("SystemDataID").SetValue(report, id); // as Heatingcheck hands a chosen history entry to the pages
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
-            {
-                FieldList fields = (FieldList)report.GetType().GetMethod("GetAllFields", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(report, null);
-                Assert.That(fields.GetField("SystemIdentifier"), Is.EqualTo("Boiler room"));
-                Assert.That(fields.GetField("Heizungscheck.PunkteWaermeerzeuger"), Is.EqualTo("20"));
-            }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
-        }
-
-        // a click on the form's first check box, at its place on the screen (page coordinates as the form maps the mouse)
-        private static void ClickFirstBox(BrateVan.FormEditControl form)
+        // a click on the form's field of that ID (a check box ticks, an entry takes the typing), at its place on the screen (page coordinates as the form maps the mouse)
+        private static void ClickField(BrateVan.FormEditControl form, string id)
         {
             Func<string, int> at = name => (int)typeof(BrateVan.FormEditControl).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-            System.Drawing.Rectangle box = form.Report.ReportFields.Cast<BrateVan.TReportField>().Where(f => f.Type == BrateVan.TReportFieldType.checkBoxField).OrderBy(f => f.Rectangle.Y).ThenBy(f => f.Rectangle.X).First().Rectangle;
+            System.Drawing.Rectangle box = form.Report.ReportFields.Cast<BrateVan.TReportField>().First(f => f.FieldID == id).Rectangle;
             int x = (box.X + box.Width / 2 - at("m_iOffsetX")) * 3 * form.Report.Zoom / 1000 + at("m_iBorderLeft"), y = (box.Y + box.Height / 2 - at("m_iOffsetY")) * 3 * form.Report.Zoom / 1000 + at("m_iBorderTop");
             typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
 
+        // the heating check entered on its five tabs for a new history entry: the plugin scores it, gives six recommendations that the
+        // remarks take up, and the report prints them all with a remark and the closing text
         [Test]
         public void HeatingCheckReportPrintsTheEnteredCheck()
         {
@@ -316,47 +291,46 @@ namespace Tests
             NewSystem("Boiler room");
             Assert.That(m_form.ActivateModul(150), Is.True);
             var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
-            tabs.Tabs[1].Selected = true; // a new history entry, on to the building
-            foreach (var entry in new[] { Tuple.Create(2, "1985"), Tuple.Create(3, "14"), Tuple.Create(4, "box"), Tuple.Create(5, "box"), Tuple.Create(6, "Checked in May") })
-            {
-                tabs.Tabs[entry.Item1].Selected = true; // year of construction, flue gas loss, the first box ticked, remarks
-                if (entry.Item2 == "box")
-                    ClickFirstBox(All(tabs.Tabs[entry.Item1].TabPage).OfType<BrateVan.FormEditControl>().First());
-                else
-                    All(tabs.Tabs[entry.Item1].TabPage).OfType<Obbera.UI.Controls.TTextBox>().First(t => t.Visible).Text = entry.Item2;
-            }
-            string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
-            DateTime start = DateTime.Now.AddSeconds(-1);
-            m_answer = DialogResult.OK; // the print dialog
-            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // the plugin scores in German
-            try { tabs.Tabs[7].Selected = true; Click("Print"); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
-            Func<string> printed = () => Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start) : null;
-            for (int i = 0; i < 50 && printed() == null; i++)
-                System.Threading.Thread.Sleep(200);
-            Assert.That(printed(), Is.Not.Null, "no report PDF in " + pdfs);
-            System.Threading.Thread.Sleep(500);
-            System.Diagnostics.Process.Start("pdftotext", printed() + " " + Path.Combine(Path.GetTempPath(), "heatingcheck.txt")).WaitForExit();
-            Assert.That(File.ReadAllText(Path.Combine(Path.GetTempPath(), "heatingcheck.txt")), Does.Contain("Miller").And.Contain("1985").And.Contain("14").And.Contain("Wärmeerzeuger: 15 Punkte").And.Contain("Checked in May"));
-        }
-
-        [Test]
-        public void HeatingCheckFormTakesTheFlueGasLossAndRemarksGetThePluginsAdvice()
-        {
-            NewCustomer("1", "Miller", "Berlin");
-            NewSystem("Boiler room");
-            Assert.That(m_form.ActivateModul(150), Is.True);
-            var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Private("m_tabControl");
             tabs.Tabs[1].Selected = true; // the system's first heating check: a new history entry, on to the building
-            tabs.Tabs[3].Selected = true; // the heat generator's form: its first field (flue gas loss) takes the typing
+            Func<int, BrateVan.FormEditControl> form = i => All(tabs.Tabs[i].TabPage).OfType<BrateVan.FormEditControl>().First();
             Func<int, Control> typing = i => All(tabs.Tabs[i].TabPage).OfType<Obbera.UI.Controls.TTextBox>().First(t => t.Visible);
-            typing(3).Text = "14";
             System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // the plugin scores in German
-            try { tabs.Tabs[6].Selected = true; }
+            try
+            {
+                tabs.Tabs[2].Selected = true;
+                typing(2).Text = "1985"; // the form's first field: year of construction
+                tabs.Tabs[3].Selected = true;
+                typing(3).Text = "14"; // flue gas loss
+                ClickField(form(3), "RegelungKeine");
+                tabs.Tabs[4].Selected = true;
+                foreach (string box in new[] { "HydAbgleich1PumpeNein", "PumpeUeberdim", "RohrDaemmungOhne" })
+                    ClickField(form(4), box);
+                tabs.Tabs[5].Selected = true;
+                ClickField(form(5), "Heizkoerper");
+                tabs.Tabs[6].Selected = true;
+                Assert.That(typing(6).Text, Does.StartWith("Die Abgasverluste der Anlage sind hoch"));
+                typing(6).Text += " Checked in May";
+                ClickField(form(6), "Schlussformel");
+                typing(6).Text = "Kind regards";
+                tabs.Tabs[7].Selected = true;
+                string pdfs = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");
+                DateTime start = DateTime.Now.AddSeconds(-1);
+                m_answer = DialogResult.OK; // the print dialog
+                Click("Print");
+                Func<string> printed = () => Directory.Exists(pdfs) ? Directory.GetFiles(pdfs, "*.pdf").FirstOrDefault(f => File.GetLastWriteTime(f) >= start) : null;
+                for (int i = 0; i < 50 && printed() == null; i++)
+                    System.Threading.Thread.Sleep(200);
+                Assert.That(printed(), Is.Not.Null, "no report PDF in " + pdfs);
+                System.Threading.Thread.Sleep(500);
+                System.Diagnostics.Process.Start("pdftotext", printed() + " " + Path.Combine(Path.GetTempPath(), "heatingcheck.txt")).WaitForExit();
+                string text = File.ReadAllText(Path.Combine(Path.GetTempPath(), "heatingcheck.txt"));
+                Assert.That(text, Does.Contain("Miller").And.Contain("Boiler room").And.Contain("1985").And.Contain("14").And.Contain("Wärmeerzeuger: 25 Punkte"));
+                foreach (string advice in new[] { "Abgasverluste", "zeitgemäße Regeleinrichtung", "mehr als 20 Punkte", "Durchführung eines hydraulischen", "ungeregelt und", "Rohrleitungen" })
+                    Assert.That(text.Split(new[] { advice }, StringSplitOptions.None).Length - 1, Is.EqualTo(2), advice + ": in the recommendations and the remarks");
+                Assert.That(text, Does.Contain("Checked in May").And.Contain("Kind regards"));
+            }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
-            Assert.That(typing(6).Text, Does.StartWith("Die Abgasverluste der Anlage sind hoch"));
         }
 
     }

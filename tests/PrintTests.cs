@@ -45,10 +45,8 @@ namespace Tests
                 form.Show();
                 Assert.That(form.ActivateModul(12000), Is.True);
                 object modul = form.ActiveModul;
-                AnswerNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Service report"; f.DialogResult = DialogResult.OK; });
-                Get<Button>(modul, "m_buttonNew").PerformClick();
-                Call(modul, "OnFieldAdded", new TFieldAddedEventArgs(new Rectangle(100, 2500, 800, 60)));
-                Get<TextBox>(modul, "m_textStatic").Text = "Checked by the service";
+                Get<ListBox>(modul, "m_listBoxSelect").SelectedItem = "Measurement"; // the template a new data folder brings
+                Get<Button>(modul, "m_buttonSelect").PerformClick();
 
                 DateTime start = DateTime.Now;
                 AnswerNextDialog(f => ((Button)f.AcceptButton).PerformClick());
@@ -58,7 +56,8 @@ namespace Tests
                     pdf = Directory.Exists(Pdfs) ? Directory.GetFiles(Pdfs, "*.pdf").FirstOrDefault(p => File.GetLastWriteTime(p) >= start.AddSeconds(-1)) : null;
                 Assert.That(pdf, Is.Not.Null, "no PDF in " + Pdfs);
                 System.Threading.Thread.Sleep(500);
-                Assert.That(File.ReadAllBytes(pdf).Take(5), Is.EqualTo(new[] { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-' }));
+                Process.Start("pdftotext", pdf + " " + Path.Combine(Path.GetTempPath(), "template.txt")).WaitForExit();
+                Assert.That(File.ReadAllText(Path.Combine(Path.GetTempPath(), "template.txt")), Does.Contain("<Customer last name>").And.Contain("<Measurement start time>"), "the data fields by their names");
 
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabControl>(modul, "m_tabEditor").Tabs[1].Selected = true;
                 Assert.That(Get<PrintPreviewControl>(modul, "m_previewControl").Document, Is.Not.Null);

@@ -48,7 +48,7 @@ CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TE
 -- when its type has no template of its own.
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.0', 'Measurement', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields />
+  <DatabaseFields><DataField>CustomerCustomerIDShown</DataField><DataField>CustomerLastName</DataField><DataField>SystemSystemIDShown</DataField><DataField>SystemShortName</DataField><DataField>MeasurementStartTime</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Measurement</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
   <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>500</X><Y>260</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>CustomerCustomerIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
@@ -64,10 +64,12 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 -- until then the generic one's)
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.99', 'Online measurement', Culture, TemplateXML FROM Report WHERE TemplateName = 'MeasureData.0';
 -- the heating check's report (type 3010, its Report tab): the entered values, the 009 HeatingCheck plugin's points with the scales the tab draws
--- by parameter (3010, 30101-30103), its advice and the remarks
+-- by parameter (3010, 30101-30103), its advice to the page's foot and the remarks (advice copied in, closing text) on a second page;
+-- each template lists the data fields it places (DatabaseFields), as Report design writes it, so that its print names them
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3010', 'Heating check', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields />
+  <Page><Pages>2</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>CustomerCustomerIDShown</DataField><DataField>CustomerLastName</DataField><DataField>SystemSystemIDShown</DataField><DataField>SystemIdentifier</DataField><DataField>Baujahr</DataField><DataField>Nutzflaeche</DataField><DataField>Abgasverlust</DataField>
+  <DataField>Heizungscheck.PunkteWaermeerzeugerText</DataField><DataField>Heizungscheck.PunkteWaermeverteilungText</DataField><DataField>Heizungscheck.PunkteWaermeuebergabeText</DataField><DataField>Heizungscheck.PunkteSummeText</DataField><DataField>Heizungscheck.Empfehlung</DataField><DataField>Heizungscheck.TextSeite3</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Heating check</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
   <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>500</X><Y>260</Y><Width>500</Width><Height>60</Height><Type>data</Type><Text>CustomerCustomerIDShown</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
@@ -90,8 +92,8 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
   <Field><X>100</X><Y>1300</Y><Width>900</Width><Height>60</Height><Type>data</Type><Text>Heizungscheck.PunkteSummeText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>1000</X><Y>1300</Y><Width>1000</Width><Height>150</Height><Type>chart</Type><Text>3010</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
   <Field><X>100</X><Y>1500</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Recommendations</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1560</Y><Width>1900</Width><Height>500</Height><Type>data</Type><Text>Heizungscheck.Empfehlung</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2100</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2160</Y><Width>1900</Width><Height>700</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1560</Y><Width>1900</Width><Height>1300</Height><Type>data</Type><Text>Heizungscheck.Empfehlung</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>2</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>160</Y><Width>1900</Width><Height>2700</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>2</PageNumber><FontType>standard</FontType></Field>
 </Report>');
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
