@@ -181,29 +181,29 @@ namespace Tests
             }
         }
 
+        // a stability test of our own values (a calibration run's protocol: the phase, then O2 and CO each minute) is listed under its type
+        // and its report, through the templates a new data folder brings, shows them
         [Test]
-        public void ReportOfASourceTestIsSavedAsPdf()
+        public void ReportOfAStabilityTestIsSavedAsPdfWithItsValues()
         {
             SelectSystem();
-            FieldList template = new FieldList();
-            template.AddField("TemplateName", "MeasureData.3040");
-            template.AddField("Description", "Source test");
-            template.AddField("TemplateXML", "<Report><Page><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom></Page></Report>");
-            new DalmeRex.Report(_database).InsertUpdate(template);
-            MeasureData data = new MeasureData();
-            data.FromXml(string.Empty);
+            DateTime start = DateTime.Today.AddHours(9);
+            Func<int, string> at = minutes => start.AddMinutes(minutes).ToString("G", System.Globalization.DateTimeFormatInfo.InvariantInfo);
             FieldList fields = new FieldList();
             fields.AddField("MeasurementID", "1");
             fields.AddField("SystemID", "1");
-            fields.AddField("Type", "3040");
-            fields.AddField("MeasureTime", DateTime.Now.ToString("G"));
-            new Measurement(_database).Insert(fields, data.ToXml());
+            fields.AddField("Type", "3047");
+            fields.AddField("MeasureTime", start.ToString("G"));
+            new Measurement(_database).Insert(fields, "<MeasProtocol><Instrument>obbera 350</Instrument><SerialNumber>3501000123</SerialNumber><StartTime>" + at(0) + "</StartTime>"
+                + "<ChannelInfo1><Unit>Phase</Unit></ChannelInfo1><ChannelInfo2><Unit>% O2</Unit></ChannelInfo2><ChannelInfo3><Unit>ppm CO</Unit></ChannelInfo3>"
+                + "<M1><Time>" + at(1) + "</Time><Ch1>Test</Ch1><Ch2>3.25</Ch2><Ch3>101</Ch3></M1><M2><Time>" + at(2) + "</Time><Ch1>Test</Ch1><Ch2>3.75</Ch2><Ch3>97</Ch3></M2></MeasProtocol>");
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Report), Is.True);
+            Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Stability test")).SelectedItem = "Stability test";
             DataGridView list = Find<DataGridView>(_form.ModulPanel, g => g.Visible && g.RowCount == 1);
             list.Rows[0].Selected = true;
             TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
             tabs.SelectedIndex = tabs.TabPages.Count - 1;
-            s_saveAs = Path.Combine(_database.Directory, "report.pdf");
+            string pdf = s_saveAs = Path.Combine(_database.Directory, "report.pdf");
             try
             {
                 Find<Button>(_form.ModulPanel, b => b.Text == "Save as PDF").PerformClick();
@@ -212,7 +212,8 @@ namespace Tests
             {
                 s_saveAs = null;
             }
-            Assert.That(File.ReadAllText(Path.Combine(_database.Directory, "report.pdf")), Does.StartWith("%PDF"));
+            System.Diagnostics.Process.Start("pdftotext", pdf + " " + Path.Combine(_database.Directory, "report.txt")).WaitForExit();
+            Assert.That(File.ReadAllText(Path.Combine(_database.Directory, "report.txt")), Does.Contain("Stability test").And.Contain("3501000123").And.Contain("3.25").And.Contain("101").And.Contain("3.75").And.Contain("97"));
         }
 
         [Test]

@@ -65,7 +65,6 @@ namespace Tests
                 AnswerNextDialog(f => { shown = f.GetType().Name; f.Close(); });
                 Get<TReport>(modul, "m_report").PreviewDialog(new[] { new FieldList() }, null);
                 Assert.That(shown, Is.EqualTo("PrintPreviewDialog"));
-                AnswerNextDialog(f => f.DialogResult = DialogResult.No);
                 form.Close();
             }
         }

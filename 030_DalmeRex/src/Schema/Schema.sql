@@ -45,7 +45,8 @@ CREATE TABLE RefrigerantStock (EntryID TEXT PRIMARY KEY, Refrigerant TEXT, Amoun
   BookingDate DATETIME, SystemID TEXT, CustomerID TEXT, Recipient TEXT, ShortName TEXT, Type INTEGER, Remark TEXT, LastChange DATETIME);
 CREATE TABLE Report (TemplateName TEXT PRIMARY KEY, Description TEXT, Culture TEXT, TemplateXML TEXT, LastChange DATETIME, ReplikID TEXT);
 -- The generic measurement template (type 0, written by the report design's engine): the view of a measurement prints through it
--- when its type has no template of its own.
+-- when its type has no template of its own. Each template lists the data fields it places (DatabaseFields), as Report design writes it,
+-- so that its print names them.
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.0', 'Measurement', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>CustomerCustomerIDShown</DataField><DataField>CustomerLastName</DataField><DataField>SystemSystemIDShown</DataField><DataField>SystemShortName</DataField><DataField>MeasurementStartTime</DataField></DatabaseFields>
@@ -64,8 +65,7 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 -- until then the generic one's)
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.99', 'Online measurement', Culture, TemplateXML FROM Report WHERE TemplateName = 'MeasureData.0';
 -- the heating check's report (type 3010, its Report tab): the entered values, the 009 HeatingCheck plugin's points with the scales the tab draws
--- by parameter (3010, 30101-30103), its advice to the page's foot and the remarks (advice copied in, closing text) on a second page;
--- each template lists the data fields it places (DatabaseFields), as Report design writes it, so that its print names them
+-- by parameter (3010, 30101-30103), its advice to the page's foot and the remarks (advice copied in, closing text) on a second page
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3010', 'Heating check', '1033', '<Report>
   <Page><Pages>2</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>CustomerCustomerIDShown</DataField><DataField>CustomerLastName</DataField><DataField>SystemSystemIDShown</DataField><DataField>SystemIdentifier</DataField><DataField>Baujahr</DataField><DataField>Nutzflaeche</DataField><DataField>Abgasverlust</DataField>
@@ -96,4 +96,59 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>60</Height><Type>static</Type><Text>Remarks</Text><PageNumber>2</PageNumber><FontType>standard</FontType></Field>
   <Field><X>100</X><Y>160</Y><Width>1900</Width><Height>2700</Height><Type>data</Type><Text>Heizungscheck.TextSeite3</Text><PageNumber>2</PageNumber><FontType>standard</FontType></Field>
 </Report>');
+-- the compliance report's parts (3920: 017 TabPageSelect chooses them, TabPageReport.GetAllFields fills their fields; each part's page follows
+-- the previous part's), each a title and the fields the report fills for it: the recorded data of the chosen test (3030, a calibration test's
+-- 3045-3048): start, stop, instrument, the values of each full minute 1:00 to 16:00 (a stability test's default run) by the names the report
+-- gives them (<m:ss>_<unit>_<gas>) and a source test's means, deviations and decisions; the pre- and post-test (3041) and the repeatability and
+-- stability checks (3045, 3047) a source test links; its results (3031-3034 by equipment) and its site (3042)
+WITH RECURSIVE Minute(M) AS (SELECT 1 UNION ALL SELECT M + 1 FROM Minute WHERE M < 16),
+  Gas(C, Name, Unit) AS (VALUES (0, 'O2', '%'), (1, 'CO', 'ppm'), (2, 'NO', 'ppm'), (3, 'NO2', 'ppm')),
+  Part(T, Title, Kind) AS (VALUES (3030, 'Recorded data', 'data'), (3045, 'Repeatability test', 'data'), (3046, 'Linearity test', 'data'),
+    (3047, 'Stability test', 'data'), (3048, 'Bias test', 'data'), (3041, 'Pre-calibration', 'checks'), (3031, 'Test results: boilers', 'results'),
+    (3032, 'Test results: water heaters', 'results'), (3033, 'Test results: special heaters', 'results'),
+    (3034, 'Test results: hot air generators and radiators', 'results'), (3042, 'Site information', 'site')),
+  List(Kind, I, Label, Name) AS (VALUES ('data', 0, 'Start', 'Compliance.StartDate'), ('data', 1, 'Stop', 'Compliance.StopDate'),
+    ('data', 2, 'Instrument', 'MeasurementInstrument'), ('data', 3, 'Time', NULL), ('data', 20, 'Mean', 'Compliance.Mean'),
+    ('data', 21, 'Deviation', 'Compliance.Dev'), ('data', 22, 'Decision', 'Compliance.Decision'), ('results', 0, 'Test date', 'Compliance.TestDate'),
+    ('results', 1, 'Equipment', 'SystemComplEquipmentText'),
+    ('results', 2, '90 % of permit load', 'Compliance.Above90Percent'), ('results', 3, 'O2 corrected (%)', 'Compliance.CorrO2'),
+    ('results', 4, 'CO corrected (ppm)', 'Compliance.CorrCO'), ('results', 5, 'NO corrected (ppm)', 'Compliance.CorrNO'),
+    ('results', 6, 'NO2 corrected (ppm)', 'Compliance.CorrNO2'), ('results', 7, 'NOx corrected (ppm)', 'Compliance.CorrNOx'),
+    ('results', 8, 'NOx (lb/MMBtu)', 'Compliance.NOX_LB_MMBTU'), ('results', 9, 'CO (lb/MMBtu)', 'Compliance.CO_LB_MMBTU'),
+    ('results', 10, 'NOx (lb/hr)', 'Compliance.NOX_LB_HR'), ('results', 11, 'CO (lb/hr)', 'Compliance.CO_LB_HR'),
+    ('results', 12, 'NOx (g/hp-hr)', 'Compliance.NOX_GM_HP_HRS'), ('results', 13, 'CO (g/hp-hr)', 'Compliance.CO_GM_HP_HRS'),
+    ('results', 14, 'Engine horsepower', 'Compliance.EngineHorsepower'), ('site', 0, 'Customer', 'CustomerLastName'),
+    ('site', 1, 'Site', 'SystemIdentifier'), ('site', 2, 'Street', 'SystemStreet'), ('site', 3, 'City', 'SystemCity'),
+    ('site', 4, 'Description', 'SystemComplDescription'), ('site', 5, 'SIC/NAICS', 'SystemComplSicNaics'), ('site', 6, 'Equipment', 'SystemComplEquipmentText'),
+    ('site', 7, 'Equipment ID', 'SystemComplEquipmentId'), ('site', 8, 'Manufacturer', 'SystemComplEquipmentManufacturer'),
+    ('site', 9, 'Model', 'SystemComplEquipmentModel'), ('site', 10, 'Serial number', 'SystemComplEquipmentSerial'),
+    ('site', 11, 'Permit number', 'SystemComplEquipmentPermitNo'), ('site', 12, 'Fuel', 'SystemComplFuelName')),
+  Checks(T, P, Label, Y) AS (VALUES (3041, 'PreCheck', 'Pre-test', 260), (3041, 'PostCheck', 'Post-test', 860),
+    (3045, 'RepeatabilityCheck', 'Repeatability check', 1780), (3047, 'StabilityCheck', 'Stability check', 1780)),
+  Test(R, Name) AS (VALUES (0, 'Zero'), (1, 'Span'), (2, 'Interference')),
+  -- the fields of each part: type, place, width, text (a start or stop date with its time beside it, the instrument with its serial number)
+  Item(T, Type, X, Y, W, Text) AS (
+    SELECT T, 'static', 100, 260 + 60 * I, 400, Label FROM Part JOIN List USING (Kind)
+    UNION ALL SELECT T, 'data', 500, 260 + 60 * I, 1500, Name FROM Part JOIN List USING (Kind) WHERE Kind <> 'data' AND Name IS NOT NULL
+    UNION ALL SELECT T, 'data', 500, 260 + 60 * I, 400, Name FROM Part JOIN List USING (Kind) WHERE Kind = 'data' AND I < 20 AND Name IS NOT NULL
+    UNION ALL SELECT T, 'data', 900, 260 + 60 * I, 600, replace(replace(Name, 'Date', 'Time'), 'Instrument', 'SerialNumber') FROM Part JOIN List USING (Kind) WHERE Kind = 'data' AND I < 20 AND Name IS NOT NULL
+    UNION ALL SELECT T, 'static', 500 + 300 * C, 440, 300, Name || ' (' || Unit || ')' FROM Part, Gas WHERE Kind = 'data'
+    UNION ALL SELECT T, 'static', 100, 440 + 60 * M, 400, M || ':00' FROM Part, Minute WHERE Kind = 'data'
+    UNION ALL SELECT T, 'data', 500 + 300 * C, 440 + 60 * M, 300, M || ':00_' || Unit || '_' || Name FROM Part, Minute, Gas WHERE Kind = 'data'
+    UNION ALL SELECT T, 'data', 500 + 300 * C, 260 + 60 * I, 300, List.Name || Gas.Name FROM Part JOIN List USING (Kind), Gas WHERE I >= 20
+    UNION ALL SELECT T, 'static', 100, Y, 400, Label FROM Checks
+    UNION ALL SELECT T, 'data', 500, Y, 600, 'Compliance.' || P || 'Date' FROM Checks
+    UNION ALL SELECT T, 'static', 100, Y + 60, 400, 'Gases' FROM Checks
+    UNION ALL SELECT T, 'data', 500, Y + 60, 1500, 'Compliance.' || P || '.GasNames' FROM Checks
+    UNION ALL SELECT T, 'static', 500 + 300 * C, Y + 120, 300, Name || ' (' || Unit || ')' FROM Checks, Gas
+    UNION ALL SELECT T, 'static', 100, Y + 180 + 60 * R, 400, Test.Name FROM Checks, Test
+    UNION ALL SELECT T, 'data', 500 + 300 * C, Y + 180 + 60 * R, 300, 'Compliance.' || P || '.' || Test.Name || 'TestMeasured' || Gas.Name FROM Checks, Test, Gas)
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.' || T, Title, '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields>' || (SELECT group_concat('<DataField>' || Text || '</DataField>', '') FROM Item WHERE Item.T = Part.T AND Type = 'data') || '</DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>' || Title || '</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+' || (SELECT group_concat('  <Field><X>' || X || '</X><Y>' || Y || '</Y><Width>' || W || '</Width><Height>60</Height><Type>' || Type || '</Type><Text>' || Text || '</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>', char(10)) FROM Item WHERE Item.T = Part.T) || '
+</Report>' FROM Part;
+-- the source test (3040), the type the compliance report lists first: it is no part of the report; the view of a measurement prints it as the generic one
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3040', 'Source test', Culture, replace(TemplateXML, '>Measurement<', '>Source test<') FROM Report WHERE TemplateName = 'MeasureData.0';
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
