@@ -101,54 +101,844 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 -- 3045-3048): start, stop, instrument, the values of each full minute 1:00 to 16:00 (a stability test's default run) by the names the report
 -- gives them (<m:ss>_<unit>_<gas>) and a source test's means, deviations and decisions; the pre- and post-test (3041) and the repeatability and
 -- stability checks (3045, 3047) a source test links; its results (3031-3034 by equipment) and its site (3042)
-WITH RECURSIVE Minute(M) AS (SELECT 1 UNION ALL SELECT M + 1 FROM Minute WHERE M < 16),
-  Gas(C, Name, Unit) AS (VALUES (0, 'O2', '%'), (1, 'CO', 'ppm'), (2, 'NO', 'ppm'), (3, 'NO2', 'ppm')),
-  Part(T, Title, Kind) AS (VALUES (3030, 'Recorded data', 'data'), (3045, 'Repeatability test', 'data'), (3046, 'Linearity test', 'data'),
-    (3047, 'Stability test', 'data'), (3048, 'Bias test', 'data'), (3041, 'Pre-calibration', 'checks'), (3031, 'Test results: boilers', 'results'),
-    (3032, 'Test results: water heaters', 'results'), (3033, 'Test results: special heaters', 'results'),
-    (3034, 'Test results: hot air generators and radiators', 'results'), (3042, 'Site information', 'site')),
-  List(Kind, I, Label, Name) AS (VALUES ('data', 0, 'Start', 'Compliance.StartDate'), ('data', 1, 'Stop', 'Compliance.StopDate'),
-    ('data', 2, 'Instrument', 'MeasurementInstrument'), ('data', 3, 'Time', NULL), ('data', 20, 'Mean', 'Compliance.Mean'),
-    ('data', 21, 'Deviation', 'Compliance.Dev'), ('data', 22, 'Decision', 'Compliance.Decision'), ('results', 0, 'Test date', 'Compliance.TestDate'),
-    ('results', 1, 'Equipment', 'SystemComplEquipmentText'),
-    ('results', 2, '90 % of permit load', 'Compliance.Above90Percent'), ('results', 3, 'O2 corrected (%)', 'Compliance.CorrO2'),
-    ('results', 4, 'CO corrected (ppm)', 'Compliance.CorrCO'), ('results', 5, 'NO corrected (ppm)', 'Compliance.CorrNO'),
-    ('results', 6, 'NO2 corrected (ppm)', 'Compliance.CorrNO2'), ('results', 7, 'NOx corrected (ppm)', 'Compliance.CorrNOx'),
-    ('results', 8, 'NOx (lb/MMBtu)', 'Compliance.NOX_LB_MMBTU'), ('results', 9, 'CO (lb/MMBtu)', 'Compliance.CO_LB_MMBTU'),
-    ('results', 10, 'NOx (lb/hr)', 'Compliance.NOX_LB_HR'), ('results', 11, 'CO (lb/hr)', 'Compliance.CO_LB_HR'),
-    ('results', 12, 'NOx (g/hp-hr)', 'Compliance.NOX_GM_HP_HRS'), ('results', 13, 'CO (g/hp-hr)', 'Compliance.CO_GM_HP_HRS'),
-    ('results', 14, 'Engine horsepower', 'Compliance.EngineHorsepower'), ('site', 0, 'Customer', 'CustomerLastName'),
-    ('site', 1, 'Site', 'SystemIdentifier'), ('site', 2, 'Street', 'SystemStreet'), ('site', 3, 'City', 'SystemCity'),
-    ('site', 4, 'Description', 'SystemComplDescription'), ('site', 5, 'SIC/NAICS', 'SystemComplSicNaics'), ('site', 6, 'Equipment', 'SystemComplEquipmentText'),
-    ('site', 7, 'Equipment ID', 'SystemComplEquipmentId'), ('site', 8, 'Manufacturer', 'SystemComplEquipmentManufacturer'),
-    ('site', 9, 'Model', 'SystemComplEquipmentModel'), ('site', 10, 'Serial number', 'SystemComplEquipmentSerial'),
-    ('site', 11, 'Permit number', 'SystemComplEquipmentPermitNo'), ('site', 12, 'Fuel', 'SystemComplFuelName')),
-  Checks(T, P, Label, Y) AS (VALUES (3041, 'PreCheck', 'Pre-test', 260), (3041, 'PostCheck', 'Post-test', 860),
-    (3045, 'RepeatabilityCheck', 'Repeatability check', 1780), (3047, 'StabilityCheck', 'Stability check', 1780)),
-  Test(R, Name) AS (VALUES (0, 'Zero'), (1, 'Span'), (2, 'Interference')),
-  -- the fields of each part: type, place, width, text (a start or stop date with its time beside it, the instrument with its serial number)
-  Item(T, Type, X, Y, W, Text) AS (
-    SELECT T, 'static', 100, 260 + 60 * I, 400, Label FROM Part JOIN List USING (Kind)
-    UNION ALL SELECT T, 'data', 500, 260 + 60 * I, 1500, Name FROM Part JOIN List USING (Kind) WHERE Kind <> 'data' AND Name IS NOT NULL
-    UNION ALL SELECT T, 'data', 500, 260 + 60 * I, 400, Name FROM Part JOIN List USING (Kind) WHERE Kind = 'data' AND I < 20 AND Name IS NOT NULL
-    UNION ALL SELECT T, 'data', 900, 260 + 60 * I, 600, replace(replace(Name, 'Date', 'Time'), 'Instrument', 'SerialNumber') FROM Part JOIN List USING (Kind) WHERE Kind = 'data' AND I < 20 AND Name IS NOT NULL
-    UNION ALL SELECT T, 'static', 500 + 300 * C, 440, 300, Name || ' (' || Unit || ')' FROM Part, Gas WHERE Kind = 'data'
-    UNION ALL SELECT T, 'static', 100, 440 + 60 * M, 400, M || ':00' FROM Part, Minute WHERE Kind = 'data'
-    UNION ALL SELECT T, 'data', 500 + 300 * C, 440 + 60 * M, 300, M || ':00_' || Unit || '_' || Name FROM Part, Minute, Gas WHERE Kind = 'data'
-    UNION ALL SELECT T, 'data', 500 + 300 * C, 260 + 60 * I, 300, List.Name || Gas.Name FROM Part JOIN List USING (Kind), Gas WHERE I >= 20
-    UNION ALL SELECT T, 'static', 100, Y, 400, Label FROM Checks
-    UNION ALL SELECT T, 'data', 500, Y, 600, 'Compliance.' || P || 'Date' FROM Checks
-    UNION ALL SELECT T, 'static', 100, Y + 60, 400, 'Gases' FROM Checks
-    UNION ALL SELECT T, 'data', 500, Y + 60, 1500, 'Compliance.' || P || '.GasNames' FROM Checks
-    UNION ALL SELECT T, 'static', 500 + 300 * C, Y + 120, 300, Name || ' (' || Unit || ')' FROM Checks, Gas
-    UNION ALL SELECT T, 'static', 100, Y + 180 + 60 * R, 400, Test.Name FROM Checks, Test
-    UNION ALL SELECT T, 'data', 500 + 300 * C, Y + 180 + 60 * R, 300, 'Compliance.' || P || '.' || Test.Name || 'TestMeasured' || Gas.Name FROM Checks, Test, Gas)
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.' || T, Title, '1033', '<Report>
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3030', 'Recorded data', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields>' || (SELECT group_concat('<DataField>' || Text || '</DataField>', '') FROM Item WHERE Item.T = Part.T AND Type = 'data') || '</DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>' || Title || '</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-' || (SELECT group_concat('  <Field><X>' || X || '</X><Y>' || Y || '</Y><Width>' || W || '</Width><Height>60</Height><Type>' || Type || '</Type><Text>' || Text || '</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>', char(10)) FROM Item WHERE Item.T = Part.T) || '
-</Report>' FROM Part;
+  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Recorded data</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3045', 'Repeatability test', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.RepeatabilityCheck.GasNames</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheckDate</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Repeatability test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1780</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1840</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1780</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Repeatability check</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1840</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1960</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2020</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2080</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3046', 'Linearity test', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Linearity test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3047', 'Stability test', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StabilityCheck.GasNames</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.StabilityCheckDate</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Stability test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1780</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1840</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1780</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stability check</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1840</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1960</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2020</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>2080</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3048', 'Bias test', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Bias test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3041', 'Pre-calibration', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>Compliance.PostCheck.GasNames</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.PostCheckDate</DataField><DataField>Compliance.PreCheck.GasNames</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.PreCheckDate</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Pre-calibration</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Pre-test</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Post-test</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3031', 'Test results: boilers', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: boilers</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3032', 'Test results: water heaters', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: water heaters</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3033', 'Test results: special heaters', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: special heaters</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3034', 'Test results: hot air generators and radiators', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: hot air generators and radiators</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3042', 'Site information', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields><DataField>CustomerLastName</DataField><DataField>SystemCity</DataField><DataField>SystemComplDescription</DataField><DataField>SystemComplEquipmentId</DataField><DataField>SystemComplEquipmentManufacturer</DataField><DataField>SystemComplEquipmentModel</DataField><DataField>SystemComplEquipmentPermitNo</DataField><DataField>SystemComplEquipmentSerial</DataField><DataField>SystemComplEquipmentText</DataField><DataField>SystemComplFuelName</DataField><DataField>SystemComplSicNaics</DataField><DataField>SystemIdentifier</DataField><DataField>SystemStreet</DataField></DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Site information</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>CustomerLastName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemIdentifier</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemStreet</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemCity</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplDescription</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplSicNaics</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentId</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentManufacturer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentModel</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentSerial</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentPermitNo</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplFuelName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Site</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Street</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>City</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Description</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>SIC/NAICS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment ID</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Manufacturer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Model</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Serial number</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Permit number</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Fuel</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+</Report>');
 -- the source test (3040), the type the compliance report lists first: it is no part of the report; the view of a measurement prints it as the generic one
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3040', 'Source test', Culture, replace(TemplateXML, '>Measurement<', '>Source test<') FROM Report WHERE TemplateName = 'MeasureData.0';
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
