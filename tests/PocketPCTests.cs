@@ -29,7 +29,6 @@ namespace Tests
             DeviceValue(@"Registry\HKLM\Ident\Name", "PPC-1");
             DeviceValue(@"Registry\HKLM\Drivers\BuiltIn\SIP\Dll", "msim.dll");
             DeviceValue(@"Program Files\easyheat.mobile\SyncMobile.exe", "");
-            DeviceValue(@"Program Files\easyheat.mobile\obbera.sdf", "");
             DeviceValue(@"Windows\TProcessMobile.exe", "");
             m_dialogs.Clear();
             m_buttonsHidden.Clear();
@@ -127,15 +126,22 @@ namespace Tests
                 Assert.That(form.ActivateModul(11000), Is.True);
                 Button sync = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Sync");
                 Assert.That(sync.Enabled, Is.True, "device connected");
+                Pump(1500); // no database on the device: the first sync starts a second after the module opens
+                int dialogs = m_dialogs.Count;
+                for (int i = 0; i < 200 && !sync.Enabled; i++)
+                    Pump(100); // a next sync 15 s after the last
+                db.CreateDbCommand("INSERT INTO Customer (CustomerID, LastName, LastChange) VALUES ('K4', 'Local Four', '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "')").ExecuteNonQuery();
                 sync.PerformClick();
+                Assert.That(m_dialogs.Count, Is.EqualTo(dialogs), "the second sync offers no record again");
             }
             Func<string, object> value = sql => db.CreateDbCommand(sql).ExecuteScalar();
             Assert.That(value("SELECT LastName FROM Customer WHERE CustomerID = 'K1'"), Is.EqualTo("Device One"), "device newer: device wins");
             Assert.That(value("SELECT Street FROM System WHERE SystemID = 'S1'"), Is.EqualTo("Local Street 1"), "PC newer: PC wins");
             Assert.That(value("SELECT COUNT(*) FROM Customer WHERE LastName = 'Device Three'"), Is.EqualTo(1));
-            string sent = File.ReadAllText(Path.Combine(m_device, "Program Files", "easyheat.mobile", "send.xml"));
+            Assert.That(value("SELECT COUNT(*) FROM System WHERE Street = 'Device Street 3'"), Is.EqualTo(1));
+            string mobile = File.ReadAllText(Path.Combine(m_device, "Program Files", "easyheat.mobile", "obbera.sdf"));
             Assert.That(m_buttonsHidden, Is.Empty, "the new customer's and system's dialogs show their buttons");
-            Assert.That(sent, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller"));
+            Assert.That(mobile, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller").And.Contain("Local Four"));
         }
     
         [Test]

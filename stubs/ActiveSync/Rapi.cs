@@ -1,12 +1,15 @@
 // Stand-in for ActiveSync's RAPI (OpenNETCF.Desktop.Communication: RAPI, CERegistry, FileList): the Pocket PC is a folder, named by the
 // environment variable RAPI_DEVICE (default: <local application data>/ActiveSyncDevice); the device is present while the folder exists.
 // Device paths ("\Windows\x.dll", "/temp/get.xml") are resolved inside it, ignoring case as Windows CE does. The device's programs:
-// SyncMobile.exe "get" copies its data (get.xml, *.sgn beside the program) to /temp, "send" keeps /temp/send.xml and /temp/*.sgn beside
-// the program; TProcessMobile.exe writes \TProcessRun.txt. The device registry is the folder Registry/HKLM, a value is a file.
+// easyheat.mobile's SyncMobile.exe "get" writes /temp/get.xml from its data (its database obbera.sdf, before the first sync get.xml beside
+// the program): its options and the records entered or changed on the device since the last sync, and copies the *.sgn beside the
+// program to /temp; "send" keeps /temp/send.xml and /temp/*.sgn beside the program and takes the sent data into obbera.sdf;
+// TProcessMobile.exe writes \TProcessRun.txt. The device registry is the folder Registry/HKLM, a value is a file.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml;
 
 namespace Obbera.Mobile
 {
@@ -169,18 +172,71 @@ namespace Obbera.Mobile
                 Directory.CreateDirectory(temp);
                 foreach (string sgn in Directory.GetFiles(programFolder, "*.sgn"))
                     File.Copy(sgn, Path.Combine(temp, Path.GetFileName(sgn)), true);
-                File.Copy(Path.Combine(programFolder, "get.xml"), Path.Combine(temp, "get.xml"), true);
+                // hands over its options and the records entered or changed on the device since the last sync
+                long lastSync;
+                XmlDocument data = MobileData(programFolder, out lastSync);
+                foreach (XmlElement record in data.DocumentElement.ChildNodes.OfType<XmlElement>()
+                    .Where(n => n.Name != "options" && !ChangedOnDevice(n, lastSync)).ToList())
+                    data.DocumentElement.RemoveChild(record);
+                data.Save(Path.Combine(temp, "get.xml"));
             }
             else if (name == "syncmobile.exe" && args[0] == "send")
             {
                 foreach (string sgn in Directory.GetFiles(temp, "*.sgn"))
                     File.Copy(sgn, Path.Combine(programFolder, Path.GetFileName(sgn)), true);
                 File.Copy(Path.Combine(temp, "send.xml"), Path.Combine(programFolder, "send.xml"), true);
+                // the mobile's database takes what the PC sent: the records get handed over are the PC's now (sent back under its IDs);
+                // a sent record replaces the one of its table with its ID (its first field; a measurement's values: their measurement's),
+                // a DeletedID row removes one; the records take the sync's time (the sent options/lastsync), the options become the mobile's
+                long lastSync;
+                XmlDocument data = MobileData(programFolder, out lastSync);
+                var sent = new XmlDocument();
+                sent.Load(Path.Combine(temp, "send.xml"));
+                List<XmlElement> records = sent.DocumentElement.ChildNodes.OfType<XmlElement>().ToList();
+                string syncTime = sent.SelectSingleNode("/NewDataSet/options/lastsync").InnerText;
+                foreach (XmlNode old in data.DocumentElement.ChildNodes.Cast<XmlNode>()
+                    .Where(n => n is XmlComment || n.Name == "options" || ChangedOnDevice(n, lastSync)).ToList())
+                    data.DocumentElement.RemoveChild(old);
+                foreach (XmlElement record in records.Where(r => r.Name != "options"))
+                {
+                    bool deleted = record.Name == "DeletedID";
+                    string table = (deleted ? record["TableName"].InnerText : record.Name).ToLowerInvariant();
+                    string key = record.Name == "measurementdata" ? "MeasurementID" : record.FirstChild.Name;
+                    string id = deleted ? record["DeletedKey"].InnerText : record[key].InnerText;
+                    foreach (XmlElement old in data.DocumentElement.ChildNodes.OfType<XmlElement>()
+                        .Where(n => n.Name == table && (deleted ? n.FirstChild.InnerText : n[key]?.InnerText) == id).ToList())
+                        data.DocumentElement.RemoveChild(old);
+                }
+                foreach (XmlElement record in records.Where(r => r.Name != "DeletedID"))
+                {
+                    XmlElement copy = data.CreateElement(record.Name.ToLowerInvariant());
+                    copy.InnerXml = record.InnerXml;
+                    if (copy.Name != "options")
+                        (copy["LastChange"] ?? copy.AppendChild(data.CreateElement("LastChange"))).InnerText = syncTime;
+                    data.DocumentElement.AppendChild(copy);
+                }
+                data.Save(Path.Combine(programFolder, "obbera.sdf"));
             }
             else if (name == "tprocessmobile.exe")
             {
                 File.WriteAllText(LocalPath("/TProcessRun.txt"), "run");
             }
+        }
+
+        /// <summary>easyheat.mobile's data: its database obbera.sdf (get.xml's layout) once a sync has made it, before that what was entered
+        /// on the device (get.xml beside the program); lastSync: the time of the last sync (ticks, options/lastsync).</summary>
+        private static XmlDocument MobileData(string programFolder, out long lastSync)
+        {
+            string database = Path.Combine(programFolder, "obbera.sdf");
+            var data = new XmlDocument();
+            data.Load(File.Exists(database) ? database : Path.Combine(programFolder, "get.xml"));
+            lastSync = Convert.ToInt64(data.SelectSingleNode("/ObberaSynchMobile/options/lastsync")?.InnerText ?? "0");
+            return data;
+        }
+
+        private static bool ChangedOnDevice(XmlNode record, long lastSync)
+        {
+            return record["LastChange"] != null && Convert.ToInt64(record["LastChange"].InnerText) > lastSync;
         }
     }
 
