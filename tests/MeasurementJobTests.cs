@@ -109,6 +109,7 @@ namespace Tests
         public void SearchListsTreeExportsZipAndDeletes()
         {
             Assume.That(m_form.Moduls.Any(m => m.GetIndex() == 210), "SearchMeasurement (210) is built once ElnoRex.ImportExportXML/XLS exist");
+            m_form.Show();
             Assert.IsTrue(m_form.ActivateModul(210));
             object modul = m_form.ActiveModul;
             UltraGrid list = Field<UltraGrid>(modul, "m_ultraGridList");
@@ -121,9 +122,21 @@ namespace Tests
                 Click(modul, "OnExportClick");
             Assert.IsTrue(File.Exists(zip));
 
+            DataGridView view = list.Controls.OfType<DataGridView>().Single();
+            string[] columns = view.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText).ToArray();
             using (Answer("Yes"))
                 Click(modul, "OnDeleteClick");
             Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
+            Assert.AreEqual(columns, view.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText).ToArray());   // the list keeps its columns
+
+            // the user clicks the row's Type cell (the grid scrolls to it) and types into the box above the Type header
+            view.CurrentCell = view.Rows[0].Cells["Type"];
+            Application.DoEvents();
+            TextBox type = list.Controls.OfType<Panel>().Single().Controls.OfType<TextBox>().Single(b => b.Visible && view.HitTest(b.Left + b.Width / 2, 1).ColumnIndex == view.Columns["Type"].Index);
+            type.Text = "3";
+            Assert.AreEqual(1, list.Rows.Count);
+            type.Text = "4";
+            Assert.AreEqual(0, list.Rows.Count);
         }
 
         [Test]

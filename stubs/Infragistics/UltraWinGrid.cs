@@ -221,10 +221,16 @@ namespace Infragistics.Win.UltraWinGrid
     {
         internal UltraGridBand(UltraGridLayout layout, int index, DataTable table)
         {
-            Layout = layout; Index = index; Table = table; Key = table?.TableName;
+            Layout = layout; Index = index; Key = table?.TableName;
             Columns = new ColumnsCollection(this);
             Summaries = new SummarySettingsCollection(this);
             ColumnFilters = new ColumnFiltersCollection(this);
+            Bind(table);
+        }
+        /// <summary>The band shows this table (a table bound again with the same columns keeps the band's layout).</summary>
+        internal void Bind(DataTable table)
+        {
+            Table = table;
             if (table == null) return;
             Columns.Follow(table);
             table.Columns.CollectionChanged += (s, e) => Columns.Follow(table); // as Infragistics: columns added or removed later show too
@@ -232,7 +238,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
         public UltraGridLayout Layout { get; }
         public int Index { get; }
-        internal DataTable Table { get; }
+        internal DataTable Table { get; private set; }
         public ColumnsCollection Columns { get; }
         public SummarySettingsCollection Summaries { get; }
         public ColumnFiltersCollection ColumnFilters { get; }
@@ -644,14 +650,15 @@ namespace Infragistics.Win.UltraWinGrid
             PlaceFilterRow();
         }
 
+        /// <summary>Each box over its column as the grid draws it (Mono scrolls by whole columns, hidden ones counted, so
+        /// its HorizontalScrollingOffset is not where the columns stand); a box whose column is scrolled out of view hides.</summary>
         void PlaceFilterRow()
         {
-            int left = (View.RowHeadersVisible ? View.RowHeadersWidth : 0) - View.HorizontalScrollingOffset;
-            foreach (var c in View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex))
+            foreach (var c in View.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible))
             {
                 var box = filterRow.Controls[string.IsNullOrEmpty(c.DataPropertyName) ? c.Name : c.DataPropertyName];
-                if (box != null) { box.Left = left; box.Width = c.Width; }
-                left += c.Width;
+                var r = View.GetColumnDisplayRectangle(c.Index, false);
+                if (box != null) { box.Left = r.Left; box.Width = r.Width; box.Visible = r.Width > 0; }
             }
         }
 
@@ -717,8 +724,16 @@ namespace Infragistics.Win.UltraWinGrid
                 var tables = value is DataSet ds ? ds.Tables.Cast<DataTable>().ToList()
                     : value is DataTable dt ? new List<DataTable> { dt }
                     : value is DataView dv ? new List<DataTable> { dv.Table } : new List<DataTable>();
-                DisplayLayout.Bands.list.Clear();
-                foreach (var t in tables) DisplayLayout.Bands.list.Add(new UltraGridBand(DisplayLayout, DisplayLayout.Bands.list.Count, t));
+                // as Infragistics: the bands keep their layout (hidden columns, captions, formats) when the data bound again has the
+                // same tables and columns, and start afresh when they differ
+                Func<DataTable, string> shape = t => t == null ? null : t.TableName + "|" + string.Join("|", t.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                if (tables.Select(shape).SequenceEqual(DisplayLayout.Bands.Select(b => shape(b.Table))))
+                    for (int i = 0; i < tables.Count; i++) DisplayLayout.Bands[i].Bind(tables[i]);
+                else
+                {
+                    DisplayLayout.Bands.list.Clear();
+                    foreach (var t in tables) DisplayLayout.Bands.list.Add(new UltraGridBand(DisplayLayout, DisplayLayout.Bands.list.Count, t));
+                }
                 // Mono's DataGridView binds a DataSet's table only when DataMember follows DataSource
                 if (value is DataSet set) { View.DataSource = null; View.DataMember = string.Empty; View.DataSource = set; View.DataMember = DataMember ?? (set.Tables.Count > 0 ? set.Tables[0].TableName : string.Empty); }
                 else { View.DataMember = string.Empty; View.DataSource = value; }
