@@ -189,7 +189,7 @@ namespace Tests
                 Assert.That(form.Moduls.Any(m => m.GetIndex() == (int)ModulIndex.Obbera312Configure), Is.False);
                 form.Show();
                 form.ActivateModul((int)ModulIndex.SystemConfiguration);
-                Named<CheckBox>(form, "Obbera312").Checked = true;
+                Named<CheckBox>(form, "obbera 312").Checked = true;
                 Named<Button>(form, "Ready").PerformClick();
             }
             Assert.That(new Config(m_database).IsObbera312, Is.True);
