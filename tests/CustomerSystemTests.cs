@@ -242,6 +242,19 @@ namespace Tests
         }
 
         [Test]
+        public void NewSystemWithComplianceOffersTheEquipmentTypes()
+        {
+            m_form.Dispose();
+            new Config(m_db) { HasComplianceTest = true };
+            m_form = Quiet.MainForm(m_db, ProgramType.PRFLOW);
+            m_form.Show();
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            ComboBox types = All(m_form).OfType<ComboBox>().First(c => c.Name == "ComplEquipment");
+            Assert.That(types.Items.Cast<object>().Select(Convert.ToString), Has.Member("Boiler").And.No.Member("Not specified"));
+        }
+
+        [Test]
         public void SystemMaskRefusesAbsolutePressureOutOfRange()
         {
             NewCustomer("1", "Miller", "Berlin");

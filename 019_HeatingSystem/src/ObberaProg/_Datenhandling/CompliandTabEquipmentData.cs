@@ -210,7 +210,7 @@ namespace Obbera.Modul.HeatingSystem
       {
         foreach (string eqType in Enum.GetNames(typeof(EquipmentType)))
         {
-          if (eqType != EquipmentType.Undefined.ToString())
+          if ((EquipmentType)Enum.Parse(typeof(EquipmentType), eqType) != EquipmentType.Undefined) // every name of "not specified" (the enum has several)
           {
             string localizedEquipType = this.m_rm.GetString(String.Format("Equipment.{0}.Text", eqType));
             if (eqType == strTemp)
