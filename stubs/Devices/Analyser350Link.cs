@@ -25,6 +25,7 @@ namespace SydaTia.Communication
         private readonly byte[] m_memory = new byte[0xa00];
         private readonly List<int> m_locations = new List<int> { LocationAddress };
         private int m_iEnumerated;
+        private int m_iReading314;
         private readonly Random m_random = new Random();
 
         private Analyser350Link()
@@ -124,13 +125,13 @@ namespace SydaTia.Communication
             return values;
         }
 
-        /// <summary>The 314's online measured value (OC object): count, or value, unit (314 ids: mbar, °C) and one decimal.</summary>
+        /// <summary>The 314's online measured value (OC object): count, or value, unit (314 ids: mbar, °C) and one decimal; each reading a tenth above the last, in five steps.</summary>
         private byte[] Value314(int iSubIndex)
         {
             if (iSubIndex == 0)
                 return BitConverter.GetBytes((short)2);
             byte[] value = new byte[7];
-            BitConverter.GetBytes((iSubIndex == 1 ? 21.5f : 19.8f) + (float)m_random.NextDouble() / 2).CopyTo(value, 0);
+            BitConverter.GetBytes((iSubIndex == 1 ? 21.5f : 19.8f) + (iSubIndex == 1 ? m_iReading314++ % 5 : m_iReading314 % 5) / 10f).CopyTo(value, 0);
             value[4] = (byte)(iSubIndex == 1 ? 21 : 1);
             value[6] = 0xff;
             return value;
