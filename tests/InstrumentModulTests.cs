@@ -588,10 +588,12 @@ namespace Tests
         public void ReadLoggerStartsThe175AndNamesItsChannelsByItsType()
         {
             List<string> offered = new List<string>();
+            Form answered = null; // the dialog stays open until its loop sees the OK: answered once
             EventHandler channelsDialog = (sender, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "CorrectChannelsDialog");
-                if (dialog == null) return;
+                if (dialog == null || dialog == answered) return;
+                answered = dialog;
                 offered.AddRange(All(dialog).OfType<RadioButton>().Where(r => r.Enabled).Select(r => r.Text + (r.Checked ? "*" : "")));
                 All(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
             };
