@@ -588,10 +588,11 @@ namespace Tests
         public void ReadLoggerStartsThe175AndNamesItsChannelsByItsType()
         {
             List<string> offered = new List<string>();
-            Form answered = null; // the dialog stays open until its loop sees the OK: answered once
+            Form answered = null; // the dialog stays open until its loop sees the OK: answered once, and no other answer closes it
             EventHandler channelsDialog = (sender, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.GetType().Name == "CorrectChannelsDialog");
+                if (dialog == null) CloseMessageBoxes(sender, e);
                 if (dialog == null || dialog == answered) return;
                 answered = dialog;
                 offered.AddRange(All(dialog).OfType<RadioButton>().Where(r => r.Enabled).Select(r => r.Text + (r.Checked ? "*" : "")));
@@ -599,7 +600,6 @@ namespace Tests
             };
             Application.Idle -= CloseMessageBoxes;
             Application.Idle += channelsDialog;
-            Application.Idle += CloseMessageBoxes;
             UsbStandIns("175");
             try
             {
@@ -623,6 +623,7 @@ namespace Tests
             finally
             {
                 Application.Idle -= channelsDialog;
+                Application.Idle += CloseMessageBoxes;
                 UsbStandIns(null);
             }
         }
