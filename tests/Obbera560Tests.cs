@@ -80,6 +80,13 @@ namespace Tests
                 Assert.That(Call(modul, "SaveDataToDevice"), Is.True);
                 Assert.That(device.GetPrintText(0), Is.EqualTo("Cold Ltd"));
                 Assert.That(device.GetPrintText(1), Is.EqualTo("Ice Road 1"));
+                Assert.That(form.ActivateModul((int)ModulIndex.InitialPage), Is.True);
+                Assert.That(form.ActivateModul(4150), Is.True);
+                printPage = Field<System.Collections.IList>(modul, "m_tabPages").Cast<object>().Single(t => t.GetType().Name == "TabPagePrintText");
+                ((Infragistics.Win.UltraWinTabControl.UltraTab)printPage).Selected = true; // as clicking its tab
+                lines = new FieldList();
+                Field<TEntryMask>(printPage, "m_entryPrint").Read(lines);
+                Assert.That(lines.GetField("1") + "/" + lines.GetField("2"), Is.EqualTo("Cold Ltd/Ice Road 1"));
                 form.Close();
             }
         }

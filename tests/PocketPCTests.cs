@@ -119,6 +119,7 @@ namespace Tests
                 "<system><SystemID>S3</SystemID><CustomerID>K3</CustomerID><Street>Device Street 3</Street><OwnerAddress>true</OwnerAddress><LastChange>" + later + "</LastChange></system>" +
                 "</ObberaSynchMobile>");
 
+            string sdf = Path.Combine(m_device, "Program Files", "easyheat.mobile", "obbera.sdf");
             using (MainForm form = Quiet.MainForm(db, ProgramType.ObberaComSoft))
             using (AnswerDialogs())
             {
@@ -126,7 +127,9 @@ namespace Tests
                 Assert.That(form.ActivateModul(11000), Is.True);
                 Button sync = Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Sync");
                 Assert.That(sync.Enabled, Is.True, "device connected");
-                Pump(1500); // no database on the device: the first sync starts a second after the module opens
+                for (int i = 0; i < 300 && !File.Exists(sdf); i++)
+                    Pump(100); // no database on the device: the first sync starts a second after the module opens and leaves one
+                Assert.That(File.Exists(sdf), Is.True, "the first sync has run");
                 int dialogs = m_dialogs.Count;
                 for (int i = 0; i < 200 && !sync.Enabled; i++)
                     Pump(100); // a next sync 15 s after the last
@@ -139,7 +142,7 @@ namespace Tests
             Assert.That(value("SELECT Street FROM System WHERE SystemID = 'S1'"), Is.EqualTo("Local Street 1"), "PC newer: PC wins");
             Assert.That(value("SELECT COUNT(*) FROM Customer WHERE LastName = 'Device Three'"), Is.EqualTo(1));
             Assert.That(value("SELECT COUNT(*) FROM System WHERE Street = 'Device Street 3'"), Is.EqualTo(1));
-            string mobile = File.ReadAllText(Path.Combine(m_device, "Program Files", "easyheat.mobile", "obbera.sdf"));
+            string mobile = File.ReadAllText(sdf);
             Assert.That(m_buttonsHidden, Is.Empty, "the new customer's and system's dialogs show their buttons");
             Assert.That(mobile, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller").And.Contain("Local Four"));
         }

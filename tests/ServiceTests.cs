@@ -228,7 +228,7 @@ namespace Tests
         public void Configure312ReadyWritesPrintTextAndClockChoice()
         {
             new Config(m_database).IsObbera312 = true;
-            using (MainForm form = new MainForm(m_database, ProgramType.ObberaComSoft))
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft))
             {
                 form.Show();
                 Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
@@ -242,6 +242,10 @@ namespace Tests
                 Assert.That(device.GetPrintText(0), Is.EqualTo("Heating Ltd"));
                 Assert.That(new Config(m_database).SynchronizeTime, Is.True);
                 Assert.That(Named<Button>(form, "Ready").Enabled, Is.False);
+                Assert.That(form.ActivateModul((int)ModulIndex.InitialPage), Is.True);
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
+                SelectTab(form, "Print text");
+                Assert.That(Named<TextBox>(form, "PrintLine0").Text, Is.EqualTo("Heating Ltd"));
             }
         }
 
