@@ -95,13 +95,16 @@ namespace Tests
                 Get<TextBox>(modul, "m_textStatic").Text = "Checked by the service";
                 Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 2600, 800, 60)));
                 Get<RadioButton>(modul, "m_radioField").PerformClick();
+                string[] categories = null;
                 OnNextDialog(f =>
                 {
                     TreeView tree = Find<TreeView>(f);
+                    categories = tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
                     tree.SelectedNode = tree.Nodes.Find("CustomerLastName", true)[0];
                     ((Button)f.AcceptButton).PerformClick();
                 });
                 Call(modul, "OnDataFieldClicked", modul, EventArgs.Empty);
+                Assert.That(categories, Does.Contain("User").And.None.StartsWith("Category."));
                 Get<Button>(modul, "m_buttonSave").PerformClick();
 
                 TReport reopened = new TReport(database);
