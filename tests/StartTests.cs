@@ -29,6 +29,12 @@ namespace Tests
                 Assert.That(form.ActivateModul(modul.GetIndex()), Is.True);
                 Assert.That(form.ActiveModul, Is.SameAs(modul));
                 Assert.That(form.ActivateModul(-1), Is.False);
+
+                Assert.That(form.ActivateModul((int)Obbera.Modul.ModulIndex.SystemInformation), Is.True);   // the process has no language (LANG=C)
+                var controls = new System.Collections.Generic.List<System.Windows.Forms.Control> { form.ModulPanel };
+                for (int i = 0; i < controls.Count; i++) controls.AddRange(controls[i].Controls.Cast<System.Windows.Forms.Control>());
+                System.Windows.Forms.Control language = controls.Single(c => c.Text == "Program language:");
+                Assert.That(language.Parent.Controls[language.Parent.Controls.GetChildIndex(language) + 1].Text, Does.Not.Contain("Invariant"));
                 form.Close();
             }
             Program.OpenDatabase(folder).disconnect();

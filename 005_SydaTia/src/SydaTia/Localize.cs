@@ -6,7 +6,7 @@ namespace SydaTia
     /// <summary>Language of the texts, location (country) and number/date format of the program.</summary>
     public static class Localize
     {
-        private static CultureInfo s_language = CultureInfo.CurrentUICulture;
+        private static CultureInfo s_language = Specific(CultureInfo.CurrentUICulture);
         private static CultureInfo s_location = Specific(CultureInfo.CurrentCulture);
 
         // a country's culture: the invariant one (a process without a locale, e.g. LANG=C) counts as en-US
