@@ -3,7 +3,7 @@
 // device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
-// As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), varying a little per reading, and its location
+// As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), each reading a tenth above the last, in five steps, and its location
 // holds two tightness tests in the 314's protocol layout (59-byte header with the check pressure; p in mbar and T in °C, three readings each).
 // With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address
 // until another is written, then it answers (and the bus list names it) at the new one; the flue gas boxes (type 350) give the channel list, values and fuel of the 350's box.
