@@ -182,7 +182,7 @@ namespace Tests
         }
 
         // a stability test of our own values (a calibration run's protocol: the phase, then O2 and CO each minute) is listed under its type
-        // and its report, through the templates a new data folder brings, shows them
+        // and its report, through the templates a new data folder brings, shows them; a type with no test shows no report
         [Test]
         public void ReportOfAStabilityTestIsSavedAsPdfWithItsValues()
         {
@@ -198,10 +198,15 @@ namespace Tests
                 + "<ChannelInfo1><Unit>Phase</Unit></ChannelInfo1><ChannelInfo2><Unit>% O2</Unit></ChannelInfo2><ChannelInfo3><Unit>ppm CO</Unit></ChannelInfo3>"
                 + "<M1><Time>" + at(1) + "</Time><Ch1>Test</Ch1><Ch2>3.25</Ch2><Ch3>101</Ch3></M1><M2><Time>" + at(2) + "</Time><Ch1>Test</Ch1><Ch2>3.75</Ch2><Ch3>97</Ch3></M2></MeasProtocol>");
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Report), Is.True);
-            Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Stability test")).SelectedItem = "Stability test";
+            ComboBox type = Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Stability test"));
+            type.SelectedItem = "Stability test";
+            Assert.That(Find<CheckBox>(_form.ModulPanel, c => c.Text == "Stability test").Checked, Is.True, "listing the tests chooses none");
+            type.SelectedItem = "Bias test";
+            TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
+            Assert.That(tabs.TabPages.Cast<TabPage>().Select(t => t.Text), Has.No.Member("Report"), "no bias test, no report");
+            type.SelectedItem = "Stability test";
             DataGridView list = Find<DataGridView>(_form.ModulPanel, g => g.Visible && g.RowCount == 1);
             list.Rows[0].Selected = true;
-            TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
             tabs.SelectedIndex = tabs.TabPages.Count - 1;
             string pdf = s_saveAs = Path.Combine(_database.Directory, "report.pdf");
             try

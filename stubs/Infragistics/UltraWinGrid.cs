@@ -657,7 +657,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        bool disposing;
+        bool disposing, binding;
         protected override void Dispose(bool disposing)
         {
             this.disposing = true;
@@ -675,8 +675,8 @@ namespace Infragistics.Win.UltraWinGrid
             View.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             View.BackgroundColor = SystemColors.Window;
             View.DataBindingComplete += (s, e) => ApplyLayout();
-            // as Infragistics: not when the grid goes away (Mono's DataGridView clears its selection on Dispose)
-            View.SelectionChanged += (s, e) => { if (!disposing) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow))); };
+            // as Infragistics: not when the grid goes away (Mono's DataGridView clears its selection on Dispose) or is bound
+            View.SelectionChanged += (s, e) => { if (!disposing && !binding) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow))); };
             View.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DoubleClickRow?.Invoke(this, new DoubleClickRowEventArgs(RowOf(View.Rows[e.RowIndex]))); };
             View.CellValidating += OnCellValidating;
             View.SortCompare += OnSortCompare;
@@ -716,6 +716,7 @@ namespace Infragistics.Win.UltraWinGrid
             set
             {
                 dataSource = value;
+                binding = true;
                 var tables = value is DataSet ds ? ds.Tables.Cast<DataTable>().ToList()
                     : value is DataTable dt ? new List<DataTable> { dt }
                     : value is DataView dv ? new List<DataTable> { dv.Table } : new List<DataTable>();
@@ -737,6 +738,7 @@ namespace Infragistics.Win.UltraWinGrid
                 ApplyLayout();
                 // as Infragistics: binding, sorting or filtering selects no row (Mono's DataGridView selects the row at the list's position)
                 View.ClearSelection();
+                binding = false;
                 if (ShownView != null) ShownView.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.Reset) View.ClearSelection(); };
             }
         }

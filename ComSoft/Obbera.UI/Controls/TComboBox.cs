@@ -26,6 +26,13 @@ namespace Obbera.UI.Controls
             }
         }
 
+        /// <summary>As .NET's combo box: an object not in the list leaves the selection as it is (Mono's clears it).</summary>
+        public new object SelectedItem
+        {
+            get { return base.SelectedItem; }
+            set { if (value == null || Items.Contains(value)) base.SelectedItem = value; }
+        }
+
         /// <summary>Widens the box to its longest item.</summary>
         public void SetOptimalWidth()
         {
