@@ -96,6 +96,7 @@ namespace ComSoft
                 m_header.Text = node.Text;
                 m_activeNode = node;  // active while it activates: a link from its Activate deactivates it and goes on
                 int link = ((Modul.Interface)node.Tag).Activate(m_panel, m_database);
+                m_panel.ResumeLayout(); // Search customer and VDKF LEC export suspend the layout and leave its resumption to the caller
                 if (link != 0 && m_activeNode == node)
                 {
                     m_activeNode = null;

@@ -32,6 +32,7 @@ namespace Tests
             Config config = new Config(m_database);
             config.IsObbera350 = true;
             config.IsObbera350Parallel = true;
+            config.HasFolder = true;
             config.setValue("Obbera350Parallel.SaveAsExcel", "1");
             config.setValue("Obbera350Parallel.SaveLocation", "1");
             config.setValue("Obbera350Parallel.XLSPath", m_folder);
@@ -40,6 +41,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,parallel");
             m_form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft);
             m_form.Show();
+            Assert.That(m_form.ActivateModul(10), Is.True);   // Search customer first: it leaves the page's layout suspended
             Assert.That(m_form.ActivateModul(3560), Is.True);
             m_modul = m_form.ActiveModul;
             object device = Field(m_modul, "m_obbera350");
@@ -85,6 +87,12 @@ namespace Tests
             Call(m_table, "OnTimer", m_table, EventArgs.Empty);
             DataTable rows = (DataTable)Field(m_table, "m_dataTableMeasureData");
             return rows.Rows.Count == 0 ? null : rows.Rows[rows.Rows.Count - 1];
+        }
+
+        [Test]
+        public void ItsTabsFillThePage()
+        {
+            Assert.That(m_form.ModulPanel.Controls[0].Bounds, Is.EqualTo(m_form.ModulPanel.ClientRectangle));
         }
 
         [Test]
