@@ -123,11 +123,11 @@ namespace Tests
         }
 
         // Manage measure types (2000) sends the chosen type and links on to its logger programme (2010); back there its tab shows the programme
-        // of each instrument that is on under the instrument's name (the 350's too, with the 330 on)
+        // of the 330 and the 350 that are on under the instrument's name (the 350's too, with the 330 on; none of the 350-2010, whose programme it cannot read)
         [Test]
         public void ManageMeasureTypesLinksToTheLoggerProgrammeOfTheChosenType()
         {
-            using (MainForm form = Start(ProgramType.ProgramLoggerEvaluation, c => { c.IsObbera330 = true; c.IsObbera350 = true; UserMeasType(c); }))
+            using (MainForm form = Start(ProgramType.ProgramLoggerEvaluation, c => { c.IsObbera330 = true; c.IsObbera350 = true; c.IsObbera350_2010 = true; UserMeasType(c); }))
             {
                 Assert.That(form.ActivateModul(2000), Is.True);
                 Obbera.Modul.Interface types = form.ActiveModul;
@@ -143,7 +143,7 @@ namespace Tests
                 Get<ListView>(types, "m_dataListSelect").Items.Cast<ListViewItem>().Single(i => i.Text == "Dust").Selected = true;
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(types, "m_tabPageLoggerProgramm").Tab.Selected = true;
                 string[] lines = Get<Obbera.UI.Controls.TDisplayList>(types, "m_displayLoggerProgramm").GetLines();
-                Assert.That(lines.SkipWhile(l => l != "obbera 350: "), Does.Contain("Cycle: 30"), string.Join(" / ", lines));
+                Assert.That(lines.SkipWhile(l => l != "obbera 350: "), Does.Contain("Cycle: 30").And.None.StartsWith("obbera 350 (2010)"), string.Join(" / ", lines));
             }
         }
 

@@ -204,17 +204,39 @@ namespace Tests
             }
         }
 
+        // the PC's programmes with start "Time" and "Manual" (0 and 1, as DefinePgm's 350 tab saves them) reach the box as start 3 with the time, and 2
         [Test]
-        public void LoadLoggerProgramme350ListsTheProgrammesOfEachBox()
+        public void LoadLoggerProgramme350ListsTheProgrammesOfEachBoxAndTransmitsThePCProgrammes()
         {
+            DateTime start = DateTime.Today.AddDays(1).AddHours(8);
+            m_config.setValueMachine("UserMeasType.NextNumber", "10002");
+            for (int i = 0; i < 2; i++)
+            {
+                m_config.setValueMachine("UserMeasType.1000" + i, i == 0 ? "Timed" : "Manual");
+                m_config.setValueLongMachine("UserMeasPgm.350.1000" + i, "<LoggerProgramme><StartCondition>" + i + "</StartCondition><StopCondition>1</StopCondition><StartTime>"
+                    + start.ToString("G", System.Globalization.DateTimeFormatInfo.InvariantInfo) + "</StartTime></LoggerProgramme>");
+            }
             using (MainForm form = Quiet.MainForm(m_database, ProgramType.PROGRAM_SIMPLE_MEASUREMENT))
             {
                 Interface modul = Activate(form, 3520);
-                ListView device = (ListView)Field(modul, "m_dataListDevice");
+                ListView device = (ListView)Field(modul, "m_dataListDevice"), pc = (ListView)Field(modul, "m_dataListPC");
                 Assert.That(Wait(() => device.Items.Count > 0), Is.True);
                 System.Data.DataTable boxes = ((System.Data.DataSet)Field(modul, "m_dataDevice")).Tables["Read"];
                 Assert.That(boxes.Rows.Cast<System.Data.DataRow>().Select(r => r["ProgNumber"] + " " + r["ProgName"]), Is.EqualTo(new[] {
                     "3 Measuring programme 1", "4 Measuring programme 2", "5 Measuring programme 3", "6 Measuring programme 4" }), "no solid-fuel programme without the wood gas option");
+                foreach (ListViewItem item in device.Items)
+                    item.Checked = item.Index == 0;
+                object driver = Field(modul, "m_device");
+                MethodInfo get = driver.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).Single(m => m.Name == "SimpleCANGet" && m.GetParameters().Length == 2);
+                uint time = (uint)((start.Year - 1990) << 26 | (start.DayOfYear - 1) << 17 | start.Hour << 12);
+                foreach (object[] expected in new[] { new object[] { "Timed", (byte)3, time }, new object[] { "Manual", (byte)2, 0u } })
+                {
+                    foreach (ListViewItem item in pc.Items)
+                        item.Selected = item.Text == (string)expected[0];
+                    Call(modul, "OnTransmit", modul, EventArgs.Empty);
+                    byte[] config = (byte[])get.Invoke(driver, new[] { Enum.ToObject(get.GetParameters()[0].ParameterType, 0x2801), 49 });   // the box's programme configuration
+                    Assert.That(new object[] { expected[0], config[1], BitConverter.ToUInt32(config, 2) }, Is.EqualTo(expected));
+                }
             }
         }
 

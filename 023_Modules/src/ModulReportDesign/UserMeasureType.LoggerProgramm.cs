@@ -34,10 +34,6 @@ namespace Obbera.Modul.ReportDesign
 			{
 				AddLoggerProgramm("CategoryObbera350", FillFromXML350(config.getValueLongMachine("UserMeasPgm.350." + strID, string.Empty)));
 			}
-			if (config.IsObbera350_2010)
-			{
-				AddLoggerProgramm("CategoryObbera350_2010", FillFromXML350(config.getValueLongMachine("UserMeasPgm.350_2010." + strID, string.Empty)));
-			}
 
 			// Online-Phasen (Obbera 350)
 			OnlineLoggerPhase[] phases = FillFromXMLOnline(config.getValueLongMachine("UserMeasPgm.Online." + strID, string.Empty));

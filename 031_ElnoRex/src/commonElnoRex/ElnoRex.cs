@@ -693,7 +693,7 @@ namespace ElnoRex
         Manual,
         /// <summary> storage starts at trigger condition </summary>
         Trigger
-        , Immediately, TriggerFlank = Trigger, DateTime = Time, START_TIME = Time, IMMEDIATLY = Immediately, STARTIMMIDIATE = Immediately,
+        , Immediately, TriggerFlank = Trigger, DateTime = Time, START_TIME = Time, IMMEDIATLY = Immediately, STARTIMMIDIATE = Time,
         START_DIRECTLY = Manual, START_IMMEDIATELY = Manual, STARTMANUAL = Manual, START_TRIGGER = Trigger, TRIGGER = Trigger
     }
 
