@@ -181,10 +181,12 @@ namespace Tests
             }
         }
 
-        // a stability test of our own values (a calibration run's protocol: the phase, then O2 and CO each minute) is listed under its type
-        // and its report, through the templates a new data folder brings, shows them
-        [Test]
-        public void ReportOfAStabilityTestIsSavedAsPdfWithItsValues()
+        // a stability or linearity test of our own values (a calibration run's protocol: the phase, then O2 and CO each minute) is listed under
+        // its type and its report, through the templates a new data folder brings, shows them and no mean, deviation or decision (always "-":
+        // only a source test's protocol has them)
+        [TestCase("3047", "Stability test")]
+        [TestCase("3046", "Linearity test")]
+        public void ReportOfACalibrationTestIsSavedAsPdfWithItsValues(string type, string name)
         {
             SelectSystem();
             DateTime start = DateTime.Today.AddHours(9);
@@ -192,13 +194,13 @@ namespace Tests
             FieldList fields = new FieldList();
             fields.AddField("MeasurementID", "1");
             fields.AddField("SystemID", "1");
-            fields.AddField("Type", "3047");
+            fields.AddField("Type", type);
             fields.AddField("MeasureTime", start.ToString("G"));
             new Measurement(_database).Insert(fields, "<MeasProtocol><Instrument>obbera 350</Instrument><SerialNumber>3501000123</SerialNumber><StartTime>" + at(0) + "</StartTime>"
                 + "<ChannelInfo1><Unit>Phase</Unit></ChannelInfo1><ChannelInfo2><Unit>% O2</Unit></ChannelInfo2><ChannelInfo3><Unit>ppm CO</Unit></ChannelInfo3>"
                 + "<M1><Time>" + at(1) + "</Time><Ch1>Test</Ch1><Ch2>3.25</Ch2><Ch3>101</Ch3></M1><M2><Time>" + at(2) + "</Time><Ch1>Test</Ch1><Ch2>3.75</Ch2><Ch3>97</Ch3></M2></MeasProtocol>");
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Report), Is.True);
-            Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains("Stability test")).SelectedItem = "Stability test";
+            Find<ComboBox>(_form.ModulPanel, c => c.Items.Contains(name)).SelectedItem = name;
             DataGridView list = Find<DataGridView>(_form.ModulPanel, g => g.Visible && g.RowCount == 1);
             list.Rows[0].Selected = true;
             TabControl tabs = Find<TabControl>(_form.ModulPanel, t => true);
@@ -213,7 +215,8 @@ namespace Tests
                 s_saveAs = null;
             }
             System.Diagnostics.Process.Start("pdftotext", pdf + " " + Path.Combine(_database.Directory, "report.txt")).WaitForExit();
-            Assert.That(File.ReadAllText(Path.Combine(_database.Directory, "report.txt")), Does.Contain("Stability test").And.Contain("3501000123").And.Contain("3.25").And.Contain("101").And.Contain("3.75").And.Contain("97"));
+            Assert.That(File.ReadAllText(Path.Combine(_database.Directory, "report.txt")), Does.Contain(name).And.Contain("3501000123").And.Contain("3.25").And.Contain("101").And.Contain("3.75").And.Contain("97")
+                .And.Not.Contain("Mean").And.Not.Contain("Deviation").And.Not.Contain("Decision"));
         }
 
         [Test]
