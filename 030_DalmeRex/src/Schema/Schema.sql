@@ -101,784 +101,275 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 -- 3045-3048): start, stop, instrument, the values of each full minute 1:00 to 16:00 (a stability test's default run) by the names the report
 -- gives them (<m:ss>_<unit>_<gas>), on 3030 a source test's means, deviations and decisions (only its protocol has them); the pre- and post-test
 -- (3041) and the repeatability and stability checks (3045, 3047) a source test links; its results (3031-3034 by equipment) and its site (3042)
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3030', 'Recorded data', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Recorded data</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.MeanNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DevNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.DecisionNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1460</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Mean</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1520</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Deviation</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1580</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Decision</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3045', 'Repeatability test', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.RepeatabilityCheck.GasNames</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheckDate</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Repeatability test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1780</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1840</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1780</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Repeatability check</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1840</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1960</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2020</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2080</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
+-- Each layout is written once and the parts that share it are made from it. Their fields are all 60 high, on page 1 in the standard font,
+-- which the UPDATE after them writes out as Report design does. The recorded data of a calibration test (3046, 3048):
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3046', 'Linearity test', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Linearity test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>400</Width><Type>data</Type><Text>Compliance.StartDate</Text></Field>
+  <Field><X>500</X><Y>320</Y><Width>400</Width><Type>data</Type><Text>Compliance.StopDate</Text></Field>
+  <Field><X>500</X><Y>380</Y><Width>400</Width><Type>data</Type><Text>MeasurementInstrument</Text></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>1:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>2:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>620</Y><Width>300</Width><Type>data</Type><Text>3:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>680</Y><Width>300</Width><Type>data</Type><Text>4:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>740</Y><Width>300</Width><Type>data</Type><Text>5:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>800</Y><Width>300</Width><Type>data</Type><Text>6:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>860</Y><Width>300</Width><Type>data</Type><Text>7:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>920</Y><Width>300</Width><Type>data</Type><Text>8:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Type>data</Type><Text>9:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>10:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>11:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>12:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1220</Y><Width>300</Width><Type>data</Type><Text>13:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1280</Y><Width>300</Width><Type>data</Type><Text>14:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1340</Y><Width>300</Width><Type>data</Type><Text>15:00_%_O2</Text></Field>
+  <Field><X>500</X><Y>1400</Y><Width>300</Width><Type>data</Type><Text>16:00_%_O2</Text></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>1:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>2:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>620</Y><Width>300</Width><Type>data</Type><Text>3:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>680</Y><Width>300</Width><Type>data</Type><Text>4:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>740</Y><Width>300</Width><Type>data</Type><Text>5:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>800</Y><Width>300</Width><Type>data</Type><Text>6:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>860</Y><Width>300</Width><Type>data</Type><Text>7:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>920</Y><Width>300</Width><Type>data</Type><Text>8:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Type>data</Type><Text>9:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>10:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>11:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>12:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1220</Y><Width>300</Width><Type>data</Type><Text>13:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1280</Y><Width>300</Width><Type>data</Type><Text>14:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1340</Y><Width>300</Width><Type>data</Type><Text>15:00_ppm_CO</Text></Field>
+  <Field><X>800</X><Y>1400</Y><Width>300</Width><Type>data</Type><Text>16:00_ppm_CO</Text></Field>
+  <Field><X>900</X><Y>260</Y><Width>600</Width><Type>data</Type><Text>Compliance.StartTime</Text></Field>
+  <Field><X>900</X><Y>320</Y><Width>600</Width><Type>data</Type><Text>Compliance.StopTime</Text></Field>
+  <Field><X>900</X><Y>380</Y><Width>600</Width><Type>data</Type><Text>MeasurementSerialNumber</Text></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>1:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>2:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>620</Y><Width>300</Width><Type>data</Type><Text>3:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>680</Y><Width>300</Width><Type>data</Type><Text>4:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>740</Y><Width>300</Width><Type>data</Type><Text>5:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>800</Y><Width>300</Width><Type>data</Type><Text>6:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>860</Y><Width>300</Width><Type>data</Type><Text>7:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>920</Y><Width>300</Width><Type>data</Type><Text>8:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Type>data</Type><Text>9:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>10:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>11:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>12:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Type>data</Type><Text>13:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Type>data</Type><Text>14:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Type>data</Type><Text>15:00_ppm_NO</Text></Field>
+  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Type>data</Type><Text>16:00_ppm_NO</Text></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>1:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>2:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>620</Y><Width>300</Width><Type>data</Type><Text>3:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>680</Y><Width>300</Width><Type>data</Type><Text>4:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>740</Y><Width>300</Width><Type>data</Type><Text>5:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>800</Y><Width>300</Width><Type>data</Type><Text>6:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>860</Y><Width>300</Width><Type>data</Type><Text>7:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>920</Y><Width>300</Width><Type>data</Type><Text>8:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Type>data</Type><Text>9:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>10:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>11:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>12:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Type>data</Type><Text>13:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Type>data</Type><Text>14:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Type>data</Type><Text>15:00_ppm_NO2</Text></Field>
+  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Type>data</Type><Text>16:00_ppm_NO2</Text></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Type>static</Type><Text>Start</Text></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Type>static</Type><Text>Stop</Text></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Type>static</Type><Text>Instrument</Text></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Type>static</Type><Text>Time</Text></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Type>static</Type><Text>1:00</Text></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Type>static</Type><Text>2:00</Text></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Type>static</Type><Text>3:00</Text></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Type>static</Type><Text>4:00</Text></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Type>static</Type><Text>5:00</Text></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Type>static</Type><Text>6:00</Text></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Type>static</Type><Text>7:00</Text></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Type>static</Type><Text>8:00</Text></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Type>static</Type><Text>9:00</Text></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Type>static</Type><Text>10:00</Text></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Type>static</Type><Text>11:00</Text></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Type>static</Type><Text>12:00</Text></Field>
+  <Field><X>100</X><Y>1220</Y><Width>400</Width><Type>static</Type><Text>13:00</Text></Field>
+  <Field><X>100</X><Y>1280</Y><Width>400</Width><Type>static</Type><Text>14:00</Text></Field>
+  <Field><X>100</X><Y>1340</Y><Width>400</Width><Type>static</Type><Text>15:00</Text></Field>
+  <Field><X>100</X><Y>1400</Y><Width>400</Width><Type>static</Type><Text>16:00</Text></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Type>static</Type><Text>O2 (%)</Text></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Type>static</Type><Text>CO (ppm)</Text></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Type>static</Type><Text>NO (ppm)</Text></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Type>static</Type><Text>NO2 (ppm)</Text></Field>
 </Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3047', 'Stability test', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.StabilityCheck.GasNames</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.StabilityCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.StabilityCheckDate</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Stability test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1780</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1840</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1960</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>2020</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>2080</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.StabilityCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1780</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stability check</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1840</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1960</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2020</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>2080</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1900</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3048', 'Bias test', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>10:00_%_O2</DataField><DataField>10:00_ppm_CO</DataField><DataField>10:00_ppm_NO</DataField><DataField>10:00_ppm_NO2</DataField><DataField>11:00_%_O2</DataField><DataField>11:00_ppm_CO</DataField><DataField>11:00_ppm_NO</DataField><DataField>11:00_ppm_NO2</DataField><DataField>12:00_%_O2</DataField><DataField>12:00_ppm_CO</DataField><DataField>12:00_ppm_NO</DataField><DataField>12:00_ppm_NO2</DataField><DataField>13:00_%_O2</DataField><DataField>13:00_ppm_CO</DataField><DataField>13:00_ppm_NO</DataField><DataField>13:00_ppm_NO2</DataField><DataField>14:00_%_O2</DataField><DataField>14:00_ppm_CO</DataField><DataField>14:00_ppm_NO</DataField><DataField>14:00_ppm_NO2</DataField><DataField>15:00_%_O2</DataField><DataField>15:00_ppm_CO</DataField><DataField>15:00_ppm_NO</DataField><DataField>15:00_ppm_NO2</DataField><DataField>16:00_%_O2</DataField><DataField>16:00_ppm_CO</DataField><DataField>16:00_ppm_NO</DataField><DataField>16:00_ppm_NO2</DataField><DataField>1:00_%_O2</DataField><DataField>1:00_ppm_CO</DataField><DataField>1:00_ppm_NO</DataField><DataField>1:00_ppm_NO2</DataField><DataField>2:00_%_O2</DataField><DataField>2:00_ppm_CO</DataField><DataField>2:00_ppm_NO</DataField><DataField>2:00_ppm_NO2</DataField><DataField>3:00_%_O2</DataField><DataField>3:00_ppm_CO</DataField><DataField>3:00_ppm_NO</DataField><DataField>3:00_ppm_NO2</DataField><DataField>4:00_%_O2</DataField><DataField>4:00_ppm_CO</DataField><DataField>4:00_ppm_NO</DataField><DataField>4:00_ppm_NO2</DataField><DataField>5:00_%_O2</DataField><DataField>5:00_ppm_CO</DataField><DataField>5:00_ppm_NO</DataField><DataField>5:00_ppm_NO2</DataField><DataField>6:00_%_O2</DataField><DataField>6:00_ppm_CO</DataField><DataField>6:00_ppm_NO</DataField><DataField>6:00_ppm_NO2</DataField><DataField>7:00_%_O2</DataField><DataField>7:00_ppm_CO</DataField><DataField>7:00_ppm_NO</DataField><DataField>7:00_ppm_NO2</DataField><DataField>8:00_%_O2</DataField><DataField>8:00_ppm_CO</DataField><DataField>8:00_ppm_NO</DataField><DataField>8:00_ppm_NO2</DataField><DataField>9:00_%_O2</DataField><DataField>9:00_ppm_CO</DataField><DataField>9:00_ppm_NO</DataField><DataField>9:00_ppm_NO2</DataField><DataField>Compliance.StartDate</DataField><DataField>Compliance.StartTime</DataField><DataField>Compliance.StopDate</DataField><DataField>Compliance.StopTime</DataField><DataField>MeasurementInstrument</DataField><DataField>MeasurementSerialNumber</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Bias test</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>data</Type><Text>MeasurementInstrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_%_O2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_CO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StartTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>320</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.StopTime</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>900</X><Y>380</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>MeasurementSerialNumber</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>1:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>2:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>620</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>3:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>680</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>4:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>740</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>5:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>800</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>6:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>860</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>7:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>920</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>8:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>9:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>10:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>11:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>12:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1220</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>13:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1280</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>14:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1340</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>15:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1400</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>16:00_ppm_NO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Start</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Stop</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Instrument</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Time</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>1:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>2:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>3:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>4:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>5:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>6:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>7:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>8:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>9:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>10:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>11:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>12:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1220</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>13:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1280</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>14:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1340</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>15:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1400</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>16:00</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3048', 'Bias test', Culture, replace(TemplateXML, '>Linearity test<', '>Bias test<') FROM Report WHERE TemplateName = 'MeasureData.3046';
+-- a source test's recorded data (3030) adds its means, deviations and decisions; the repeatability test (3045) the repeatability check a source
+-- test links, the stability test (3047) likewise the stability check
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3030', 'Recorded data', Culture, replace(replace(replace(TemplateXML, '>Linearity test<', '>Recorded data<'),
+  '<DataField>Compliance.StartDate<', '<DataField>Compliance.DecisionCO</DataField><DataField>Compliance.DecisionNO</DataField><DataField>Compliance.DecisionNO2</DataField><DataField>Compliance.DecisionO2</DataField><DataField>Compliance.DevCO</DataField><DataField>Compliance.DevNO</DataField><DataField>Compliance.DevNO2</DataField><DataField>Compliance.DevO2</DataField><DataField>Compliance.MeanCO</DataField><DataField>Compliance.MeanNO</DataField><DataField>Compliance.MeanNO2</DataField><DataField>Compliance.MeanO2</DataField><DataField>Compliance.StartDate<'),
+  '</Report>', '  <Field><X>500</X><Y>1460</Y><Width>300</Width><Type>data</Type><Text>Compliance.MeanO2</Text></Field>
+  <Field><X>500</X><Y>1520</Y><Width>300</Width><Type>data</Type><Text>Compliance.DevO2</Text></Field>
+  <Field><X>500</X><Y>1580</Y><Width>300</Width><Type>data</Type><Text>Compliance.DecisionO2</Text></Field>
+  <Field><X>800</X><Y>1460</Y><Width>300</Width><Type>data</Type><Text>Compliance.MeanCO</Text></Field>
+  <Field><X>800</X><Y>1520</Y><Width>300</Width><Type>data</Type><Text>Compliance.DevCO</Text></Field>
+  <Field><X>800</X><Y>1580</Y><Width>300</Width><Type>data</Type><Text>Compliance.DecisionCO</Text></Field>
+  <Field><X>1100</X><Y>1460</Y><Width>300</Width><Type>data</Type><Text>Compliance.MeanNO</Text></Field>
+  <Field><X>1100</X><Y>1520</Y><Width>300</Width><Type>data</Type><Text>Compliance.DevNO</Text></Field>
+  <Field><X>1100</X><Y>1580</Y><Width>300</Width><Type>data</Type><Text>Compliance.DecisionNO</Text></Field>
+  <Field><X>1400</X><Y>1460</Y><Width>300</Width><Type>data</Type><Text>Compliance.MeanNO2</Text></Field>
+  <Field><X>1400</X><Y>1520</Y><Width>300</Width><Type>data</Type><Text>Compliance.DevNO2</Text></Field>
+  <Field><X>1400</X><Y>1580</Y><Width>300</Width><Type>data</Type><Text>Compliance.DecisionNO2</Text></Field>
+  <Field><X>100</X><Y>1460</Y><Width>400</Width><Type>static</Type><Text>Mean</Text></Field>
+  <Field><X>100</X><Y>1520</Y><Width>400</Width><Type>static</Type><Text>Deviation</Text></Field>
+  <Field><X>100</X><Y>1580</Y><Width>400</Width><Type>static</Type><Text>Decision</Text></Field>
+</Report>') FROM Report WHERE TemplateName = 'MeasureData.3046';
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3045', 'Repeatability test', Culture, replace(replace(replace(TemplateXML, '>Linearity test<', '>Repeatability test<'),
+  '<DataField>Compliance.StartDate<', '<DataField>Compliance.RepeatabilityCheck.GasNames</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.RepeatabilityCheckDate</DataField><DataField>Compliance.StartDate<'),
+  '</Report>', '  <Field><X>500</X><Y>1780</Y><Width>600</Width><Type>data</Type><Text>Compliance.RepeatabilityCheckDate</Text></Field>
+  <Field><X>500</X><Y>1840</Y><Width>1500</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.GasNames</Text></Field>
+  <Field><X>500</X><Y>1960</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>2020</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>2080</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredO2</Text></Field>
+  <Field><X>800</X><Y>1960</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>2020</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>2080</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredCO</Text></Field>
+  <Field><X>1100</X><Y>1960</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>2020</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>2080</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO</Text></Field>
+  <Field><X>1400</X><Y>1960</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.ZeroTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>2020</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.SpanTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>2080</Y><Width>300</Width><Type>data</Type><Text>Compliance.RepeatabilityCheck.InterferenceTestMeasuredNO2</Text></Field>
+  <Field><X>100</X><Y>1780</Y><Width>400</Width><Type>static</Type><Text>Repeatability check</Text></Field>
+  <Field><X>100</X><Y>1840</Y><Width>400</Width><Type>static</Type><Text>Gases</Text></Field>
+  <Field><X>100</X><Y>1960</Y><Width>400</Width><Type>static</Type><Text>Zero</Text></Field>
+  <Field><X>100</X><Y>2020</Y><Width>400</Width><Type>static</Type><Text>Span</Text></Field>
+  <Field><X>100</X><Y>2080</Y><Width>400</Width><Type>static</Type><Text>Interference</Text></Field>
+  <Field><X>500</X><Y>1900</Y><Width>300</Width><Type>static</Type><Text>O2 (%)</Text></Field>
+  <Field><X>800</X><Y>1900</Y><Width>300</Width><Type>static</Type><Text>CO (ppm)</Text></Field>
+  <Field><X>1100</X><Y>1900</Y><Width>300</Width><Type>static</Type><Text>NO (ppm)</Text></Field>
+  <Field><X>1400</X><Y>1900</Y><Width>300</Width><Type>static</Type><Text>NO2 (ppm)</Text></Field>
+</Report>') FROM Report WHERE TemplateName = 'MeasureData.3046';
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3047', 'Stability test', Culture, replace(TemplateXML, 'Repeatability', 'Stability') FROM Report WHERE TemplateName = 'MeasureData.3045';
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3041', 'Pre-calibration', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>Compliance.PostCheck.GasNames</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.PostCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.PostCheckDate</DataField><DataField>Compliance.PreCheck.GasNames</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredCO</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredNO</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.InterferenceTestMeasuredO2</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredCO</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredNO</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.SpanTestMeasuredO2</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredCO</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredNO</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredNO2</DataField><DataField>Compliance.PreCheck.ZeroTestMeasuredO2</DataField><DataField>Compliance.PreCheckDate</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Pre-calibration</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>600</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheckDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.GasNames</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>440</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>500</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>560</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Height>60</Height><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Pre-test</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Post-test</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Gases</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Zero</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Span</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1160</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Interference</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>O2 (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>800</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>CO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1100</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>380</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>1400</X><Y>980</Y><Width>300</Width><Height>60</Height><Type>static</Type><Text>NO2 (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>600</Width><Type>data</Type><Text>Compliance.PreCheckDate</Text></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Type>data</Type><Text>Compliance.PreCheck.GasNames</Text></Field>
+  <Field><X>500</X><Y>440</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>860</Y><Width>600</Width><Type>data</Type><Text>Compliance.PostCheckDate</Text></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Type>data</Type><Text>Compliance.PostCheck.GasNames</Text></Field>
+  <Field><X>500</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredO2</Text></Field>
+  <Field><X>500</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredO2</Text></Field>
+  <Field><X>800</X><Y>440</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredCO</Text></Field>
+  <Field><X>800</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredCO</Text></Field>
+  <Field><X>1100</X><Y>440</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO</Text></Field>
+  <Field><X>1100</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO</Text></Field>
+  <Field><X>1400</X><Y>440</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.ZeroTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>500</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.SpanTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>560</Y><Width>300</Width><Type>data</Type><Text>Compliance.PreCheck.InterferenceTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>1040</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.ZeroTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>1100</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.SpanTestMeasuredNO2</Text></Field>
+  <Field><X>1400</X><Y>1160</Y><Width>300</Width><Type>data</Type><Text>Compliance.PostCheck.InterferenceTestMeasuredNO2</Text></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Type>static</Type><Text>Pre-test</Text></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Type>static</Type><Text>Gases</Text></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Type>static</Type><Text>Zero</Text></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Type>static</Type><Text>Span</Text></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Type>static</Type><Text>Interference</Text></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Type>static</Type><Text>Post-test</Text></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Type>static</Type><Text>Gases</Text></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Type>static</Type><Text>Zero</Text></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Type>static</Type><Text>Span</Text></Field>
+  <Field><X>100</X><Y>1160</Y><Width>400</Width><Type>static</Type><Text>Interference</Text></Field>
+  <Field><X>500</X><Y>380</Y><Width>300</Width><Type>static</Type><Text>O2 (%)</Text></Field>
+  <Field><X>500</X><Y>980</Y><Width>300</Width><Type>static</Type><Text>O2 (%)</Text></Field>
+  <Field><X>800</X><Y>380</Y><Width>300</Width><Type>static</Type><Text>CO (ppm)</Text></Field>
+  <Field><X>800</X><Y>980</Y><Width>300</Width><Type>static</Type><Text>CO (ppm)</Text></Field>
+  <Field><X>1100</X><Y>380</Y><Width>300</Width><Type>static</Type><Text>NO (ppm)</Text></Field>
+  <Field><X>1100</X><Y>980</Y><Width>300</Width><Type>static</Type><Text>NO (ppm)</Text></Field>
+  <Field><X>1400</X><Y>380</Y><Width>300</Width><Type>static</Type><Text>NO2 (ppm)</Text></Field>
+  <Field><X>1400</X><Y>980</Y><Width>300</Width><Type>static</Type><Text>NO2 (ppm)</Text></Field>
 </Report>');
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3031', 'Test results: boilers', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: boilers</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Type>data</Type><Text>Compliance.TestDate</Text></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentText</Text></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Type>data</Type><Text>Compliance.Above90Percent</Text></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CorrO2</Text></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CorrCO</Text></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CorrNO</Text></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CorrNO2</Text></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CorrNOx</Text></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Type>data</Type><Text>Compliance.NOX_LB_HR</Text></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CO_LB_HR</Text></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text></Field>
+  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text></Field>
+  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Type>data</Type><Text>Compliance.EngineHorsepower</Text></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Type>static</Type><Text>Test date</Text></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Type>static</Type><Text>Equipment</Text></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Type>static</Type><Text>90 % of permit load</Text></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Type>static</Type><Text>O2 corrected (%)</Text></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Type>static</Type><Text>CO corrected (ppm)</Text></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Type>static</Type><Text>NO corrected (ppm)</Text></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Type>static</Type><Text>NO2 corrected (ppm)</Text></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Type>static</Type><Text>NOx corrected (ppm)</Text></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Type>static</Type><Text>NOx (lb/MMBtu)</Text></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Type>static</Type><Text>CO (lb/MMBtu)</Text></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Type>static</Type><Text>NOx (lb/hr)</Text></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Type>static</Type><Text>CO (lb/hr)</Text></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Type>static</Type><Text>NOx (g/hp-hr)</Text></Field>
+  <Field><X>100</X><Y>1040</Y><Width>400</Width><Type>static</Type><Text>CO (g/hp-hr)</Text></Field>
+  <Field><X>100</X><Y>1100</Y><Width>400</Width><Type>static</Type><Text>Engine horsepower</Text></Field>
 </Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3032', 'Test results: water heaters', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: water heaters</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3033', 'Test results: special heaters', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: special heaters</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
-INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3034', 'Test results: hot air generators and radiators', '1033', '<Report>
-  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
-  <DatabaseFields><DataField>Compliance.Above90Percent</DataField><DataField>Compliance.CO_GM_HP_HRS</DataField><DataField>Compliance.CO_LB_HR</DataField><DataField>Compliance.CO_LB_MMBTU</DataField><DataField>Compliance.CorrCO</DataField><DataField>Compliance.CorrNO</DataField><DataField>Compliance.CorrNO2</DataField><DataField>Compliance.CorrNOx</DataField><DataField>Compliance.CorrO2</DataField><DataField>Compliance.EngineHorsepower</DataField><DataField>Compliance.NOX_GM_HP_HRS</DataField><DataField>Compliance.NOX_LB_HR</DataField><DataField>Compliance.NOX_LB_MMBTU</DataField><DataField>Compliance.TestDate</DataField><DataField>SystemComplEquipmentText</DataField></DatabaseFields>
-  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Test results: hot air generators and radiators</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.TestDate</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.Above90Percent</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrCO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNO2</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CorrNOx</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_MMBTU</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_LB_HR</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.NOX_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1040</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.CO_GM_HP_HRS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>1100</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>Compliance.EngineHorsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Test date</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>90 % of permit load</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>O2 corrected (%)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NO2 corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx corrected (ppm)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/MMBtu)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (lb/hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>NOx (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1040</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>CO (g/hp-hr)</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>1100</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Engine horsepower</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-</Report>');
+WITH Part(T, Title) AS (VALUES (3032, 'Test results: water heaters'), (3033, 'Test results: special heaters'), (3034, 'Test results: hot air generators and radiators'))
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.' || T, Title, Culture, replace(TemplateXML, '>Test results: boilers<', '>' || Title || '<') FROM Report, Part WHERE TemplateName = 'MeasureData.3031';
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('MeasureData.3042', 'Site information', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields><DataField>CustomerLastName</DataField><DataField>SystemCity</DataField><DataField>SystemComplDescription</DataField><DataField>SystemComplEquipmentId</DataField><DataField>SystemComplEquipmentManufacturer</DataField><DataField>SystemComplEquipmentModel</DataField><DataField>SystemComplEquipmentPermitNo</DataField><DataField>SystemComplEquipmentSerial</DataField><DataField>SystemComplEquipmentText</DataField><DataField>SystemComplFuelName</DataField><DataField>SystemComplSicNaics</DataField><DataField>SystemIdentifier</DataField><DataField>SystemStreet</DataField></DatabaseFields>
   <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Site information</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
-  <Field><X>500</X><Y>260</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>CustomerLastName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>320</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemIdentifier</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>380</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemStreet</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>440</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemCity</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>500</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplDescription</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>560</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplSicNaics</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>620</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentText</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>680</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentId</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>740</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentManufacturer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>800</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentModel</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>860</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentSerial</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>920</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplEquipmentPermitNo</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>500</X><Y>980</Y><Width>1500</Width><Height>60</Height><Type>data</Type><Text>SystemComplFuelName</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>260</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Customer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>320</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Site</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>380</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Street</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>440</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>City</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>500</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Description</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>560</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>SIC/NAICS</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>620</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>680</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Equipment ID</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>740</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Manufacturer</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>800</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Model</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>860</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Serial number</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>920</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Permit number</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
-  <Field><X>100</X><Y>980</Y><Width>400</Width><Height>60</Height><Type>static</Type><Text>Fuel</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>
+  <Field><X>500</X><Y>260</Y><Width>1500</Width><Type>data</Type><Text>CustomerLastName</Text></Field>
+  <Field><X>500</X><Y>320</Y><Width>1500</Width><Type>data</Type><Text>SystemIdentifier</Text></Field>
+  <Field><X>500</X><Y>380</Y><Width>1500</Width><Type>data</Type><Text>SystemStreet</Text></Field>
+  <Field><X>500</X><Y>440</Y><Width>1500</Width><Type>data</Type><Text>SystemCity</Text></Field>
+  <Field><X>500</X><Y>500</Y><Width>1500</Width><Type>data</Type><Text>SystemComplDescription</Text></Field>
+  <Field><X>500</X><Y>560</Y><Width>1500</Width><Type>data</Type><Text>SystemComplSicNaics</Text></Field>
+  <Field><X>500</X><Y>620</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentText</Text></Field>
+  <Field><X>500</X><Y>680</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentId</Text></Field>
+  <Field><X>500</X><Y>740</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentManufacturer</Text></Field>
+  <Field><X>500</X><Y>800</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentModel</Text></Field>
+  <Field><X>500</X><Y>860</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentSerial</Text></Field>
+  <Field><X>500</X><Y>920</Y><Width>1500</Width><Type>data</Type><Text>SystemComplEquipmentPermitNo</Text></Field>
+  <Field><X>500</X><Y>980</Y><Width>1500</Width><Type>data</Type><Text>SystemComplFuelName</Text></Field>
+  <Field><X>100</X><Y>260</Y><Width>400</Width><Type>static</Type><Text>Customer</Text></Field>
+  <Field><X>100</X><Y>320</Y><Width>400</Width><Type>static</Type><Text>Site</Text></Field>
+  <Field><X>100</X><Y>380</Y><Width>400</Width><Type>static</Type><Text>Street</Text></Field>
+  <Field><X>100</X><Y>440</Y><Width>400</Width><Type>static</Type><Text>City</Text></Field>
+  <Field><X>100</X><Y>500</Y><Width>400</Width><Type>static</Type><Text>Description</Text></Field>
+  <Field><X>100</X><Y>560</Y><Width>400</Width><Type>static</Type><Text>SIC/NAICS</Text></Field>
+  <Field><X>100</X><Y>620</Y><Width>400</Width><Type>static</Type><Text>Equipment</Text></Field>
+  <Field><X>100</X><Y>680</Y><Width>400</Width><Type>static</Type><Text>Equipment ID</Text></Field>
+  <Field><X>100</X><Y>740</Y><Width>400</Width><Type>static</Type><Text>Manufacturer</Text></Field>
+  <Field><X>100</X><Y>800</Y><Width>400</Width><Type>static</Type><Text>Model</Text></Field>
+  <Field><X>100</X><Y>860</Y><Width>400</Width><Type>static</Type><Text>Serial number</Text></Field>
+  <Field><X>100</X><Y>920</Y><Width>400</Width><Type>static</Type><Text>Permit number</Text></Field>
+  <Field><X>100</X><Y>980</Y><Width>400</Width><Type>static</Type><Text>Fuel</Text></Field>
 </Report>');
--- the source test (3040), the type the compliance report lists first: it is no part of the report; the view of a measurement prints it as the generic one
+UPDATE Report SET TemplateXML = replace(replace(TemplateXML, '</Width><Type>', '</Width><Height>60</Height><Type>'),
+  '</Text></Field>', '</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>') WHERE TemplateName BETWEEN 'MeasureData.3030' AND 'MeasureData.3048';
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3040', 'Source test', Culture, replace(TemplateXML, '>Measurement<', '>Source test<') FROM Report WHERE TemplateName = 'MeasureData.0';
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
