@@ -151,7 +151,7 @@ namespace Tests
             {
                 form.Show();
                 form.ActivateModul((int)ModulIndex.SystemConfiguration);
-                SelectTab(form, "Special system");
+                SelectTab(form, "Special fields");
                 All(form.ModulPanel).OfType<RadioButton>().First(r => r.Text == "List").PerformClick();
                 s_answer = dialog =>
                 {
