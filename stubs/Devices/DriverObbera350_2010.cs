@@ -89,6 +89,14 @@ namespace ElnoRex.Obbera350_2010
             return RES_OK;
         }
 
+        private static int GetByte(uint dwDeviceID, Func<Instrument, byte> get, ref byte value)
+        {
+            byte b = 0;
+            int iRet = Do(dwDeviceID, i => b = get(i));
+            value = b;
+            return iRet;
+        }
+
         private static int Ok(uint dwDeviceID) { return Do(dwDeviceID, i => { }); }
 
         // connection (called by Connection)
@@ -243,13 +251,7 @@ namespace ElnoRex.Obbera350_2010
             return iRet;
         }
 
-        public static int OBBERA350SPI_GetSelectedBox(uint dwDeviceID, ref byte byCanId)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.SelectedBox);
-            byCanId = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetSelectedBox(uint dwDeviceID, ref byte byCanId) { return GetByte(dwDeviceID, i => i.SelectedBox, ref byCanId); }
 
         public static int OBBERA350SPI_SetSelectedBox(uint dwDeviceID, byte byCanId)
         {
@@ -262,36 +264,18 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_GetDeviceOptions(uint dwDeviceID, ref uint dwOptions) { dwOptions = (uint)Option.BLUETOOTH; return Ok(dwDeviceID); }
 
-        public static int OBBERA350SPI_GetFastBusVelocity(uint dwDeviceID, ref byte byFast)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.FastBusVelocity);
-            byFast = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetFastBusVelocity(uint dwDeviceID, ref byte byFast) { return GetByte(dwDeviceID, i => i.FastBusVelocity, ref byFast); }
 
         public static int OBBERA350SPI_SetFastBusVelocity(uint dwDeviceID, byte byFast)
         {
             return Do(dwDeviceID, i => i.FastBusVelocity = byFast);
         }
 
-        public static int OBBERA350SPI_GetBluetoothActive(uint dwDeviceID, ref byte byActive)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.BluetoothActive);
-            byActive = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetBluetoothActive(uint dwDeviceID, ref byte byActive) { return GetByte(dwDeviceID, i => i.BluetoothActive, ref byActive); }
 
         public static int OBBERA350SPI_SetBluetoothActive(uint dwDeviceID, byte byActive) { return Do(dwDeviceID, i => i.BluetoothActive = byActive); }
 
-        public static int OBBERA350SPI_GetValveFreshAir(uint dwDeviceID, ref byte byState)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.ValveFreshAir);
-            byState = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetValveFreshAir(uint dwDeviceID, ref byte byState) { return GetByte(dwDeviceID, i => i.ValveFreshAir, ref byState); }
 
         public static int OBBERA350SPI_SetValveFreshAir(uint dwDeviceID, byte byState) { return Do(dwDeviceID, i => i.ValveFreshAir = byState); }
 
@@ -490,13 +474,7 @@ namespace ElnoRex.Obbera350_2010
             return Ok(dwDeviceID);
         }
 
-        public static int OBBERA350SPI_GetSensorNegativeValues(uint dwDeviceID, out byte byStatus)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.SensorNegativeValues);
-            byStatus = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetSensorNegativeValues(uint dwDeviceID, out byte byStatus) { byStatus = 0; return GetByte(dwDeviceID, i => i.SensorNegativeValues, ref byStatus); }
 
         public static int OBBERA350SPI_SetSensorNegativeValues(uint dwDeviceID, byte byStatus) { return Do(dwDeviceID, i => i.SensorNegativeValues = byStatus); }
 
@@ -534,13 +512,7 @@ namespace ElnoRex.Obbera350_2010
 
         public static int OBBERA350SPI_SetMeasProgSettings(uint dwDeviceID, TMEASPROGSETTINGS tSettings) { return Do(dwDeviceID, i => i.Programmes[tSettings.byProgID] = tSettings); }
 
-        public static int OBBERA350SPI_GetActiveMeasProg(uint dwDeviceID, ref byte byId)
-        {
-            byte b = 0;
-            int iRet = Do(dwDeviceID, i => b = i.ActiveMeasProg);
-            byId = b;
-            return iRet;
-        }
+        public static int OBBERA350SPI_GetActiveMeasProg(uint dwDeviceID, ref byte byId) { return GetByte(dwDeviceID, i => i.ActiveMeasProg, ref byId); }
 
         public static int OBBERA350SPI_SetActiveMeasProg(uint dwDeviceID, byte byId) { return Do(dwDeviceID, i => i.ActiveMeasProg = byId); }
 
