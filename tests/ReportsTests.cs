@@ -173,7 +173,7 @@ namespace Tests
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageLoggerProgramm").Tab.Selected = true;
                 FieldList programme = Get<Obbera.UI.Controls.TDisplayList>(modul, "m_displayLoggerProgramm").FieldList;
                 Assert.That(programme.GetField("Cycle"), Is.EqualTo("2"));
-                Assert.That(programme.GetField("Counts"), Is.EqualTo("50"));
+                Assert.That(programme.GetField("Number of readings"), Is.EqualTo("50"));
 
                 Get<Infragistics.Win.UltraWinTabControl.UltraTabPageControl>(modul, "m_tabPageMeasureRanges").Tab.Selected = true;
                 Get<RadioButton>(modul, "m_radioDefaultRanges").Checked = true;
