@@ -149,6 +149,32 @@ namespace Tests
             }
         }
 
+        // the Fuel page of box CAN 5: the box's fuels listed, another chosen as current fuel, Ready writes it, a re-entry shows it
+        [Test]
+        public void ConfigureReadyWritesTheChosenFuelToTheFlueGasBoxAndShowsItAfterReEntering()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Activate(form, 3580);
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    Interface modul = pass == 0 ? form.ActiveModul : ReEnter(form, 3580);
+                    Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                    IList pages = (IList)Field(modul, "m_tabPages");
+                    ((ListView)Field(pages[1], "m_dataList")).Items[2].Selected = true;   // box CAN 5
+                    var fuel = pages.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().Single(p => p.GetType().Name == "TabPageFuel");
+                    ((Infragistics.Win.UltraWinTabControl.UltraTabControl)Field(modul, "m_tabControl")).SelectedTab = fuel;
+                    ComboBox current = (ComboBox)Field(fuel, "m_comboActualFuel");
+                    Assert.That(Wait(() => current.Items.Count > 0), Is.True);
+                    Assert.That(((ListView)Field(fuel, "m_listView")).Items.Cast<ListViewItem>().Select(i => i.Text), Is.EqualTo(new[] { "Natural gas", "Light oil" }));
+                    Assert.That(current.SelectedItem, Is.EqualTo(pass == 0 ? "Natural gas" : "Light oil"));
+                    current.SelectedItem = "Light oil";
+                    ((Button)Field(modul, "m_buttonSave")).PerformClick();
+                }
+            }
+        }
+
         [TestCase(ProgramType.Basis, 3790)]
         [TestCase(ProgramType.Device, 3590)]
         public void InstrumentGroupSavesTickedChannelsAndReadsThemBack(ProgramType programType, int index)

@@ -1,12 +1,14 @@
 // Stand-in for an obbera 350 control unit on the USB cable (see InstrumentLink), or an obbera 314 when the setting names
 // 314 instead of 350: ident and one box (CAN id 1; an energy-monitor box, type 351, when the setting also names 351); CAN objects are kept as they are written (serial number, firmware,
-// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel (Natural gas), its actual values vary a little per reading; its memory holds one location in the
+// device name, codepage, clock preset, four printout header lines) and read back; its channel info names the two online channels of the box and its fuel, its actual values vary a little per reading; its memory holds one location in the
 // root folder (locations added by the program join it) with two stored protocols started together (two channels, three readings each), read through the enumeration,
 // item and content objects as the 350 driver selects them. With "parallel" in the setting two measuring boxes (CAN ids 2 and 3, one O2 sensor each) hang on it (also as a box's channel list and values); a box ends zeroing at once.
 // As a 314 it answers two online measured values (OC objects: p in mbar, T in °C, named in OCEXT), each reading a tenth above the last, in five steps, and its location
 // holds two tightness tests in the 314's protocol layout (59-byte header with the check pressure; p in mbar and T in °C, three readings each).
 // With "configure" the bus holds one box of each kind the 350's configure pages serve (CAN ids 4 to 15; the CO2-IR box, CAN 7, has an IR cell and goes through a recalibration phase per reading); each box answers its CAN id as bus address
-// until another is written, then it answers (and the bus list names it) at the new one; the flue gas boxes (type 350) give the channel list, values and fuel of the 350's box.
+// until another is written, then it answers (and the bus list names it) at the new one; the flue gas boxes (type 350) give the channel list and values of the 350's box.
+// The 350's box and each flue gas box keep a fuel table (Natural gas, the current fuel until another is written, and Light oil: O2 reference, CO2max and
+// coefficients, their defaults, the coefficients' names), kept as written.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -38,7 +40,7 @@ namespace SydaTia.Communication
             m_objects[Key(1, 0x5000, 0)] = Long(DateTime.Now);
             m_objects[Key(1, 0x2202, 0)] = new byte[] { 2 };
             m_objects[Key(1, 0x2202, 3)] = Encoding.ASCII.GetBytes("Fuel");   // last channel of the box: its fuel
-            m_objects[Key(1, 0x3015, 1)] = Encoding.ASCII.GetBytes("Natural gas");
+            FuelTable(1);
             m_memory[LocationAddress + 4] = 3;
             m_memory[LocationAddress + 5] = 1;
             BitConverter.GetBytes(ProtocolAddress).CopyTo(m_memory, LocationAddress + 11);
@@ -102,6 +104,7 @@ namespace SydaTia.Communication
                 m_objects[Key(iBox, 0x3203, 1)] = new byte[8];
                 BitConverter.GetBytes(4000f).CopyTo(m_objects[Key(iBox, 0x3203, 1)], 0);
                 BitConverter.GetBytes(10000f).CopyTo(m_objects[Key(iBox, 0x3203, 1)], 4);
+                FuelTable(iBox);
             }
             for (int iBox = 2; iBox <= 3; iBox++)
             {
@@ -112,6 +115,31 @@ namespace SydaTia.Communication
                 m_objects[Key(iBox, 0x2201, 0)] = new byte[7];
                 BitConverter.GetBytes(iBox == 2 ? 20.9f : 18.0f).CopyTo(m_objects[Key(iBox, 0x2201, 0)], 0);
                 m_objects[Key(iBox, 0x2201, 0)][6] = 0xff;   // one decimal
+            }
+        }
+
+        /// <summary>A box's fuel table: the coefficients' names (FUELKOEFFTEXT), the fuels (FUELTYPE: O2 reference and CO2max in tenths of %, then the
+        /// coefficients) with their defaults (FUELTYPEDEF) and names (PRINT_FUELTEXT); the current fuel (ACTFUELTYPE) is the first until another is written.</summary>
+        private void FuelTable(int iBox)
+        {
+            string[] coeffNames = { "FBr", "A2", "B", "H2Omax", "VLmin" };
+            m_objects[Key(iBox, 0x3012, 0)] = new[] { (byte)coeffNames.Length };
+            for (int i = 0; i < coeffNames.Length; i++)
+                m_objects[Key(iBox, 0x3012, i + 1)] = Encoding.ASCII.GetBytes(coeffNames[i]);
+            string[] fuels = { "Natural gas", "Light oil" };
+            byte[] co2max = { 117, 154 };
+            float[][] coeffs = { new[] { 0.24f, 0.66f, 0.009f, 23.5f, 9.5f }, new[] { 0.248f, 0.68f, 0.007f, 13.5f, 11.1f } };
+            m_objects[Key(iBox, 0x3002, 0)] = new[] { (byte)fuels.Length };
+            for (int i = 0; i < fuels.Length; i++)
+            {
+                byte[] fuel = new byte[46];
+                fuel[0] = 30;   // O2 reference 3 %
+                fuel[1] = co2max[i];
+                for (int j = 0; j < coeffs[i].Length; j++)
+                    BitConverter.GetBytes(coeffs[i][j]).CopyTo(fuel, 2 + 4 * j);
+                m_objects[Key(iBox, 0x3002, i + 1)] = fuel;
+                m_objects[Key(iBox, 0x3006, i + 1)] = (byte[])fuel.Clone();
+                m_objects[Key(iBox, 0x3015, i + 1)] = Encoding.ASCII.GetBytes(fuels[i]);
             }
         }
 
@@ -188,13 +216,13 @@ namespace SydaTia.Communication
         private static long Key(int iCanID, int iCommand, int iSubIndex) { return (long)iCanID << 32 | (long)iCommand << 16 | (uint)iSubIndex; }
 
         /// <summary>The box that answers at a CAN id: the one whose bus address was changed to it, else the box of that id; with "configure" a
-        /// flue gas box's channel list, values and fuel are those of the 350's box (CAN 1).</summary>
+        /// flue gas box's channel list and values are those of the 350's box (CAN 1).</summary>
         private int BoxAt(int iCanID, int iCommand)
         {
             foreach (KeyValuePair<long, byte[]> entry in m_objects)
                 if ((entry.Key >> 16 & 0xffff) == 0x2420 && entry.Value[0] == iCanID && entry.Value.Length == 1)
                     iCanID = (int)(entry.Key >> 32);
-            return IsAttached("configure") && Array.IndexOf(s_flueGasBoxes, iCanID) >= 0 && Array.IndexOf(new[] { 0x2201, 0x2202, 0x3005, 0x3015 }, iCommand) >= 0 ? 1 : iCanID;
+            return IsAttached("configure") && Array.IndexOf(s_flueGasBoxes, iCanID) >= 0 && Array.IndexOf(new[] { 0x2201, 0x2202 }, iCommand) >= 0 ? 1 : iCanID;
         }
 
         protected override byte[] Answer(byte[] request)
