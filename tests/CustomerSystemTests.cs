@@ -150,6 +150,35 @@ namespace Tests
             Assert.That(Enumerable.Range(0, 4).Select(r => Convert.ToString(sheet.Rows[r].Cells[3].Value)), Is.EqualTo(new[] { "Last name", "Miller", "Schmidt", "" }));
         }
 
+        // a double-click on a customer opens its details as Mono's DataGridView raises it: the view's DoubleClick, then it looks where the mouse is
+        [Test]
+        public void DoubleClickOnACustomerOpensItsDetails()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            var grid = (Infragistics.Win.UltraWinGrid.UltraGrid)Private("m_ultraGridList");
+            grid.Rows[0].Selected = true;
+            DataGridView view = All(grid).OfType<DataGridView>().Single();
+            typeof(DataGridView).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(EventArgs) }, null).Invoke(view, new object[] { EventArgs.Empty });
+            Application.DoEvents();
+            Assert.That(m_form.ActiveModul.GetIndex(), Is.EqualTo(20));
+        }
+
+        // after Delete no customer stays chosen: the buttons for one are disabled
+        [Test]
+        public void SearchCustomerDeleteLeavesNoRowSelected()
+        {
+            NewCustomer("1", "Miller", "Berlin");
+            NewCustomer("2", "Schmidt", "Munich");
+            Assert.That(m_form.ActivateModul(10), Is.True);
+            var grid = (Infragistics.Win.UltraWinGrid.UltraGrid)Private("m_ultraGridList");
+            foreach (var row in grid.Rows) row.Selected = (string)row.Cells["Last name"].Value == "Miller";
+            m_answer = DialogResult.Yes;
+            Click("Delete customer");
+            Assert.That(Scalar("SELECT group_concat(LastName) FROM Customer"), Is.EqualTo("Schmidt"));
+            Assert.That(All(m_form).OfType<Button>().Where(b => b.Text == "Delete customer" || b.Text == "Show customer").Select(b => b.Enabled), Is.EqualTo(new[] { false, false }));
+        }
+
         [Test]
         public void CustomerDetailsExportsItsSystemsToExcel()
         {

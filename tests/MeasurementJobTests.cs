@@ -127,6 +127,7 @@ namespace Tests
             using (Answer("Yes"))
                 Click(modul, "OnDeleteClick");
             Assert.AreEqual(1, m_database.GetNumberOfRows("Measurement"));
+            Assert.IsFalse(Field<Control>(modul, "m_buttonView").Enabled);   // the deleted row is no longer selected
             Assert.AreEqual(columns, view.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText).ToArray());   // the list keeps its columns
 
             // the user clicks the row's Type cell (the grid scrolls to it) and types into the box above the Type header

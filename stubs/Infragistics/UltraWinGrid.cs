@@ -677,12 +677,14 @@ namespace Infragistics.Win.UltraWinGrid
             View.DataBindingComplete += (s, e) => ApplyLayout();
             // as Infragistics: not when the grid goes away (Mono's DataGridView clears its selection on Dispose) or is bound
             View.SelectionChanged += (s, e) => { if (!disposing && !binding) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow))); };
-            View.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) DoubleClickRow?.Invoke(this, new DoubleClickRowEventArgs(RowOf(View.Rows[e.RowIndex]))); };
+            // the double-click events come after Mono's DataGridView has done with the double-click (its OnDoubleClick goes on with
+            // the disposed view when a handler links to another module)
+            View.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0) { var row = RowOf(View.Rows[e.RowIndex]); BeginInvoke(new Action(() => DoubleClickRow?.Invoke(this, new DoubleClickRowEventArgs(row)))); } };
             View.CellValidating += OnCellValidating;
             View.SortCompare += OnSortCompare;
             View.KeyDown += OnViewKeyDown;
             View.CellMouseClick += (s, e) => { if (e.RowIndex == -1 && e.ColumnIndex == -1 && DisplayLayout.Override.RowSelectorHeaderStyle == RowSelectorHeaderStyle.ColumnChooserButton) ShowColumnChooser(); };
-            View.DoubleClick += (s, e) => OnDoubleClick(e);
+            View.DoubleClick += (s, e) => BeginInvoke(new Action(() => OnDoubleClick(e)));
             View.Click += (s, e) => OnClick(e);
             View.KeyUp += (s, e) => OnKeyUp(e);
             View.KeyPress += (s, e) => OnKeyPress(e);
@@ -716,6 +718,7 @@ namespace Infragistics.Win.UltraWinGrid
             set
             {
                 dataSource = value;
+                bool selected = Selected.Rows.Count > 0;
                 binding = true;
                 var tables = value is DataSet ds ? ds.Tables.Cast<DataTable>().ToList()
                     : value is DataTable dt ? new List<DataTable> { dt }
@@ -739,6 +742,8 @@ namespace Infragistics.Win.UltraWinGrid
                 // as Infragistics: binding, sorting or filtering selects no row (Mono's DataGridView selects the row at the list's position)
                 View.ClearSelection();
                 binding = false;
+                // as Infragistics: a binding that takes away the selected rows is reported
+                if (selected) AfterSelectChange?.Invoke(this, new AfterSelectChangeEventArgs(typeof(UltraGridRow)));
                 if (ShownView != null) ShownView.ListChanged += (s, e) => { if (e.ListChangedType == ListChangedType.Reset) View.ClearSelection(); };
             }
         }
