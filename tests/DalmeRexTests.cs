@@ -54,8 +54,8 @@ namespace Tests
 			FieldList names = MeasureTypes.TranslateNames(m_database, programType);
 			Assert.AreEqual("Compliance test", names.GetField("3040"));
 			Assert.AreEqual("My test", names.GetField("10001"));
-			Assert.AreEqual(16, names.Count, "only numeric user type keys (and the online, generic, heating-check and compliance types of the schema)");
-			Assert.AreEqual(15, MeasureTypes.TranslateNames(m_database, programType, false).Count);
+			Assert.AreEqual(17, names.Count, "only numeric user type keys (and the online, generic, heating-check, compliance and cooling print types of the schema)");
+			Assert.AreEqual(16, MeasureTypes.TranslateNames(m_database, programType, false).Count);
 		}
 
 		private static FieldList MeasurementFields(string strID)

@@ -148,6 +148,34 @@ namespace Tests
         }
 
         [Test]
+        public void OnlineRunOn560PrintsItsPressuresAndTemperaturesThroughTheSystemsMeasurementPrint()
+        {
+            m_config.IsObbera560 = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.EasyKool))
+            {
+                Interface modul = Connect(form, (int)ModulIndex.Obbera560Online);
+                Call(modul, "OnStartClick");
+                ListView table = (ListView)Field(Session(modul), "ListTable");
+                Assert.That(Wait(() => table.Items.Count > 2), Is.True);
+                Call(modul, "OnStopClick");
+                Call(modul, "OnSaveClick");
+                var row = m_database.FillDataSet("SELECT CustomerID, SystemID FROM System").Tables[0].Rows[0];
+                form.Moduls.ForEach(m => { m.SetActualCustomer(row[0].ToString(), row[0].ToString()); m.SetActualSystem(row[1].ToString()); });
+                Assert.That(form.ActivateModul(110), Is.True);
+                Interface details = form.ActiveModul;
+                ((ComboBox)((Obbera.UI.Controls.ListViewEx)Field(details, "m_dataListMeasPrint")).GetEmbeddedControl(3, 0)).SelectedIndex = 3; // Pressures
+                string pdf = Path.Combine(m_database.Directory, "print.pdf");
+                Application.Idle -= AnswerDialogs;
+                using (MeasurementJobTests.Answer(pdf))
+                    Call(details, "OnPDFMeasProtocol");
+                System.Diagnostics.Process.Start("pdftotext", pdf + " " + pdf + ".txt").WaitForExit();
+                System.Data.DataRow first = ((System.Data.DataTable)Field(details, "m_dataTable")).Rows[0];
+                Assert.That(File.ReadAllText(pdf + ".txt"), Does.Contain(first[1] + "\n").And.Contain(first[2] + "\n").And.Contain(first[4] + "\n").And.Contain(first[5] + "\n")
+                    .And.Contain("bar").And.Contain("°C"), "po, pc, dew and bubble point of the first reading");
+            }
+        }
+
+        [Test]
         public void ProgrammePhasesAdvanceWhenTheirDurationIsOverAndTheLastStops()
         {
             m_config.IsObbera312 = true;

@@ -1,6 +1,7 @@
 // Stand-in for an instrument's own memory, shared by the stand-ins of drivers the tree lacks (312, 330 family, 560): one
 // instrument per serial number for the life of the process (each connection reaches the same one); it keeps what it is sent (clock offset, print texts, logger programmes, memory image, locations) and holds two stored
-// protocols (MeasProtocol: O2 and CO, one reading) until they are deleted; online it gives O2, CO and flue gas temperature, a little different on each read.
+// protocols (MeasProtocol: O2 and CO, one reading) until they are deleted; online it gives O2, CO and flue gas temperature, a little different on each read
+// (the 560, a refrigerant gauge, reads its stored protocols and online values itself).
 using System;
 using System.Collections.Generic;
 

@@ -372,4 +372,26 @@ INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) VALUES ('Me
 UPDATE Report SET TemplateXML = replace(replace(TemplateXML, '</Width><Type>', '</Width><Height>60</Height><Type>'),
   '</Text></Field>', '</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>') WHERE TemplateName BETWEEN 'MeasureData.3030' AND 'MeasureData.3048';
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.3040', 'Source test', Culture, replace(TemplateXML, '>Measurement<', '>Source test<') FROM Report WHERE TemplateName = 'MeasureData.0';
+-- the cooling system's measurement print (019 ModulDetailsSystem's measurement print tab, program type easyKool): per protocol kind its label,
+-- the dates of the first, middle and last reading and per quantity its label, unit and the three values (the leak test's difference after
+-- them), all fields the print fills; each row laid out once (label, unit, three readings, difference), superheating and subcooling alike
+WITH K(Kind, Y) AS (VALUES ('LeakTest', 240), ('Evacuation', 540), ('Pressures', 900), ('Superheating', 1320), ('Subcooling', 1740), ('Temperatures', 2160)),
+  S(N, Label, Name) AS (VALUES (1, 'Print.PressurePabs', 'Pressure'), (2, 'Print.Temperature', 'Temp1'), (3, 'Print.ActualTemperature', 'Temp2'), (4, 'Print.Difference', 'Temp3')),
+  Q(Kind, N, Label, Name, Diff) AS (VALUES ('LeakTest', 1, 'Print.PressurePabs', 'Pressure', 1), ('LeakTest', 2, 'Print.Temperature', 'Temp', 1),
+    ('Evacuation', 1, 'Print.PressurePabs', 'Pressure', 0), ('Evacuation', 2, 'Print.AmbientTemperature', 'Temperature', 0), ('Evacuation', 3, 'Print.toWater', 'TempH2O', 0),
+    ('Pressures', 1, 'Print.MeasurePointBlue', 'Po', 0), ('Pressures', 2, 'Print.MeasurePointRed', 'Pc', 0), ('Pressures', 3, 'Print.MeasurePointBlue', 'To', 0),
+    ('Pressures', 4, 'Print.MeasurePointRed', 'Tc', 0), ('Temperatures', 1, 'Print.Temperature', '', 0)
+    UNION ALL SELECT Kind, N, Label, Name, 0 FROM S, K WHERE Kind IN ('Superheating', 'Subcooling')),
+  R(Y, L, U, F, D) AS (SELECT Y, 'Print.' || Kind, '', '', '' FROM K
+    UNION ALL SELECT Y + 60, 'Print.DateTime', '', Kind || 'Date', CASE Kind WHEN 'LeakTest' THEN 'Print.Difference' ELSE '' END FROM K
+    UNION ALL SELECT Y + 60 + 60 * N, Label, Kind || Name || 'Unit', Kind || Name || 'Val', CASE Diff WHEN 1 THEN Kind || Name || 'Diff' ELSE '' END FROM K JOIN Q USING (Kind)),
+  C(Y, X, W, T) AS (SELECT Y, 100, 400, L FROM R UNION ALL SELECT Y, 500, 100, U FROM R WHERE U <> ''
+    UNION ALL SELECT Y, 600, 400, F || '1' FROM R WHERE F <> '' UNION ALL SELECT Y, 1000, 400, F || '2' FROM R WHERE F <> ''
+    UNION ALL SELECT Y, 1400, 400, F || '3' FROM R WHERE F <> '' UNION ALL SELECT Y, 1800, 250, D FROM R WHERE D <> '')
+INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.5998', 'Refrigeration measurement protocol', '1033', '<Report>
+  <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
+  <DatabaseFields>' || (SELECT group_concat('<DataField>' || T || '</DataField>', '') FROM (SELECT DISTINCT T FROM C ORDER BY T)) || '</DatabaseFields>
+  <Field><X>100</X><Y>100</Y><Width>1900</Width><Height>80</Height><Type>static</Type><Text>Refrigeration measurement protocol</Text><PageNumber>1</PageNumber><FontType>special</FontType><FontName>Arial</FontName><FontSize>16</FontSize><Bold>true</Bold></Field>
+' || group_concat('  <Field><X>' || X || '</X><Y>' || Y || '</Y><Width>' || W || '</Width><Height>60</Height><Type>data</Type><Text>' || T || '</Text><PageNumber>1</PageNumber><FontType>standard</FontType></Field>', char(10)) || '
+</Report>' FROM C;
 CREATE TABLE DeletedID (TableName TEXT, DeletedKey TEXT, DeleteTime DATETIME);
