@@ -254,6 +254,25 @@ namespace Tests
             Assert.That(types.Items.Cast<object>().Select(Convert.ToString), Has.Member("Boiler").And.No.Member("Not specified"));
         }
 
+        // Combustion's New/Change system hold the boiler that System details shows: a change of the remark alone keeps its power
+        [Test]
+        public void CombustionChangeSystemKeepsTheBoilerThatDetailsShow()
+        {
+            m_form.Dispose();
+            m_form = Quiet.MainForm(m_db, ProgramType.Combustion);
+            m_form.Show();
+            NewCustomer("1", "Miller", "Berlin");
+            Assert.That(m_form.ActivateModul(130), Is.True);
+            Set("Identifier", "Boiler room");
+            All(m_form).First(c => c.Name == "BoilerPower").Text = "24";
+            Click("Ready");
+            Click("Change");
+            Set("Remark", "Checked");
+            Click("Ready");
+            Assert.That(Scalar("SELECT Remark || '/' || BoilerPowerText FROM System"), Is.EqualTo("Checked/24"));
+            Assert.That(All(m_form).OfType<Obbera.UI.Controls.TDisplayList>().SelectMany(d => d.GetLines()), Has.Member("Boiler power: 24 kW"));
+        }
+
         [Test]
         public void SystemMaskRefusesAbsolutePressureOutOfRange()
         {
