@@ -249,6 +249,20 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void Configure312LoggerProgrammeShowsOnlyFilledUnits()
+        {
+            new Config(m_database).IsObbera312 = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera312Configure), Is.True);
+                SelectTab(form, "Logger programme");
+                Assert.That(Named<Label>(form, "CycleUnit").Text, Is.EqualTo(ElnoRex.Unit.GetUnitName("Seconds")));
+                Assert.That(Named<Label>(form, "CountsUnit").Text, Is.Empty);
+            }
+        }
+
         static void WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(30); }

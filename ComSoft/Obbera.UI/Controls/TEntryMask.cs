@@ -133,7 +133,7 @@ namespace Obbera.UI.Controls
 
         private TLabel AddUnitLabel(string text, int left, int width)
         {
-            TLabel unit = new TLabel(text, left, m_top + UIDefaults.Scale(3));
+            TLabel unit = new TLabel(string.Empty, left, m_top + UIDefaults.Scale(3));
             unit.Name = text;
             unit.AutoSize = false;
             unit.Width = UIDefaults.Scale(width);
