@@ -233,6 +233,26 @@ namespace Tests
         }
 
         [Test]
+        public void CoolingDeviceMeasurementPrintListShowsEachComboUnderPrint()
+        {
+            m_form.Dispose();
+            m_form = Quiet.MainForm(m_db, ProgramType.easyKool);
+            m_form.Show();
+            NewCustomer("1", "Miller", "Berlin");
+            NewSystem("Cold room");
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", "1");
+            fields.AddField("SystemID", Scalar("SELECT SystemID FROM System"));
+            fields.AddField("Type", "3");
+            fields.AddField("MeasureTime", new DateTime(2024, 1, 8, 10, 0, 0).ToString("G"));
+            new Measurement(m_db).Insert(fields, new ElnoRex.XmlProtocol("obbera 560", new DateTime(2024, 1, 8, 10, 0, 0), new DateTime(2024, 1, 8, 10, 5, 0), null).FinalizeString());
+            Assert.That(m_form.ActivateModul(1) && m_form.ActivateModul(110), Is.True);
+            var list = (ListView)Private("m_dataListMeasPrint");
+            Application.DoEvents();
+            Assert.That(list.Controls.OfType<ComboBox>().Single().Bounds.X, Is.EqualTo(list.Items[0].Bounds.X + list.Columns[0].Width + list.Columns[1].Width + list.Columns[2].Width));
+        }
+
+        [Test]
         public void FurnaceFuelListShowsNames()
         {
             NewCustomer("1", "Miller", "Berlin");

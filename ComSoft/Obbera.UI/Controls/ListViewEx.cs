@@ -55,8 +55,9 @@ namespace Obbera.UI.Controls
             foreach (Embedded e in m_controls)
             {
                 if (e.Row >= Items.Count || e.Column >= Columns.Count) { e.Control.Visible = false; continue; }
-                Rectangle cell = Items[e.Row].SubItems[e.Column < Items[e.Row].SubItems.Count ? e.Column : 0].Bounds;
-                if (e.Column == 0) cell.Width = Columns[0].Width;
+                Rectangle cell = new Rectangle(Items[e.Row].Bounds.X, Items[e.Row].Bounds.Y, Columns[e.Column].Width, Items[e.Row].Bounds.Height);
+                foreach (ColumnHeader column in Columns)
+                    if (column.DisplayIndex < Columns[e.Column].DisplayIndex) cell.X += column.Width;
                 e.Control.Visible = cell.Bottom > 0;
                 if (e.Dock == DockStyle.Fill) e.Control.Bounds = cell;
                 else e.Control.Location = cell.Location;
