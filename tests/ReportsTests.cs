@@ -122,6 +122,53 @@ namespace Tests
         }
     
         [Test]
+        public void ReportDesignShowsTheChosenAlignmentAgainAndThePdfPlacesTheTextSo()
+        {
+            string folder = NewFolder();
+            Database database = Program.OpenDatabase(folder);
+            using (MainForm form = Quiet.MainForm(database, ProgramType.ObberaComSoft))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(12000), Is.True);
+                object modul = form.ActiveModul;
+                OnNextDialog(f => { ((Obbera.UI.Controls.SimpleEntry)f).TextEntry = "Aligned"; f.DialogResult = DialogResult.OK; });
+                Get<Button>(modul, "m_buttonNew").PerformClick();
+                TDesignControl design = Get<TDesignControl>(modul, "m_designControl");
+                ComboBox alignment = (ComboBox)Get<Obbera.UI.Controls.TEntryMask>(modul, "m_entryAlignment").GetControl1ByName1("Alignment");
+                var fields = new System.Collections.Generic.List<TReportField>();
+                for (int i = 0; i < 5; i++)
+                {
+                    Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 1000 + 200 * i, 1800, 150)));
+                    Assert.That(alignment.Text, Is.EqualTo("Left"), "a new field is left-aligned");
+                    Get<TextBox>(modul, "m_textStatic").Text = "Word" + i;
+                    alignment.SelectedIndex = i; // Left, Center, Right, Full justify, Left center
+                    fields.Add(design.ActualField);
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    alignment.SelectedIndex = -1;
+                    design.ActualField = fields[i];
+                    typeof(TDesignControl).GetMethod("OnActualFieldChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(design, new object[] { fields[i] });
+                    Assert.That(alignment.SelectedIndex, Is.EqualTo(i));
+                }
+                Get<Button>(modul, "m_buttonSave").PerformClick();
+
+                TReport reopened = new TReport(database);
+                Assert.That(reopened.ReadTemplate("MeasureData.10000", ReportType.PrintReport, ProgramType.ObberaComSoft), Is.True);
+                string pdf = Path.Combine(folder, "aligned.pdf");
+                new PDFWriter(reopened).SavePDF(new[] { new FieldList() }, null, pdf);
+                System.Diagnostics.Process.Start("pdftotext", "-bbox " + pdf + " " + pdf + ".html").WaitForExit();
+                string html = File.ReadAllText(pdf + ".html");
+                Func<int, string, double> at = (i, attribute) => double.Parse(System.Text.RegularExpressions.Regex.Match(html,
+                    attribute + "=\"([0-9.]+)\"[^>]*>Word" + i + "<").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+                Assert.That(at(0, "xMin"), Is.LessThan(at(1, "xMin")).And.EqualTo(at(3, "xMin")).Within(1).And.EqualTo(at(4, "xMin")).Within(1));
+                Assert.That(at(1, "xMin"), Is.LessThan(at(2, "xMin")));
+                Assert.That(at(4, "yMin") - at(3, "yMin"), Is.GreaterThan(at(3, "yMin") - at(2, "yMin") + 2), "left center sits lower in its box");
+                form.Close();
+            }
+        }
+
+        [Test]
         public void PdfImageWriterPutsTheBitmapOnAnA4Page()
         {
             string pdf = Path.Combine(Path.GetTempPath(), "ReportsTests-" + Guid.NewGuid().ToString("N") + ".pdf");

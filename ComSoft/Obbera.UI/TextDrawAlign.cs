@@ -1,16 +1,12 @@
-using System;
-
 namespace Obbera.UI
 {
-    /// <summary>Where a text sits in its rectangle: one horizontal flag (Left/Center/Right) and one vertical (Top/Middle/Bottom; none = Top).</summary>
-    [Flags]
+    /// <summary>Alignment of a report field's text, stored as its value (Report design's keys: 0 left, 1 centre, 2 right,
+    /// 3 full justify, 4 left and vertically centred); the other names are those the report code reads them by.</summary>
     public enum TextDrawAlign
     {
-        Left = 1, Center = 2, Right = 4, Top = 8, Middle = 16, Bottom = 32,
-        TopLeft = Top | Left, TopCenter = Top | Center, TopRight = Top | Right,
-        MiddleLeft = Middle | Left, MiddleCenter = Middle | Center, MiddleRight = Middle | Right,
-        BottomLeft = Bottom | Left, BottomCenter = Bottom | Center, BottomRight = Bottom | Right,
-        left = Left, VerticalCenter = Middle,
-        TextTopLeft = TopLeft, TextCenterLeft = MiddleLeft, TextCenterCenter = MiddleCenter, TextCenterRight = MiddleRight,
+        Left = 0, Center = 1, Right = 2, TopRight = 3, VerticalCenter = 4,
+        left = Left, TopLeft = Left, MiddleLeft = Left, TextTopLeft = Left,
+        MiddleCenter = Center, TextCenterCenter = Center, MiddleRight = Right, TextCenterRight = Right,
+        TopCenter = VerticalCenter, TextCenterLeft = VerticalCenter,
     }
 }

@@ -15,10 +15,9 @@ namespace Obbera.UI
             using (StringFormat format = new StringFormat())
             using (SolidBrush brush = new SolidBrush(color))
             {
-                format.Alignment = (align & TextDrawAlign.Right) != 0 ? StringAlignment.Far
-                    : (align & TextDrawAlign.Center) != 0 ? StringAlignment.Center : StringAlignment.Near;
-                format.LineAlignment = (align & TextDrawAlign.Bottom) != 0 ? StringAlignment.Far
-                    : (align & TextDrawAlign.Middle) != 0 ? StringAlignment.Center : StringAlignment.Near;
+                format.Alignment = align == TextDrawAlign.Right ? StringAlignment.Far
+                    : align == TextDrawAlign.Center ? StringAlignment.Center : StringAlignment.Near;
+                format.LineAlignment = align == TextDrawAlign.VerticalCenter ? StringAlignment.Center : StringAlignment.Near;
                 g.DrawString(text ?? string.Empty, font, brush, rect, format);
             }
         }

@@ -440,7 +440,7 @@ namespace BrateVan
 													format.Alignment = StringAlignment.Near;
 													break;
 
-												case Obbera.UI.TextDrawAlign.Middle:
+												case Obbera.UI.TextDrawAlign.Center:
 													format.Alignment = StringAlignment.Center;
 													break;
 
@@ -448,7 +448,7 @@ namespace BrateVan
 													format.Alignment = StringAlignment.Far;
 													break;
 
-												case Obbera.UI.TextDrawAlign.Center:
+												case Obbera.UI.TextDrawAlign.VerticalCenter:
 													format.Alignment = StringAlignment.Near;
 													format.LineAlignment = StringAlignment.Center;
 													break;
