@@ -279,6 +279,7 @@ namespace Tests
             var list = (ListView)Private("m_dataListMeasPrint");
             Application.DoEvents();
             Assert.That(list.Controls.OfType<ComboBox>().Single().Bounds.X, Is.EqualTo(list.Items[0].Bounds.X + list.Columns[0].Width + list.Columns[1].Width + list.Columns[2].Width));
+            Assert.That(list.Items[0].SubItems[1].Bounds.X, Is.EqualTo(list.Items[0].Bounds.X + list.Columns[0].Width), "the measure time under its own column");
         }
 
         [Test]

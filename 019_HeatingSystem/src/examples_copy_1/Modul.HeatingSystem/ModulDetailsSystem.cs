@@ -1100,8 +1100,8 @@ namespace Obbera.Modul.HeatingSystem
 				
                 ListViewItem printmi = new ListViewItem();
 				printmi.Text = mi.Text;
-				printmi.SubItems.Add(mi.SubItems[1]);
-				printmi.SubItems.Add(mi.SubItems[2]);
+				printmi.SubItems.Add(mi.SubItems[1].Text);
+				printmi.SubItems.Add(mi.SubItems[2].Text);
 
 				m_dataListMeasPrint.Items.Add(printmi);
 				m_dataListMeasPrint.AddEmbeddedControl(combo, 3, i, System.Windows.Forms.DockStyle.Fill);
@@ -1796,8 +1796,8 @@ namespace Obbera.Modul.HeatingSystem
 				// build item
 				ListViewItem printmi = new ListViewItem();
 				printmi.Text = mi.Text;
-				printmi.SubItems.Add(mi.SubItems[1]);
-				printmi.SubItems.Add(mi.SubItems[2]);
+				printmi.SubItems.Add(mi.SubItems[1].Text);
+				printmi.SubItems.Add(mi.SubItems[2].Text);
                 // insert item
 				m_dataListMeasPrint.Items.Add(printmi);
 				m_dataListMeasPrint.AddEmbeddedControl(combo, 3, iCnt, System.Windows.Forms.DockStyle.Fill);
