@@ -140,7 +140,7 @@ namespace Tests
                 {
                     Call(modul, "OnFieldAdded", modul, new TFieldAddedEventArgs(new Rectangle(100, 1000 + 200 * i, 1800, 150)));
                     Assert.That(alignment.Text, Is.EqualTo("Left"), "a new field is left-aligned");
-                    Get<TextBox>(modul, "m_textStatic").Text = "Word" + i;
+                    Get<TextBox>(modul, "m_textStatic").Text = "Word" + i + (i == 3 ? string.Concat(Enumerable.Repeat(" justified", 30)) : "");
                     alignment.SelectedIndex = i; // Left, Center, Right, Full justify, Left center
                     fields.Add(design.ActualField);
                 }
@@ -163,6 +163,8 @@ namespace Tests
                     attribute + "=\"([0-9.]+)\"[^>]*>Word" + i + "<").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
                 Assert.That(at(0, "xMin"), Is.LessThan(at(1, "xMin")).And.EqualTo(at(3, "xMin")).Within(1).And.EqualTo(at(4, "xMin")).Within(1));
                 Assert.That(at(1, "xMin"), Is.LessThan(at(2, "xMin")));
+                Assert.That(System.Text.RegularExpressions.Regex.Matches(html, "xMax=\"([0-9.]+)\"[^>]*>justified<").Cast<System.Text.RegularExpressions.Match>()
+                    .Max(m => double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)), Is.EqualTo(at(2, "xMax")).Within(1), "justified lines reach the right edge");
                 Assert.That(at(4, "yMin") - at(3, "yMin"), Is.GreaterThan(at(3, "yMin") - at(2, "yMin") + 2), "left center sits lower in its box");
                 form.Close();
             }

@@ -409,6 +409,7 @@ namespace Infragistics.Documents.Reports.Report.Text
             var brush = Style.Brush.X;
             double maxW = (Width is FixedWidth fw ? Math.Min(fw.Value, area.Width - X) : area.Width - X) - (Width is FixedWidth ? Paddings.Left + Paddings.Right : 0);
             var lines = new List<string>();
+            var paragraphEnds = new HashSet<int>();
             foreach (var para in content.ToString().Replace("\r\n", "\n").Split('\n'))
             {
                 var line = string.Empty;
@@ -419,6 +420,7 @@ namespace Infragistics.Documents.Reports.Report.Text
                     else line = candidate;
                 }
                 lines.Add(line);
+                paragraphEnds.Add(lines.Count - 1);
             }
             double lh = font.GetHeight();
             double textH = lh * lines.Count;
@@ -428,12 +430,20 @@ namespace Infragistics.Documents.Reports.Report.Text
             double y = r.Y + Paddings.Top;
             if (Alignment.Vertical == Infragistics.Documents.Reports.Report.Alignment.Middle) y += (r.Height - Paddings.Top - Paddings.Bottom - textH) / 2;
             else if (Alignment.Vertical == Infragistics.Documents.Reports.Report.Alignment.Bottom) y += r.Height - Paddings.Top - Paddings.Bottom - textH;
-            foreach (var l in lines)
+            for (int i = 0; i < lines.Count; i++)
             {
+                string l = lines[i];
                 double w = g.MeasureString(l, font).Width, x = r.X + Paddings.Left;
                 if (Alignment.Horizontal == Infragistics.Documents.Reports.Report.Alignment.Center) x += (maxW - w) / 2;
                 else if (Alignment.Horizontal == Infragistics.Documents.Reports.Report.Alignment.Right) x += maxW - w;
-                g.DrawString(l, font, brush, x, y, XStringFormats.TopLeft);
+                // justified: a paragraph's lines but its last spread their words over the width
+                string[] words = l.Split(' ');
+                if (Alignment.Horizontal == Infragistics.Documents.Reports.Report.Alignment.Justify && !paragraphEnds.Contains(i) && words.Length > 1)
+                {
+                    double gap = (maxW - words.Sum(word => g.MeasureString(word, font).Width)) / (words.Length - 1);
+                    foreach (var word in words) { g.DrawString(word, font, brush, x, y, XStringFormats.TopLeft); x += g.MeasureString(word, font).Width + gap; }
+                }
+                else g.DrawString(l, font, brush, x, y, XStringFormats.TopLeft);
                 y += lh;
             }
         }
