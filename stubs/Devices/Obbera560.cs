@@ -1,7 +1,8 @@
 // Stand-in for the obbera 560 driver (ElnoRex.Obbera560, protocol v2.1), which the tree lacks: keeps clock, print texts and
 // the memory image it is sent; a refrigerant gauge: online and in its stored protocols it gives vaporization, liquefaction and
 // evacuation pressure (bar), dew and bubble point from those pressures (R134a), vaporizer and liquefier temperature, superheating
-// and subcooling from them (K) and probe t1 (°C), named by the driver's channel idents (ViewIdent560) through GetChannelIdent.
+// and subcooling from them (K) and probe t1 (°C), named by the driver's channel idents (ViewIdent560) through GetChannelIdent;
+// its refrigerant is R134a, its pressures absolute.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -85,5 +86,7 @@ namespace ElnoRex.Obbera560
         public override string[] ReadOnlineConfiguration() { return Array.ConvertAll(s_astrChannels, c => c[0] + " " + GetChannelIdent(c[1])); }
         public override string[] ReadOnlineValues() { return Reading(m_memory.OnlineReads++, NumberFormatInfo.CurrentInfo); }
         public override int MaxAllowedLocations { get { return 100; } }
+        public override string ActualRefrigerant { get { return "R134a"; } }
+        public override int PressureMode { get { return ElnoRex.PressureMode.PAbs; } }
     }
 }
