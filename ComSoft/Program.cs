@@ -19,7 +19,8 @@ namespace ComSoft
             // Windows finds a started program (explorer.exe's stand-in) in the program's folder first; Mono searches only PATH
             Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Application.EnableVisualStyles();
-            Application.Run(new MainForm(OpenDatabase(folder), programType));
+            // names of one program type share its value: the title shows the one it was started with
+            Application.Run(new MainForm(OpenDatabase(folder), programType) { Text = "Obbera " + (args.Length > 1 ? args[1] : nameof(ProgramType.ObberaComSoft)) });
         }
 
         // opens the database in the data folder; a new folder gets the schema
