@@ -89,9 +89,10 @@ namespace Tests
             Assert.That(Scalar("SELECT COUNT(*) FROM Customer"), Is.EqualTo("0"));
             NewCustomer("100", "Miller", "Berlin");
             NewCustomer("100", "Other", "Bonn");
+            Set("CustomerIDShown", "101"); // corrected to a free number
+            Click("Ready");
             Assert.That(m_dialogs.Count, Is.EqualTo(1));
-            Assert.That(Scalar("SELECT LastName || '/' || City FROM Customer WHERE CustomerIDShown = '100'"), Is.EqualTo("Miller/Berlin"));
-            Assert.That(Scalar("SELECT COUNT(*) FROM Customer"), Is.EqualTo("1"));
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("100/Miller/Berlin 101/Other/Bonn"));
         }
 
         [Test]

@@ -671,6 +671,7 @@ namespace Obbera.Modul.Customer
 						iAdded++;
 						break;
 					case DatabaseError.ALREADY_EXISTS:
+						fieldList.SetField("CustomerID", customer.GetCustomerID(fieldList.GetField("CustomerIDShown")));
 						if (customer.Update(fieldList))
 							iUpdated++;
 						else

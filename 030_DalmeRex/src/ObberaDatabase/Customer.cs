@@ -144,10 +144,7 @@ namespace DalmeRex
 			if (fields.GetField("CustomerIDShown").Length == 0)
 				fields.SetField("CustomerIDShown", fields.GetField("CustomerID"));
 			if (IsCustomerIDUsed(fields.GetField("CustomerIDShown")))
-			{
-				fields.SetField("CustomerID", GetCustomerID(fields.GetField("CustomerIDShown"))); // the customer an Update of these fields changes
 				return DatabaseError.DuplicateKey;
-			}
 			return Insert(m_database, "Customer", fields);
 		}
 
