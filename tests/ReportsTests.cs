@@ -166,6 +166,19 @@ namespace Tests
                 Assert.That(System.Text.RegularExpressions.Regex.Matches(html, "xMax=\"([0-9.]+)\"[^>]*>justified<").Cast<System.Text.RegularExpressions.Match>()
                     .Max(m => double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)), Is.EqualTo(at(2, "xMax")).Within(1), "justified lines reach the right edge");
                 Assert.That(at(4, "yMin") - at(3, "yMin"), Is.GreaterThan(at(3, "yMin") - at(2, "yMin") + 2), "left center sits lower in its box");
+
+                // the page as TReport prints it (through the preview): justified lines reach the right edge, the last stays left
+                PrintPreviewControl control = new PrintPreviewControl();
+                reopened.PrintPreview(control);
+                System.Drawing.Printing.PreviewPrintController preview = new System.Drawing.Printing.PreviewPrintController();
+                control.Document.PrintController = preview;
+                control.Document.Print();
+                Bitmap page = (Bitmap)preview.GetPreviewPageInfo()[0].Image;
+                float dpi = Graphics.FromImage(page).DpiY;
+                Func<int, int[]> rights = i => Enumerable.Range((int)((1000 + 200 * i) * dpi / 254), (int)(150 * dpi / 254))
+                    .Select(y => Enumerable.Range(0, page.Width).LastOrDefault(x => page.GetPixel(x, y).R < 128)).ToArray();
+                Assert.That(rights(3).Max(), Is.EqualTo(rights(2).Max()).Within(2), "printed justified lines reach the right edge");
+                Assert.That(rights(3).Last(r => r > 0), Is.LessThan(rights(2).Max() / 2), "the last line stays left");
                 form.Close();
             }
         }

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
 
 namespace Obbera.UI
 {
@@ -15,6 +17,25 @@ namespace Obbera.UI
             using (StringFormat format = new StringFormat())
             using (SolidBrush brush = new SolidBrush(color))
             {
+                if (align == TextDrawAlign.TopRight) // Full justify: a paragraph's wrapped lines but its last spread their words over the width
+                {
+                    GraphicsState state = g.Save();
+                    g.IntersectClip(rect);
+                    float y = rect.Y;
+                    foreach (string para in (text ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
+                    {
+                        string[] words = para.Split(' ');
+                        for (int first = 0, next; first < words.Length; first = next, y += g.MeasureString(" ", font).Height)
+                        {
+                            for (next = first + 1; next < words.Length && g.MeasureString(string.Join(" ", words, first, next + 1 - first), font).Width <= rect.Width; next++) { }
+                            if (next == words.Length || next - first == 1) { g.DrawString(string.Join(" ", words, first, next - first), font, brush, rect.X, y); continue; }
+                            float x = rect.X, gap = (rect.Width - words.Skip(first).Take(next - first).Sum(w => g.MeasureString(w, font).Width)) / (next - first - 1);
+                            for (int i = first; i < next; x += g.MeasureString(words[i++], font).Width + gap) g.DrawString(words[i], font, brush, x, y);
+                        }
+                    }
+                    g.Restore(state);
+                    return;
+                }
                 format.Alignment = align == TextDrawAlign.Right ? StringAlignment.Far
                     : align == TextDrawAlign.Center ? StringAlignment.Center : StringAlignment.Near;
                 format.LineAlignment = align == TextDrawAlign.VerticalCenter ? StringAlignment.Center : StringAlignment.Near;
