@@ -21,16 +21,25 @@ namespace Obbera.UI
                 {
                     GraphicsState state = g.Save();
                     g.IntersectClip(rect);
-                    float y = rect.Y;
+                    float y = rect.Y, lineHeight = g.MeasureString(" ", font).Height;
                     foreach (string para in (text ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
                     {
                         string[] words = para.Split(' ');
-                        for (int first = 0, next; first < words.Length; first = next, y += g.MeasureString(" ", font).Height)
+                        for (int first = 0, next; first < words.Length; first = next, y += lineHeight)
                         {
+                            // the line holds the words first .. next - 1 that fit the width
                             for (next = first + 1; next < words.Length && g.MeasureString(string.Join(" ", words, first, next + 1 - first), font).Width <= rect.Width; next++) { }
-                            if (next == words.Length || next - first == 1) { g.DrawString(string.Join(" ", words, first, next - first), font, brush, rect.X, y); continue; }
+                            if (next == words.Length || next - first == 1)
+                            {
+                                g.DrawString(string.Join(" ", words, first, next - first), font, brush, rect.X, y);
+                                continue;
+                            }
                             float x = rect.X, gap = (rect.Width - words.Skip(first).Take(next - first).Sum(w => g.MeasureString(w, font).Width)) / (next - first - 1);
-                            for (int i = first; i < next; x += g.MeasureString(words[i++], font).Width + gap) g.DrawString(words[i], font, brush, x, y);
+                            for (int i = first; i < next; i++)
+                            {
+                                g.DrawString(words[i], font, brush, x, y);
+                                x += g.MeasureString(words[i], font).Width + gap;
+                            }
                         }
                     }
                     g.Restore(state);
