@@ -322,6 +322,7 @@ namespace Tests
                 Activate(form, 3780);
                 object page = ConfigurePage2010(form, "TabPageDevice2010");
                 Assert.That(Wait(() => ((RadioButton)Field(page, "m_radioSlow")).Checked), Is.True);
+                Assert.That(Wait(() => ((Obbera.UI.Controls.TDisplayList)Field(page, "m_listDevice")).GetLines().Contains("Measuring state: Ready to measure")), Is.True);
                 ((RadioButton)Field(page, "m_radioFast")).Checked = true;
                 ((RadioButton)Field(page, "m_radioBluetoothEnabled")).Checked = true;
                 Assert.That(Call(page, "DoApply"), Is.True);

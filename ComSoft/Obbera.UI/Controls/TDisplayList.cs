@@ -42,7 +42,7 @@ namespace Obbera.UI.Controls
         {
             int index = m_descriptions.FindIndex(l => l.Text == description + ":");
             if (index < 0) AddLine(description, value);
-            else m_values[index].Text = value;
+            else { m_values[index].Text = value; Arrange(); }
         }
 
         /// <summary>Lines as "description value" texts (e.g. for a report file).</summary>
