@@ -385,9 +385,9 @@ WITH K(Kind, Y) AS (VALUES ('LeakTest', 240), ('Evacuation', 540), ('Pressures',
   R(Y, L, U, F, D) AS (SELECT Y, 'Print.' || Kind, '', '', '' FROM K
     UNION ALL SELECT Y + 60, 'Print.DateTime', '', Kind || 'Date', CASE Kind WHEN 'LeakTest' THEN 'Print.Difference' ELSE '' END FROM K
     UNION ALL SELECT Y + 60 + 60 * N, Label, Kind || Name || 'Unit', Kind || Name || 'Val', CASE Diff WHEN 1 THEN Kind || Name || 'Diff' ELSE '' END FROM K JOIN Q USING (Kind)),
-  C(Y, X, W, T) AS (SELECT Y, 100, 400, L FROM R UNION ALL SELECT Y, 500, 100, U FROM R WHERE U <> ''
-    UNION ALL SELECT Y, 600, 400, F || '1' FROM R WHERE F <> '' UNION ALL SELECT Y, 1000, 400, F || '2' FROM R WHERE F <> ''
-    UNION ALL SELECT Y, 1400, 400, F || '3' FROM R WHERE F <> '' UNION ALL SELECT Y, 1800, 250, D FROM R WHERE D <> '')
+  C(Y, X, W, T) AS (SELECT Y, 100, 420, L FROM R UNION ALL SELECT Y, 520, 100, U FROM R WHERE U <> ''
+    UNION ALL SELECT Y, 620, 420, F || '1' FROM R WHERE F <> '' UNION ALL SELECT Y, 1040, 420, F || '2' FROM R WHERE F <> ''
+    UNION ALL SELECT Y, 1460, 420, F || '3' FROM R WHERE F <> '' UNION ALL SELECT Y, 1880, 210, D FROM R WHERE D <> '')
 INSERT INTO Report (TemplateName, Description, Culture, TemplateXML) SELECT 'MeasureData.5998', 'Refrigeration measurement protocol', '1033', '<Report>
   <Page><Pages>1</Pages><Height>2970</Height><Width>2100</Width><Grid>40</Grid><Zoom>100</Zoom><FontName>Arial</FontName><FontSize>9</FontSize></Page>
   <DatabaseFields>' || (SELECT group_concat('<DataField>' || T || '</DataField>', '') FROM (SELECT DISTINCT T FROM C ORDER BY T)) || '</DatabaseFields>
