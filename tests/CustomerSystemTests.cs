@@ -197,8 +197,23 @@ namespace Tests
         public void ImportCustomerInsertsNewAndUpdatesExistingRows()
         {
             NewCustomer("100", "Miller", "Berlin"); // its internal CustomerID is another number
+            Import("No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n100;Miller;Hamburg\r\n");
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("100/Miller/Hamburg 10/Meyer; Karl/Bonn"));
+        }
+
+        [Test]
+        public void ImportCustomerAddsARowNumberedAsAnotherCustomersKey()
+        {
+            NewCustomer("501", "Albers", "Bonn"); // internal CustomerID 1
+            NewCustomer("502", "Probst", "Kiel"); // internal CustomerID 2
+            Import("No.;Name;City\r\n2;Dietz;Berlin\r\n");
+            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("501/Albers/Bonn 502/Probst/Kiel 2/Dietz/Berlin"));
+        }
+
+        private void Import(string csv)
+        {
             string file = Path.Combine(m_db.Directory, "import.csv");
-            File.WriteAllText(file, "No.;Name;City\r\n10;\"Meyer; Karl\";Bonn\r\n11;;Kiel\r\n100;Miller;Hamburg\r\n");
+            File.WriteAllText(file, csv);
             Assert.That(m_form.ActivateModul(90), Is.True);
             ((Control)Private("m_textBoxFile")).Text = file;
             Click("Next");
@@ -210,7 +225,6 @@ namespace Tests
             firstLine.Checked = true;
             m_answer = DialogResult.Yes; // import although one row has no name
             Click("Apply");
-            Assert.That(Scalar("SELECT group_concat(CustomerIDShown || '/' || LastName || '/' || City, ' ') FROM Customer"), Is.EqualTo("100/Miller/Hamburg 10/Meyer; Karl/Bonn"));
         }
 
         [Test]

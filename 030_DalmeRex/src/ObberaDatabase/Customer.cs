@@ -139,10 +139,11 @@ namespace DalmeRex
 
 		public DatabaseError Insert(ProgramType programType, FieldList fields)
 		{
-			if (fields.GetField("CustomerID").Length == 0)
+			string strCustomerID = fields.GetField("CustomerID");
+			if (strCustomerID.Length == 0 || IsCustomerIDOriginUsed(strCustomerID)) // a given number that is another customer's key stays the shown one
 				fields.SetField("CustomerID", GetNextCustomerID());
 			if (fields.GetField("CustomerIDShown").Length == 0)
-				fields.SetField("CustomerIDShown", fields.GetField("CustomerID"));
+				fields.SetField("CustomerIDShown", strCustomerID.Length > 0 ? strCustomerID : fields.GetField("CustomerID"));
 			if (IsCustomerIDUsed(fields.GetField("CustomerIDShown")))
 				return DatabaseError.DuplicateKey;
 			return Insert(m_database, "Customer", fields);
