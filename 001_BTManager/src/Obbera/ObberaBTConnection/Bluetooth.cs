@@ -559,7 +559,12 @@ namespace Obbera.Bluetooth
         private uint ReadFromPipeUntilSomethingWasRead()
         {
             uint uBytesRead     = 0;
-            ReadFile(m_hFile, m_lpBuffer, (UInt32)m_lpBuffer.Length, out uBytesRead, IntPtr.Zero);            
+            if (!ReadFile(m_hFile, m_lpBuffer, (UInt32)m_lpBuffer.Length, out uBytesRead, IntPtr.Zero))
+            {
+                // pipe closed or broken by the desktop application, handle it like a close call
+                Base.Log.TextLogger.LogError("ReadFile on named pipe failed with LastError " + Convert.ToString (Marshal.GetLastWin32Error ()));
+                return 1;
+            }
             return uBytesRead;
         }
 
