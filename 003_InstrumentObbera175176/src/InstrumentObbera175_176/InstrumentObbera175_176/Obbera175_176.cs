@@ -72,6 +72,8 @@ namespace ElnoRex.Obbera175_176
                 Conf = (T17cacfg)Instrument.Configuration;
                 SocketColl = (IT17caSocketCollection)Instrument.Sockets;
             }
+            else
+                ThrowError(DeviceError.DeviceNotDetected);
         }
 
         public override string Name
@@ -649,7 +651,7 @@ namespace ElnoRex.Obbera175_176
                                 );
 
                         if ((bRet == true) &&
-                            (deviceInterfaceDetailData.DevicePath.ToUpperInvariant().Contains(SearchVIDPID.ToUpper())))
+                            (deviceInterfaceDetailData.DevicePath.ToUpperInvariant().Contains(SearchVIDPID.ToUpperInvariant())))
                         {
 
                             //obbera 175 - Pfad muss als GesamtPfad zurückgegeben werden ...             	 
