@@ -489,7 +489,10 @@ namespace SydaTia.Communication
             int index = 4;
             while (uRemaining > 0)
             {
-                ReadFile(this.m_hFile, chunk, uRemaining, out nNumberOfBytesRead, IntPtr.Zero);
+                if (!ReadFile(this.m_hFile, chunk, uRemaining, out nNumberOfBytesRead, IntPtr.Zero) || (nNumberOfBytesRead == 0))
+                {
+                    return null;
+                }
                 for (int j = 0; j < nNumberOfBytesRead; j++)
                 {
                     response[j + index] = chunk[j];
