@@ -240,6 +240,8 @@ namespace ElnoRex.Flexim
                     ThrowError(DeviceError.CommunicationError);
                 File.WriteAllBytes(m_strDataFile, b);
             }
+            else
+                ThrowError(DeviceError.NoResponse);
         }
 
         public override void Disconnect()
