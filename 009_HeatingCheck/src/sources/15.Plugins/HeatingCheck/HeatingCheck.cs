@@ -75,8 +75,8 @@ namespace BrateVan.Plugin
                         case 33: return "Vícegenerační rodinný dům";
                         case 40: return "s TUV";
                         case 41: return "bez TUV";
-                        case 42: return "závislý na vzduchu z místnosti";
-                        case 43: return "nezávislý na vzduchu z místnosti";
+                        case 42: return "nezávislý na vzduchu z místnosti";
+                        case 43: return "závislý na vzduchu z místnosti";
                         case 44: return "Kotel centrálního vytápění";
                         case 45: return "Vytápění jednotlivých místností";
                         case 50: return "Komínová ztráta zařízení je velká. To je zpravidla důsledek nevyčištěného nebo vadného kotle, na kterém by měla být provedena údržba.";
@@ -721,7 +721,7 @@ namespace BrateVan.Plugin
                 dictOutput.Add("Heizungscheck.Heizlast", fQHeiz.ToString("F0"));
                 dictOutput.Add("Heizungscheck.HeizlastText", TEXT(61));        // Tepelné ztráty (odhad)
                 if ((!IsChecked(dictInput, "BrauchwasserJa") || fNennwaerme > 30.0F) &&
-                     fNennwaerme / fQHeiz > 1.5F)
+                     fQHeiz > 0.0F && fNennwaerme / fQHeiz > 1.5F)
                     iPunkteUeberdimensionierung = 5;
             }
 
