@@ -607,7 +607,7 @@ namespace Obbera.Modul.PDA
 				m_rapi.GetDeviceFileAttributes(sLockPath);
 
 				DateTime timeSync = m_rapi.GetDeviceFileTime(sLockPath, RAPI.RAPIFileTime.LastWriteTime);
-				m_bPocketPCSync = timeSync.AddMinutes(5) < DateTime.Now;
+				m_bPocketPCSync = timeSync.AddMinutes(5) > DateTime.Now;
 			}
 			catch
 			{
@@ -1028,7 +1028,7 @@ namespace Obbera.Modul.PDA
 
 						ChangeCustomerDialog changeCustomerDialog = new ChangeCustomerDialog(m_database, newCustomerData);
 						if (changeCustomerDialog.ShowDialog() != DialogResult.OK)
-							return;
+							continue;
 
 						FieldList customerData = changeCustomerDialog.GetCustomerData();
 						switch (cust.Insert(this.m_programType, customerData))
@@ -1141,7 +1141,8 @@ namespace Obbera.Modul.PDA
 						Cursor.Current = Cursors.Default;
 
 						ChangeHeatingSystemDialog changeSystemDialog = new ChangeHeatingSystemDialog(m_database, newSystemData);
-						changeSystemDialog.ShowDialog();
+						if (changeSystemDialog.ShowDialog() != DialogResult.OK)
+							continue;
 
 						FieldList systemData = changeSystemDialog.GetHeatingSystemData();
 						switch (newSystem.Insert(systemData))
