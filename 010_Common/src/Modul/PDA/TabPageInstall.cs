@@ -309,6 +309,7 @@ namespace Obbera.Modul.PDA
 			}
 
 			CEOSVERSIONINFO versionInfo = new CEOSVERSIONINFO();
+			versionInfo.dwOSVersionInfoSize = Marshal.SizeOf(typeof(CEOSVERSIONINFO));
 			CeGetVersionEx(ref versionInfo);
 
 			switch (versionInfo.dwMajorVersion)
@@ -679,7 +680,13 @@ namespace Obbera.Modul.PDA
 			}
 			catch
 			{
-				m_rapi.DeleteDeviceFile("\\TProcessRun.txt");
+				try
+				{
+					m_rapi.DeleteDeviceFile("\\TProcessRun.txt");
+				}
+				catch
+				{
+				}
 				m_infoBox.Text = Localize.GetText(m_rm, "Info.InstallError.Text");
 			}
 		}
