@@ -249,7 +249,8 @@ namespace BriviVo
 		   else
 			   if (uCode == 257)
 			   {
-				   WriteLZWCode(pLC.uCurrentPrefix, pLC.uCodeSize, ref pLC);
+				   if (pLC.uCurrentPrefix != (1 << 12))
+					   WriteLZWCode(pLC.uCurrentPrefix, pLC.uCodeSize, ref pLC);
 				   WriteLZWCode(uCode, pLC.uCodeSize, ref pLC);
 			   }
 			   else
