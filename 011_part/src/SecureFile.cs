@@ -77,7 +77,10 @@ namespace BriviVo
 			CryptoStream cs = new CryptoStream(fs, des.CreateDecryptor(key, IV), CryptoStreamMode.Read);
 			long lLen = fs.Length + 100;
 			byte[] lpCrypted = new byte[lLen];
-			int iLen = cs.Read(lpCrypted, 0, (int)lLen);
+			int iLen = 0;
+			int iChunk;
+			while (iLen < lLen && (iChunk = cs.Read(lpCrypted, iLen, (int)lLen - iLen)) > 0)
+				iLen += iChunk;
 			cs.Close();
 			fs.Close();
 			byte[] lpCrypted1 = new byte[iLen];
