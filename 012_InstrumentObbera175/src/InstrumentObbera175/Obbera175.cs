@@ -267,7 +267,16 @@ namespace ElnoRex.Obbera175
 					SingleCommand((byte)OPCode.SET_LOGGERHEADER_2);
 					m_obberaProtokoll.TransceiveData(ReturnData, ReturnData.Length);
 				}
-				catch { }
+				catch
+				{
+					OnLogMessage(LogType.Error, 999, "Error writing logger header 2");
+					try
+					{
+						SingleCommand((byte)OPCode.CLEAR_EEPROM_LOCK);
+					}
+					catch { }
+					throw;
+				}
 				try
 				{
 					SingleCommand((byte)OPCode.CLEAR_EEPROM_LOCK);
@@ -362,6 +371,7 @@ namespace ElnoRex.Obbera175
 		{  
 			get
 			{	// read function
+				WakeUpLogger();
 				byte[] ReturnData = m_obberaProtokoll.TransceiveData(new byte[1] { (byte)OPCode.GET_PROTOKOLLHEADER }, 1);
 				if (ReturnData == null)
 				{
@@ -399,6 +409,7 @@ namespace ElnoRex.Obbera175
 			set
 			{	// write function
 
+				WakeUpLogger();
 				byte[] ReturnData = m_obberaProtokoll.TransceiveData(new byte[1] { (byte)OPCode.GET_PROTOKOLLHEADER }, 1);
 				if (ReturnData == null)
 				{
@@ -906,7 +917,7 @@ namespace ElnoRex.Obbera175
 			}
 			// Start-Time 
 			DateTime TimeReference = new DateTime(1980, 1, 1, 0, 0, 0);
-			TimeSpan DiffTime = (DateTime.Now - TimeReference);
+			TimeSpan DiffTime = (DateTime.Now.ToUniversalTime() - TimeReference);
 			Int32 nDiffTime = (Int32)DiffTime.TotalSeconds;
 			ReturnData[0] = (byte)(nDiffTime % 256);
 			ReturnData[1] = (byte)((nDiffTime >> 8) % 256);
