@@ -3222,6 +3222,7 @@ namespace ElnoRex.Obbera350
 			{
 				if(m_bConnected == false)
 					ThrowError(DeviceError.E_NOCOMMPORT);
+				CanID = protocol.CanID;
 				if(m_deviceType == DeviceType.INSTOCK_314 && GetState() == 2)	// Running
 					ThrowError(DeviceError.E_ERROR350_PROG_RUNNING);
 				byte[] byFolderGroupAll = new Byte[18];
@@ -4920,7 +4921,6 @@ namespace ElnoRex.Obbera350
 		public override void Disconnect()
 		{
 			((ArrayList)m_protocols).Clear();
-			m_messboxes.Clear();
 			m_bProtocolsLoaded = false;
 			if(m_rs232 != null)
 				SetBTMode(0);
@@ -4938,6 +4938,7 @@ namespace ElnoRex.Obbera350
 				m_usb.Dispose();
 				m_usb = null;
 			}
+			m_messboxes.Clear();
 			m_bConnected = false;
 			OnConnectionChanged();
 		}
