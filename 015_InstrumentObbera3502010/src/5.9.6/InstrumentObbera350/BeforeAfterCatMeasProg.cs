@@ -53,7 +53,7 @@ namespace ElnoRex.Obbera350_2010
 
 				// START prepare others datalogger
 				m_settings.CanID = iCanIdOtherBox;
-				if (m_measprog.GetNumberOfVisibleLoggerPgms() <= iProgramIndex + 1)
+				if (m_measprog.GetNumberOfVisibleLoggerPgms() <= iProgramIndex)
 				{
 					m_settings.Device.ThrowError(DeviceError.InvalidConfiguration, "slave box " + iCanIdOtherBox + " doesn't have measprog slot " + iProgramIndex + " which is active on " + iCanIdThisBox);
 				}
@@ -387,12 +387,20 @@ namespace ElnoRex.Obbera350_2010
 
 		private void StartBoth()
 		{
+			int thisCanID = m_settings.CanID;
 			int otherCanID = this.GetCanIdOfOtherBox();
 
 			// first seems to be reliable way to have both start in sync, reduces time delay significantly
 			this.m_measprog.SetActiveAction(ProgAction350.Start);
-			m_settings.CanID = otherCanID;
-			this.m_measprog.SetActiveAction(ProgAction350.Start);
+			try
+			{
+				m_settings.CanID = otherCanID;
+				this.m_measprog.SetActiveAction(ProgAction350.Start);
+			}
+			finally
+			{
+				m_settings.CanID = thisCanID;
+			}
 		}
 
 		private int GetCanIdOfOtherBox()
@@ -431,17 +439,25 @@ namespace ElnoRex.Obbera350_2010
 
 		private void StopBoth()
 		{
+			int thisCanID = m_settings.CanID;
 			int otherCanID = this.GetCanIdOfOtherBox();
 
 			this.m_measprog.SetActiveAction(ProgAction350.Stop);
 			Thread.Sleep(3000);
 			this.m_measprog.Active = Constants350.INACTIVE_MEASPROG_ID;
-			m_settings.CanID = otherCanID;
-			if (this.m_measprog.Active != Constants350.INACTIVE_MEASPROG_ID)
+			try
 			{
-				this.m_measprog.SetActiveAction(ProgAction350.Stop);
-				Thread.Sleep(3000);
-				this.m_measprog.Active = Constants350.INACTIVE_MEASPROG_ID;
+				m_settings.CanID = otherCanID;
+				if (this.m_measprog.Active != Constants350.INACTIVE_MEASPROG_ID)
+				{
+					this.m_measprog.SetActiveAction(ProgAction350.Stop);
+					Thread.Sleep(3000);
+					this.m_measprog.Active = Constants350.INACTIVE_MEASPROG_ID;
+				}
+			}
+			finally
+			{
+				m_settings.CanID = thisCanID;
 			}
 		}
 
