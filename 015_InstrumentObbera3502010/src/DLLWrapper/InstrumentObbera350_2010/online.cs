@@ -389,6 +389,7 @@ namespace ElnoRex.Obbera350_2010
                     if (m_settings.IsBoxWithMeasurement(messbox.DeviceType))
                     {
                         m_settings.CanID = messbox.CanID;
+                        m_settings.DeviceType = messbox.DeviceType;
 
                         DateTime start = DateTime.Now;
                         TVIEWVALUE[] tValues = m_settings.GetCurrentValues();
@@ -519,7 +520,7 @@ namespace ElnoRex.Obbera350_2010
                         }
                         else if (eBoxStatus == StatusBox.FreshAir)
                         {
-                            OnlineReady = true;
+                            // box is ready; keep the state reported for the other boxes
                         }
                         else if (eBoxStatus != StatusBox.Measuring)
                         {
