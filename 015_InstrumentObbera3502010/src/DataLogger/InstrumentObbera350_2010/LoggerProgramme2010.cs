@@ -324,6 +324,10 @@ namespace ElnoRex.Obbera350_2010
                     {
                         case System.Xml.XmlNodeType.Element:
                             strValue = string.Empty;
+                            if (xmlreader.Name == "LoggerProgramme" && xmlreader.GetAttribute("Name") != null)
+                            {
+                                strName = xmlreader.GetAttribute("Name");
+                            }
                             break;
                         case System.Xml.XmlNodeType.EndElement:
                             try
