@@ -323,6 +323,7 @@ namespace ElnoRex.Obbera350_2010
                 {
                     // sometimes on the first try it returns 0 since the unit seems to do some self test (e.g. battery)
                     // so lets try it again.
+                    ResetMeasCaches(CanID);
                     numberOfValues = GetNumberOfCurrentViewChannels();
                 }
 
