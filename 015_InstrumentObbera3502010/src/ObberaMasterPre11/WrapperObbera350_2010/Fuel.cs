@@ -505,7 +505,7 @@ namespace ElnoRex.Obbera350_2010
                 if ((int)m_settings.DeviceType == 356 ||
                     (int)m_settings.DeviceType == 320 ||
                     ((int)m_settings.DeviceType == 331
-                    & ((Obbera330_2010)m_settings.Device).UsesGlobalO2RefValue))
+                    && ((Obbera330_2010)m_settings.Device).UsesGlobalO2RefValue))
                 {
                     m_settings.Device.OnLogMessage(LogType.Information, 0,
                                     "US version found. setting o2 ref to " + fuel.O2Bezug);
