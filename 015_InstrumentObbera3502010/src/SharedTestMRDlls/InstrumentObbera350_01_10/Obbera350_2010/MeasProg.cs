@@ -327,7 +327,7 @@ namespace ElnoRex.Obbera350_2010
             {
                 TMEASPROGSETTINGS stMpl= new TMEASPROGSETTINGS();
                 int iErr = DriverObbera350_2010.OBBERA350SPI_GetMeasProgSettings(m_settings.DeviceID, (byte)progIds[iPgmIndex], ref stMpl);
-                if (this.Active == progIds[iPgmIndex])
+                if (this.Active == iPgmIndex)
                 {
                     m_settings.Device.ThrowError(DeviceError.ERROR_HARDWARE, "tried to overwrite active measprog");
                 }
@@ -429,6 +429,8 @@ namespace ElnoRex.Obbera350_2010
                     )
                 {
                     int actualCanID = m_settings.CanID;
+                    try
+                    {
                     foreach (Messbox measBox in m_settings.Messboxes.Values)
                     {
                         if (measBox.DeviceType == DeviceType.Obbera352Logger)
@@ -442,7 +444,11 @@ namespace ElnoRex.Obbera350_2010
 
                         }
                     }
-                    m_settings.CanID = actualCanID;
+                    }
+                    finally
+                    {
+                        m_settings.CanID = actualCanID;
+                    }
                 }
                 else
                 {
