@@ -593,6 +593,7 @@ namespace ElnoRex.Obbera350_2010
                 Thread.Sleep(1000);
 
                 m_settings.Device.OnLogMessage(LogType.Debug, 0, "SetExternVals ");
+                SetExternVals(nCoeffIndex, iPosition, fValue);
                 m_settings.Device.OnLogMessage(LogType.Debug, 0, "StartCrossAdjustment ");
                 StartCrossAdjustment(iPosition);
                 Thread.Sleep(1000);
