@@ -298,8 +298,10 @@ namespace Obbera.Modul.Compliance
             String strQuery =
                 "SELECT Measurement.MeasurementID, System.CustomerID, Customer.CustomerIDShown, Customer.LastName, Customer.FirstName, Measurement.SystemID, System.SystemIDShown, System.Identifier, System.Street, System.City, System.ZIPCode,  Measurement.Remark, Measurement.MeasureTime, Measurement.EndTime, Measurement.Type FROM Measurement, System, Customer ";
             strQuery += " WHERE Measurement.SystemID = System.SystemID AND Customer.CustomerID = System.CustomerID AND Measurement.Type = " + iMeasureType + " AND Measurement.Remark = '" + (remark ?? string.Empty).Replace("'", "''") + "'";
-            strQuery += " AND DATEDIFF( 's', '" + firstDate.ToString("G") + "', Measurement.MeasureTime ) >= 0";
-            strQuery += " AND DATEDIFF( 's', '" + lastDate.ToString("G") + "', Measurement.MeasureTime ) <= 0";
+            if (firstDate != DateTime.MinValue)
+                strQuery += " AND DATEDIFF( 's', '" + firstDate.ToString(Database.DateFormat, CultureInfo.InvariantCulture) + "', Measurement.MeasureTime ) >= 0";
+            if (lastDate != DateTime.MaxValue)
+                strQuery += " AND DATEDIFF( 's', '" + lastDate.ToString(Database.DateFormat, CultureInfo.InvariantCulture) + "', Measurement.MeasureTime ) <= 0";
             dbAdapter.SelectCommand = _database.CreateDbCommand(strQuery);
             dbAdapter.TableMappings.AddRange(new DataTableMapping[] 
             { new DataTableMapping(strTable, strTable, new DataColumnMapping[] 
