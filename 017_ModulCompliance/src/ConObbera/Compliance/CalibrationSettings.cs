@@ -454,7 +454,7 @@ namespace Obbera.Modul.Compliance
                 || c1.RelMaxO2ZeroAttribute.Value != c2.RelMaxO2ZeroAttribute.Value || c1.RelMaxCoZeroAttribute.Value != c2.RelMaxCoZeroAttribute.Value || c1.RelMaxNoZeroAttribute.Value != c2.RelMaxNoZeroAttribute.Value || c1.RelMaxNo2ZeroAttribute.Value != c2.RelMaxNo2ZeroAttribute.Value
                 || c1.RelMaxO2SpanAttribute.Value != c2.RelMaxO2SpanAttribute.Value || c1.RelMaxCoSpanAttribute.Value != c2.RelMaxCoSpanAttribute.Value || c1.RelMaxNoSpanAttribute.Value != c2.RelMaxNoSpanAttribute.Value || c1.RelMaxNo2SpanAttribute.Value != c2.RelMaxNo2SpanAttribute.Value
                 || c1.RelMaxO2InterferenceAttribute.Value != c2.RelMaxO2InterferenceAttribute.Value || c1.RelMaxCoInterferenceAttribute.Value != c2.RelMaxCoInterferenceAttribute.Value || c1.RelMaxNoInterferenceAttribute.Value != c2.RelMaxNoInterferenceAttribute.Value || c1.RelMaxNo2InterferenceAttribute.Value != c2.RelMaxNo2InterferenceAttribute.Value
-                || c1.AbsMaxSpanDriftPpmAttribute.Value != c2.AbsMaxSpanDriftPpmAttribute.Value
+                || c1.AbsMaxSpanDriftPpmAttribute.Value != c2.AbsMaxSpanDriftPpmAttribute.Value || c1.RelMaxSpanDriftAttribute.Value != c2.RelMaxSpanDriftAttribute.Value
                 || c1.IsVisibleZeroTest != c2.IsVisibleZeroTest || c1.IsVisibleSpanTest != c2.IsVisibleSpanTest || c1.IsVisibleInterferenceTest != c2.IsVisibleInterferenceTest || c1.IsSingleCycle != c2.IsSingleCycle)
                 return false;
             return true;
