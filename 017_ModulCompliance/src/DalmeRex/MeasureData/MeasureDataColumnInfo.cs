@@ -96,10 +96,14 @@ namespace Obbera.Modul.Compliance
             if (isTestPhaseVal)
                 this.AddTestPhaseValue(val, cycleId);
 
-            if (MaxOfAllMeasuredValues < val)
+            if (float.IsNaN(val))
+                return;
+
+            if (MaxOfAllMeasuredValues < val || !_isAnyValueMeasured)
                 MaxOfAllMeasuredValues = val;
-            if (MinOfAllMeasuredValues > val)
+            if (MinOfAllMeasuredValues > val || !_isAnyValueMeasured)
                 MinOfAllMeasuredValues = val;
+            _isAnyValueMeasured = true;
         }
 
         private void AddTestPhaseValue(float val, int cycleId)
@@ -166,6 +170,7 @@ namespace Obbera.Modul.Compliance
 
         private float[] _singleCycleSum;
         private int[] _singleCycleCount;
+        private bool _isAnyValueMeasured;
         private readonly int _maxCycles;
     }
 
