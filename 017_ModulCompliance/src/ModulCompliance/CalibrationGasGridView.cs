@@ -39,11 +39,17 @@ namespace Obbera.Modul.Compliance.TabPages
         {
             DateTime today = DateTime.Today;
 
-            for (int idx = 0; idx < Gases.Count && idx < Rows.Count; idx++)
+            for (int idx = 0; idx < Rows.Count; idx++)
             {
+                CalibrationGas gas = FindGasByName(this.Rows[idx].Cells[IDENTIFIERCOLUMN].Text);
+                if (gas == null)
+                {
+                    continue;
+                }
+
                 Color textColor = Color.Black;
 
-                int daysLeft = Gases[idx].ExpiryDate.Subtract(today).Days;
+                int daysLeft = gas.ExpiryDate.Subtract(today).Days;
 
                 if (daysLeft <= 0)
                 {
