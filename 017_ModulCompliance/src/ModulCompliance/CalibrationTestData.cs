@@ -277,6 +277,11 @@ namespace Obbera.Modul.Compliance
             this.SpanTestCalibrationGasNameNO = String.Empty;
             this.SpanTestCalibrationGasNameNO2 = String.Empty;
 
+            this.InterferenceTestCalibrationGasNameO2 = String.Empty;
+            this.InterferenceTestCalibrationGasNameCO = String.Empty;
+            this.InterferenceTestCalibrationGasNameNO = String.Empty;
+            this.InterferenceTestCalibrationGasNameNO2 = String.Empty;
+
             this.MeasureData.Data = new System.Data.DataTable();
             string lastElementValue = String.Empty;
             StringReader stringreader = new StringReader(strXml);
