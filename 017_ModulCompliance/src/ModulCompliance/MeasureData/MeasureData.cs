@@ -373,7 +373,7 @@ namespace Obbera.Modul.Compliance
                     if (i != iTimeIdx)
                     {
                         int iDigits = 0;
-                        string strVal = (string)row[i];
+                        string strVal = row[i] as string ?? string.Empty;
                         int iPos = strVal.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         if (iPos >= 0)
                         {
@@ -406,7 +406,7 @@ namespace Obbera.Modul.Compliance
                     {
                         if (j != iTimeIdx)
                         {
-                            string strLocalVal = (string)iRow[j];
+                            string strLocalVal = iRow[j] as string ?? string.Empty;
                             strLocalVal = strLocalVal.Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator, System.Globalization.NumberFormatInfo.InvariantInfo.NumberDecimalSeparator);
                             writer.WriteElementString("Ch" + iCurChannel.ToString(), strLocalVal);
                             iCurChannel++;
