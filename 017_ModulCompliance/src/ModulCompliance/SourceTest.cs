@@ -446,7 +446,7 @@ namespace Obbera.Modul.Compliance
             }
             else if (_tabControl.ActiveTab != _tabMeasurement)
             {
-                _tabControl.PerformAction(UltraTabControlAction.SelectNextTab);
+                _tabControl.PerformAction(UltraTabControlAction.SelectPreviousTab);
             }
             else
             {
