@@ -356,7 +356,7 @@ namespace Obbera.Modul.Compliance
             }
             else if (_tabControl.ActiveTab == _tabGas)
             {
-                _tabControl.PerformAction(UltraTabControlAction.NextTab);
+                _tabControl.PerformAction(UltraTabControlAction.PreviousTab);
             }
             else
             {
