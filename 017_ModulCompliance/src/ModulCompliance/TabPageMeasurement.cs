@@ -291,7 +291,7 @@ class TabPageMeasurement : UltraTab {
         _groupControl.Controls.Add(_labelUnitCellTemp);
 
         Config cfg             = new Config(_database);
-        string strCellTemp     = cfg.getValue(CellTempConfig, "-1");
+        string strCellTemp     = cfg.getValue(CellTempConfig, CellTempFromAnalyzer.ToString());
         int    iCellTemp       = CellTempFromAnalyzer;
         if (int.TryParse(strCellTemp, out iCellTemp) && iCellTemp != CellTempFromAnalyzer) {
             _radioCellTempInstrument.Checked    = false;
@@ -329,11 +329,11 @@ class TabPageMeasurement : UltraTab {
         _groupControl.Controls.Add(_labelUnitFlow);
 
         string strFlow              = cfg.getValue(FlowConfig, "-1");
-        int    iFlow                = FlowFromAnalyzer;
-        if (int.TryParse(strFlow, out iFlow) && iFlow != FlowFromAnalyzer) {
+        float  fFlow                = FlowFromAnalyzer;
+        if (float.TryParse(strFlow, out fFlow) && fFlow != FlowFromAnalyzer) {
             _radioFlowInstrument.Checked    = false;
             _radioFlowManual.Checked        = true;
-            _textFlow.Text                  = iFlow.ToString();
+            _textFlow.Text                  = fFlow.ToString();
         }
         else {
             SetRadioFlowInstrumentChecked();
@@ -1251,7 +1251,7 @@ class TabPageMeasurement : UltraTab {
 
     private void SetColorsGrid() {
         if (!_workerAverage.IsBusy) {
-            _workerAverage.RunWorkerAsync();
+            _workerAverage.RunWorkerAsync(_measureData.Data.Copy());
         }
     }
 
@@ -1295,14 +1295,15 @@ class TabPageMeasurement : UltraTab {
     private void WorkerAverageDoWork(object sender, System.ComponentModel.DoWorkEventArgs e) {
         CalculationResult calcResult = new CalculationResult();
         e.Result = calcResult;
+        DataTable data = (DataTable) e.Argument ?? _measureData.Data.Copy();
 
-        int iNoRows = _gridData.Rows.Count;
+        int iNoRows = data.Rows.Count;
         for (int iRow = 0; iRow < iNoRows; iRow++) {
-            string strPhase = (string) _gridData.Rows[iRow].Cells[0].Value;
+            string strPhase = (string) data.Rows[iRow][0];
             if (strPhase == _strTestPhase) {
                 // O2 only in test phase (since it has a delay)
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnO2]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnO2]);
 
                     calcResult.SumO2 += fvalue;
                     if (fvalue > calcResult.MaxO2) calcResult.MaxO2 = fvalue;
@@ -1313,7 +1314,7 @@ class TabPageMeasurement : UltraTab {
                 }
 
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnCO]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnCO]);
 
                     calcResult.SumCO += fvalue;
                     if (fvalue > calcResult.MaxCO) calcResult.MaxCO = fvalue;
@@ -1324,7 +1325,7 @@ class TabPageMeasurement : UltraTab {
                 }
 
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnNO]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnNO]);
 
                     calcResult.SumNO += fvalue;
                     if (fvalue > calcResult.MaxNO) calcResult.MaxNO = fvalue;
@@ -1335,7 +1336,7 @@ class TabPageMeasurement : UltraTab {
                 }
 
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnNO2]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnNO2]);
 
                     calcResult.SumNO2 += fvalue;
                     if (fvalue > calcResult.MaxNO2) calcResult.MaxNO2 = fvalue;
@@ -1346,7 +1347,7 @@ class TabPageMeasurement : UltraTab {
                 }
 
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnFlow]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnFlow]);
 
                     calcResult.SumFlow += fvalue;
                     if (fvalue > calcResult.MaxFlow) calcResult.MaxFlow = fvalue;
@@ -1362,7 +1363,7 @@ class TabPageMeasurement : UltraTab {
             for (int iRow = 1; iRow < iNoRows; iRow++) {
                 // cell temperature in all phases; not first row, since not in zulu yet
                 try {
-                    float fvalue = float.Parse((string) _measureData.Data.Rows[iRow][ColumnCellTemp]);
+                    float fvalue = float.Parse((string) data.Rows[iRow][ColumnCellTemp]);
 
                     calcResult.SumCellTemp += fvalue;
                     if (fvalue > calcResult.MaxCellTemp) calcResult.MaxCellTemp = fvalue;
@@ -1473,6 +1474,8 @@ class TabPageMeasurement : UltraTab {
             else {
                 _textCODevAbs.Text      = "-";
                 _textCODevRel.Text      = "-";
+                _textCODevRel.BackColor = _textCOMean.BackColor;
+                _measureData.DecisionCO = "-";
             }
 
             _measureData.MeanCO     = _textCOMean.Text;
