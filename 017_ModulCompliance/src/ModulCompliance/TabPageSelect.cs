@@ -742,15 +742,18 @@ namespace Obbera.Modul.Compliance
             if (_checkCustomTemplate.Checked)
             {
                 parts |= ReportParts.CustomTemplate;
-                if (_comboCustomTemplate.SelectedItem == null)
+                if (_comboCustomTemplate.SelectedItem == null && _comboCustomTemplate.Items.Count > 0)
                 {
                     _comboCustomTemplate.SelectedIndex = 0;                   
                 }
 
-                string strSelectedCustomTemplate = (string)_comboCustomTemplate.SelectedItem;
-                int customTemplateTypeID = GetTypeIdFromTypeName(strSelectedCustomTemplate);
-                config.ComplianceCustomTemplateType = customTemplateTypeID;
-                templates.Add(customTemplateTypeID);
+                if (_comboCustomTemplate.SelectedItem != null)
+                {
+                    string strSelectedCustomTemplate = (string)_comboCustomTemplate.SelectedItem;
+                    int customTemplateTypeID = GetTypeIdFromTypeName(strSelectedCustomTemplate);
+                    config.ComplianceCustomTemplateType = customTemplateTypeID;
+                    templates.Add(customTemplateTypeID);
+                }
             }
 
             config.ComplianceReportParts = (int)(uint)parts;
