@@ -428,7 +428,7 @@ namespace Obbera.Modul.Compliance
 
             #region Oxygen
 
-            if (C_A_O2 != null && C_P0_O2 != null && C_S_O2 != null && C_PS_O2 != null)
+            if (C_A_O2 != null && C_P0_O2 != null && C_S_O2 != null && C_PS_O2 != null && C_PS_O2 != C_P0_O2)
             {
                 try
                 {
@@ -443,7 +443,7 @@ namespace Obbera.Modul.Compliance
 
             #region Kohlenmonoxid
 
-            if (C_A_CO != null && C_P0_CO != null && C_S_CO != null && C_PS_CO != null)
+            if (C_A_CO != null && C_P0_CO != null && C_S_CO != null && C_PS_CO != null && C_PS_CO != C_P0_CO)
             {
                 try
                 {
@@ -551,8 +551,8 @@ namespace Obbera.Modul.Compliance
 
                         if (y != null && x != null && this.F > 0 && x < 20.9f && x != null)
                         {
-                            //COlbmmBtu = COppm * 7.27 * 10-6 * F * 20.9 / (20.9-O2conc) in %
-                            CO_LB_MMBTU = (float)((y * 7.27 * 0.000001 * F * 20.9) / (20.9 - x));
+                            //COlbmmBtu = COppm * 7.27 * 10-8 * F * 20.9 / (20.9-O2conc) in %
+                            CO_LB_MMBTU = (float)((y * 7.27 * 0.00000001 * F * 20.9) / (20.9 - x));
                         }
 
                         if (NOX_LB_MMBTU != null && this.HeatInput > 0)
@@ -583,8 +583,8 @@ namespace Obbera.Modul.Compliance
 
                         if (y != null && x != null && this.F > 0 && this.SpecificFuelConsumption > 0f && x < 20.9f && x != null)
                         {
-                            //g / bhp hr = ppm x 7.27 x 10 -6 x F (scf/10 6 Btu) x 20.9 x SFC x 10 -6 x g/lb / (20.9-O 2 )
-                            CO_GM_HP_HRS = (float)((y * 7.27 * 0.000001 * F * 20.9 * this.SpecificFuelConsumption * 0.000001 * this.lb_to_g) / (20.9 - x));
+                            //g / bhp hr = ppm x 7.27 x 10 -8 x F (scf/10 6 Btu) x 20.9 x SFC x 10 -6 x g/lb / (20.9-O 2 )
+                            CO_GM_HP_HRS = (float)((y * 7.27 * 0.00000001 * F * 20.9 * this.SpecificFuelConsumption * 0.000001 * this.lb_to_g) / (20.9 - x));
                         }
 
                         if (NOX_GM_HP_HRS != null && this.EngineHorsepower > 0f)
@@ -612,8 +612,8 @@ namespace Obbera.Modul.Compliance
                         
                         if (y != null && x != null && this.F > 0 && x < 20.9f && x != null && this.HeatInput > 0)
                         {
-                            //COlbhr = ppm x 7.27 x 10 -6 x F (scf/10 6 Btu) x heat input x 20.9/(20.9-O 2 )
-                            CO_LB_HR = (float)((y * 7.27 * 0.000001 * F * HeatInput * 20.9) / (20.9 - x));
+                            //COlbhr = ppm x 7.27 x 10 -8 x F (scf/10 6 Btu) x heat input x 20.9/(20.9-O 2 )
+                            CO_LB_HR = (float)((y * 7.27 * 0.00000001 * F * HeatInput * 20.9) / (20.9 - x));
                         }
 
                         if (NOX_LB_HR != null && this.EngineHorsepower > 0f)
