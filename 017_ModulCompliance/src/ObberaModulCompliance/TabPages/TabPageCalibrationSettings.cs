@@ -199,28 +199,28 @@ namespace Obbera.Modul.Compliance.TabPages
         {
             try
             {
-                _calibrationSettings.AbsMaxO2Attribute.Value = GetTextBoxVal("Label.MaxO2Abs.Text", 0.0f, 100.0f);
-                _calibrationSettings.AbsMaxCoAttribute.Value = GetTextBoxVal("Label.MaxCoAbs.Text", 0.0f, 100.0f);
-                _calibrationSettings.AbsMaxNoAttribute.Value = GetTextBoxVal("Label.MaxNoAbs.Text", 0.0f, 100.0f);
-                _calibrationSettings.AbsMaxNo2Attribute.Value = GetTextBoxVal("Label.MaxNo2Abs.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.AbsMaxO2Attribute, "Label.MaxO2Abs.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.AbsMaxCoAttribute, "Label.MaxCoAbs.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.AbsMaxNoAttribute, "Label.MaxNoAbs.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.AbsMaxNo2Attribute, "Label.MaxNo2Abs.Text", 0.0f, 100.0f);
 
-                _calibrationSettings.RelMaxO2ZeroAttribute.Value = GetTextBoxVal("Label.MaxO2Zero.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxCoZeroAttribute.Value = GetTextBoxVal("Label.MaxCoZero.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNoZeroAttribute.Value = GetTextBoxVal("Label.MaxNoZero.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNo2ZeroAttribute.Value = GetTextBoxVal("Label.MaxNo2Zero.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxO2ZeroAttribute, "Label.MaxO2Zero.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxCoZeroAttribute, "Label.MaxCoZero.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNoZeroAttribute, "Label.MaxNoZero.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNo2ZeroAttribute, "Label.MaxNo2Zero.Text", 0.0f, 100.0f);
 
-                _calibrationSettings.RelMaxO2SpanAttribute.Value = GetTextBoxVal("Label.MaxO2Span.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxCoSpanAttribute.Value = GetTextBoxVal("Label.MaxCoSpan.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNoSpanAttribute.Value = GetTextBoxVal("Label.MaxNoSpan.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNo2SpanAttribute.Value = GetTextBoxVal("Label.MaxNo2Span.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxO2SpanAttribute, "Label.MaxO2Span.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxCoSpanAttribute, "Label.MaxCoSpan.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNoSpanAttribute, "Label.MaxNoSpan.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNo2SpanAttribute, "Label.MaxNo2Span.Text", 0.0f, 100.0f);
 
-                _calibrationSettings.RelMaxO2InterferenceAttribute.Value = GetTextBoxVal("Label.MaxO2Interference.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxCoInterferenceAttribute.Value = GetTextBoxVal("Label.MaxCoInterference.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNoInterferenceAttribute.Value = GetTextBoxVal("Label.MaxNoInterference.Text", 0.0f, 100.0f);
-                _calibrationSettings.RelMaxNo2InterferenceAttribute.Value = GetTextBoxVal("Label.MaxNo2Interference.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxO2InterferenceAttribute, "Label.MaxO2Interference.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxCoInterferenceAttribute, "Label.MaxCoInterference.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNoInterferenceAttribute, "Label.MaxNoInterference.Text", 0.0f, 100.0f);
+                GetTextBoxVal(_calibrationSettings.RelMaxNo2InterferenceAttribute, "Label.MaxNo2Interference.Text", 0.0f, 100.0f);
 
-                _calibrationSettings.MaxSpanDrift = GetTextBoxVal("Label.MaxSpanDrift.Text");
-                _calibrationSettings.MaxSpanDriftPpm = GetTextBoxVal("Label.MaxSpanDriftPpm.Text");
+                GetTextBoxVal(_calibrationSettings.RelMaxSpanDriftAttribute, "Label.MaxSpanDrift.Text");
+                GetTextBoxVal(_calibrationSettings.AbsMaxSpanDriftPpmAttribute, "Label.MaxSpanDriftPpm.Text");
  
                 _measurementSettings.RampUpRate = (int)_numericUpDowns["Label.RampUp.TextRate"].Value;
                 _measurementSettings.RampUpDuration = (int)_numericUpDowns["Label.RampUp.TextDuration"].Value;
@@ -240,7 +240,7 @@ namespace Obbera.Modul.Compliance.TabPages
             }
         }
 
-        private float GetTextBoxVal(string key)
+        private void GetTextBoxVal(FloatAttribute attribute, string key)
         {
             float v = 0.0f;
             try
@@ -249,16 +249,16 @@ namespace Obbera.Modul.Compliance.TabPages
                 {
                     v = float.Parse(_textBoxs[key].Text);
                     _textBoxs[key].ErrorString = string.Empty;
+                    attribute.Value = v;
                 }
             }
             catch
             {
                 _textBoxs[key].ErrorString = Localize.GetText(_rm, "Label.InvalidValue.Text");
             }
-            return v;
         }
 
-        private float GetTextBoxVal(string key, float fMinValue, float fMaxValue)
+        private void GetTextBoxVal(FloatAttribute attribute, string key, float fMinValue, float fMaxValue)
         {
             float v = 0.0f;
             try
@@ -273,13 +273,13 @@ namespace Obbera.Modul.Compliance.TabPages
                         _textBoxs[key].ErrorString = Localize.GetText(_rm, "Label.InvalidValue.Text") + " (Min: " + fMinValue + " Max: " + fMaxValue + ")";
                         v = 0;
                     }
+                    attribute.Value = v;
                 }
             }
             catch
             {
                 _textBoxs[key].ErrorString = Localize.GetText(_rm, "Label.InvalidValue.Text");
             }
-            return v;
         }
 
         public void Deactivate() 
