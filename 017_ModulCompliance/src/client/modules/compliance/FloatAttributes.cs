@@ -78,6 +78,11 @@ namespace Obbera.Modul.Compliance
             }
         }
 
+        public bool ShouldSerializeValue()
+        {
+            return HasValue;
+        }
+
         public bool HasValue
         {
             get
