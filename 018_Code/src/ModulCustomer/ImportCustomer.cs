@@ -911,8 +911,12 @@ namespace Obbera.Modul.Customer
 				}
 				if (iCommaLine >= iSemiColonLine)
 					iSemiColonLine = 0;
+				else
+					iCommaLine = 0;
 				if (iCommaLine >= iTabLine)
 					iTabLine = 0;
+				else
+					iCommaLine = 0;
 				if (iSemiColonLine >= iTabLine)
 					iTabLine = 0;
 				if (iTabLine > 0)
