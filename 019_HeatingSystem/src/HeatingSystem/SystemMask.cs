@@ -796,7 +796,10 @@ namespace Obbera.Modul.HeatingSystem
         {
             String strCrossSectionType = systemFieldList.GetField("CrossSectionType");
 
-            m_strSystemIdShownOld = systemFieldList.GetField("SystemIDShown");
+            if (m_strSystemIdShownOld == null)
+            {
+                m_strSystemIdShownOld = systemFieldList.GetField("SystemIDShown");
+            }
 
             float fDim = (float)0.5;
             float fDim2 = (float)0.5;
