@@ -281,9 +281,13 @@ namespace Obbera.Modul.HeatingSystem
 					// invalid systemID
 					m_strMeasurementIDs.Add(fieldList.GetField("MeasurementID"));
 				}
+				else
+				{
+					MessageBox.Show(this, dbError.ToString(), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
 			}
 
-			DialogResult = DialogResult.OK;
+			DialogResult = m_strMeasurementIDs.Count > 0 ? DialogResult.OK : DialogResult.Cancel;
 			Close();
 			Cursor.Current = Cursors.Default;
 		}
