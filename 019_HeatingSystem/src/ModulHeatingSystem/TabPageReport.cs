@@ -226,7 +226,7 @@ namespace Obbera.Modul.HeatingSystem
 
     void OnZoomIn(object sender, EventArgs e)
     {
-      int iZoom = (int)(1.1 * m_report.Zoom);
+      int iZoom = Math.Max((int)m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
       m_report.Zoom = iZoom;
       m_formEditControl.Invalidate();
 
@@ -236,7 +236,7 @@ namespace Obbera.Modul.HeatingSystem
 
     void OnZoomOut(object sender, EventArgs e)
     {
-      int iZoom = (int)(m_report.Zoom / 1.1);
+      int iZoom = Math.Max(1, (int)(m_report.Zoom / 1.1));
       m_report.Zoom = iZoom;
       m_formEditControl.Invalidate();
 
