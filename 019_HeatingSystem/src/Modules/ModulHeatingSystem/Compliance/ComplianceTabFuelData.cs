@@ -732,7 +732,12 @@ namespace Obbera.Modul.HeatingSystem
             }
 
             // Nicht vergessen, den Grid neu aufzubauen.
+            m_complianceFuelGrid.AfterSelectChange -= new Infragistics.Win.UltraWinGrid.AfterSelectChangeEventHandler(FuelList_AfterSelectChange);
+            m_groupFuels.Controls.Remove(m_complianceFuelGrid);
+            m_complianceFuelGrid.Dispose();
             InitFuelGrid(fieldsToCopyFrom.GetField("ComplFuelName"));
+            m_complianceFuelGrid.AfterSelectChange += new Infragistics.Win.UltraWinGrid.AfterSelectChangeEventHandler(FuelList_AfterSelectChange);
+            OnResize(this, EventArgs.Empty);
         }
     }
 }
