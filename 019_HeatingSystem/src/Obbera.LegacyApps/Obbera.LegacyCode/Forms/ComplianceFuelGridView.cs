@@ -154,19 +154,21 @@ namespace Obbera.Modul.HeatingSystem
     public bool DeleteFuel(ComplianceTestingFuel deleteFuel)
     {
       bool retVal = this.Fuels.Remove(deleteFuel);
+      bool rowRemoved = false;
 
       for (int i = 0; i < this.DataTable.Rows.Count; i++)
       {
         DataRow row = this.DataTable.Rows[i];
-        if (row != null && row[1].ToString() == deleteFuel.Name)
+        if (row != null && (row[1].ToString() == deleteFuel.Name
+          || (deleteFuel.IsEpaNorm && row[1].ToString() == this.ResourceManager.GetString(deleteFuel.Name))))
         {
           this.DataTable.Rows.Remove(row);
-          retVal = retVal && true;
+          rowRemoved = true;
           break;
         }
       }
 
-      return retVal;
+      return retVal && rowRemoved;
     }
 
     /// <summary>
@@ -212,6 +214,9 @@ namespace Obbera.Modul.HeatingSystem
       this.CreateDataTable();
       this.FillFuelList();
       this.ActiveRow = null;
+      this.IsInitializing = true;
+      this.SelectFuelByName(this.SelectedFuelName);
+      this.IsInitializing = false;
     }
 
     /// <summary>
