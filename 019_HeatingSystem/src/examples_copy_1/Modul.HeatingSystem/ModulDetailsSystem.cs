@@ -1133,6 +1133,10 @@ namespace Obbera.Modul.HeatingSystem
 		//---------------------------------------------------------------------
 		public override bool Deactivate()
 		{
+			// Ansicht wurde nicht aufgebaut
+			if (m_tabControl == null)
+				return true;
+
 			// Resize-Event abmelden
 			m_modulPanel.Resize -= new EventHandler(OnResize);
 
