@@ -461,6 +461,8 @@ namespace Obbera.Modul.Instrument
 
 		private void SetCounts()
 		{
+			if (m_comboSubType.SelectedIndex == -1)
+				return;
 			LoggerProgramme2010 logProg = GetProgrammeFromUI();
 			if (logProg.stopCondition == StopCondition.FullDecision)
 			{
@@ -569,7 +571,7 @@ namespace Obbera.Modul.Instrument
 				return true;
 
 			int iGastime = (int)m_updownGastime.Value;
-			int iCycles = (int)m_updownCycles.Value;
+			int iCycles = (int)m_updownCycleTime.Value;
 
 			if (iCycles >= (60 * iGastime))
 			{
