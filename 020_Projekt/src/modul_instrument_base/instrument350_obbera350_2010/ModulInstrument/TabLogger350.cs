@@ -468,7 +468,10 @@ namespace Obbera.Modul.Instrument
 				m_comboFuel.SelectedIndex = Fuel;
 			}catch{}
 
-			m_comboDilution.Text=Dilution.ToString();
+			if(Dilution==255)
+				m_comboDilution.SelectedIndex = m_comboDilution.Items.Count-1;
+			else
+				m_comboDilution.Text=Dilution.ToString();
 			m_checkPellistor.Checked=Pellistor;
 			m_checkMeanValue.Checked=MeanValue;
 
