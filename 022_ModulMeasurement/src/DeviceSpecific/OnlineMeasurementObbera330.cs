@@ -218,8 +218,7 @@ namespace Obbera.Modul.Measurement
 
         public override bool ShowModul(SydaTia.ProgramType programType, UserRights userRights, Config config)
         {
-            ShowModulParent(programType, userRights, config);
-            return programType == SydaTia.ProgramType.PTessV3 && config.IsObbera330_380_Allowed && config.IsObbera330_380 && config.IsObbera330_380_Online;
+            return ShowModulParent(programType, userRights, config) && programType == SydaTia.ProgramType.PTessV3 && config.IsObbera330_380_Allowed && config.IsObbera330_380 && config.IsObbera330_380_Online;
         }
 
 		protected override void CheckIfIsAlive()
