@@ -372,6 +372,12 @@ namespace Obbera.Modul.Measurement
     {
       // Bitmap holen
       Bitmap image = m_graph.GetBitmap(true);
+      if (image == null)
+      {
+        ev.Cancel = true;
+        Obbera.UI.Errors.Error.showError(m_modulPanel,m_rm, 18057);
+        return;
+      }
 
       // Position, Rand
       System.Drawing.Graphics graph = ev.Graphics;
