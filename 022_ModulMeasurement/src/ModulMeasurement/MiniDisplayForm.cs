@@ -93,9 +93,10 @@ namespace Obbera.Modul.Measurement
                         ++i;
                     }
                 }
-                if (Height != m_labelValues[i].Bottom + 20)
+                int iLast = (i < m_uMaxValues) ? i : m_uMaxValues - 1;
+                if (Height != m_labelValues[iLast].Bottom + 20)
                 {
-                    Height = m_labelValues[i].Bottom + 20;
+                    Height = m_labelValues[iLast].Bottom + 20;
                     m_bPositioned = false;
                 }
                 for (; i < m_uMaxValues; ++i)
