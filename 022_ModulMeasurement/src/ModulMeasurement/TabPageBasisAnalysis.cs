@@ -288,7 +288,7 @@ namespace Obbera.Modul.Measurement
                 }
                 if (fields.GetField("IsSummer") == "1")
                 {
-                    analysisType = 922;
+                    analysisType = 923;
                 }
             }
 
