@@ -1430,6 +1430,8 @@ namespace Obbera.Modul.ReportDesign
 			}
 			m_buttonDelete.Enabled = true;
 			m_buttonRename.Enabled = true;
+			m_buttonNew.Enabled = true;
+			m_buttonCopy.Enabled = true;
 		}
 
 		private void OnRadioEntryReport(Object sender, EventArgs e)
@@ -1916,7 +1918,10 @@ namespace Obbera.Modul.ReportDesign
 			}
 			String oldValue = field.ConditionRequired;
 			String newValue = String.Empty;
-			newValue = m_textConditionRequired.Text;
+			if (m_checkConditionRequired.Checked)
+			{
+				newValue = m_textConditionRequired.Text;
+			}
 			if (oldValue != newValue)
 			{
 				field.ConditionRequired = newValue;
@@ -1934,7 +1939,10 @@ namespace Obbera.Modul.ReportDesign
 			}
 			String oldValue = field.ConditionRequired;
 			String newValue = String.Empty;
-			newValue = m_textConditionRadioRequired.Text;
+			if (m_checkConditionRadioRequired.Checked)
+			{
+				newValue = m_textConditionRadioRequired.Text;
+			}
 			if (oldValue != newValue)
 			{
 				field.ConditionRequired = newValue;
@@ -2071,6 +2079,7 @@ namespace Obbera.Modul.ReportDesign
 					field.Text = form.InternationalName;
 					field.LocalizedText = form.LocalizedName;
 					m_comboData.Text = field.LocalizedText;
+					m_buttonSave.Enabled = true;
 					m_designControl.Invalidate();
 				}
 			}
