@@ -142,7 +142,7 @@ namespace Obbera.Modul.ReportDesign
 
 					if (strName == FILENAME_LOGGER_335.ToUpperInvariant())
 					{
-						config.setValueLong("UserMeasPgm." + iID, s);
+						config.setValueLongMachine("UserMeasPgm." + iID, s);
 					}
 
                     if (strName == FILENAME_LOGGER_350_OLD.ToUpperInvariant())
