@@ -1045,7 +1045,7 @@ namespace Obbera.Modul.ReportDesign
 					handledCategory = ExtractCategories(m_dataFieldCategoriesAttestation,
 						m_fieldsReport.GetFieldName(i), ref category, ref subcategory);
                 }
-                else if(!handledCategory)
+                if(!handledCategory)
                 {
 					if (ct)
 						ExtractCategories(m_dataFieldCategoriesCT,
