@@ -108,6 +108,7 @@ namespace Obbera.Modul.Service
 			label.Text					= Localize.GetText(m_rm, "Label.Baudrate.Text");
 			label.Top					= 10;
 			label.Left					= 10 + maxWidth * ((dev_cnt - 1) / 8 + 1);
+			((Control)TabPage).Controls.Add(label);
 
 			m_comboBaudrate				= new TComboBox();
 			m_comboBaudrate.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -121,6 +122,7 @@ namespace Obbera.Modul.Service
 			m_comboBaudrate.Items.Add("115200");
 			m_comboBaudrate.Items.Add("921600");
 			m_comboBaudrate.SelectedIndexChanged += OnTextChanged;
+			((Control)TabPage).Controls.Add(m_comboBaudrate);
 
 			// Infobox
 			m_infoNextStart				= new TInfoBox();
