@@ -223,6 +223,7 @@ namespace Obbera.Modul.Obbera330.TabPages
         // mass memory error
         Error.showError( m_rm, 21027 );
         Connected = false;
+        m_bReadData = 0;
       }
 
       Cursor.Current = Cursors.Default;
@@ -593,6 +594,8 @@ namespace Obbera.Modul.Obbera330.TabPages
           }
           catch
           {
+            Error.showErrorText( m_rm, 21013, m_strVAG );
+            return false;
           }
 
           try
@@ -606,6 +609,8 @@ namespace Obbera.Modul.Obbera330.TabPages
           }
           catch
           {
+            Error.showErrorText( m_rm, 21013, m_strHu );
+            return false;
           }
           try
           {
@@ -618,6 +623,8 @@ namespace Obbera.Modul.Obbera330.TabPages
           }
           catch
           {
+            Error.showErrorText( m_rm, 21013, m_strVLmin );
+            return false;
           }
           try
           {
@@ -630,6 +637,8 @@ namespace Obbera.Modul.Obbera330.TabPages
           }
           catch
           {
+            Error.showErrorText( m_rm, 21013, m_strH2O );
+            return false;
           }
 
           m_fuelData[m_iActualFuel].fVAG = fVAG;
