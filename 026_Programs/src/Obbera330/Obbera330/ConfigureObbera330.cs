@@ -361,12 +361,14 @@ namespace Obbera.Modul.Obbera330
 
 		private void OnUSBArrived(object sender, EventArgs e)
 		{
+			if (m_device != null) { m_device.Dispose(); m_device = null; }
 			m_state = State.Off;
 			OnTimerTick(sender, e);
 		}
 
 		private void OnUSBRemoved(object sender, EventArgs e)
 		{
+			if (m_device != null) { m_device.Dispose(); m_device = null; }
             this.m_state = Modul.Obbera330.State.Off;
 			OnTimerTick(sender,e);
 		}
@@ -445,7 +447,8 @@ namespace Obbera.Modul.Obbera330
 							ClearData();
 							if (e.Message != NO_DEVICE_FOUND)
 							{
-								throw e;
+								m_state = Modul.Obbera330.State.InvalidState;
+								m_infoBox.Text = e.Message;
 							}
 						}
 						break;
