@@ -417,6 +417,8 @@ namespace Obbera.Modul.Obbera350.TabPages
     }
     private void OnUnitChanged(object sender, EventArgs e)
     {
+        if(m_selectedIndex < 0)
+            return;
         int channelindex = m_comboChannel.SelectedIndex;
         if(channelindex == 0)
         {
