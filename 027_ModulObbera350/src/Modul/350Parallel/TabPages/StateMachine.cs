@@ -116,11 +116,11 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel
                 m_device.StartOnline();
 
                 m_device.CanID = m_configObbera350Parallel.Messbox1.CanID; 
-                m_device.DilutionFactor = m_configObbera350Parallel.Dilution;
+                m_device.DilutionFactor = m_actualState.StatusBox1 == StatusBox.Measurement ? m_configObbera350Parallel.Dilution : 1;
                 m_device.StatusBox = m_actualState.StatusBox1;
 
                 m_device.CanID = m_configObbera350Parallel.Messbox2.CanID;
-                m_device.DilutionFactor = m_configObbera350Parallel.Dilution;
+                m_device.DilutionFactor = m_actualState.StatusBox2 == StatusBox.Measurement ? m_configObbera350Parallel.Dilution : 1;
                 m_device.StatusBox = m_actualState.StatusBox2;
             }
             else
