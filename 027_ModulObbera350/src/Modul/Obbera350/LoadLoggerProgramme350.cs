@@ -1269,6 +1269,12 @@ namespace Obbera.Modul.Obbera350
         /// <param name="e">Additional arguments.</param>
         private void OnActivate(object sender, System.EventArgs e)
         {
+            if (m_bInTimer)
+            {
+                // Something is still happening
+                return;
+            }
+
             // Set the active programme on the device
             for (int i = 0; i < m_dataListDevice.CheckedItems.Count; i++)
             {
@@ -1282,6 +1288,9 @@ namespace Obbera.Modul.Obbera350
                 m_device.CanID = iCANID;
                 m_device.ActiveProgram = iProgramNumber - 1;
             }
+
+            // Inhibit device usage until the threaded read is done
+            m_bInTimer = true;
 
             m_dataListDevice.Items.Clear();
 
