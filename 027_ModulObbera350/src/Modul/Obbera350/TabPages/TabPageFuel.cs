@@ -351,7 +351,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 				return false;
 			if (m_fuelData != null)
 			{
-				string strActiveName = m_comboActualFuel.SelectedItem.ToString();
+				string strActiveName = m_comboActualFuel.SelectedItem == null ? null : m_comboActualFuel.SelectedItem.ToString();
 
 				bool bActive;
 				for (int i = 0; i < m_fuelData.Length; i++)
