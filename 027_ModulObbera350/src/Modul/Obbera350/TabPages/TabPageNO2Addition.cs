@@ -121,6 +121,7 @@ namespace Obbera.Modul.Obbera350.TabPages
                 m_entryMask.Fill(fieldsShow);
 
 				Sensor350[] aSensors = m_device.GetSensorData();
+				m_entryMask.Enabled = true;
 				
                 
                 for (int i = 0; i < aSensors.Length; i++)
@@ -136,6 +137,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			}
 			catch
 			{
+				m_bDirty = false;
 				m_entryMask.Clear();
 				m_infoBox.Show();
 			}
