@@ -394,6 +394,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			}
 			catch
 			{
+				m_bDirty = false;
 				m_infoBox.Show();
 			}
 		}
@@ -499,6 +500,8 @@ namespace Obbera.Modul.Obbera350.TabPages
 				if (m_comboCanID [i].Equals (sender))
 				{
 					int selectedDevice = m_comboCanID [i].SelectedIndex;
+					if (selectedDevice < 0)
+						break;
 					SourceDevice sourceDevice = (SourceDevice) m_sourceDevices [selectedDevice];
 
 					// Solle kein Quelldevice vorgegeben werden ...
