@@ -354,7 +354,8 @@ namespace Obbera.Modul.Obbera350.TabPages
             // Hw-Id schreiben für CANcase
             if (connection.Type == Obbera350ConnectionType.PCMCIA
                 || connection.Type == Obbera350ConnectionType.USBCANcaseXL
-                || connection.Type == Obbera350ConnectionType.USBVN1610)
+                || connection.Type == Obbera350ConnectionType.USBVN1610
+                || connection.Type == Obbera350ConnectionType.PCMCIAVN1610)
             {
                 string szPath = "SOFTWARE\\Obbera\\comsoft\\tccan";
                 int hwType = -1;
@@ -363,7 +364,7 @@ namespace Obbera.Modul.Obbera350.TabPages
                 if (connection.Type == Obbera350ConnectionType.PCMCIA)
                     oldHwType = 0x0c;
                 // Vector USB/PCMCIA
-                if (connection.Type == Obbera350ConnectionType.USBVN1610 )
+                if (connection.Type == Obbera350ConnectionType.USBVN1610 || connection.Type == Obbera350ConnectionType.PCMCIAVN1610)
                     oldHwType = 0x37;
 
                 try
