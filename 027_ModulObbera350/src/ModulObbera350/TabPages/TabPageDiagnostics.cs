@@ -124,6 +124,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			if (    (!m_bConnected)
 				 || (m_messbox == null))
 			{
+				m_infoBox.Text = Localize.GetText(m_rm, "Infobox.NoErrors.Text");
 				m_infoBox.Show();
 				m_dataList.Hide();
 				return;
@@ -159,8 +160,9 @@ namespace Obbera.Modul.Obbera350.TabPages
 				m_dataList.Show();
 
 			}
-			catch
+			catch (Exception ex)
 			{
+				m_infoBox.Text = ex.Message;
 				m_infoBox.Show();
 				m_dataList.Hide();
 			}
