@@ -668,7 +668,18 @@ namespace Obbera.Modul.Obbera350.TabPages
 			fTop = printer.GetYPos() + 20;
 
 
-			report.Publish(dlg.FileName, Infragistics.Documents.Reports.Report.FileFormat.PDF);
+			try
+			{
+				report.Publish(dlg.FileName, Infragistics.Documents.Reports.Report.FileFormat.PDF);
+			}
+			catch(System.IO.IOException ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
+			catch(UnauthorizedAccessException ex)
+			{
+				MessageBox.Show(ex.Message);
+			}
 		}
 
 		private void AddText(Infragistics.Documents.Reports.Report.Section.ISectionPage page, string strText, float fX, float fY, float fWidth)
