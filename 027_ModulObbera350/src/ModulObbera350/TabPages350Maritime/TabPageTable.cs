@@ -213,7 +213,10 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
     public override void SetConnection(bool bConnected)
     {
       if( m_bStarted && ( !bConnected ) )
+      {
+        m_iState = -1;
         StopMeasurement();
+      }
 
       base.SetConnection( bConnected );
 
@@ -535,10 +538,10 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
 
                   if( iColumn <= m_channels.Length - iDecice)
                     iIdent = (int)m_channels[iColumn-1].Ident;
-                  else if( iColumn > m_channels.Length - iDecice && iColumn <= m_channels.Length + m_strModbusValues.Length - iDecice)
+                  else if( iColumn > m_channels.Length - iDecice && iColumn <= m_channels.Length + m_iModbusChannels - iDecice)
                     iIdent = 1000 + (iColumn - m_channels.Length);
                   else
-                    iIdent = 2000 + (iColumn - m_channels.Length - iDecice + iDecice - m_strModbusValues.Length);
+                    iIdent = 2000 + (iColumn - m_channels.Length - iDecice + iDecice - m_iModbusChannels);
                   actualValues.Add( new ActualValue( (string) dataRow[iColumn], m_dataTableMeasureData.Columns[iColumn].ColumnName, iIdent ) );
                 }
             }
@@ -684,7 +687,16 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
         m_dateStart.Month.ToString().PadLeft(2,'0') + m_dateStart.Day.ToString().PadLeft(2,'0') + "_" +
         m_dateStart.Hour.ToString().PadLeft(2,'0') + m_dateStart.Minute.ToString().PadLeft(2,'0') + ".xls");
 
-      SaveDataExcel( strFilename );
+      try
+        {
+          SaveDataExcel( strFilename );
+        }
+      catch
+        {
+          // Keep rows in table if saving failed
+          if( bClearTable )
+            return;
+        }
 
       if( bClearTable )
         {
@@ -839,6 +851,7 @@ namespace Obbera.Modul.Obbera350.TabPages350Maritime
         }
       catch
         {
+          throw;
         }
     }
 
