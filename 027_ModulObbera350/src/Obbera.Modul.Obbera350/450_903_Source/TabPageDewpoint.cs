@@ -264,6 +264,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			}
 			catch
 			{
+				m_bDirty = false;
 				m_labelTemperature.Hide();
 				m_labelHumidity.Hide();
 				m_labelDewpoint.Hide();
