@@ -478,6 +478,13 @@ namespace Obbera.Modul.Obbera350.TabPages350Parallel    {
 			}
 			else    {
 				Error.showError(m_rm, 22020);
+				try    {
+					m_device.CanID = m_configObbera350Parallel.Messbox1.CanID;
+					m_device.PumpOn(false);
+					m_device.DilutionFactor = 1;
+				}
+				catch    {
+				}
 				m_buttonStart.Enabled = true;
 				return;    
 
