@@ -244,7 +244,8 @@ namespace Obbera.Modul.Obbera350
       {
         if (m_buttonStart.SharedProps.Enabled)
         {
-          System.IO.File.Delete(startFile);
+          try { System.IO.File.Delete(startFile); }
+          catch { return; } // Datei noch gesperrt: beim nächsten Tick erneut versuchen
           OnStartClicked(this, EventArgs.Empty);
         }
         if (m_buttonStop.SharedProps.Enabled) // Wenn Datei mit "start" vorhanden aber trotzdem auf "Stop" steht: Datei löschen
@@ -258,7 +259,8 @@ namespace Obbera.Modul.Obbera350
       {
         if (m_buttonStop.SharedProps.Enabled)
         {
-          System.IO.File.Delete(stopFile);
+          try { System.IO.File.Delete(stopFile); }
+          catch { return; } // Datei noch gesperrt: beim nächsten Tick erneut versuchen
           OnStopClicked(this, EventArgs.Empty);
         }
         if (m_buttonStart.SharedProps.Enabled) // Wenn Datei mit "stop" vorhanden aber trotzdem auf "Start" steht: Datei löschen
