@@ -798,13 +798,13 @@ namespace Obbera.Modul.Obbera350.TabPages
 
           if (m_sensors[i].CellType == CellTypes.CELL_SO2_MARITIEM && m_messbox.DeviceType == DeviceType.OBBERA_350_MS)
           {
-            if (fDilution == 5)
+            if (fDilution == 5 && fSoll >= 0)
             {
               m_device.PutCalFact(m_sensors[i].Number, m_sensors[i].CellType, fSoll, fIst, 5);
               m_comboDilution.Text = "1";
               bSO2MaritimeInfoTimeAusgegeben = true;
             }
-            if (fDilution == 1)
+            if (fDilution == 1 && fSoll >= 0)
             {
               m_device.PutCalFact(m_sensors[i].Number, m_sensors[i].CellType, fSoll, fIst,1);
             }
