@@ -197,6 +197,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			{
 				// clear mask
 				m_entryMask.Clear();
+				m_bDirty = false;
 				// show the infobox
 				m_infoBox.Show();
 
