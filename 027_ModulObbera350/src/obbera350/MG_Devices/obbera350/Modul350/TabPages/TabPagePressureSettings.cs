@@ -328,7 +328,9 @@ namespace Obbera.Modul.Obbera350.TabPages
 				m_fDiffPressure = rga.PressureDiff;
 				m_fAbsolutePressure = rga.PressureAbs;
 
+				m_bTextChanging = true;
 				SetData();
+				m_bTextChanging = false;
 
 				m_bDirty = false;
 
@@ -352,6 +354,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			}
 			catch
 			{
+				m_bTextChanging = false;
 				m_labelSeaLevel.Hide();
 				m_labelElevationPressure.Hide();
 				m_labelBarometer.Hide();
