@@ -713,8 +713,11 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
                 Device.CanID = Messbox.CanID;
                 Device.ProgAction = ProgAction350.INTERRUPT_MESSBOX;
             }
-            catch
+            catch (Exception exc)
             {
+                m_bStopPressed = false;
+                m_buttonStop.Enabled = true;
+                MessageBox.Show(exc.Message);
             }
             FillList();
         }
