@@ -189,7 +189,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
 
             this.m_upDownCutOffLevel.ValueChanged += new EventHandler(this.OnCutOffValueChanged);
 
-            m_upDownCutOffLevel.KeyPress += new KeyPressEventHandler(CutOffValueChanged);
+            m_upDownCutOffLevel.KeyPress += new KeyPressEventHandler(this.OnCutOffValueChanged);
 
             this.m_upDownCutOffLevel.Hide();
 
