@@ -142,6 +142,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
         }
       }
       m_entryPrint.Fill(flPrint);
+      m_entryPrint.TextChanged -= new EventHandler(OnTextChanged);
       m_entryPrint.TextChanged += new EventHandler(OnTextChanged);
       m_buttonOwner.Enabled = true;
       // Set Focus explizit to entrymask, otherwise Buttonfocus
