@@ -548,6 +548,7 @@ namespace Obbera.Modul.Obbera350_2010
 			if ((m_dataListDevice.SelectedIndices.Count == 0) || (m_dataListPC.SelectedIndices.Count == 0))
 				return;
 
+            m_device.CanID = int.Parse(m_dataDevice.Tables["Read"].Rows[m_dataListDevice.SelectedIndices[0]]["CanID"].ToString());
             if ((m_device.DeviceType == Messbox.Type.T350) && (m_device.StatusBox != StatusBox.SC) && 
                 (!Obbera.UI.Errors.Error.showQuestion(m_rm, 28004)))
 				return;
