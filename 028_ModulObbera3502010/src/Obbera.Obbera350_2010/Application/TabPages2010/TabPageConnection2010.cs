@@ -206,7 +206,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
             if (m_radioCANCaseXLFast.Checked == true)
                 connection.Type = Obbera350ConnectionType.CANCaseXLFast;
             if (m_radioCANVN1610Slow.Checked == true)
-                connection.Type = Obbera350ConnectionType.CANVN1610;
+                connection.Type = (new Config(m_database).Connection350_2010.Type == Obbera350ConnectionType.CAN2GVN1640) ? Obbera350ConnectionType.CAN2GVN1640 : Obbera350ConnectionType.CANVN1610;
             connection.Port = 0;
 
             if (connection.Type == Obbera350ConnectionType.CANCaseXLSlow ||
