@@ -161,7 +161,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
                         }
                         else
                         {
-                            dtRow["ErrorText"] = errorState[n].Text.Replace("\\-", string.Empty);
+                            dtRow["ErrorText"] = (errorState[n].Text ?? string.Empty).Replace("\\-", string.Empty);
                         }
 						dtTable.Rows.Add(dtRow);
 					}
