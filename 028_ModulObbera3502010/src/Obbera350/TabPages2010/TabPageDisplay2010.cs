@@ -430,6 +430,11 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
 
 		private void OnUnitChanged(object sender, EventArgs e)
 		{
+			if (m_selectedIndex < 0)
+			{
+				return;
+			}
+
 			int selectedComboChannel = m_comboChannel.SelectedIndex;
 
 			if(selectedComboChannel == 0)
