@@ -173,9 +173,10 @@ namespace Obbera.Modul.Obbera350_2010
             // (CanID in der Anzeige ist NICHT die Stufe 2)
             int canid = m_device.CanID;
             m_device.CanID = this.CanIdBefore;
+            bool bOnlyOverAll = m_device.Dilution.OnlyHasDilutionOverAll;
             m_device.CanID = canid;
 
-            if (m_device.Dilution.OnlyHasDilutionOverAll)
+            if (bOnlyOverAll)
             {
                 if (!Error.showQuestionText(m_rm, 28127,
                     Localize.GetText(m_rm, "Error.28127_2").Trim()))
