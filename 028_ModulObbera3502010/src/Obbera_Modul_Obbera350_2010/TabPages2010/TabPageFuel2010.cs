@@ -505,14 +505,12 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
         {
           m_fuelData[m_iActualFuel].Name = name;
           m_listView.Items[m_iActualFuel].Text = name;
+          m_comboActualFuel.Items[m_iActualFuel] = name;
         }
 
         // check values
         float CO2max = (float)System.Convert.ToSingle(fieldList.GetField("CO2max"));
         float O2Ref = (float)System.Convert.ToSingle(fieldList.GetField("O2Ref"));
-
-        // set O2.Ref in US
-        SetO2RefForUSA(O2Ref);
 
         if ((CO2max < fMinCO2max) || (CO2max > fMaxCO2max))
         {
@@ -525,6 +523,9 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
           Error.showErrorText(m_rm, 28035, Localize.GetText(m_rm, "Label.O2Base.Text"));
           return false;
         }
+
+        // set O2.Ref in US
+        SetO2RefForUSA(O2Ref);
 
         if (m_fuelData[m_iActualFuel].UserFuel)
         {
