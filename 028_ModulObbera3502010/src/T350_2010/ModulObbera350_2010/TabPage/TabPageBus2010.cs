@@ -225,7 +225,8 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
             {
                 if (dataList.Items[i].SubItems[0].Text == CanID.ToString())
                 {
-                    dataList.Items[i].SubItems[3].Text = Name;
+                    if (dataList.Items[i].SubItems.Count > 3)
+                        dataList.Items[i].SubItems[3].Text = Name;
                     return;
                 }
             }
