@@ -66,7 +66,7 @@ namespace Obbera.Modul.Instrument
 			bool valid = true;
 			try
 			{
-			    Obbera350Connection conn = Config.Connection350;
+			    Obbera350Connection conn = Config.Connection350_2010;
                 if (conn.Type == Obbera350ConnectionType.Fake350)
                     valid = false;
                 if (conn.Type == Obbera350ConnectionType.FakeCAN)
