@@ -593,7 +593,9 @@ namespace DalmeRex
 			command.CommandText = strSQL;
 			try 
 			{   
-				date = (DateTime)command.ExecuteScalar();
+				object value = command.ExecuteScalar();
+				if( value is DateTime )
+					date = (DateTime)value;
 			}
 			catch(DbException e)
 			{
