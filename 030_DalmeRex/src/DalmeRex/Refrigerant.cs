@@ -37,12 +37,13 @@ namespace DalmeRex
 				IDataReader reader = command.ExecuteReader();
 
 				if (reader.Read())
-					strID = reader.GetString( 0 );
+					strID = Convert.ToString( reader.GetValue( 0 ) );
 
 				reader.Close();
 			}
-			catch
+			catch(DbException e)
 			{
+				m_database.ShowDBError( e );
 			}
 
 			try 
