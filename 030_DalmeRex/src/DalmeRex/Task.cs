@@ -279,7 +279,7 @@ namespace DalmeRex
 			TimeSpan tsEndDay           = dateEnd.Date - DateTime.Today.Date;
 			
 			string strSQLCount =
-				"SELECT COUNT(*) FROM Task WHERE "
+				"SELECT COUNT(*) FROM Task, System, Customer WHERE "
 				+"( Task.Employee1 = @Employee1 OR "
 				+      "Task.Employee2 = @Employee2 OR "
 				+      "Task.Employee3 = @Employee3 OR "
@@ -287,7 +287,9 @@ namespace DalmeRex
 				+"AND DATEDIFF( 'd', Date(), Task.EndTime ) >= "
 				+      tsStartDay.Days.ToString() + " AND "
 				+      "DATEDIFF( 'd', Date(), Task.StartTime ) <= "
-				+      tsEndDay.Days.ToString();
+				+      tsEndDay.Days.ToString()
+				+" AND Task.SystemID = System.SystemID"
+				+" AND System.CustomerID = Customer.CustomerID";
 			int iNoRecords = 0;
 			// get the number of records
 			try {
