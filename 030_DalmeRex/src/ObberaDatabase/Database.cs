@@ -42,11 +42,12 @@ namespace DalmeRex
 			if (m_connection != null)
 				return DatabaseError.AlreadyConnected;
 			m_strDirectory = System.IO.Directory.Exists(strPath) || Path.GetExtension(strPath).Length == 0 ? strPath : Path.GetDirectoryName(strPath);
+			bool bNew = false;
 			try
 			{
 				System.IO.Directory.CreateDirectory(m_strDirectory);
 				string strFile = Path.Combine(m_strDirectory, FileName);
-				bool bNew = !File.Exists(strFile);
+				bNew = !File.Exists(strFile);
 				m_connection = new FileConnection(Path.GetFullPath(strFile));
 				m_connection.Open();
 				m_type = DatabaseType.JET;
@@ -66,7 +67,14 @@ namespace DalmeRex
 			catch (Exception e)
 			{
 				OnLogMessage(this, new LogEventArgs(LogType.Error, 9000, e.Message));
+				if (m_connection != null)
+					m_connection.Close();
 				m_connection = null;
+				if (bNew)
+				{
+					try { File.Delete(Path.Combine(m_strDirectory, FileName)); }
+					catch (Exception) { }
+				}
 				return DatabaseError.CannotOpen;
 			}
 			return DatabaseError.NoError;
