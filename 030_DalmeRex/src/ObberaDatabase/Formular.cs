@@ -45,6 +45,8 @@ namespace DalmeRex
         public string Create(string strTemplate, string strName, DateTime date)
         {
             string strFormularID = GetNextFormularID();
+            if (strFormularID == null)
+                return null;
 
             FieldList fieldsData = new FieldList();
             WriteData(strFormularID, fieldsData);
@@ -92,8 +94,10 @@ namespace DalmeRex
                 }
                 reader.Close();
             }
-            catch
+            catch (DbException e)
             {
+                m_database.ShowDBError(e);
+                return null;
             }
 
             try
