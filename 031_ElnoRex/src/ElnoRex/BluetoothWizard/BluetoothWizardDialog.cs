@@ -160,6 +160,11 @@ namespace ElnoRex
                 MessageBox.Show(this, SydaTia.Localize.GetText(m_rm, "Info.ConnectFailed.Text") + " (" + wclErrors.wclGetErrorMessage(result) + ")", Text);
                 return;
             }
+            if (services.Count == 0)
+            {
+                MessageBox.Show(this, SydaTia.Localize.GetText(m_rm, "Info.ConnectFailed.Text"), Text);
+                return;
+            }
             DialogResult = DialogResult.OK;
             Close();
         }
