@@ -34,7 +34,7 @@ namespace ElnoRex
             }
             fields.RemoveField("Protocol");
 
-            Workbook workbook = new Workbook();
+            Workbook workbook = new Workbook(strFile.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? WorkbookFormat.Excel2007 : WorkbookFormat.Excel97To2003);
             Worksheet header = workbook.Worksheets.Add("Measurement");
             header.Columns[0].CellFormat.Font.Bold = ExcelDefaultableBoolean.True;
             int iRow = 0;
