@@ -457,7 +457,7 @@ namespace ElnoRex
 				  }
 				  byte[] bytesToSend2 = new byte[]
 				  {
-					  18,
+					  this.m_byID,
 					  128,
 					  15
 				  };
@@ -735,7 +735,7 @@ namespace ElnoRex
       }
       else
       {
-        if (this.m_bUseBlocks && !this.CheckTSERINFO(receiveBuffer))
+        if ((this.m_bUseBlocks && !this.CheckTSERINFO(receiveBuffer)) || receiveBuffer == null || receiveBuffer.Length < 4)
         {
           return null;
         }
