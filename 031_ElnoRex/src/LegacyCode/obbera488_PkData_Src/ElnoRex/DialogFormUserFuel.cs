@@ -785,7 +785,7 @@ namespace ElnoRex
             {
               try
               {
-                f = System.Convert.ToSingle(this.m_textPercents[j].Text);
+                f += System.Convert.ToSingle(this.m_textPercents[j].Text);
               }
               catch
               {
