@@ -1043,11 +1043,13 @@ namespace BrateVan
 			m_iOffsetY = m_vscrollBar.Value;
 
 			ResizeHandler();
+
+			base.OnResize(e);
 		}
 		/////////////////////////////////////////////////////////
 		protected override void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Delete && m_bEditEnabled)
+			if (e.KeyCode == Keys.Delete && m_bEditEnabled && ActualField != null)
 			{
 				OnFieldDeleted(ActualField);
 				e.Handled = true;
