@@ -109,7 +109,7 @@ namespace BrateVan {
 		private const int VK_TAB = 0x9;
 
 		[DllImport("User32", CharSet=System.Runtime.InteropServices.CharSet.Ansi, SetLastError=true, ExactSpelling=true)]
-		private static extern int GetKeyState(long nVirtKey);
+		private static extern short GetKeyState(int nVirtKey);
 		private const int VK_SHIFT = 0x10;
 
 		public event TChartEventHandler ChartNeeded;
