@@ -202,6 +202,8 @@ namespace BrateVan.Printing
 			{
 				m_iActualRow = 0;
 				m_iLastRow = m_dataTable.Rows.Count;
+				if ((m_bPrintHeader == true)&&(m_iTableType >= 1)&&(m_iTableType <= 6))
+					m_iLastRow--;
 				if (m_iRanges != null)
 				{
 					switch (m_iTableRange)
@@ -581,7 +583,7 @@ namespace BrateVan.Printing
 					}
 				}
 				else
-					strText = m_strSummary[iCol];
+					strText = m_strSummary[m_iFirstColumn+iCol];
 				g.DrawString(strText, m_font, Brushes.Black, rectText, stringFormatInt);
 				fXPosInt += m_fWidths[m_iFirstColumn+iCol];
 			}
@@ -700,6 +702,8 @@ namespace BrateVan.Printing
 
 			m_iActualRow = 0;
 			m_iLastRow = m_dataTable.Rows.Count;
+			if ((m_bPrintHeader == true)&&(m_iTableType >= 1)&&(m_iTableType <= 6))
+				m_iLastRow--;
 			if ( m_iRanges != null ) 
 			{
 				switch ( m_iTableRange ) 
@@ -1036,7 +1040,7 @@ namespace BrateVan.Printing
 					}
 				}
 				else
-					strText = m_strSummary[iCol];
+					strText = m_strSummary[m_iFirstColumn+iCol];
 				IText	textInt;
 						textInt = pdfPage.AddText(fXPosInt, m_yPos+m_fLineWidth);
 						textInt.Width = new FixedWidth(m_fWidths[m_iFirstColumn+iCol]);
