@@ -123,7 +123,7 @@ namespace BrateVan
 							{
 								ICanvas canvas = page.AddCanvas( ReportUnits( reportField.Rectangle.Left ), ReportUnits( reportField.Rectangle.Top ) );
 								canvas.Width = new FixedWidth( ReportUnits( reportField.Rectangle.Width ) );
-                                canvas.Height = new FixedHeight(ReportUnits(120));
+                                canvas.Height = new FixedHeight( ReportUnits( reportField.Rectangle.Height ) );
 								canvas.Background = new Background( new Color( reportField.BackColor ) );
 							}
                             
