@@ -216,7 +216,8 @@ namespace Obbera.UI.Controls
             check.AutoSize = false;
             AddField(name, check, WidthColumn1, width, TEntryMaskFilter.None, false);
             if (dependentFields != null)
-                check.CheckedChanged += delegate
+            {
+                EventHandler apply = delegate
                 {
                     foreach (string dependent in dependentFields)
                     {
@@ -224,6 +225,10 @@ namespace Obbera.UI.Controls
                         if (control != null) control.Enabled = check.Checked != disableWhenChecked;
                     }
                 };
+                check.CheckedChanged += apply;
+                Load += apply;
+                apply(check, EventArgs.Empty);
+            }
             NextLine(check);
         }
 
@@ -245,7 +250,7 @@ namespace Obbera.UI.Controls
             numeric.Maximum = maximum;
             numeric.ReadOnly = readOnly;
             numeric.Enabled = !readOnly;
-            AddField(name, numeric, WidthColumn1, width, TEntryMaskFilter.Integer, false);
+            AddField(name, numeric, WidthColumn1, width, minimum < 0 ? TEntryMaskFilter.SignedInteger : TEntryMaskFilter.Integer, false);
             return numeric;
         }
 
