@@ -148,6 +148,21 @@ namespace Tests
         }
     
         [Test]
+        public void AStaleSyncLockLeavesTheSyncButtonOn()
+        {
+            DeviceValue(@"Program Files\easyheat.mobile\obbera.sdf", "");
+            DeviceValue(@"Program Files\easyheat.mobile\syncing.lck", "");
+            File.SetLastWriteTime(Path.Combine(m_device, "Program Files", "easyheat.mobile", "syncing.lck"), DateTime.Now.AddHours(-1));
+            using (MainForm form = Quiet.MainForm(NewDatabase(true), ProgramType.ObberaComSoft))
+            using (AnswerDialogs())
+            {
+                form.Show();
+                Assert.That(form.ActivateModul(11000), Is.True);
+                Assert.That(Controls(form.ModulPanel).OfType<Button>().First(b => b.Text == "Sync").Enabled, Is.True, "lock left an hour ago");
+            }
+        }
+
+        [Test]
         public void InstallRunsTheInstallerForEachMissingComponent()
         {
             // the setup that ships beside the program (stand-in easyheat.mobile) and ActiveSync's application manager
