@@ -44,6 +44,13 @@ namespace Tests
         }
 
         [Test]
+        public void UnknownInsulationStandardGivesNoOversizingPoints()
+        {
+            FieldList fields = Score("de-DE", "Nennwärmeleistung", "20", "Nutzflaeche", "150");
+            Assert.That(fields.GetField("Heizungscheck.Kesselueberdimensionierung"), Is.EqualTo("0"));
+        }
+
+        [Test]
         public void OtherLanguagesGetNoScores()
         {
             FieldList fields = Score("en-US", "Abgasverlust", "14");
