@@ -63,6 +63,27 @@ namespace Tests
             }
         }
 
+        [Test]
+        public void Obbera350_2010_RefusesToOverwriteTheActiveProgramme()
+        {
+            using (Obbera350_2010 device = (Obbera350_2010)Create2010("350_2010"))
+            {
+                device.Connect();
+                LoggerProgramme2010 programme = new LoggerProgramme2010(string.Empty) { strName = "Burner test" };
+                device.SetLoggerPgm(0, programme);
+                device.ActivePrograme = 0;
+                try
+                {
+                    var error = Assert.Throws<DeviceException>(() => device.SetLoggerPgm(0, programme));
+                    Assert.That(error.DeviceError, Is.EqualTo(DeviceError.ERROR_HARDWARE));
+                }
+                finally
+                {
+                    device.ActivePrograme = Constants350.INACTIVE_MEASPROG_ID;
+                }
+            }
+        }
+
         [TestCase(DeviceType.Obbera324, 99u, ExpectedResult = "", Description = "unit 99: none")]
         [TestCase(DeviceType.Obbera330, 9999u, ExpectedResult = "Unit_9999", Description = "unknown id")]
         public string IdToString_UnitLookup(DeviceType deviceType, uint uID)
