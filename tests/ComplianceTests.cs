@@ -98,6 +98,18 @@ namespace Tests
         }
 
         [Test]
+        public void PreCalibrationGuideGoesBackFromTheGasTabToTheSettings()
+        {
+            new Config(_database).setValue("ComplianceTestingShowMeasurementGuide", "True");
+            Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.PreCalibration), Is.True);
+            Application.DoEvents();
+            var tabs = Find<Infragistics.Win.UltraWinTabControl.UltraTabControl>(_form.ModulPanel, t => true);
+            tabs.SelectedTab = tabs.Tabs[2];
+            Find<Button>(_form.ModulPanel, b => b.Text == "Previous").PerformClick();
+            Assert.That(tabs.SelectedTab, Is.SameAs(tabs.Tabs[1]), "the gas tab's previous step is the settings tab");
+        }
+
+        [Test]
         public void StabilityTestCannotStartWithoutGas()
         {
             Assert.That(_form.ActivateModul((int)Obbera.Modul.ModulIndex.Stability), Is.True);
