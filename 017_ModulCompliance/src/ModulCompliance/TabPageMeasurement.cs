@@ -1523,6 +1523,8 @@ class TabPageMeasurement : UltraTab {
             else {
                 _textNODevAbs.Text      = "-";
                 _textNODevRel.Text      = "-";
+                _textNODevRel.BackColor = _textNOMean.BackColor;
+                _measureData.DecisionNO = "-";
             }
 
             _measureData.MeanNO     = _textNOMean.Text;
@@ -1570,6 +1572,8 @@ class TabPageMeasurement : UltraTab {
             else {
                 _textNO2DevAbs.Text     = "-";
                 _textNO2DevRel.Text     = "-";
+                _textNO2DevRel.BackColor = _textNO2Mean.BackColor;
+                _measureData.DecisionNO2 = "-";
             }
 
             _measureData.MeanNO2    = _textNO2Mean.Text;
