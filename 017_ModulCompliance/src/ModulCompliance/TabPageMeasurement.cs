@@ -292,11 +292,11 @@ class TabPageMeasurement : UltraTab {
 
         Config cfg             = new Config(_database);
         string strCellTemp     = cfg.getValue(CellTempConfig, CellTempFromAnalyzer.ToString());
-        int    iCellTemp       = CellTempFromAnalyzer;
-        if (int.TryParse(strCellTemp, out iCellTemp) && iCellTemp != CellTempFromAnalyzer) {
+        float  fCellTemp       = CellTempFromAnalyzer;
+        if (float.TryParse(strCellTemp, out fCellTemp) && fCellTemp != CellTempFromAnalyzer) {
             _radioCellTempInstrument.Checked    = false;
             _radioCellTempManual.Checked        = true;
-            _textCellTemp.Text                  = iCellTemp.ToString();
+            _textCellTemp.Text                  = fCellTemp.ToString();
         }
         else {
             SetRadioCellTempInstrumentChecked();
