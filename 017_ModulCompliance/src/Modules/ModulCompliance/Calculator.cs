@@ -462,7 +462,7 @@ namespace Obbera.Modul.Compliance
 
             #region Nitrogen oxide
 
-            if (C_A_NO != null && C_P0_NO != null && C_S_NO != null && C_PS_NO != null)
+            if (C_A_NO != null && C_P0_NO != null && C_S_NO != null && C_PS_NO != null && C_PS_NO != C_P0_NO)
             {
                 try
                 {
@@ -473,7 +473,7 @@ namespace Obbera.Modul.Compliance
                 }
             }
 
-            if (C_A_NO2 != null && C_P0_NO2 != null && C_S_NO2 != null && C_PS_NO2 != null)
+            if (C_A_NO2 != null && C_P0_NO2 != null && C_S_NO2 != null && C_PS_NO2 != null && C_PS_NO2 != C_P0_NO2)
             {
                 try
                 {
