@@ -394,7 +394,7 @@ namespace Obbera.Modul.Compliance
          }
          else if( _tabControl.ActiveTab == _tabGas )
          {
-            _tabControl.PerformAction(UltraTabControlAction.SelectNextVisibleTab);
+            _tabControl.PerformAction(UltraTabControlAction.SelectPreviousVisibleTab);
          }
          else
          {
