@@ -333,7 +333,7 @@ namespace Tests
             calculator.DoCalculations();
             Assert.That(calculator.C_GAS_O2_String, Is.EqualTo("3.0"));
             Assert.That(calculator.C_GAS_CO_String, Is.EqualTo("100"));
-            Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("8.5"), "100 ppm x 7.27e-6 x 10000 x 20.9 / (20.9 - 3)");
+            Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("0.1"), "100 ppm x 7.27e-8 x 10000 x 20.9 / (20.9 - 3)");
             calculator = new Calculator { C_A_O2 = 21f, C_A_CO = 100f, F = 10000f, EquipmentType = ElnoRex.EquipmentType.emission350 };
             calculator.DoCalculations();
             Assert.That(calculator.CO_LB_MMBTU_String, Is.EqualTo("-"), "no conversion at 20.9 % O2 or more");
