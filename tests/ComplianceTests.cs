@@ -353,5 +353,18 @@ namespace Tests
             info.AddValue(true, -400f, 2);
             Assert.That(info.RelativeSingleValueDeviation(), Is.Null, "above 100 % is not reported");
         }
+
+        // a protocol stored with fewer channels (here phase and O2) leaves the other cells empty
+        [Test]
+        public void MeasureDataWithFewerChannelsIsWrittenAgain()
+        {
+            MeasureData data = new MeasureData();
+            data.FromXml("<MeasProtocol><StartTime>01/02/2026 10:00:00</StartTime><ChannelInfo1><Unit>Phase</Unit></ChannelInfo1><ChannelInfo2><Unit>%</Unit><Name>O2</Name></ChannelInfo2>"
+                + "<M1><Time>01/02/2026 10:01:00</Time><Ch1>Test</Ch1><Ch2>3.5</Ch2></M1></MeasProtocol>");
+            MeasureData again = new MeasureData();
+            again.FromXml(data.ToXml());
+            Assert.That(again.Data.Rows.Count, Is.EqualTo(1));
+            Assert.That(again.Data.Rows[0][2], Is.EqualTo(data.Data.Rows[0][2]));
+        }
     }
 }
