@@ -366,5 +366,16 @@ namespace Tests
             Assert.That(again.Data.Rows.Count, Is.EqualTo(1));
             Assert.That(again.Data.Rows[0][2], Is.EqualTo(data.Data.Rows[0][2]));
         }
+
+        [Test]
+        public void CalibrationLimitKeepsItsValueOnInvalidInput()
+        {
+            _form.ActivateModul((int)Obbera.Modul.ModulIndex.Linearity);
+            object page = Private(_form.ActiveModul, "_tabSettings");
+            ((TextBox)((System.Collections.IDictionary)Private(page, "_textBoxs"))["Label.MaxCoSpan.Text"]).Text = "";
+            CalibrationSettings settings = (CalibrationSettings)Private(page, "_calibrationSettings");
+            Assert.That(settings.RelMaxCoSpanAttribute.Value, Is.EqualTo(2.5f), "an empty box keeps the limit");
+            Assert.That(settings.AbsMaxO2Attribute.HasValue, Is.False, "a limit without a box stays unset");
+        }
     }
 }
