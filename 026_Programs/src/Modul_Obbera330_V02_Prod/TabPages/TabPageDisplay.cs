@@ -513,6 +513,9 @@ namespace Obbera.Modul.Obbera330.TabPages
 
 		private void OnUnitChanged(object sender, EventArgs e)
 		{
+			if (m_selectedIndex < 0)
+				return;
+
 			int intIndex = m_comboChannel.SelectedIndex;
 
 			if (intIndex == 0)
