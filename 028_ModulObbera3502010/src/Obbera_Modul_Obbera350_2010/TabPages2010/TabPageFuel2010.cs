@@ -283,7 +283,7 @@ namespace Obbera.Modul.Obbera350_2010.TabPages2010
         {
           try
           {
-            string fuelName = m_comboActualFuel.SelectedItem.ToString();
+            string fuelName = m_comboActualFuel.SelectedItem == null ? null : m_comboActualFuel.SelectedItem.ToString();
 
             for (int i = 0; i < m_fuelData.Length; i++)
             {
