@@ -302,5 +302,47 @@ namespace Tests
             Assert.AreEqual("120", fields.GetField("AnzahlMesswerte"));
             StringAssert.StartsWith("1", fields.GetField("MittlererVolumenStrom"));   // 1.50 in the current culture
         }
+
+        [Test]
+        public void ShortAnalysisOfASummerDayMeasurementMakesItTheSummerType()
+        {
+            m_form.Dispose();
+            DateTime start = new DateTime(2024, 7, 9);
+            XmlProtocol protocol = new XmlProtocol("obbera 175", start, start.AddMinutes(120), null);
+            protocol.AddChannel("Flow", "m3/h", -1);
+            for (int i = 0; i < 120; i++)
+                protocol.AddValues(start.AddMinutes(i), new[] { 1f });
+            FieldList fields = new FieldList();
+            fields.AddField("MeasurementID", "3");
+            fields.AddField("SystemID", "1");
+            fields.AddField("Type", "922");
+            fields.AddField("MeasureTime", start.ToString("G"));
+            fields.AddField("EndTime", start.AddMinutes(120).ToString("G"));
+            new Measurement(m_database).Insert(fields, protocol.FinalizeString());
+            Formular formular = new Formular(m_database);
+            string strFormularID = formular.Create("D0000002000", "Summer day", start);
+            new Measurement(m_database).UpdateFormularID("3", strFormularID);
+            fields = new FieldList();
+            fields.AddField("IsSummer", "1");   // the form's summer box ticked
+            formular.WriteData(strFormularID, fields);
+            m_form = Quiet.MainForm(m_database, ProgramType.ptFlueGas);
+            Obbera.Modul.Interface view = m_form.Moduls.First(m => m.GetIndex() == 230);
+            view.SetActualMeasurement("3");
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                Button button = dialog == null ? null : All(dialog).OfType<Button>().FirstOrDefault(b => b.Text == "OK" || b.Text == "Yes");
+                button?.PerformClick();
+            };
+            using (timer)
+            {
+                timer.Start();
+                Assert.IsTrue(m_form.ActivateModul(230));
+                object analysis = Field<System.Collections.ArrayList>(view, "m_arrayTabPages").Cast<object>().Single(t => t.GetType().Name == "TabPageBasisAnalysis");
+                Click(analysis, "OnButtonAnalysis");
+            }
+            Assert.AreEqual("923", Convert.ToString(m_database.FillDataSet("SELECT Type FROM Measurement WHERE MeasurementID = '3'").Tables[0].Rows[0][0]));
+        }
     }
 }
