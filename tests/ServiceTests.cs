@@ -310,6 +310,28 @@ namespace Tests
         }
 
         [Test]
+        public void Configure330RefusesAUserFuelValueThatIsNoNumber()
+        {
+            new Config(m_database).IsObbera330 = true;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Obbera330))
+            {
+                form.Show();
+                Assert.That(form.ActivateModul((int)ModulIndex.Obbera330Configure), Is.True);
+                WaitFor(() => Named<Button>(form, "DisconnectDevice").Visible);
+                SelectTab(form, "Fuel");
+                All(form.ModulPanel).OfType<ListView>().First(v => v.Visible).Items[2].Selected = true; // User fuel 1
+                TextBox vag = Named<TextBox>(form, "VAG");
+                vag.Text = "";
+                vag.Modified = true; // as typing does
+                Named<Button>(form, "Apply").PerformClick();
+
+                var device = (ElnoRex.Obbera330General.Obbera330General)form.ActiveModul.GetType().GetField("m_device", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form.ActiveModul);
+                Assert.That(device.FuelList[2].fVAG, Is.Not.EqualTo(float.MaxValue));
+                Assert.That(Named<Button>(form, "Apply").Enabled, Is.True);
+            }
+        }
+
+        [Test]
         public void Configure330ClockShowsTheSynchronizedInstrumentTime()
         {
             new Config(m_database).IsObbera330 = true;
