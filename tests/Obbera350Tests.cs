@@ -367,6 +367,23 @@ namespace Tests
             }
         }
 
+        // the VN1640 (500000 baud), shown under the VN1610 radio: the connection cancelled and applied again stays the VN1640
+        [Test]
+        public void Configure2010ConnectionAppliedAgainKeepsTheVN1640()
+        {
+            Obbera350Connection connection = m_config.Connection350_2010;
+            connection.Type = Obbera350ConnectionType.CAN2GVN1640;
+            m_config.Connection350_2010 = connection;
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.CONFIGURE))
+            {
+                Activate(form, 3780);
+                object page = ConfigurePage2010(form, "TabPageConnection2010");
+                Call(page, "OnCancelConnectionClicked", page, EventArgs.Empty);
+                Assert.That(Call(page, "DoApply"), Is.True);
+                Assert.That(m_config.Connection350_2010.Type, Is.EqualTo(Obbera350ConnectionType.CAN2GVN1640));
+            }
+        }
+
         [Test]
         public void OnlineMeasurement2010TablesTheInstrumentValuesFromStartToStop()
         {
