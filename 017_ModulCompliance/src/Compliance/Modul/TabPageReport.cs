@@ -157,7 +157,7 @@ namespace Obbera.Modul.Compliance
 
         private void OnZoomIn(object sender, EventArgs e)
         {
-            int zoom = (int)(1.1 * _report.Zoom);
+            int zoom = Math.Max((int)_report.Zoom + 1, (int)(1.1 * _report.Zoom));
             _report.Zoom = zoom;
             _formEditControl.Invalidate();
             Config cfg = new Config(_database);
@@ -166,7 +166,7 @@ namespace Obbera.Modul.Compliance
 
         private void OnZoomOut(object sender, EventArgs e)
         {
-            int zoom = (int)(_report.Zoom / 1.1);
+            int zoom = Math.Max(1, (int)(_report.Zoom / 1.1));
             _report.Zoom = zoom;
             _formEditControl.Invalidate();
             Config cfg = new Config(_database);
