@@ -901,7 +901,7 @@ namespace Obbera.Modul.Measurement
 
         private void OnZoomIn(Object sender, EventArgs e)
         {
-            int iNewZoom = (int)(1.1 * m_report.Zoom);
+            int iNewZoom = Math.Max((int)m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
             m_report.Zoom = iNewZoom;
             m_formEditControl.Invalidate();
 
@@ -911,7 +911,7 @@ namespace Obbera.Modul.Measurement
 
         private void OnZoomOut(Object sender, EventArgs e)
         {
-            int iNewZoom = (int)(m_report.Zoom / 1.1);
+            int iNewZoom = Math.Max(1, (int)(m_report.Zoom / 1.1));
             m_report.Zoom = iNewZoom;
             m_formEditControl.Invalidate();
 
