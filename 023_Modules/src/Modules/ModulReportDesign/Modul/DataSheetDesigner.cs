@@ -11,12 +11,12 @@ namespace Obbera.Modul.ReportDesign
 
 		public override bool ShowModul(ProgramType programType, UserRights userRights, Config config)
 		{
-			base.ShowModul(programType, userRights, config);
+			bool bRights = base.ShowModul(programType, userRights, config);
 			base.ModulName = "DataSheetDesigner";
 
 			m_rm = new ResourceManager("Obbera.Modul.ReportDesign.ModulReportDesign", GetType().Assembly);
 
-			return programType == ProgramType.WinObberaCC && config.IsDataSheet;
+			return bRights && programType == ProgramType.WinObberaCC && config.IsDataSheet;
 		}
 
 		public override string GetCategory()
