@@ -43,6 +43,12 @@ namespace Tests
         }
 
         [Test]
+        public void CommaDoesNotBeatMoreFrequentTabs()
+        {
+            Assert.That(Delimiter("Miller, John\tStreet 1\tBerlin"), Is.EqualTo(9));
+        }
+
+        [Test]
         public void LinesSplitIntoQuotedAndEmptyFieldsAndBlankLineEnds()
         {
             StreamReader reader = new StreamReader(new MemoryStream(Encoding.ASCII.GetBytes("\"Miller, John\";Street 1;;Berlin\r\n\r\nLast;Row\r\n")));
