@@ -223,6 +223,25 @@ namespace Tests
             }
         }
 
+        // 350 (2010): the cycle time (s) must be shorter than the gas time (min); the number of cycles plays no part
+        [Test]
+        public void Logger350_2010CycleTimeShorterThanGasTime()
+        {
+            using (MainForm form = Start(ProgramType.Materialflow, c => { c.IsObbera350_2010 = true; UserMeasType(c); }))
+            {
+                object tab = StartDefinePgm(form, "TabLogger350_2010");
+                Get<NumericUpDown>(tab, "m_updownGastime").Value = 1;
+                Get<NumericUpDown>(tab, "m_updownCycles").Value = 1;
+                Get<NumericUpDown>(tab, "m_updownCycleTime").Value = 120;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.False);
+                Get<NumericUpDown>(tab, "m_updownGastime").Value = 2;
+                Get<NumericUpDown>(tab, "m_updownCycles").Value = 120;
+                Get<NumericUpDown>(tab, "m_updownCycleTime").Value = 30;
+                Assert.That(Call(form.ActiveModul, "SaveMask"), Is.True, string.Join(" / ", m_shown));
+                form.Close();
+            }
+        }
+
         // BackgroundWorker completions of the module, run on the test thread (Mono posts WinForms' context to the first UI thread)
         class Posts : System.Threading.SynchronizationContext
         {
