@@ -319,6 +319,7 @@ namespace Obbera.Modul.Obbera350.TabPages
         m_sensors = m_device.GetSensorData();
         if (m_sensors == null)
         {
+          m_infoBox.Text = Localize.GetText(m_rm, "Infobox.NotSupportedByBox.Text");
           m_infoBox.Show();
           return;
         }
