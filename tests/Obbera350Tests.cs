@@ -546,5 +546,31 @@ namespace Tests
                 Assert.That(modul.Deactivate(), Is.True);
             }
         }
+
+        // Maritime without the outside Modbus logger's files: each tick still passes the box's values on (ActualValues.txt)
+        [Test]
+        public void MaritimeWithoutModbusFilesWritesTheBoxValues()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "Maritime-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "modbus"));
+            m_config.IsObbera350Maritime = true;
+            foreach (string key in new[] { "Maritime.RemotePath", "Maritime.XLSPath" })
+                m_config.setValue(key, folder);
+            m_config.setValue("Maritime.ModbusPath", Path.Combine(folder, "modbus"));
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,parallel");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.ObberaComSoft))
+            {
+                Interface modul = Activate(form, 3565);
+                object device = Field(modul, "m_obbera350"), table = ((IList)Field(modul, "m_tabPages"))[2];
+                Assert.That(Wait(() => (bool)device.GetType().GetProperty("Connected").GetValue(device)), Is.True);
+                File.WriteAllText(Path.Combine(folder, "start.txt"), string.Empty);
+                Call(modul, "OnTimerRemote", modul, EventArgs.Empty);
+                Call(table, "OnTimer", table, EventArgs.Empty);
+                Assert.That(File.Exists(Path.Combine(folder, "ActualValues.txt")) ? File.ReadAllLines(Path.Combine(folder, "ActualValues.txt")).First() : null, Is.EqualTo("18.0,%vol O2,0"));   // box CAN 3
+                File.WriteAllText(Path.Combine(folder, "stop.txt"), string.Empty);
+                Call(modul, "OnTimerRemote", modul, EventArgs.Empty);
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
     }
 }
