@@ -149,6 +149,35 @@ namespace Tests
             }
         }
 
+        // the Pressure settings page of box CAN 5 chosen again shows the values the box now holds, not those it showed before
+        [Test]
+        public void ConfigurePressureSettingsChosenAgainShowsTheBoxValues()
+        {
+            Environment.SetEnvironmentVariable("OBBERA_STANDIN_INSTRUMENTS", "350,configure");
+            using (MainForm form = Quiet.MainForm(m_database, ProgramType.Common))
+            {
+                Interface modul = Activate(form, 3580);
+                Assert.That(Wait(() => (bool)Field(modul, "m_bConnected")), Is.True);
+                IList pages = (IList)Field(modul, "m_tabPages");
+                ((ListView)Field(pages[1], "m_dataList")).Items[2].Selected = true;   // box CAN 5
+                var tabs = (Infragistics.Win.UltraWinTabControl.UltraTabControl)Field(modul, "m_tabControl");
+                var pressure = pages.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().Single(p => p.GetType().Name == "TabPagePressureSettings");
+                tabs.SelectedTab = pressure;
+                Assert.That(Wait(() => ((Control)Field(pressure, "m_textBarometer")).Text == "0"), Is.True);
+                var instrument = (ElnoRex.Obbera350.Obbera350)Field(modul, "m_device");
+                instrument.CanID = 5;
+                var rga = instrument.ParameterRGA;
+                rga.PressureBarom = 950;
+                rga.PressureDiff = 7;
+                rga.Height = 100;
+                instrument.ParameterRGA = rga;
+                tabs.SelectedTab = pages.Cast<Infragistics.Win.UltraWinTabControl.UltraTab>().Single(p => p.GetType().Name == "TabPageCutOff");
+                tabs.SelectedTab = pressure;
+                Assert.That(new[] { "m_textSeaLevel", "m_textBarometer", "m_textDiffPressure" }.Select(f => ((Control)Field(pressure, f)).Text), Is.EqualTo(new[] { "100", "950", "7" }));
+                Assert.That(modul.Deactivate(), Is.True);
+            }
+        }
+
         // the Fuel page of box CAN 5: the box's fuels listed, another chosen as current fuel, Ready writes it, a re-entry shows it
         [Test]
         public void ConfigureReadyWritesTheChosenFuelToTheFlueGasBoxAndShowsItAfterReEntering()
