@@ -355,6 +355,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			catch
 			{
 				m_bTextChanging = false;
+				m_bDirty = false;
 				m_labelSeaLevel.Hide();
 				m_labelElevationPressure.Hide();
 				m_labelBarometer.Hide();
