@@ -352,6 +352,7 @@ namespace Obbera.Modul.Obbera350.TabPages
 			}
 			catch
 			{
+				m_bDirty = false;
 				m_radioCircle.Hide();
 				m_radioRectangle.Hide();
 				m_radioSquare.Hide();
