@@ -11,6 +11,8 @@ namespace Infragistics.Documents.Excel
 {
     public enum ExcelDefaultableBoolean { Default, True, False }
 
+    public enum WorkbookFormat { Excel97To2003, Excel2007 }
+
     public class WorkbookFont { public ExcelDefaultableBoolean Bold { get; set; } }
 
     public class WorksheetCellFormat
@@ -72,12 +74,20 @@ namespace Infragistics.Documents.Excel
 
     public class Workbook
     {
+        private readonly WorkbookFormat? format;
+
+        public Workbook() { }
+
+        /// <summary>A workbook that is saved in the given format whatever the file name.</summary>
+        public Workbook(WorkbookFormat format) { this.format = format; }
+
         public WorksheetCollection Worksheets { get; } = new WorksheetCollection();
 
-        /// <summary>Writes the workbook: .xlsx as Office Open XML, anything else as Excel 97-2003 (.xls).</summary>
+        /// <summary>Writes the workbook in its given format, else by the file name: .xlsx as Office Open XML, anything else as Excel 97-2003 (.xls).</summary>
         public void Save(string fileName)
         {
-            IWorkbook wb = fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase) ? (IWorkbook)new XSSFWorkbook() : new HSSFWorkbook();
+            bool xlsx = format.HasValue ? format == WorkbookFormat.Excel2007 : fileName.EndsWith(".xlsx", StringComparison.OrdinalIgnoreCase);
+            IWorkbook wb = xlsx ? (IWorkbook)new XSSFWorkbook() : new HSSFWorkbook();
             var styles = new Dictionary<string, ICellStyle>();
             ICellStyle StyleOf(string format, bool bold, bool isDate)
             {
