@@ -45,8 +45,9 @@ namespace DalmeRex
                 }
                 reader.Close();
             }
-            catch
+            catch (DbException e)
             {
+                m_database.ShowDBError(e);
             }
 
             try
