@@ -77,7 +77,9 @@ namespace DalmeRex
 					strTaskID = dr.GetString(0);
 				}
 				dr.Close();
-			} catch {}
+			} catch(DbException dbe) {
+				m_database.ShowDBError(dbe);
+			}
 			try {
 				return Convert.ToString(Convert.ToInt32(strTaskID) + 1);
 			} catch {}
