@@ -254,8 +254,9 @@ namespace DalmeRex
 
 				reader.Close();
 			}
-			catch
+			catch(DbException e)
 				{
+				m_database.ShowDBError( e );
 				}
 
 			try 
