@@ -95,7 +95,7 @@ int SetupDiGetDeviceInterfaceDetail(intptr_t set, void *data, char *detail, uint
 
 intptr_t FindWindow(const char *class_name, const char *window_name) { return 0; }
 int ShowWindow(intptr_t window, int32_t show) { return 1; }
-int GetKeyState(int64_t key) { return 0; } /* the form editor's Tab: Shift is not held */
+short GetKeyState(int32_t key) { return 0; } /* the form editor's Tab: Shift is not held */
 void CoFreeUnusedLibraries(void) {}
 int IsDebuggerPresent(void) { return 0; }
 
