@@ -601,5 +601,25 @@ namespace Tests
                 Assert.That(modul.Deactivate(), Is.True);
             }
         }
+
+        // the fuel page's user fuel: methane in two rows (50 % + 50 %) is methane alone
+        [Test]
+        public void UserFuelAddsTheSharesOfOneFuelInTwoRows()
+        {
+            Func<string[], float> vlmin = shares =>
+            {
+                using (ElnoRex.UserFuelDialog dialog = new ElnoRex.UserFuelDialog(350, ElnoRex.TLossCoeffType.ABH2OVLmin))
+                {
+                    for (int i = 0; i < shares.Length; i++)
+                    {
+                        ((ComboBox[])Field(dialog, "m_comboFuels"))[i].SelectedIndex = 8; // Methan
+                        ((TTextBox[])Field(dialog, "m_textPercents"))[i].Text = shares[i];
+                    }
+                    return dialog.VLmin;
+                }
+            };
+            Assert.That(vlmin(new[] { "100" }), Is.GreaterThan(0));
+            Assert.That(vlmin(new[] { "50", "50" }), Is.EqualTo(vlmin(new[] { "100" })).Within(0.001));
+        }
     }
 }
