@@ -604,5 +604,21 @@ namespace Tests
             System.Data.DataRow summary = Get<System.Data.DataTable>(printer, "m_dataTable").Rows[3];
             Assert.That(summary.ItemArray, Is.EqualTo(new object[] { label, first, second }));
         }
+
+        // a table with a summary printed to PDF: the rows, then the summary line once
+        [Test, SetCulture("en-US")]
+        public void DataTablePrinterPdfPrintsTheSummaryOnce()
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Time"); table.Columns.Add("O2");
+            foreach (string value in new[] { "5.0", "4.0" }) table.Rows.Add("10:00", value);
+            BrateVan.Printing.DataTablePrinter printer = new BrateVan.Printing.DataTablePrinter(table, true) { TableType = 1, TableRange = 0 };
+            var section = new Infragistics.Documents.Reports.Report.Report().AddSection();
+            var page = printer.PrintPDF(section, section.AddPage(), 0, 0, 500, 500);
+            var texts = Get<System.Collections.IList>(page, "Elements").OfType<Infragistics.Documents.Reports.Report.Text.ReportText>()
+                .Select(t => Get<System.Text.StringBuilder>(t, "content").ToString()).ToList();
+            Assert.That(texts, Has.Member("5.0").And.Member("4.0"));
+            Assert.That(texts.Count(t => t == "Minimum"), Is.EqualTo(1));
+        }
     }
 }
