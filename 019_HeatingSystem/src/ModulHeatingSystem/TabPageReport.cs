@@ -226,7 +226,7 @@ namespace Obbera.Modul.HeatingSystem
 
     void OnZoomIn(object sender, EventArgs e)
     {
-      int iZoom = Math.Max((int)m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
+      int iZoom = Math.Max(m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
       m_report.Zoom = iZoom;
       m_formEditControl.Invalidate();
 

@@ -901,7 +901,7 @@ namespace Obbera.Modul.Measurement
 
         private void OnZoomIn(Object sender, EventArgs e)
         {
-            int iNewZoom = Math.Max((int)m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
+            int iNewZoom = Math.Max(m_report.Zoom + 1, (int)(1.1 * m_report.Zoom));
             m_report.Zoom = iNewZoom;
             m_formEditControl.Invalidate();
 

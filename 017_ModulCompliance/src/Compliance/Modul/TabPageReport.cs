@@ -157,7 +157,7 @@ namespace Obbera.Modul.Compliance
 
         private void OnZoomIn(object sender, EventArgs e)
         {
-            int zoom = Math.Max((int)_report.Zoom + 1, (int)(1.1 * _report.Zoom));
+            int zoom = Math.Max(_report.Zoom + 1, (int)(1.1 * _report.Zoom));
             _report.Zoom = zoom;
             _formEditControl.Invalidate();
             Config cfg = new Config(_database);
