@@ -392,8 +392,8 @@ namespace Obbera.Modul.HeatingSystem
       if (this.m_entryMask != null)
       {
         this.m_entryMask.Fill(fields);
+        this.DisableRpmInputBox();
       }
-      this.DisableRpmInputBox();
     }
 
     /// <summary>
