@@ -208,8 +208,8 @@ namespace Obbera.Modul.HeatingSystem
                 this.Selected = true;
                 return false;
             }
-            UseOwnerAddressIfNeeded(ref fields);
             m_entryThirdPartyTester.Read(fields);
+            UseOwnerAddressIfNeeded(ref fields);
             return true;
         }
 
