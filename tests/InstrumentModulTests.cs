@@ -284,6 +284,18 @@ namespace Tests
             }
         }
 
+        [TestCase("0", true)]
+        [TestCase("2", false)]
+        public void Read320OffersTheMemoryStickModeOnlyOverUsb(string connection, bool offered)
+        {
+            using (MainForm form = Start(ProgramType.Measure, c => { c.IsObbera320 = true; c.setValue("Obbera320.Connection", connection); }))
+            {
+                ReadList(form, 3161);
+                Assert.That(Get<Obbera.UI.Controls.TButtonX>(form.ActiveModul, "m_buttonEnableMSD").Enabled, Is.EqualTo(offered));
+                form.Close();
+            }
+        }
+
         [Test]
         public void ReadProtocolIsViewedWithItsStartAndValues()
         {

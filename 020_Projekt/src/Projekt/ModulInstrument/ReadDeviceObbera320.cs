@@ -83,6 +83,7 @@ namespace Obbera.Modul.Instrument
 		{
 			Config config = new Config(_database);
 			Obbera320Connection connection = (Obbera320Connection)Convert.ToInt32(config.getValue("Obbera320.Connection", ((int)Obbera320Connection.Default).ToString()));
+			base.connection = (Obbera330Connection)connection;
 			if (connection != Obbera320Connection.BT)
 				_bBTRetry = true;
 			if (_bBTRetry)

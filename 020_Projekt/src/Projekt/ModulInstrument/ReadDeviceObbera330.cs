@@ -24,7 +24,7 @@ namespace Obbera.Modul.Instrument
 		private Database m_database;
 		private bool m_bBTRetry;
 		private Obbera330General m_obbera330;
-		private Obbera330Connection connection;
+		protected Obbera330Connection connection;
 
 		public ReadDeviceObbera330() : base()
 		{
