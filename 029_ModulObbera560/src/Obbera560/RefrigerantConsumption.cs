@@ -171,7 +171,7 @@ namespace Obbera.Modul.Obbera350
             m_modulPanel.Controls.Add(m_radioCorrection);
             m_radioUnloading.Checked = true;
             m_textAmount = new TTextBox();
-            m_textAmount.Masked = TTextBox.Mask.SelectCustomer; // nur positive Zahlen
+            m_textAmount.Masked = TTextBox.Mask.UnsignedFloat; // nur positive Zahlen
             m_textAmount.Left = left;
             m_textAmount.Top = labelAmount.Top - 2;
             m_textAmount.Width = 200;

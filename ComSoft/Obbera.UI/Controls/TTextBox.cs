@@ -11,7 +11,7 @@ namespace Obbera.UI.Controls
         {
             None, Integer, Signed, Float, UnsignedFloat, OneDecimalPlace, Time,
             String = None, FLOAT = Float, Float_ = Float, Floating = Float, FloatValue = Float, Double = Float, FixedPoint = Float, Float_0_9 = Float,
-            DecimalNegative = Float, Mask_Signed_Float = Float, FloatPositiveValue = UnsignedFloat, SelectCustomer = UnsignedFloat,
+            DecimalNegative = Float, Mask_Signed_Float = Float, FloatPositiveValue = UnsignedFloat,
         }
 
         private static readonly ToolTip s_toolTip = new ToolTip();
