@@ -974,9 +974,19 @@ namespace ElnoRex.Obbera175
 			try
 			{
 				SingleCommand((byte)OPCode.SET_PROTOKOLLHEADER);
-				m_obberaProtokoll.TransceiveData(ReturnData, 40);
+				if (m_obberaProtokoll.TransceiveData(ReturnData, 40) == null)
+					ThrowError(DeviceError.CommunicationError);
 			}
-			catch { }
+			catch
+			{
+				OnLogMessage(LogType.Error, 999, "Error writing protocol header");
+				try
+				{
+					SingleCommand((byte)OPCode.CLEAR_EEPROM_LOCK);
+				}
+				catch { }
+				throw;
+			}
 
 			// Close EEPROM write access
 			try
@@ -990,7 +1000,11 @@ namespace ElnoRex.Obbera175
 			{
 				SingleCommand((byte)OPCode.LOGGER_FREIGEBEN);
 			}
-			catch { }
+			catch
+			{
+				OnLogMessage(LogType.Error, 999, "Error starting logger");
+				throw;
+			}
 		}
 
 
