@@ -670,7 +670,13 @@ namespace Obbera.Modul.PDA
 					m_buttonInstall.Enabled = true;
 				}
 
-				m_rapi.DeleteDeviceFile("\\TProcessRun.txt");
+				try
+				{
+					m_rapi.DeleteDeviceFile("\\TProcessRun.txt");
+				}
+				catch
+				{
+				}
 
 				// link to easyheat.mobile
 				if (m_bEasyheatMobileInstalledFirst && LinkModul != null)
@@ -760,6 +766,9 @@ namespace Obbera.Modul.PDA
 			}
 			catch
 			{
+				// without the helper on the device its run marker never comes: nothing to wait for
+				if (!m_bTProcessMobileStarted)
+					return false;
 			}
 
 			if (m_bTProcessMobileStarted)
