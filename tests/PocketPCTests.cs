@@ -117,6 +117,9 @@ namespace Tests
                 "<customer><CustomerID>K3</CustomerID><LastName>Device Three</LastName><City>Essen</City><LastChange>" + later + "</LastChange></customer>" +
                 "<system><SystemID>S1</SystemID><CustomerID>K1</CustomerID><Street>Device Street 1</Street><OwnerAddress>false</OwnerAddress><LastChange>" + earlier + "</LastChange></system>" +
                 "<system><SystemID>S3</SystemID><CustomerID>K3</CustomerID><Street>Device Street 3</Street><OwnerAddress>true</OwnerAddress><LastChange>" + later + "</LastChange></system>" +
+                "<measurement><ReplikID>M1</ReplikID><SystemID>S2</SystemID><MeasureDateTime>no date</MeasureDateTime><LastChange>" + later + "</LastChange></measurement>" +
+                "<measurement><ReplikID>M2</ReplikID><SystemID>S2</SystemID><MeasureDateTime>" + DateTime.Now.ToString() + "</MeasureDateTime><LastChange>" + later + "</LastChange></measurement>" +
+                "<measurementdata><MeasurementID>M2</MeasurementID><Name>O2</Name><unit>%</unit><Value>3.1</Value><LastChange>" + later + "</LastChange></measurementdata>" +
                 "</ObberaSynchMobile>");
 
             string sdf = Path.Combine(m_device, "Program Files", "easyheat.mobile", "obbera.sdf");
@@ -142,6 +145,8 @@ namespace Tests
             Assert.That(value("SELECT Street FROM System WHERE SystemID = 'S1'"), Is.EqualTo("Local Street 1"), "PC newer: PC wins");
             Assert.That(value("SELECT COUNT(*) FROM Customer WHERE LastName = 'Device Three'"), Is.EqualTo(1));
             Assert.That(value("SELECT COUNT(*) FROM System WHERE Street = 'Device Street 3'"), Is.EqualTo(1));
+            Assert.That(value("SELECT COUNT(*) FROM Measurement WHERE SystemID = 'S2'"), Is.EqualTo(1), "a measurement without a valid date does not stop the next");
+            Assert.That(m_dialogs, Has.Some.Contains("no valid date"));
             string mobile = File.ReadAllText(sdf);
             Assert.That(m_buttonsHidden, Is.Empty, "the new customer's and system's dialogs show their buttons");
             Assert.That(mobile, Does.Contain("Local Two").And.Contain("Device One").And.Contain("Local Street 2").And.Contain("Miller").And.Contain("Local Four"));
@@ -180,6 +185,8 @@ namespace Tests
                 Directory.Move(m_device, m_device + ".off"); // the Pocket PC restarts
                 Pump(1500);
                 Directory.Move(m_device + ".off", m_device);
+                foreach (string file in new[] { "TProcessRun.txt", Path.Combine("Windows", "TProcessMobile.exe") })
+                    File.Delete(Path.Combine(m_device, file)); // no wait helper on the device: the install does not wait for it
                 Pump(1500);
                 install.PerformClick();
                 Assert.That(Controls(form.ModulPanel).OfType<Obbera.UI.Controls.TInfoBox>().Select(i => i.Text), Has.Some.EqualTo("All components are installed."));

@@ -1315,7 +1315,12 @@ namespace Obbera.Modul.PDA
 							newMeasData.AddField(node.ChildNodes[i].Name, node.ChildNodes[i].InnerText);
 						}
 
-						DateTime date = DateTime.Parse(newMeasData.GetField("MeasureDateTime"), DateTimeFormatInfo.CurrentInfo);
+						DateTime date;
+						if (!DateTime.TryParse(newMeasData.GetField("MeasureDateTime"), DateTimeFormatInfo.CurrentInfo, DateTimeStyles.None, out date))
+						{
+							Obbera.UI.Errors.Error.showError(m_modulPanel, m_rm, 25012);
+							continue;
+						}
 						string sDate = date.ToString("G", DateTimeFormatInfo.InvariantInfo);
 
 						FieldList	newData = new FieldList();
